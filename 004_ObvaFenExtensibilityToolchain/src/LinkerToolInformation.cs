@@ -1,0 +1,14 @@
+namespace ObvaFen.Extensibility.Toolchain
+{
+    /// <summary>
+    /// Represents linker information which includes the executable, supported input file extenstions
+    /// and the output file extension.
+    /// </summary>
+    public class LinkerToolInformation : ToolInformation
+    {
+        /// <summary>
+        /// Prefix given to create the file output name.
+        /// </summary>
+        public string OutputFilePrefix { get; internal set; }
+    }
+}

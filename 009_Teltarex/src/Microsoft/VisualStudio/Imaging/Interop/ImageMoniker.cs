@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.VisualStudio.Imaging.Interop
+{
+    /// <summary>
+    /// Field order and packing must match the native layout; an image is named by a Guid plus an
+    /// Id.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 8)]
+    [TypeIdentifier("EC05985A-3DBD-49E4-B02A-8C111AD14285", "Microsoft.VisualStudio.Imaging.Interop.ImageMoniker")]
+    public struct ImageMoniker
+    {
+        public Guid Guid;
+        public int Id;
+    }
+}

@@ -1,0 +1,8 @@
+internal enum TraverseKind
+{
+    /// <summary>
+    /// Traversal order.
+    /// </summary>
+    BreadthFirst,
+    DepthFirst,
+}

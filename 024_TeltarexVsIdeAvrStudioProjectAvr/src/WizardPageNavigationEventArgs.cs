@@ -1,0 +1,36 @@
+using System;
+
+namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards
+{
+	/// <summary>
+	/// The possible ways the wizard control can be navigated.
+	/// </summary>   
+	public enum NavigationCode
+	{
+		/// <summary>
+		/// AvrControlHost acts only on Next and closes as if OK was pressed. It ignores Previous
+		/// and Finish.
+		/// </summary>
+		Next,
+		Previous,
+		Finish
+	}
+
+	/// <summary>
+	/// Event arguments which encapsulates wizard step navigation related
+	/// information.
+	/// </summary>
+	public class WizardPageNavigationEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Constructor to get navigation information.
+		/// </summary>
+		/// <param name="navigationCode"></param>
+		public WizardPageNavigationEventArgs(NavigationCode navigationCode)
+		{
+			this.WizardNavigationCode = navigationCode;
+		}
+
+		public NavigationCode WizardNavigationCode { get; private set; }
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Project;
+
+namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
+{
+    /// <summary>
+    /// Disables execute Browse option in the Reference node of the project tree.
+    /// </summary>
+    [CLSCompliant(false)]
+    [ComVisible(true)]
+    public class AssemblyReferenceNodeEx : AssemblyReferenceNode
+    {
+        #region Constructors
+        /// <summary>
+        /// Wraps the base reference node only to hide command 1119 in QueryStatusOnNode.
+        /// </summary>
+        public AssemblyReferenceNodeEx(ProjectNode root, ProjectElement element)
+            : base(root, element)
+        {
+        }
+
+        /// <summary>
+        /// The constructor for the referencecontainernode.
+        /// </summary>
+        public AssemblyReferenceNodeEx(ProjectNode root, string assemblyPath) : base(root, assemblyPath)
+        {
+        }
+
+        #endregion
+
+        #region overridden methods
+        /// <summary>
+        /// Disables support for executing Browse option in the Reference tree
+        /// </summary>
+        /// <param name="cmdGroup">The guid associated with the command</param>
+        /// <param name="cmd">The command being queried</param>
+        /// <param name="pCmdText">Pointer to an OLECMDTEXT structure</param>
+        /// <param name="result">In this node type, this parameter is ignored</param>
+        /// <returns>S_OK if the node supports the command, OLECMDERR_E_NOTSUPPORTED otherwise.</returns>
+        protected override int QueryStatusOnNode(System.Guid cmdGroup, uint cmd, System.IntPtr pCmdText, ref QueryStatusResult result)
+        {
+            if (cmdGroup == VsMenus.guidStandardCommandSet2K)
+            {
+                // Command 1119 in the 2K standard set is marked supported but invisible, so it is
+                // hidden on this node and the base class never enables it.
+                if (cmd == 1119)
+                {
+                    result |= QueryStatusResult.SUPPORTED | QueryStatusResult.INVISIBLE;
+                    return VSConstants.S_OK;
+                }
+            }
+
+            return base.QueryStatusOnNode(cmdGroup, cmd, pCmdText, ref result);
+        }
+
+        #endregion
+    }
+}

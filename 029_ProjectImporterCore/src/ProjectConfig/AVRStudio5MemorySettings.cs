@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using Teltarex.VsIde.AvrStudio.Project.Management;
+
+
+namespace ProjectImporter.Core.ProjectConfig
+{
+    /// <summary>
+    /// Imported memory layout for one configuration. IsIntialStackAddressSpecified tells whether
+    /// InitialStackAddress holds a value.
+    /// </summary>
+    public class AVRStudio5MemorySettings
+    {
+        public IList<ProjectFileUpgrader.ImportedMemorySegment> Segments;
+        public string InitialStackAddress;
+        public bool IsIntialStackAddressSpecified = false;
+    }
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using ObvaFen.Extensibility.Toolchain;
+using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
+using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32;
+using ObvaFen.Library.Toolchain;
+
+namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation.Gcc32
+{
+	/// <summary>
+	/// Produces the 32-bit C linker command line from these options. It is COM visible for
+	/// CommandLine.
+	/// </summary>
+	[ClassInterface(ClassInterfaceType.AutoDual)]
+	[ComVisible(true)]
+	public class C32BitLinkerSettings : LinkerOptions
+	{
+		private readonly Dictionary<string, string> _replacableDictionary;
+		private readonly Dictionary<string, List<string>> _commonOptions;
+		/// <summary>
+		/// The same three arguments as the 32-bit C++ options template, except that the language
+		/// here is C.
+		/// </summary>
+		private readonly IToolchainOptionsXmlTemplateProvider _templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.C);
+
+		public C32BitLinkerSettings(Dictionary<string, string> replacableDictionary, Dictionary<string, List<string>> commonOptions)
+		{
+			_replacableDictionary = replacableDictionary;
+			_commonOptions = commonOptions;
+		}
+
+		public override string CommandLine
+		{
+			get
+			{
+				// New properties are built on every read, so the string reflects the option values
+				// at the time of the call.
+				var projectProperties = ToolchainProjectPropertyManager.GetProjectProperties(_templateProvider);
+				projectProperties.ReplaceablePropertyDictionary = _replacableDictionary;
+
+				// Only the linker settings are populated here. The 32-bit path has no
+				// common-settings step.
+				AvrGcc32SerializeToolchainSettingsHelper.PopulateLinkerSettings(ref projectProperties, this, Language.C);
+
+				// "avr32gcc.linker" selects the linker section of the 32-bit C template.
+				return projectProperties.GetComputedOutput("avr32gcc.linker", _templateProvider, true);
+			}
+		}
+	}
+}

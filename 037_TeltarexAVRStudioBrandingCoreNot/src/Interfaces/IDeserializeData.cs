@@ -1,0 +1,7 @@
+namespace Teltarex.AVRStudio.Branding.CoreNotificationProvider.Interfaces
+{
+    public interface IDeserializeData
+    {
+        T DeserializeInfoFromString<T>(string xmlData);
+    }
+}

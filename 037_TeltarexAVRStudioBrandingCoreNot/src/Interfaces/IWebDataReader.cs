@@ -1,0 +1,9 @@
+namespace Teltarex.AVRStudio.Branding.CoreNotificationProvider.Interfaces
+{
+    using System;
+
+    public interface IWebDataReader
+    {
+        string GetData(Uri url);
+    }
+}

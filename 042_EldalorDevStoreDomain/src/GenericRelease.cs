@@ -1,0 +1,10 @@
+namespace Eldalor.DevStore.Domain
+{
+	/// <summary>
+	/// A release of a product with no more specific kind.
+	/// </summary>
+	public class GenericRelease : Release
+	{
+
+	}
+}

@@ -1,0 +1,61 @@
+using System;
+
+namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.ToolchainHelper
+{
+    /// <summary>
+    /// Names, registry keys and messages used to find and describe the GCC toolchains.
+    /// </summary>
+    public static class AvrGccToolChainOptionsConsts
+    {
+        /// <summary>
+        /// Subpath of Teltarex Studio 7 avr8 toolchain path
+        /// </summary>
+        public const string AvrStudioToolchainPath = @"AVR ToolChain\bin";
+
+        /// <summary>
+        /// Registry paths are relative to a hive the caller chooses.
+        /// </summary>
+        public const string ToolChainRegistryKey = "SOFTWARE\\Teltarex\\AVR Toolchain";
+        public const string AvrStudioBetaToolChainRegKey = "Software\\Teltarex\\AvrStudio\\5.0\\DialogPage\\Teltarex.VsIde.AvrStudio.Project.Gcc.GccToolChainOptionsPage";
+        public const string RegEntryInstallDir = "InstallLocation";
+
+        public const string EightBitGccToolChainForC = "avr-gcc.exe";
+        public const string EightBitArichiverToolForCandCpp = "avr-ar.exe";
+
+        public const string ThirtyTwoBitGccToolChainForC = "avr32-gcc.exe";
+        public const string ThirtyTwoBitArichiverToolCandCpp = "avr32-ar.exe";
+        public const string ThirtyTwoBitGccAssemblerCandCpp = "avr32-as.exe";
+
+        public const string EightBitGccToolChainForCpp = "avr-g++.exe";
+        
+        public const string ThirtyTwoBitGccToolChainForCpp = "avr32-g++.exe";
+       
+        public const string MakeUtilityName = "make.exe";
+        public const string MakeUiName = "make";
+
+        public const string GccToolChainversion = "gcc version";
+        public const string VersionInfoArgs = "-v";
+        public const string MakeUtilityVersion = "GNU Make";
+
+        public const string EightBitVersionError =
+            "Failed to find the GCC 8-bit toolchain. Environment path settings would be used to locate the toolchain.";
+        public const string ThritytwoBitVersionError =
+            "Failed to find the GCC 32-bit toolchain. Environment path settings would be used to locate the toolchain.";
+        public const string MakeUtilityVersionError =
+            "Failed to find the MakeUtility. Environment path settings would be used to locate the toolchain.";
+
+        public const string ToolTipTextToolChain = "Search and set the path of AVR toolchain if available at any default installed locations.";
+        public const string ToolTipTextMakeUtility = "Search and set the path of Make Utility if available at any default installed locations.";
+
+        public const string WinAvrName = "WinAVR";
+        public const string EightBitInheritMessage = "Inherit from Global Toolchain Path Settings (Tools -> Options -> AVR Toolchain -> GCC 8-bit)";
+        public const string ThirtyTwoBitInheritMessage = "Inherit from Global Toolchain Path Settings (Tools -> Options -> AVR Toolchain -> GCC 32-bit)";
+
+        public const string EightBitToolchainPathKey = "ToolChain8BitSettingsPath";
+        public const string ThirtyTwoBitToolchainPathKey = "ToolChain32BitSettingsPath";
+        /// <summary>
+        /// Placeholder token, kept with its dollar signs for text substitution.
+        /// </summary>
+        public const string ToolchainDefaultFlags = "$toolchaindefaultflags$";
+    }
+}

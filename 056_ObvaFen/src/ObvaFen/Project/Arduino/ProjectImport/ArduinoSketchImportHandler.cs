@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using ObvaFen.Project.Arduino.ProjectImport;
+
+namespace ObvaFen.Project.Arduino.ProjectImport
+{
+    /// <summary>
+    /// Configures the sketch project. It copies only the linker-script files, adds include paths to
+    /// the core headers, and adds the linker file command when the flavour asks for it.
+    /// </summary>
+    class ArduinoSketchImportHandler : ImportHandlerBase
+    {
+        public ArduinoSketchImportHandler(Services.IProjectHandle handle, IArduinoWizardContext wizardContext, ArduinoProjectFlavour projectFlavour) : base(handle, wizardContext, projectFlavour)
+        {
+        }
+
+        public override void RunTasks()
+        {
+            base.RunTasks();
+
+            ArduinoSourceFilesManager.Copy(projectHandle, GetApplicableFiles());
+
+            SetupIncludePaths();
+            if (projectFlavour.CustomLinkerFileCommand)
+            {
+                SetupLinkerScriptFile();
+            }
+
+            ArduinoComponentManager.ManageComponents(wizardContext, projectHandle);
+
+        }
+
+        private void SetupLinkerScriptFile()
+        {
+            foreach (var configName in projectHandle.GetConfigNames())
+            {
+                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+
+                // The flavour's linker file argument goes in front of the existing miscellaneous
+                // settings, separated by a space. Each run adds it again.
+                var miscellaneousSettings = string.Join(" ", new[] {
+                    projectFlavour.LinkerFile(),
+                    options.Linker.MiscellaneousSettings
+                });
+
+                options.Linker.MiscellaneousSettings = miscellaneousSettings;
+
+                if (options != null)
+                {
+                    YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                }
+            }
+        }
+
+        private IEnumerable<ArduinoFileCopyInfo> GetApplicableFiles()
+        {
+            var allFiles = projectFlavour.GetCopyableFilesInfo().Where(file => file.Type == ArduinoFileType.LinkerScript);
+
+            return allFiles;
+        }
+
+        void SetupIncludePaths()
+        {
+
+            // Only core folders that directly contain a .h file become include paths. The query is
+            // deferred, so the disk is scanned each time it is enumerated.
+            var coreIncludePaths = CoreProjectFolders().Where(folder => Directory.EnumerateFiles(folder, "*.h", SearchOption.TopDirectoryOnly).Any())
+                                                             .Select(folder => Cananicalize(folder));
+
+            foreach (var configName in projectHandle.GetConfigNames())
+            {
+                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                options = YummyYummySugarCandy.SetIncludePaths(options, coreIncludePaths);
+                if (options != null)
+                {
+                    YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                }
+            }
+        }
+
+        private static IEnumerable<string> CoreProjectFolders()
+        {
+            // Walks all subfolders recursively. The core project folder itself is not returned.
+            return Directory.EnumerateDirectories(ArduinoProjectTypeUtils.Core.ProjectFolder, "*", SearchOption.AllDirectories);
+        }
+
+        private string Cananicalize(string folder)
+        {
+            // Without a trailing separator, the sketch folder URI resolves relative to its parent,
+            // hence the "..". Example: sketch C:\S\Sketch and core folder C:\S\Core\src give
+            // Core\src, stored as $(ProjectDir)\..\Core\src.
+            var relativePath = new Uri(Path.Combine(ArduinoProjectTypeUtils.Sketch.ProjectFolder)).MakeRelativeUri(new Uri(folder)).ToString().Replace('/', Path.DirectorySeparatorChar);
+            relativePath = System.IO.Path.Combine("$(ProjectDir)", "..", relativePath);
+            return relativePath;
+        }
+    }
+}
