@@ -1,6 +1,6 @@
 using ObvaFen.Services.Device;
 using ObvaFen.Services.Pack;
-using Teltarex.Stk.DeviceDescription;
+//using Teltarex.Stk.DeviceDescription;
 
 namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
 {

@@ -3,7 +3,7 @@ using ObvaFen.Extensibility.Toolchain;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
-using Teltarex.Data;
+//using Teltarex.Data;
 using ObvaFen.Services.Pack;
 
 namespace Teltarex.VsIde.AvrStudio.Services.DeviceService

@@ -1,5 +1,5 @@
-using Teltarex.Data.PartDescriptionFiles.Device.AVR8;
-using Teltarex.Data.PartDescriptionFiles.Device.AVR8RM;
+//using Teltarex.Data.PartDescriptionFiles.Device.AVR8;
+//using Teltarex.Data.PartDescriptionFiles.Device.AVR8RM;
 
 namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
 {

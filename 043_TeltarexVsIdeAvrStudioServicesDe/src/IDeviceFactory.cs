@@ -1,16 +1,16 @@
-using Teltarex.Data.PartDescriptionFiles.Device;
-using Teltarex.Data.PartDescriptionFiles.Device.AVR8;
-using Teltarex.Data.PartDescriptionFiles.Device.AVR8RM;
-using Teltarex.Data.PartDescriptionFiles.Device.PIC;
-using Teltarex.Data.PartDescriptionFiles.Generation.AVR8RM;
+//using Teltarex.Data.PartDescriptionFiles.Device;
+//using Teltarex.Data.PartDescriptionFiles.Device.AVR8;
+//using Teltarex.Data.PartDescriptionFiles.Device.AVR8RM;
+//using Teltarex.Data.PartDescriptionFiles.Device.PIC;
+//using Teltarex.Data.PartDescriptionFiles.Generation.AVR8RM;
 using ObvaFen.Services.Device;
-using ObvaFen.Services.Interfaces;
+//using ObvaFen.Services.Interfaces;
 using ObvaFen.Services.Pack;
-using ObvaFen.Toolchain.Interfaces;
-using ObvaFen.Extensibility.Attributes;
+//using ObvaFen.Toolchain.Interfaces;
+//using ObvaFen.Extensibility.Attributes;
 using ObvaFen.Extensibility.Toolchain;
 using System.Collections.Generic;
-using Teltarex.Utilities.RegisterIo;
+//using Teltarex.Utilities.RegisterIo;
 
 namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
 {

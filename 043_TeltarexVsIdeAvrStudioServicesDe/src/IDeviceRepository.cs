@@ -1,10 +1,10 @@
 using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services.Device;
 using ObvaFen.Services.Pack;
-using ObvaFen.Services.Interfaces;
+//using ObvaFen.Services.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
-using Teltarex.Data.PartDescriptionFiles.Device;
+//using Teltarex.Data.PartDescriptionFiles.Device;
 namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
 {
     /// <summary>
