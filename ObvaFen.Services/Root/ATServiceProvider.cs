@@ -1,0 +1,44 @@
+// The service locator: hands out the services that packages register with the host.
+using Microsoft.VisualStudio.Shell;
+
+namespace ObvaFen.Services
+{
+    /// <summary>
+    /// Every lookup goes through the host's global service provider, so a service is the one
+    /// that its package promoted to the host, or null while no package provides it.
+    /// </summary>
+    public class ATServiceProvider
+    {
+        private static readonly ATServiceProvider instance = new ATServiceProvider();
+
+        public static ATServiceProvider Instance()
+        {
+            return instance;
+        }
+
+        public static System.IServiceProvider GetServiceProvider()
+        {
+            return ServiceProvider.GlobalProvider;
+        }
+
+        public static I GetService<S, I>() where I : class
+        {
+            return Package.GetGlobalService(typeof(S)) as I;
+        }
+
+        public static IStatusReportService StatusService
+        {
+            get { return GetService<SStatusReportService, IStatusReportService>(); }
+        }
+
+        public static IDialogService DialogService
+        {
+            get { return GetService<SDialogService, IDialogService>(); }
+        }
+
+        public static IStudioInfoService StudioInfoService
+        {
+            get { return GetService<SStudioInfoService, IStudioInfoService>(); }
+        }
+    }
+}
