@@ -4,8 +4,9 @@ using Microsoft.VisualStudio.Shell;
 namespace ObvaFen.Services
 {
     /// <summary>
-    /// Every lookup goes through the host's global service provider, so a service is the one
-    /// that its package promoted to the host, or null while no package provides it.
+    /// Every lookup goes through the host's global service provider (or the one a host without a
+    /// shell set), so a service is the one that its package promoted to the host, or null while no
+    /// package provides it.
     /// </summary>
     public class ATServiceProvider
     {
@@ -16,14 +17,21 @@ namespace ObvaFen.Services
             return instance;
         }
 
+        private static System.IServiceProvider serviceProvider;
+
+        public static void SetServiceProvider(System.IServiceProvider provider)
+        {
+            serviceProvider = provider;
+        }
+
         public static System.IServiceProvider GetServiceProvider()
         {
-            return ServiceProvider.GlobalProvider;
+            return serviceProvider ?? ServiceProvider.GlobalProvider;
         }
 
         public static I GetService<S, I>() where I : class
         {
-            return Package.GetGlobalService(typeof(S)) as I;
+            return GetServiceProvider().GetService(typeof(S)) as I;
         }
 
         public static IStatusReportService StatusService
