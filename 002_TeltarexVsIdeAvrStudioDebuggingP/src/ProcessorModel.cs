@@ -23,8 +23,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
             }
         }
 
-        private Studio.Services.Device.IDevice m_device;
-        public Studio.Services.Device.IDevice Device{
+        private global::ObvaFen.Services.Device.IDevice m_device;
+        public global::ObvaFen.Services.Device.IDevice Device{
             get { return m_device; }
         }
 

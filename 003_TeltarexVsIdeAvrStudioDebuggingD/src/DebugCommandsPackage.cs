@@ -1,10 +1,10 @@
 namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 {
-    using ObvaFen.Framework;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
-    using ObvaFen.Services.Tool;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Framework;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
+    using global::ObvaFen.Services.Tool;
+    using global::ObvaFen.Extensibility.Toolchain;
     using Teltarex.VsIde.AvrStudio.Project;
     using Teltarex.VsIde.AvrStudio.Project.Management;
     using Teltarex.VsIde.AvrStudio.Services.TargetService;
@@ -980,7 +980,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
                 }
             }
 
-            foreach (ObvaFen.Services.Tool.IToolInfo toolinfo in ATServiceProvider.ToolService.GetTools())
+            foreach (global::ObvaFen.Services.Tool.IToolInfo toolinfo in ATServiceProvider.ToolService.GetTools())
             {
                 if (tool.Equals(toolinfo.Name) && !string.IsNullOrEmpty(toolinfo.WebPage))
                 {

@@ -42,7 +42,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 
             m_errorString = null;
 
-            ObvaFen.Services.IStatus ss;
+            global::ObvaFen.Services.IStatus ss;
 
             // Each hook receives the output of the previous one, so the order of the hooks
             // matters.

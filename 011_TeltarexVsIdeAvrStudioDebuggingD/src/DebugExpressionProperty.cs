@@ -268,7 +268,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             } 
             if (m_valueInfo.Class == VALUE_CLASS_POINTER) {
 
-                    ObvaFen.Services.IStatus ss;
+                    global::ObvaFen.Services.IStatus ss;
                     // A pointer gets a single child: the dereferenced expression, evaluated right
                     // away in the current frame. For example, "p" gives "*(p)".
                     string newExpression = "*("+ m_expressionInfo.Expression + ")" + formatString;
@@ -373,7 +373,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 return VSConstants.S_OK;
             } else {
                 // On failure, the status is reported and S_FALSE is returned with a null result.
-                ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(22022, ObvaFen.Services.StatusSeverity.Error, "**DebugExpressionProperty.GetMemoryBytes() - failed for expression : " + m_expressionInfo.Expression));
+                global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(22022, global::ObvaFen.Services.StatusSeverity.Error, "**DebugExpressionProperty.GetMemoryBytes() - failed for expression : " + m_expressionInfo.Expression));
                 ppMemoryBytes = null;
                 return VSConstants.S_FALSE;
             }
@@ -400,7 +400,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 address = vi.GetValueAsUlong();
 
                 string mainType = "";
-                ObvaFen.Services.Device.IAddressSpace context = null;
+                global::ObvaFen.Services.Device.IAddressSpace context = null;
 
                 if (m_expressionInfo.IsGdb()) {
                     mainType = m_expressionInfo.FormatString;

@@ -734,7 +734,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 new DebugBreakpointEvent(m_engine, m_process, this, m_threads[0], new DebugBoundBreakpointsEnum(bp)).Send(m_eventCallback);
             }
 
-            ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Suspend event received on a known breakpoint at: 0x" + adr.ToString("X")));
+            global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Suspend event received on a known breakpoint at: 0x" + adr.ToString("X")));
 
             m_bBreakRequested = false;
 
@@ -787,7 +787,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 
             new DebugEventBreak(m_engine, m_process, this, m_threads[0]).Send(m_eventCallback);
 
-            ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Suspend event received on a known breakpoint at: 0x" + adr.ToString("X")));
+            global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Suspend event received on a known breakpoint at: 0x" + adr.ToString("X")));
 
             m_bBreakRequested = false;
             m_process.Port.Target.GetDebugHooks().ForEach(x => x.HasProcessedBreakpoint(adr, bpId));
@@ -910,7 +910,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             // equal.
             if (haltedPC == m_detectAddressOfEntryPointOneshot)
             {
-                ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Target suspended at address of entry point: 0x" + haltedPC.ToString("X") + " reason: " + haltedArgs.Reason));
+                global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Target suspended at address of entry point: 0x" + haltedPC.ToString("X") + " reason: " + haltedArgs.Reason));
 
                 // 0x200000000 is above the 32-bit PC range, so once the entry point has been
                 // reported it is never detected again in this session.
@@ -947,7 +947,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                     }
                     else
                     {
-                        ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Warning, "Unknown breakpoint hit at: 0x" + haltedPC.ToString("X")));
+                        global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Warning, "Unknown breakpoint hit at: 0x" + haltedPC.ToString("X")));
                     }
 
                 }
@@ -964,7 +964,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                     // stopped. A step is chained with GoBreak, and a break event is still raised.
                     if (!prevTargetStoppedState)
                     {
-                        ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Target is suspended at: 0x" + haltedPC.ToString("X") + " reason: " + haltedArgs.Reason));
+                        global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new Status(22013, StatusSeverity.Information, "Target is suspended at: 0x" + haltedPC.ToString("X") + " reason: " + haltedArgs.Reason));
                         new DebugEventBreak(m_engine, m_process, this, m_threads[0]).Send(m_eventCallback);
 
                         // THIS PLACE where the debug event is sent.

@@ -85,7 +85,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         /// <param name="expr"> [in] Fully qualified expression</param>
         public void FillIn(out DEBUG_PROPERTY_INFO r, string expr)
         {
-            ObvaFen.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             ExpressionInfo expression;
             ValueInfo value;
             SymbolInfo symbolInfo;

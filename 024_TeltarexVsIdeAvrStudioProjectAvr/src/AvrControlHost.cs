@@ -157,10 +157,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards
 				if (string.IsNullOrEmpty(this._State.Device))
 				{
 					//No device selected.
-					ObvaFen.Services.IDialogService dlg = ObvaFen.Services.ATServiceProvider.DialogService;
+					global::ObvaFen.Services.IDialogService dlg = global::ObvaFen.Services.ATServiceProvider.DialogService;
 					if (dlg != null)
 					{
-						dlg.ShowDialog(null, "Please select a device to continue.", Branding.ProductName, null, ObvaFen.Services.DialogIcon.Information);
+						dlg.ShowDialog(null, "Please select a device to continue.", Branding.ProductName, null, global::ObvaFen.Services.DialogIcon.Information);
 					}
 					// Returning false keeps the dialog open with no DialogResult set.
 					return false;

@@ -267,7 +267,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
 			return avrWizardState;
 		}
 
-		private Studio.Extensibility.Toolchain.Platforms GetDeviceType(string device)
+		private global::ObvaFen.Extensibility.Toolchain.Platforms GetDeviceType(string device)
 		{
 			// Empty names are rejected up front; GetAllowedFamilies and GetAvrWizardState both
 			// depend on this, so a project without a device name cannot build the page.
@@ -314,7 +314,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
 
 		private IEnumerable<string> GetAllowedFamilies(string device)
 		{
-			Studio.Extensibility.Toolchain.Platforms deviceType = GetDeviceType(device);
+			global::ObvaFen.Extensibility.Toolchain.Platforms deviceType = GetDeviceType(device);
 			if (deviceType == Studio.Extensibility.Toolchain.Platforms.Avr8)
 			{
 				return DeviceFamily.Families8BitAVR;

@@ -541,7 +541,7 @@ namespace Teltarex.VsIde.AvrStudio.Project {
                 }
             } catch (Exception ex) {
                 // Only the inner exception is reported, which is null when the failure has none.
-                ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(12000, StatusSeverity.Error, "Error while subscribing to Build/Debug Events", ex.InnerException));
+                ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(12000, StatusSeverity.Error, "Error while subscribing to Build/Debug Events", ex.InnerException));
             }
         }
         private void CheckForDisablingOnInitialize() {

@@ -7,14 +7,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.DataBreakpointService
         /// <summary>
         /// Never null, since the constructor throws on null.
         /// </summary>
-        protected Studio.Services.DataBreakpointConfig _config;
+        protected global::ObvaFen.Services.DataBreakpointConfig _config;
 
         public const string DeviceAndToolCombinationNotSupported = "Data Breakpoint configuration is not supported by this Device and Tool combination";
         public const string LocationmaskPropertyIsNotSupported = "LocationMask property is not supported";
         public const string ConditionPropertyIsNotSupported = "Condition property is not supported";
         public const string BytecountPropertyIsNotSupported = "ByteCount property is not supported";
         public const string DatamaskPropertyIsNotSupported = "DataMask property is not supported";
-        public DataBreakpointConfigValidator(Studio.Services.DataBreakpointConfig config)
+        public DataBreakpointConfigValidator(global::ObvaFen.Services.DataBreakpointConfig config)
         {
             if (null == config )
             {
@@ -28,7 +28,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.DataBreakpointService
         /// </summary>
         /// <param name="config"></param>
         /// <returns></returns>
-        public static DataBreakpointConfigValidator GetValidator(Studio.Services.DataBreakpointConfig config)
+        public static DataBreakpointConfigValidator GetValidator(global::ObvaFen.Services.DataBreakpointConfig config)
         {
             // Picks the validator from the config's own ConfigType, not from the connected target;
             // the pre-bind check compares the two separately. A null config throws

@@ -5,11 +5,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System.Linq;
 	using System.Runtime.InteropServices;
 
-	using ObvaFen.Extensibility.Toolchain;
-	using ObvaFen.Services;
-	using ObvaFen.Utilities;
-	using ObvaFen.Utilities.Resources;
-	using ObvaFen.Utilities.Shell;
+	using global::ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Utilities;
+	using global::ObvaFen.Utilities.Resources;
+	using global::ObvaFen.Utilities.Shell;
 	using Teltarex.VsIde.AvrStudio.Project.Management;
 
 	using EnvDTE;

@@ -7,7 +7,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
     using EnvDTE;
     using Teltarex.CProjectSystem;
     using Teltarex.CPPProjectSystem;
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.Management;
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;

@@ -36,7 +36,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             {
                 // The toolchain name is resolved from the old "com.Teltarex.AVRGCC8" identifier
                 // with C as the language.
-                var toolchainName = ToolchainSelector.GetToolchainNameByOldName("com.Teltarex.AVRGCC8", ObvaFen.Extensibility.Toolchain.Language.C.ToString(), "");
+                var toolchainName = ToolchainSelector.GetToolchainNameByOldName("com.Teltarex.AVRGCC8", global::ObvaFen.Extensibility.Toolchain.Language.C.ToString(), "");
 
                 string toolchainFlavour = "AS4_AvrGcc";
 

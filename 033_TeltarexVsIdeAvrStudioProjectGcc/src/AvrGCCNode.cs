@@ -1,8 +1,8 @@
 namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 {
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Utilities.Shell;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Utilities.Shell;
     using Teltarex.VsIde.AvrStudio.Project.Gcc.AddReference;
     using Teltarex.VsIde.AvrStudio.Project.Gcc.AddReference.View;
     using Teltarex.VsIde.AvrStudio.Project.Management;
@@ -27,7 +27,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
     using System.Windows;
     using System.Windows.Forms;
     using Microsoft.VisualStudio.ComponentModelHost;
-    using ToolchainLanguage = ObvaFen.Extensibility.Toolchain.Language;
+    using ToolchainLanguage = global::ObvaFen.Extensibility.Toolchain.Language;
 
     /// <summary>
     /// It is the project class.

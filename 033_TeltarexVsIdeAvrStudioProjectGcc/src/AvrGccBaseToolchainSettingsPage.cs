@@ -6,8 +6,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System;
 	using System.Runtime.InteropServices;
 
-	using ObvaFen.Services;
-	using ObvaFen.Utilities;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Utilities;
 	using Teltarex.VsIde.AvrStudio.Project.Management;
 	using Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage;
 

@@ -4,9 +4,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System.IO;
 	using System.Linq;
 
-	using ObvaFen.Extensibility.Toolchain;
-	using ObvaFen.Services;
-	using ObvaFen.Utilities;
+	using global::ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Utilities;
 	using Teltarex.VsIde.AvrStudio.Project.Gcc.BuildLogger;
 	using Teltarex.VsIde.AvrStudio.Project.Management;
 	using Teltarex.VsIde.AvrStudio.Utils;

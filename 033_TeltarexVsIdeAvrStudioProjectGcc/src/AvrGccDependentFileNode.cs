@@ -195,7 +195,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             }
             catch
             {
-                ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(12000, ObvaFen.Services.StatusSeverity.Warning, "Could not delete file"));
+                ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(12000, global::ObvaFen.Services.StatusSeverity.Warning, "Could not delete file"));
             }
             return VSConstants.S_FALSE;
         }
@@ -210,7 +210,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             }
             catch
             {
-                ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(12000, ObvaFen.Services.StatusSeverity.Warning, "Could not remove file from project"));
+                ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(12000, global::ObvaFen.Services.StatusSeverity.Warning, "Could not remove file from project"));
             }
             return VSConstants.S_FALSE;
         }
@@ -247,8 +247,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             }
             catch (Exception ex2)
             {
-                ObvaFen.Services.Status status = new ObvaFen.Services.Status(12000, ObvaFen.Services.StatusSeverity.Error, string.Format(Resources.CouldNotCompareSoftwareFrameworkFiles, ex2.Message), ex2.InnerException);
-                ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(status);
+                global::ObvaFen.Services.Status status = new global::ObvaFen.Services.Status(12000, global::ObvaFen.Services.StatusSeverity.Error, string.Format(Resources.CouldNotCompareSoftwareFrameworkFiles, ex2.Message), ex2.InnerException);
+                global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(status);
                 return VSConstants.S_FALSE;
             }
             return VSConstants.S_OK;

@@ -3,10 +3,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System;
 	using System.Runtime.InteropServices;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Utilities;
-    using ObvaFen.Utilities.Resources;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Utilities;
+    using global::ObvaFen.Utilities.Resources;
     using Teltarex.VsIde.AvrStudio.Project.Management;
 	using Teltarex.VsIde.AvrStudio.Project.Services;
 

@@ -60,7 +60,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
         }
 
         [Browsable(false)]
-        public ObvaFen.Extensibility.Toolchain.ProjectToolchainOptions ToolchainOptions
+        public global::ObvaFen.Extensibility.Toolchain.ProjectToolchainOptions ToolchainOptions
         {
             get { 
                 // Both reads and writes go to the active configuration only. Other configurations

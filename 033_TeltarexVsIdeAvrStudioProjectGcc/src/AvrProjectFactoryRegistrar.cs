@@ -7,9 +7,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System.Reflection;
 
 	using Teltarex.Avr.TargetStructure;
-	using ObvaFen.Services;
-	using ObvaFen.Utilities;
-	using ObvaFen.Utilities.Resources;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Utilities;
+	using global::ObvaFen.Utilities.Resources;
 	using Teltarex.VsIde.AvrStudio.Project.Management;
 	using Teltarex.VsIde.AvrStudio.Project.Services;
 

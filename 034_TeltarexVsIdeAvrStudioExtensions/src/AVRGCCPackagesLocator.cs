@@ -6,10 +6,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC
 	using System.Linq;
 	using System.Reflection;
 	using ToolchainHelper;
-	using ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Extensibility.Toolchain;
 	using Microsoft.VisualStudio.ExtensionManager;
 	using Microsoft.VisualStudio.Shell;
-	using ObvaFen.Library.Toolchain;
+	using global::ObvaFen.Library.Toolchain;
 
 	/// <summary>
 	/// AVRGCC Toolchains Locator

@@ -3,7 +3,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC
 	using AVRGCC.Toolchain;
 	using AVRGCC.Toolchain.Gcc;
 	using AVRGCC.Toolchain.Gcc32;
-	using ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Extensibility.Toolchain;
 	using ToolchainHelper;
 	using System;
 	using System.Collections.Generic;
@@ -148,7 +148,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC
 			IToolchainPackagesManager packagesManager;
 			if (packageChange)
 			{
-				packagesManager = new ObvaFen.Library.Toolchain.TeltarexToolchainPackagesManager(toolchainName, newList);
+				packagesManager = new global::ObvaFen.Library.Toolchain.TeltarexToolchainPackagesManager(toolchainName, newList);
 				packagesManagerCache[toolchainName] = packagesManager;
 			}
 			else

@@ -1,6 +1,6 @@
 namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC
 {
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Microsoft.VisualStudio.Shell;
     using System;
     using System.Diagnostics;

@@ -5,7 +5,7 @@ namespace Teltarex.AVRStudio.Branding.CoreNotificationProvider
     using System;
     using System.ComponentModel.Design;
     using System.Runtime.InteropServices;
-    using Studio.Services;
+    using ObvaFen.Services;
     using Teltarex.AVRStudio.Branding.CoreNotificationProvider.Utils;
     using Teltarex.VsIde.AvrStudio.Utils;
 

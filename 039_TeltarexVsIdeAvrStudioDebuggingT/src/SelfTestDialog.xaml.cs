@@ -29,7 +29,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView
                 return;
             }
 
-            Studio.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             string details;
             // The cast yields null if the tool is not a KnownTool, and the call would then throw.
             if ((m_tool as Services.TargetService.KnownTool).RunToolSelfTest(out details, out status))

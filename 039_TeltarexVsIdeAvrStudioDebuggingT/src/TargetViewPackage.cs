@@ -7,7 +7,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView {
 	using Microsoft.VisualStudio;
 	using Microsoft.VisualStudio.Shell.Interop;
 	using Microsoft.VisualStudio.Shell;
-	using ObvaFen.Utilities.Shell;
+	using global::ObvaFen.Utilities.Shell;
 	using Teltarex.VsIde.AvrStudio.Utils.Windows;
 
 	/// <summary>
@@ -58,8 +58,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView {
 			catch(Exception x) {
 				// A creation failure is reported to the user instead of thrown, leaving pane null
 				// so the show step below is skipped.
-				ObvaFen.Services.IStatus s = new ObvaFen.Services.Status(20500, ObvaFen.Services.StatusSeverity.Error, "Unable to create the target view.", x);
-				ObvaFen.Services.ATServiceProvider.StatusService.ReportStatusInteractive(s);
+				global::ObvaFen.Services.IStatus s = new global::ObvaFen.Services.Status(20500, global::ObvaFen.Services.StatusSeverity.Error, "Unable to create the target view.", x);
+				global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatusInteractive(s);
 			}
 			// Frame can be null if creation failed partway; Show's HRESULT is turned into an
 			// exception by ThrowOnFailure.
@@ -113,7 +113,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView {
 
                 // Pattern ".*" matches every tool name, so the kit-mode hook is offered each tool
                 // that connects, not just certain kinds.
-                Teltarex.VsIde.AvrStudio.Services.TargetService.StudioInterface.singleton.RegisterToolConnectHandler(@".*", new KitModeToolHook(ObvaFen.Utilities.Shell.ShellServices.DTE()));
+                Teltarex.VsIde.AvrStudio.Services.TargetService.StudioInterface.singleton.RegisterToolConnectHandler(@".*", new KitModeToolHook(global::ObvaFen.Utilities.Shell.ShellServices.DTE()));
         }
 		#endregion
 

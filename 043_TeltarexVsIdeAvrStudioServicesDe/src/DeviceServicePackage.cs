@@ -7,8 +7,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
 	using System.Diagnostics;
 	using System.Globalization;
 	using System.ComponentModel.Design;
-	using ObvaFen.Services;
-	using ObvaFen.Services.Device;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Services.Device;
 
 	/// <summary>
 	/// This is the class that implements the package exposed by this assembly.

@@ -1,6 +1,6 @@
 namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
 {
-    using ObvaFen.Services.Device;
+    using global::ObvaFen.Services.Device;
     using System.Collections.Generic;
     using System.ComponentModel;
 

@@ -437,7 +437,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
             if (String.Empty == startup)
                 return String.Empty;
 
-            var sol = ObvaFen.Services.ATServiceProvider.GetService<SVsSolution, IVsSolution>();
+            var sol = global::ObvaFen.Services.ATServiceProvider.GetService<SVsSolution, IVsSolution>();
             if (sol == null)
                 return String.Empty;
             var result = string.Empty;
@@ -462,7 +462,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
 
         internal static string GetDeviceNameFromTarget()
         {
-            var s = Package.GetGlobalService(typeof(ObvaFen.Services.STargetService)) as Services.TargetService.ITargetService;
+            var s = Package.GetGlobalService(typeof(global::ObvaFen.Services.STargetService)) as Services.TargetService.ITargetService;
             if (s == null)
                 return string.Empty;
             var target = s.GetCurrentTarget();

@@ -3,7 +3,7 @@ namespace Teltarex.VsIde.AvrStudio.Utils.CodeNavigation
     using EnvDTE;
     using Microsoft.VisualStudio.Shell.Interop;
     using Teltarex.VsIde.AvrStudio.Services.TargetService;
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
 
     /// <summary>
     /// Wires the concrete navigators; the disassembly navigator needs the DTE service and throws if

@@ -39,7 +39,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler
 			// on.
 			base.Initialize();
 			// Service to write status messages to the status bar
-			_statusReporter = GetGlobalService(typeof(ObvaFen.Services.SStatusReportService)) as IStatusReportService;
+			_statusReporter = GetGlobalService(typeof(global::ObvaFen.Services.SStatusReportService)) as IStatusReportService;
 		}
 	}
 }

@@ -87,12 +87,12 @@ namespace Teltarex.VsIde.ObvaFen.LocalComponentManagement
                 );
         }
 
-        private IEnumerable<Studio.Services.Pack.IFileInfo> CreateFileInfos(IEnumerable<IFile> files)
+        private IEnumerable<global::ObvaFen.Services.Pack.IFileInfo> CreateFileInfos(IEnumerable<IFile> files)
         {
             // Components without files get an empty sequence rather than null.
             if (files == null)
             {
-                return Enumerable.Empty<Studio.Services.Pack.IFileInfo>();
+                return Enumerable.Empty<global::ObvaFen.Services.Pack.IFileInfo>();
             }
             return files.Select(file => new FileInfo(file.AbsolutePath,
                 file.Attribute,

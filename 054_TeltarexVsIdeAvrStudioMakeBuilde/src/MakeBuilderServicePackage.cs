@@ -11,7 +11,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;
     
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     
     /// <summary>
     /// This is the class that implements the package exposed by this assembly.

@@ -2,8 +2,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
 {
     using System;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.Assembler.BuildLogger;
     using Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx;
     using Teltarex.VsIde.AvrStudio.Utils;

@@ -8,7 +8,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
     using System.Windows.Forms;
     using System.Windows.Forms.Design;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.Management;
 
     using Microsoft.VisualStudio;
@@ -143,18 +143,18 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
                         // We want to have it relative to the project directory
                         ((AssemblerNode)this.ProjectMgr).SetEntryFile(this.GetRelativePath());
                         ATServiceProvider.StatusService.ReportStatus(
-                            new ObvaFen.Services.Status(
+                            new global::ObvaFen.Services.Status(
                                 11000, 
-                                ObvaFen.Services.StatusSeverity.Warning, 
+                                global::ObvaFen.Services.StatusSeverity.Warning, 
                                 this.GetRelativePath() + " set as EntryFile 4"));
                         return VSConstants.S_OK;
                     }
                     catch
                     {
                         ATServiceProvider.StatusService.ReportStatus(
-                            new ObvaFen.Services.Status(
+                            new global::ObvaFen.Services.Status(
                                 11000, 
-                                ObvaFen.Services.StatusSeverity.Warning, 
+                                global::ObvaFen.Services.StatusSeverity.Warning, 
                                 this.GetRelativePath() + "Could not define EntryFile"));
                         return 1;
                     }
@@ -184,9 +184,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
                     catch
                     {
                         ATServiceProvider.StatusService.ReportStatus(
-                            new ObvaFen.Services.Status(
+                            new global::ObvaFen.Services.Status(
                                 11000, 
-                                ObvaFen.Services.StatusSeverity.Warning, 
+                                global::ObvaFen.Services.StatusSeverity.Warning, 
                                 "Could not remove file from project"));
                         return 1;
                     }
@@ -214,9 +214,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
                     catch
                     {
                         ATServiceProvider.StatusService.ReportStatus(
-                            new ObvaFen.Services.Status(
+                            new global::ObvaFen.Services.Status(
                                 11000, 
-                                ObvaFen.Services.StatusSeverity.Warning, 
+                                global::ObvaFen.Services.StatusSeverity.Warning, 
                                 "Could not delete file"));
                         return 1;
                     }

@@ -6,12 +6,12 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
     using System.Linq;
 
     using Teltarex.AVRStudio.Branding.UsageExperiencePackage;
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
-    using ObvaFen.Utilities;
-    using ObvaFen.Utilities.Shell;
-    using ObvaFen.Utilities.ToolchainAccessService;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
+    using global::ObvaFen.Utilities;
+    using global::ObvaFen.Utilities.Shell;
+    using global::ObvaFen.Utilities.ToolchainAccessService;
     using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards;
     using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.WizardExtensions;
     using Teltarex.VsIde.AvrStudio.Project.Management;

@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
 {
     using System.Globalization;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
 
     using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.CommonInterfaces;
 

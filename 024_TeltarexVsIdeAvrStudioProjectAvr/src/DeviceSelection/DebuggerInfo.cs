@@ -38,6 +38,6 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
         /// Stays null with the parameterless constructor, unlike the list the name-based
         /// constructor creates.
         /// </summary>
-        public List<ObvaFen.Services.Tool.IToolInfo> compatibleToolInfos { get; set; }
+        public List<global::ObvaFen.Services.Tool.IToolInfo> compatibleToolInfos { get; set; }
     }
 }

@@ -239,7 +239,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
       }
       catch (Exception e)
       {
-        ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(0x9C40, ObvaFen.Services.StatusSeverity.Error, e.Message, e.InnerException));
+        global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(0x9C40, global::ObvaFen.Services.StatusSeverity.Error, e.Message, e.InnerException));
       }
     }
 
@@ -274,7 +274,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
       }
       catch (Exception ex)
       {
-        ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(0x9C40, ObvaFen.Services.StatusSeverity.Error, ex.Message, ex.InnerException));
+        global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(0x9C40, global::ObvaFen.Services.StatusSeverity.Error, ex.Message, ex.InnerException));
       }
     }
 
@@ -425,7 +425,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
     private void onHelpRequest(object sender, CanExecuteRoutedEventArgs e)
     {
       // Show Device Selection help
-      ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("vs.newproject.DeviceSelect");
+      global::ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("vs.newproject.DeviceSelect");
     }
 
     private void OnDeviceSearchTextChanged(object sender, RoutedEventArgs e)

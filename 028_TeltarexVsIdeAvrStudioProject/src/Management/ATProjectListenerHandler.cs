@@ -1,6 +1,6 @@
 namespace Teltarex.VsIde.AvrStudio.Project.Management
 {
-    using Studio.Services;
+    using global::ObvaFen.Services;
     using Microsoft.VisualStudio.ComponentModelHost;
     using System.Collections.Generic;
 

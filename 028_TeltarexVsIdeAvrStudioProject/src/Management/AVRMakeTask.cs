@@ -9,10 +9,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
     using System.Xml.Serialization;
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Internal;
-    using ObvaFen.Library;
-    using ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Internal;
+    using global::ObvaFen.Library;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.CustomTool;
     using Teltarex.VsIde.AvrStudio.Project.Management.Resources;
     using Teltarex.VsIde.AvrStudio.Project.Serializers;    
@@ -207,12 +207,12 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 else
                 {
                     // External make file also requires the dll's to be into the system path. 
-                    var toolchain = ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName);
+                    var toolchain = global::ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName);
                     // Find may throw for an unknown flavour; the catch below turns any failure
                     // into a logged error and a null tool path.
                     string toolpath = toolchain.Find(ToolchainFlavour).BasePath;
                     UpdateEnvironmentPathVariable(true, toolpath);
-                    ObvaFen.Internal.Logger.LogInfo(string.Format("The Toolchain ath '{0}' for the current package '{1}' has been added to the Process level Environment Variable.", toolpath, this.ToolchainFlavour));
+                    global::ObvaFen.Internal.Logger.LogInfo(string.Format("The Toolchain ath '{0}' for the current package '{1}' has been added to the Process level Environment Variable.", toolpath, this.ToolchainFlavour));
                 }
             }
             catch (Exception ex)
@@ -420,16 +420,16 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             {
                 // An unknown flavour is expected to surface as InvalidOperationException from
                 // Find.
-                toolchainPath = ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName).Find(flavourName).BasePath;
+                toolchainPath = global::ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName).Find(flavourName).BasePath;
             }
             catch (InvalidOperationException)
             {
                 // Falls back to the "Native" flavour. If that lookup also fails, the exception
                 // propagates to the caller's generic handler.
-                toolchainPath = ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName).Find("Native").BasePath;
+                toolchainPath = global::ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(this.ToolchainName).Find("Native").BasePath;
                 // A modal message box blocks the build until the user dismisses it.
                 MessageBox.Show(String.Format("The Toolchain flavor \"{0}\" doesn't exist, Hence setting default flavor to Native.", flavourName),
-                    ObvaFen.Services.ATServiceProvider.StudioInfoService.DisplayName,
+                    global::ObvaFen.Services.ATServiceProvider.StudioInfoService.DisplayName,
                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             Environment.SetEnvironmentVariable(ProjectPropertyNames.ToolchainDir, toolchainPath, EnvironmentVariableTarget.Process);
@@ -475,7 +475,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         #region  Getting Concurrent Builds Settings From DTE
         private static IVsSettingsStore GetSettingsStore()
         {
-            System.IServiceProvider serviceProvider = ObvaFen.Services.ATServiceProvider.GetServiceProvider();
+            System.IServiceProvider serviceProvider = global::ObvaFen.Services.ATServiceProvider.GetServiceProvider();
             if (serviceProvider == null)
             {
                 return null;
@@ -531,7 +531,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             string makeFileTargets = this.ConvertfileListToMakeFileTarget(this.SelectedFiles);
             // The generated makefile is used from the working directory, so the makefile name and
             // clean target are left empty. ForceReCompile is passed only here.
-            return new ObvaFen.Library.Build.MakeFileCommandLineGenerator(string.Empty, string.Empty, targetMakefile, string.Empty, makeFileTargets, this.ForceReCompile);
+            return new global::ObvaFen.Library.Build.MakeFileCommandLineGenerator(string.Empty, string.Empty, targetMakefile, string.Empty, makeFileTargets, this.ForceReCompile);
         }
 
         private static bool TryGetMaxConcurrentBuilds(out int concurrentBuilds)
@@ -624,7 +624,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 string makeFileTargets = this.ConvertfileListToMakeFileTarget(this.SelectedFiles);
                 // External makefiles are invoked by file name from the working directory computed
                 // by GetWorkingDirectory, and forced recompilation is always off for them.
-                return new ObvaFen.Library.Build.MakeFileCommandLineGenerator(this.GetWorkingDirectory(), Path.GetFileName(this.ExternalMakeFilePath), BuildTarget, CleanTarget, makeFileTargets, false);         
+                return new global::ObvaFen.Library.Build.MakeFileCommandLineGenerator(this.GetWorkingDirectory(), Path.GetFileName(this.ExternalMakeFilePath), BuildTarget, CleanTarget, makeFileTargets, false);         
             }
 
             return this.GetCustomBuildCommandLineGenerator();
@@ -653,7 +653,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 // Any Language other than the C value, including null, takes the C++ branch. That
                 // branch also collects the C compiler's input extensions so that mixed C and C++
                 // projects map both kinds of file.
-                if (this.Language == ObvaFen.Extensibility.Toolchain.Language.C.ToString())
+                if (this.Language == global::ObvaFen.Extensibility.Toolchain.Language.C.ToString())
                 {
                     var toolchain = toolchainService.GetCCompilerToolchain(this.ToolchainName, taskInfo.ToolchainFlavour);
                     if (toolchain != null)

@@ -102,7 +102,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <summary>
         /// Gets the ATServiceProvider instance.
         /// </summary>
-        public static Studio.Services.ATServiceProvider Instance
+        public static global::ObvaFen.Services.ATServiceProvider Instance
         {
             // Delegates on each access rather than caching, so callers always get whatever
             // ATServiceProvider.Instance() currently returns.

@@ -257,7 +257,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                                                         {
                                                             // Failures are reported through the status service
                                                             // instead of being thrown, so the page stays open.
-                                                            ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(21510, StatusSeverity.Error, string.Format("Could not refresh Build Events property page UI. {0}", e.Message), e.InnerException));
+                                                            global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(21510, StatusSeverity.Error, string.Format("Could not refresh Build Events property page UI. {0}", e.Message), e.InnerException));
                                                         }
                                                     }));
         }

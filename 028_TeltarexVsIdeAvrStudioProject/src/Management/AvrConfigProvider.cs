@@ -32,9 +32,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                     if (deviceInfoService != null)
                     {
                         IDevice avrDevice = deviceInfoService.GetDeviceFromName(deviceName);
-                        ObvaFen.Extensibility.Toolchain.Platforms avrPlatform = deviceInfoService.GetPlatform(avrDevice.Name);
+                        global::ObvaFen.Extensibility.Toolchain.Platforms avrPlatform = deviceInfoService.GetPlatform(avrDevice.Name);
                         // Any platform other than ARM is reported as AVR.
-                        availablePlatformNames.Add((avrPlatform == ObvaFen.Extensibility.Toolchain.Platforms.ARM) ? ArmPlatformName : AvrPlatformName); 
+                        availablePlatformNames.Add((avrPlatform == global::ObvaFen.Extensibility.Toolchain.Platforms.ARM) ? ArmPlatformName : AvrPlatformName); 
                     }
                 }
                 return availablePlatformNames.AsEnumerable();

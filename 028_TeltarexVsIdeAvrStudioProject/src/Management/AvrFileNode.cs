@@ -34,7 +34,7 @@ using EnvDTE;
 using System.Linq;
 using System.Drawing;
 using Microsoft.VisualStudio.ComponentModelHost;
-using ObvaFen.Services;
+using global::ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx;
 
 	

@@ -12,8 +12,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
     using Microsoft.Build.Utilities;
 
     using Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx;
-    using ObvaFen.Services;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
 
     /// <summary>
     /// Object that represents the configuration properties of a project configuration

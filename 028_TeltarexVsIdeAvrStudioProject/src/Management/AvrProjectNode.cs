@@ -676,7 +676,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             }
             catch (Exception exception)
             {
-                ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(21500, StatusSeverity.Warning, "Unable to create Navigation view details", exception));
+                ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(21500, StatusSeverity.Warning, "Unable to create Navigation view details", exception));
             }
 
             base.OnAfterProjectOpen(sender, e);

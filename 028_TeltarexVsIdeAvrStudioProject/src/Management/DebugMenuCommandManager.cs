@@ -57,7 +57,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             try
             {
                 //Are we in debugging?
-                DTE dte = ObvaFen.Utilities.Shell.ShellServices.DTE();
+                DTE dte = global::ObvaFen.Utilities.Shell.ShellServices.DTE();
                 if (dte != null)
                 {
                     // Any mode other than design mode, including break mode, counts as debugging;

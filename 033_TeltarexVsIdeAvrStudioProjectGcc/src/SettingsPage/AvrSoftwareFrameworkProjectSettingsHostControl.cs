@@ -40,7 +40,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc.SettingsPage
       } // end of using
       // Null when no ASF version info service is registered. LoadAsfSettings then leaves the host
       // empty.
-      versionInfoService = ATServiceProvider.GetService<ObvaFen.Services.IAsfVersionInfoService, ObvaFen.Services.IAsfVersionInfoService>();
+      versionInfoService = ATServiceProvider.GetService<global::ObvaFen.Services.IAsfVersionInfoService, global::ObvaFen.Services.IAsfVersionInfoService>();
     }
 
     /// <summary>

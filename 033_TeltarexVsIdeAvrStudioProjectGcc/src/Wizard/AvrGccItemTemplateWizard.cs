@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc.Wizard
 {
     using System;
     using System.Collections.Generic;
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards;
     using EnvDTE;
     using Microsoft.VisualStudio.TemplateWizard;

@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation
 {
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
 
     /// <summary>
     /// Base implementation of <see cref="ProjectToolchainOptions"/> for the AVR GCC

@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation
 {
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
     using Teltarex.VsIde.ObvaFen.Extensions.AVRGCC.ToolInformation;
     using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
     using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32;

@@ -56,7 +56,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper
         /// Set tools base path for tools in case of flavour
         /// </summary>
         /// <param name="projectHandle">Project handle</param>
-        internal static void SetFlavouredBasePath(ObvaFen.Extensibility.Toolchain.IToolchain toolchain, IProjectHandle projectHandle)
+        internal static void SetFlavouredBasePath(global::ObvaFen.Extensibility.Toolchain.IToolchain toolchain, IProjectHandle projectHandle)
         {
             var toolchainPackage = GetToolchainPackage(projectHandle);
             // With no package found for the flavour, the toolchain keeps its current base path.

@@ -108,7 +108,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.AvrStudio4
 		{
 			// When the service is not registered, the call is skipped through the null check and
 			// the import goes ahead without a usage record.
-			var metricService = ObvaFen.Services.ATServiceProvider.GetService<Teltarex.AVRStudio.Branding.UsageExperiencePackage.SMetricService, Teltarex.AVRStudio.Branding.UsageExperiencePackage.IMetricService>();
+			var metricService = global::ObvaFen.Services.ATServiceProvider.GetService<Teltarex.AVRStudio.Branding.UsageExperiencePackage.SMetricService, Teltarex.AVRStudio.Branding.UsageExperiencePackage.IMetricService>();
 			metricService?.LogAsync("project-import", new Dictionary<string, string>
 			{
 				["device"] = this?.DeviceName,

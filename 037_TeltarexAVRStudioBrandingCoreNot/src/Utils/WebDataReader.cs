@@ -3,7 +3,7 @@ namespace Teltarex.AVRStudio.Branding.CoreNotificationProvider.Utils
     using System;
     using System.Net;
     using Teltarex.AVRStudio.Branding.CoreNotificationProvider.Interfaces;
-    using Studio.Services;
+    using ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Utils;
 
     public class WebDataReader : IWebDataReader

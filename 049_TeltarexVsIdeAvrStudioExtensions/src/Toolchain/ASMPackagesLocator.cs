@@ -5,7 +5,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 	using System.Linq;
 	using Microsoft.VisualStudio.ExtensionManager;
 	using Microsoft.VisualStudio.Shell;
-	using ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Extensibility.Toolchain;
 using System.IO;
 using System.Reflection;
 

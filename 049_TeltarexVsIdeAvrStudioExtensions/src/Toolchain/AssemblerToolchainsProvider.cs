@@ -81,7 +81,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 			// then replaces the cached one.
 			if(bitsAvailable)
 			{
-				_pkgMgr = new ObvaFen.Library.Toolchain.TeltarexToolchainPackagesManager(toolchainName, _pkglist);
+				_pkgMgr = new global::ObvaFen.Library.Toolchain.TeltarexToolchainPackagesManager(toolchainName, _pkglist);
 				_pkgMgrKvp[toolchainName] = _pkgMgr;
 			}
 			else

@@ -177,7 +177,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
                 return verFromCache;
             }
 
-			string output = ObvaFen.Library.Toolchain.ToolchainUtils.GetUtilityVersion(toolNameWithPath, "-v");
+			string output = global::ObvaFen.Library.Toolchain.ToolchainUtils.GetUtilityVersion(toolNameWithPath, "-v");
 
 			if (!string.IsNullOrEmpty(output))
 			{

@@ -1,7 +1,7 @@
 namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 {
-	using ObvaFen.Library.Toolchain;
-	using ObvaFen.Services;
+	using global::ObvaFen.Library.Toolchain;
+	using global::ObvaFen.Services;
 	using System.IO;
 	using System.Linq;
 	using System.Reflection;

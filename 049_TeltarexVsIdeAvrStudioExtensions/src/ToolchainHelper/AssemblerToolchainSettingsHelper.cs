@@ -7,10 +7,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.ToolchainHelper
     using System.IO;
     using System.Linq;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Library.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Library.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
     using Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.ToolchainOptions;
     
     #endregion

@@ -32,7 +32,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.ToolchainHelper
 		/// </summary>
 		public IBuildOutputLogParser GetBuildLogOutputParser()
 		{
-			return new ObvaFen.Library.Build.BuildLogOutputParserBase();
+			return new global::ObvaFen.Library.Build.BuildLogOutputParserBase();
 		}
 
 		#endregion

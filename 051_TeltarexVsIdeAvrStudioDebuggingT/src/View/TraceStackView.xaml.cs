@@ -61,7 +61,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.View
 		{
 			if (e.Key == System.Windows.Input.Key.F1)
 			{
-				var helpService = ObvaFen.Utilities.Shell.ShellServices.Help();
+				var helpService = global::ObvaFen.Utilities.Shell.ShellServices.Help();
 				if (helpService != null)
 				{
 					helpService.DisplayTopicFromF1Keyword("Teltarex.VsIde.AvrStudio.Debugging.TraceView.Interpretation");

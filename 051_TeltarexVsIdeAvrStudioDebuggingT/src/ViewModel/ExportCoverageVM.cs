@@ -282,9 +282,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel
 		/// </summary>
 		private void showdialog(String s)
 		{
-			ObvaFen.Services.IDialogService dialog = ObvaFen.Services.ATServiceProvider.DialogService;
+			global::ObvaFen.Services.IDialogService dialog = global::ObvaFen.Services.ATServiceProvider.DialogService;
 			if (dialog != null)
-				dialog.ShowDialog(null, s, ObvaFen.Services.ATServiceProvider.StudioInfoService.DisplayName);
+				dialog.ShowDialog(null, s, global::ObvaFen.Services.ATServiceProvider.StudioInfoService.DisplayName);
 		}
 	}
 

@@ -20,7 +20,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.LibJungoUSB.MEFWrap
 		private const uint RESPONSE_PIPE_ID = 131;
 		private const string MODULE_NAME = "JungoUSB";
 
-		private static readonly IStatusReportService StatusService = ObvaFen.Services.ATServiceProvider.StatusService;
+		private static readonly IStatusReportService StatusService = global::ObvaFen.Services.ATServiceProvider.StatusService;
 
 		private readonly JungoUSBDevice _device;
 		private USBDevicePipe _commandPipe;

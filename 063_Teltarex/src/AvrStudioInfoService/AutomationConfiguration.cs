@@ -34,7 +34,7 @@ namespace Teltarex.AvrStudioInfoService
             Dictionary<string, string> result = new Dictionary<string, string>();
             // Unlike the getters above, a toolchain without a package manager throws here, and two
             // installed packages with the same name make Add throw.
-            foreach (Studio.Extensibility.Toolchain.ToolchainPackage package in ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(toolchainName).GetInstalledPackages())
+            foreach (ObvaFen.Extensibility.Toolchain.ToolchainPackage package in ObvaFen.Services.ATServiceProvider.ToolchainService.GetPackagesManager(toolchainName).GetInstalledPackages())
             {
                 result.Add(package.Name, package.BasePath);
             }

@@ -11,13 +11,13 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
     /// </summary>
     static class PackManagerConverter
     {
-        public static List<TeltarexPackManagerWrapper.ComponentQuery> ConvertComponentQueries(IEnumerable<ObvaFen.Services.Pack.ComponentQuery> queries)
+        public static List<TeltarexPackManagerWrapper.ComponentQuery> ConvertComponentQueries(IEnumerable<global::ObvaFen.Services.Pack.ComponentQuery> queries)
         {
             // ToList converts all queries now, so any unsupported condition throws here and not
             // during later enumeration.
             return queries.Select(ConvertComponentQuery).ToList();
         }
-        public static TeltarexPackManagerWrapper.ComponentQuery ConvertComponentQuery(ObvaFen.Services.Pack.ComponentQuery componentQuery)
+        public static TeltarexPackManagerWrapper.ComponentQuery ConvertComponentQuery(global::ObvaFen.Services.Pack.ComponentQuery componentQuery)
         {
             var packManagerCompQuery = new TeltarexPackManagerWrapper.ComponentQuery();
             // Each condition is bound in order; the shown code does not say what binding the same

@@ -178,7 +178,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		/// <summary>
 		/// AddComponents method adds all the components specified in the ComponentQueries to the Project
 		/// </summary>
-		public void AddComponents(IEnumerable<ObvaFen.Services.Pack.ComponentQuery> queries, ComponentActionSetting settings)
+		public void AddComponents(IEnumerable<global::ObvaFen.Services.Pack.ComponentQuery> queries, ComponentActionSetting settings)
 		{
 			// Null or empty input returns without raising ProjectComponentAdded, so listeners only
 			// hear of real calls.
@@ -193,7 +193,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		/// <summary>
 		/// RemoveComponents method removes all the components specified in the ComponentQueries from the Project
 		/// </summary>
-		public void RemoveComponents(IEnumerable<ObvaFen.Services.Pack.ComponentQuery> queries, ComponentActionSetting settings)
+		public void RemoveComponents(IEnumerable<global::ObvaFen.Services.Pack.ComponentQuery> queries, ComponentActionSetting settings)
 		{
 			if (queries == null || !queries.Any())
 			{
@@ -206,7 +206,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		/// <summary>
 		/// AddComponent method adds a particular component specified in the ComponentQuery to the Project
 		/// </summary>
-		public void AddComponent(ObvaFen.Services.Pack.ComponentQuery query, ComponentActionSetting settings)
+		public void AddComponent(global::ObvaFen.Services.Pack.ComponentQuery query, ComponentActionSetting settings)
 		{
 			if (query == null)
 			{
@@ -221,7 +221,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		/// <summary>
 		/// RemoveComponent method removes a particular component specified in the ComponentQuery from the Project
 		/// </summary>
-		public void RemoveComponent(ObvaFen.Services.Pack.ComponentQuery query, ComponentActionSetting settings)
+		public void RemoveComponent(global::ObvaFen.Services.Pack.ComponentQuery query, ComponentActionSetting settings)
 		{
 			if (query == null)
 			{
@@ -235,7 +235,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		/// IsComponentAlreadyAddedInTheProject method checks whether the component specified in componentquery Is Present 
 		/// in the project
 		/// </summary>
-		public bool IsComponentAlreadyAddedInTheProject(ObvaFen.Services.Pack.ComponentQuery query)
+		public bool IsComponentAlreadyAddedInTheProject(global::ObvaFen.Services.Pack.ComponentQuery query)
 		{
 			// A null query gives false without calling the component manager.
 			return query != null && _componentManager.IsComponentAlreadyAddedInTheProject(PackManagerConverter.ConvertComponentQuery(query));

@@ -3,7 +3,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     using System;
     using System.Globalization;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
 
     using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.CommonInterfaces;
     using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.HID.PInvokeSignatures;

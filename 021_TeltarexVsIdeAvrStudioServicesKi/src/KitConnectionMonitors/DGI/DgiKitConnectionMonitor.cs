@@ -3,7 +3,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     using System.Collections.Generic;
     using System.Linq;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.DGI;
 
     /// <summary>

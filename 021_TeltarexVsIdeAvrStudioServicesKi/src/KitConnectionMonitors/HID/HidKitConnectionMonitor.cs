@@ -5,7 +5,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     using System.Linq;
     using System.Windows.Forms;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
 
     using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.HID.DeviceManagement;
 

@@ -5,7 +5,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
 
     using DBT = Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.HID.PInvokeSignatures.DBT;
     using HID = Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.HID.PInvokeSignatures.HID;

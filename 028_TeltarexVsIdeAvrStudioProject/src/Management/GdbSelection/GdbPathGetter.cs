@@ -4,8 +4,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
     using Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration;
     using Teltarex.VsIde.AvrStudio.Services.BackendService;
 

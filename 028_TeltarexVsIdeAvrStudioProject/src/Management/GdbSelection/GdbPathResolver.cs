@@ -2,9 +2,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 {
     using System;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
 
     public static class GdbPathResolver
     {

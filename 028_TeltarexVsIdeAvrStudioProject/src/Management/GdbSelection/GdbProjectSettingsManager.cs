@@ -4,8 +4,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 
     using Microsoft.VisualStudio.Project;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
 using System.Globalization;
 
     /// <summary>
@@ -158,10 +158,10 @@ using System.Globalization;
             {
                 Platforms result = Platforms.UNKNOWN;
                 string device = this._projectNode.GetProjectProperty("avrdevice");
-                ObvaFen.Services.Device.IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
+                global::ObvaFen.Services.Device.IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
                 if (deviceInfoService != null)
                 {
-                    ObvaFen.Services.Device.IDevice deviceObj = deviceInfoService.GetDeviceFromName(device);
+                    global::ObvaFen.Services.Device.IDevice deviceObj = deviceInfoService.GetDeviceFromName(device);
                     result = deviceInfoService.GetPlatform(deviceObj.Name);
                 }
 

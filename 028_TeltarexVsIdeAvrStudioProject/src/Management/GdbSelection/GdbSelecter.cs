@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 {
     using System;
 
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
     using Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration;
 
     internal class GdbSelecter

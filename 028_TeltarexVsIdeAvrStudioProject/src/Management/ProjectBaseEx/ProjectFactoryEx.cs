@@ -5,8 +5,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
     using System.Runtime.InteropServices;
     using System.Windows.Threading;
 
-    using ObvaFen.Services;
-    using ObvaFen.Utilities.Shell;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Utilities.Shell;
     using Teltarex.VsIde.AvrStudio.Project.Management.SolutionFileUpgrader;
     using Teltarex.VsIde.AvrStudio.Utils;
 

@@ -114,7 +114,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 				}
 			} catch (Exception ex) {
 				string errorMesssage = "Could not open the virtual file node. " + ex.Message;
-				Studio.Services.ATServiceProvider.StatusService.ReportStatusInteractive(new Studio.Services.Status(21500, Studio.Services.StatusSeverity.Error, errorMesssage, ex));
+				Studio.Services.ATServiceProvider.StatusService.ReportStatusInteractive(new global::ObvaFen.Services.Status(21500, Studio.Services.StatusSeverity.Error, errorMesssage, ex));
 			}
 			return null;
 		}

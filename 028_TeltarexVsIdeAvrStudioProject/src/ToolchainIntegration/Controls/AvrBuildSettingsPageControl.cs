@@ -417,7 +417,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
         {
             if (keyData == Keys.F1)
             {
-                ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("Teltarex.VsIde.AvrStudio.Project.BuildOption");
+                global::ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("Teltarex.VsIde.AvrStudio.Project.BuildOption");
                 // Returning true stops F1 from reaching the base handler.
                 return true;
             }

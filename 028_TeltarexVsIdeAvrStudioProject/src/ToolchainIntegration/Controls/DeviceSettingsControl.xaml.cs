@@ -11,13 +11,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls {
 	using VsIde.AvrStudio.Project.AvrProjectWizards.UI.Pages.DeviceSelection;
 	using VsIde.AvrStudio.Project.AvrProjectWizards.WizardExtensions;
     using VsIde.AvrStudio.Utils.Windows;
-	using ObvaFen.Services;
-	using ObvaFen.Utilities.Shell;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Utilities.Shell;
 
-    using ATServiceProvider = ObvaFen.Services.ATServiceProvider;
-    using IStatus = ObvaFen.Services.IStatus;
-    using Status = ObvaFen.Services.Status;
-    using StatusSeverity = ObvaFen.Services.StatusSeverity;
+    using ATServiceProvider = global::ObvaFen.Services.ATServiceProvider;
+    using IStatus = global::ObvaFen.Services.IStatus;
+    using Status = global::ObvaFen.Services.Status;
+    using StatusSeverity = global::ObvaFen.Services.StatusSeverity;
 
     /// <summary>
     /// Interaction logic for DeviceSettingsControl.xaml

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
 {
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
     using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
     using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc;
     using System.Diagnostics.CodeAnalysis;

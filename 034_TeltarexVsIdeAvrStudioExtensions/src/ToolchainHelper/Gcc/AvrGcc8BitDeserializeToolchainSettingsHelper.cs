@@ -3,8 +3,8 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc
     using System.Collections.Generic;
     using System.Linq;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Library.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Library.Toolchain;
     using System;
     using System.ComponentModel.Design;
 

@@ -12,7 +12,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.UI.Pages.DeviceSele
     internal const string NotAvailable = "N/A";
     private const int OneMegaHertz = 1000000;
 
-    public ObvaFen.Services.Device.IDeviceSummary GetDevice(string deviceName)
+    public global::ObvaFen.Services.Device.IDeviceSummary GetDevice(string deviceName)
     {
       // Matching ignores case, so "atmega128" finds "ATmega128". Returns null when nothing
       // matches.
@@ -21,7 +21,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.UI.Pages.DeviceSele
 
     public void Load()
     {
-      IDeviceInfoService deviceInfoService = ObvaFen.Services.ATServiceProvider.DeviceService;
+      IDeviceInfoService deviceInfoService = global::ObvaFen.Services.ATServiceProvider.DeviceService;
       if (deviceInfoService == null)
       {
         // A missing device service throws here; the control's load catches this and reports it.

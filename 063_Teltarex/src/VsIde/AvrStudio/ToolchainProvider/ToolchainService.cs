@@ -5,9 +5,9 @@ namespace Teltarex.VsIde.AvrStudio.ToolchainProvider
     using System.Data;
     using System.Linq;
     using System.Runtime.InteropServices;
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Internal;
-    using ObvaFen.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Internal;
+    using global::ObvaFen.Services;
     using Microsoft.VisualStudio.ComponentModelHost;
 
     /// <summary>

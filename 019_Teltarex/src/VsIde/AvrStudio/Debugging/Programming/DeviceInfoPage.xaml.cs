@@ -1,9 +1,9 @@
 namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 {
 	using Teltarex.Programming;
-	using ObvaFen.Services;
-	using ObvaFen.Services.Device;
-	using ObvaFen.Services.Tool;
+	using global::ObvaFen.Services;
+	using global::ObvaFen.Services.Device;
+	using global::ObvaFen.Services.Tool;
 	using Teltarex.VsIde.AvrStudio.Services.TargetService;
 	using Microsoft.VisualStudio.PlatformUI;
 	using System;

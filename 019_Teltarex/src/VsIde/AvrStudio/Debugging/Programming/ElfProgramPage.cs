@@ -10,9 +10,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
     using System.Windows.Navigation;
     using System.Windows.Threading;
     using Teltarex.Programming;
-    using ObvaFen.Framework;
-    using ObvaFen.Services.Device;
-    using ObvaFen.Services.UI;
+    using global::ObvaFen.Framework;
+    using global::ObvaFen.Services.Device;
+    using global::ObvaFen.Services.UI;
     using Teltarex.VsIde.AvrStudio.Services.TargetService;
     using Teltarex.VsIde.AvrStudio.Utils;
     using Microsoft.Win32;
@@ -109,12 +109,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
         private void AddCheckBox(string memoryType)
         {
-            var checkbox = new CheckBox { Name = memoryType, Content = ObvaFen.Services.Device.MemoryTypes.GetPresentationName(memoryType), Margin = new Thickness(3, 0, 3, 3), IsChecked = false };
+            var checkbox = new CheckBox { Name = memoryType, Content = global::ObvaFen.Services.Device.MemoryTypes.GetPresentationName(memoryType), Margin = new Thickness(3, 0, 3, 3), IsChecked = false };
             checkbox.Checked += this.CheckBoxChecked;
             checkbox.Unchecked += this.CheckBoxChecked;
             this.stackPanelCheckBoxes.Children.Add(checkbox);
             ToolTipService.SetShowOnDisabled(checkbox, true);
-            checkbox.ToolTip = "File does not contain data for " + ObvaFen.Services.Device.MemoryTypes.GetPresentationName(memoryType);
+            checkbox.ToolTip = "File does not contain data for " + global::ObvaFen.Services.Device.MemoryTypes.GetPresentationName(memoryType);
         }
 
         internal void Page_Loaded(object sender, RoutedEventArgs e)
@@ -377,7 +377,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
         /// </summary>
         private void Enable_Checkboxes(string fileinfo)
         {
-            if (fileinfo.Contains(ObvaFen.Services.Device.MemoryTypes.GetPresentationName("signatures")) == true)
+            if (fileinfo.Contains(global::ObvaFen.Services.Device.MemoryTypes.GetPresentationName("signatures")) == true)
             {
                 // The signature option is reset only when it changes from disabled to enabled, so
                 // a choice made for an earlier file with signatures is kept.
@@ -397,7 +397,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             // tooltip that explains the missing data is shown only on disabled boxes.
             foreach (CheckBox uChkbox in this.stackPanelCheckBoxes.Children)
             {
-                if (fileinfo.Contains(ObvaFen.Services.Device.MemoryTypes.GetPresentationName(uChkbox.Name)) == true)
+                if (fileinfo.Contains(global::ObvaFen.Services.Device.MemoryTypes.GetPresentationName(uChkbox.Name)) == true)
                 {
                     uChkbox.IsEnabled = true;
                     uChkbox.IsChecked = false;

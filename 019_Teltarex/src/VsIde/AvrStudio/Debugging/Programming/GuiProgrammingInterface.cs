@@ -1,6 +1,6 @@
 namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 {
-	using ObvaFen.Services.Tool;
+	using global::ObvaFen.Services.Tool;
 
 	/// <summary>
 	/// Combines an IProgDbgInterface object with its respective page.

@@ -51,13 +51,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             set { SetValue(InUseMaskProperty, value); }
         }
 
-        public Studio.Services.Device.EnumReadWrite ReadWrite
+        public global::ObvaFen.Services.Device.EnumReadWrite ReadWrite
         {
-            get { return (Studio.Services.Device.EnumReadWrite)GetValue(ReadWriteProperty); }
+            get { return (global::ObvaFen.Services.Device.EnumReadWrite)GetValue(ReadWriteProperty); }
             set { SetValue(ReadWriteProperty, value); }
         }
 
-        public static DependencyProperty ReadWriteProperty = DependencyProperty.Register("ReadWrite", typeof(Studio.Services.Device.EnumReadWrite), typeof(GuiRegister), null);
+        public static DependencyProperty ReadWriteProperty = DependencyProperty.Register("ReadWrite", typeof(global::ObvaFen.Services.Device.EnumReadWrite), typeof(GuiRegister), null);
 
         /// <summary>
         /// A bit is unknown when it is in use, in the mask, and neither modified nor known; bits

@@ -95,10 +95,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             set { SetValue(FuseStateProperty, value); }
         }
 
-        public static DependencyProperty ReadWriteProperty = DependencyProperty.Register("ReadWrite", typeof(Studio.Services.Device.EnumReadWrite), typeof(GuiRegisterValueField), null);
-        public Studio.Services.Device.EnumReadWrite ReadWrite
+        public static DependencyProperty ReadWriteProperty = DependencyProperty.Register("ReadWrite", typeof(global::ObvaFen.Services.Device.EnumReadWrite), typeof(GuiRegisterValueField), null);
+        public global::ObvaFen.Services.Device.EnumReadWrite ReadWrite
         {
-            get { return (Studio.Services.Device.EnumReadWrite)GetValue(ReadWriteProperty); }
+            get { return (global::ObvaFen.Services.Device.EnumReadWrite)GetValue(ReadWriteProperty); }
             set { SetValue(ReadWriteProperty, value); }
         }
 

@@ -26,7 +26,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 		/// </summary>
 		private IProgrammingDialog programmingDialog;
 		private readonly ObservableCollection<EraseType> eraseTypeList = new ObservableCollection<EraseType>();
-		private ObvaFen.Services.Device.IDevice device;
+		private global::ObvaFen.Services.Device.IDevice device;
 		private bool pageLoaded = false;
 
 		#endregion
@@ -180,7 +180,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				}
 
 				// Appended after any Clear above, so it survives the SAML11 list replacement.
-				if ( ObvaFen.Services.Device.DeviceFamily.Is32BitARMDeviceFamily ( this.programmingLogic.DeviceFamily ) && this.device.ContainsMemory ( "user_signatures" ) )
+				if ( global::ObvaFen.Services.Device.DeviceFamily.Is32BitARMDeviceFamily ( this.programmingLogic.DeviceFamily ) && this.device.ContainsMemory ( "user_signatures" ) )
 				{
 					this.eraseTypeList.Add ( new EraseType ( EraseTypes.ChangeUrowSignatures ) );
 				}

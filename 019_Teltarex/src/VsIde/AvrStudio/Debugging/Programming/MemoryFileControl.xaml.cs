@@ -3,10 +3,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
     using System;
     using System.Windows;
     using Teltarex.Programming;
-    using ObvaFen.Framework;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
-    using ObvaFen.Services.SystemManager.SystemConfig;
+    using global::ObvaFen.Framework;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
+    using global::ObvaFen.Services.SystemManager.SystemConfig;
     using Teltarex.VsIde.AvrStudio.Debugging.Programming.Service;
     using Teltarex.VsIde.AvrStudio.Services.DeviceService;
     using Teltarex.VsIde.AvrStudio.Utils;

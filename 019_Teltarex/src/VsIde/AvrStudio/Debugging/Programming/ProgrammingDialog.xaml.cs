@@ -55,7 +55,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
 		private String newDeviceName = String.Empty;
 		private string _previousUsedInterface;
-		private Studio.Services.Device.IDeviceInfoService deviceService;
+		private global::ObvaFen.Services.Device.IDeviceInfoService deviceService;
 		private readonly Func<string, string> projectPropertyGetter = GetProjectFileProperty;
 		private ReadVtgDelegate readVtgList;
 

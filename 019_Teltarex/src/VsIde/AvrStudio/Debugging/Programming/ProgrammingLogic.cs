@@ -1489,7 +1489,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                             // treated as active-high. A FUSE_ENABLED_VALUE property in
                             // PROGRAMMING_INFO overrides it, and any value other than "0" means
                             // active-high.
-                            var enabledHigh = ObvaFen.Services.Device.DeviceFamily.Is32BitARMDeviceFamily(Device.Family);
+                            var enabledHigh = global::ObvaFen.Services.Device.DeviceFamily.Is32BitARMDeviceFamily(Device.Family);
 
                             // Since this is not available in the register information
                             // it has to be checked in the device properties for the 

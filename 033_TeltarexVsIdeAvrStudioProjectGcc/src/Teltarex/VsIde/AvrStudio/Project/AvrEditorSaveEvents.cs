@@ -126,7 +126,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
             }
             catch (Exception ex)
             {
-                ATServiceProvider.StatusService.ReportStatus(new ObvaFen.Services.Status(12000, ObvaFen.Services.StatusSeverity.Undefined, "No trailing whitespace found.", ex));
+                ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(12000, global::ObvaFen.Services.StatusSeverity.Undefined, "No trailing whitespace found.", ex));
             }
 	    }
 

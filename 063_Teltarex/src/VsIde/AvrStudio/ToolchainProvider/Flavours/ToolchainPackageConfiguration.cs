@@ -314,7 +314,7 @@ namespace Teltarex.VsIde.AvrStudio.ToolchainProvider.Flavours
 
 		private void FlavourConfigurationControl_HelpRequested(object sender, HelpEventArgs hlpevent)
 		{
-			ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("VS.ToolsOptionsPages.Toolchain.Flavour_Configuration");
+			global::ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("VS.ToolsOptionsPages.Toolchain.Flavour_Configuration");
 		}
 
 		private void bt_ModifyToolchainPath_Click(object sender, EventArgs e)

@@ -199,7 +199,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Compiler
                     }
                     // Toolchain options are read through the C or C++ interface by Language; the
                     // cast fails, and throws, when the toolchain lacks that interface.
-                    var params1 = Language == ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? (Toolchain as ICCompilerToolchain).CreateProjectToolchainOptions(ToolchainSettings, AvrDevice) : (Toolchain as ICppCompilerToolchain).CreateProjectToolchainOptions(ToolchainSettings, AvrDevice);
+                    var params1 = Language == global::ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? (Toolchain as ICCompilerToolchain).CreateProjectToolchainOptions(ToolchainSettings, AvrDevice) : (Toolchain as ICppCompilerToolchain).CreateProjectToolchainOptions(ToolchainSettings, AvrDevice);
 
                     bool isExternalmemoryused = false;
                     isExternalmemoryused = IsExternalMamoryUsed(params1,platform);
@@ -235,7 +235,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Compiler
             if (deviceFamilyType == Platforms.ARM)
             {
                 var internalTable = ptc.Linker.OtherProperties;
-                string externalMemorySize = Language == ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? getProjectProperties(internalTable,"armgcc.linker.memorysettings.ExternalRAM") : getProjectProperties(internalTable, "armgcccpp.linker.memorysettings.ExternalRAM");
+                string externalMemorySize = Language == global::ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? getProjectProperties(internalTable,"armgcc.linker.memorysettings.ExternalRAM") : getProjectProperties(internalTable, "armgcccpp.linker.memorysettings.ExternalRAM");
 
                 if (!string.IsNullOrEmpty(externalMemorySize))
                 {
@@ -256,12 +256,12 @@ namespace Teltarex.VsIde.AvrStudio.Project.Compiler
                 if (deviceFamilyType == Platforms.AVR8)
                 {
                     IDictionary<string, IList<string>> dic = ptc.CommonOptions.ToDictionary(item => item.Key, item => (IList<string>)item.Value);
-                    return Language == ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? GetBooleanState(getProjectProperties(dic, "avrgcc.common.ExternalRamMemOvflw")) : GetBooleanState(getProjectProperties(dic, "avrgcccpp.common.ExternalRamMemOvflw"));
+                    return Language == global::ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? GetBooleanState(getProjectProperties(dic, "avrgcc.common.ExternalRamMemOvflw")) : GetBooleanState(getProjectProperties(dic, "avrgcccpp.common.ExternalRamMemOvflw"));
                 }
                 else if (deviceFamilyType == Platforms.ARM)
                 {
                     var internaltable = ptc.Linker.OtherProperties;
-                    string externalMemorySize = Language == ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? getProjectProperties(internaltable, "armgcc.linker.memorysettings.ExternalRAM") : getProjectProperties(internaltable, "armgcccpp.linker.memorysettings.ExternalRAM");
+                    string externalMemorySize = Language == global::ObvaFen.Extensibility.Toolchain.Language.C.ToString() ? getProjectProperties(internaltable, "armgcc.linker.memorysettings.ExternalRAM") : getProjectProperties(internaltable, "armgcccpp.linker.memorysettings.ExternalRAM");
 
                     return !string.IsNullOrEmpty(externalMemorySize);
                 }

@@ -6,9 +6,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using System.Linq;
 	using System.Text.RegularExpressions;
 
-	using ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Extensibility.Toolchain;
 	using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain;
-	using ObvaFen.Services;
+	using global::ObvaFen.Services;
 
 	/// <summary>
 	/// Creates the navigation view as per the output files

@@ -4,7 +4,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.AVRGCC.ToolInformation
 	using System.Linq;
 	using System.IO;
 	using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
-	using ObvaFen.Extensibility.Toolchain;
+	using global::ObvaFen.Extensibility.Toolchain;
 
 	/// <summary>
 	/// Helpers that merge or strip toolchain-supplied options ("include", "library",

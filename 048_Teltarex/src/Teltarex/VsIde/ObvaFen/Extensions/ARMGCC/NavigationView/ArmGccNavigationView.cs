@@ -5,8 +5,8 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 	using System;
 	using System.Linq;
 
-	using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
+	using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
 
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain;
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.Gcc;
@@ -102,7 +102,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 			    {
 			        // Any exception while probing files is reported with status code 12000. The
 			        // files found before the failure are still returned.
-			        this.StatusReporter.ReportStatus(new Studio.Services.Status(12000, StatusSeverity.Error, "Could not get the additional output files"));
+			        this.StatusReporter.ReportStatus(new global::ObvaFen.Services.Status(12000, StatusSeverity.Error, "Could not get the additional output files"));
 			    }
 
             }

@@ -9,10 +9,10 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.StudioEvents
 
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Extensibility.Toolchain;
 
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
 
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain;
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.C;

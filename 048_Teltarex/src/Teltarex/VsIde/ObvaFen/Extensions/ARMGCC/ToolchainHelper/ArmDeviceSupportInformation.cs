@@ -59,7 +59,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper
             IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
             if (deviceInfoService != null)
             {
-                ObvaFen.Services.Device.IDevice device = deviceInfoService.GetDeviceFromName(deviceName);
+                global::ObvaFen.Services.Device.IDevice device = deviceInfoService.GetDeviceFromName(deviceName);
                 if (device != null)
                 {
                     string deviceCore = device.Architecture;

@@ -6,9 +6,9 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper
     using System.Collections.Generic;
     using System.Linq;
 
-    using ObvaFen.Extensibility.Services;
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Library.Toolchain;
+    using global::ObvaFen.Extensibility.Services;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Library.Toolchain;
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation;
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation.ArmGccToolchainSettings;
 

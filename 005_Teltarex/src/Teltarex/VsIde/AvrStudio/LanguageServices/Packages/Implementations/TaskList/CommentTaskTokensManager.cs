@@ -2,7 +2,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.Tas
 {
     using System;
     using System.Collections.Generic;
-    using ObvaFen.Services;
+    using global::ObvaFen.Services;
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;

@@ -89,7 +89,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.Cpp
 
 		public override IToolchainOptionsControlProvider GetToolchainOptionsControlProvider()
 		{
-			return new ObvaFen.Library.Toolchain.ToolchainOptionsControlProvider
+			return new global::ObvaFen.Library.Toolchain.ToolchainOptionsControlProvider
 			{
 				TemplateProvider = new CppToolchainOptionsXmlTemplateProvider(),
 				HelpF1Keyword = "Teltarex.VsIde.AvrStudio.Project.ARMGCCToolchainSettingsEditorControl"
