@@ -103,7 +103,9 @@ namespace ObvaFen.Services.Device
         ReadOnly,
         WriteOnly,
         ReadWrite,
-        Read = ReadOnly
+        Read = ReadOnly,
+        READONLY = ReadOnly,
+        WRITEONLY = WriteOnly
     }
 
     public enum EnumRegisterAccess

@@ -38,29 +38,6 @@ namespace ObvaFen.Services.Device
     {
     }
 
-    /// <summary>
-    /// The interface type names a device description may give.
-    /// </summary>
-    public static class ToolDeviceInterfaceType
-    {
-        public const string None = "";
-        public const string Isp = "isp";
-        public const string Hvpp = "hvpp";
-        public const string Hvsp = "hvsp";
-        public const string Pdi = "pdi";
-        public const string Updi = "updi";
-        public const string JtagMega = "megajtag";
-        public const string JtagXmega = "xmegajtag";
-        public const string JtagAvr32 = "avr32jtag";
-        public const string JtagCortex = "cortexjtag";
-        public const string AWire = "awire";
-        public const string DebugWire = "debugwire";
-        public const string Tpi = "tpi";
-        public const string Swd = "swd";
-        public const string UsbSerial = "usbserial";
-        public const string Serial = "serial";
-    }
-
     [System.Flags]
     public enum FeatureTypes
     {
