@@ -19,15 +19,15 @@ namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
                 // "ARMv7" gives Arm.
                 if (architecture.IndexOf("Cortex", StringComparison.OrdinalIgnoreCase) >= 0
                     || architecture.IndexOf("ARM", StringComparison.OrdinalIgnoreCase) >= 0)
-                    return Platforms.Arm;
+                    return Platforms.ARM;
                 if (architecture.IndexOf("AVR32", StringComparison.OrdinalIgnoreCase) >= 0)
-                    return Platforms.Avr32;
+                    return Platforms.AVR32;
                 if (architecture.IndexOf("AVR8", StringComparison.OrdinalIgnoreCase) >= 0)
-                    return Platforms.Avr8;
+                    return Platforms.AVR8;
             }
             // Null or unrecognised architectures give None, which adds no flag when ORed into a
             // family.
-            return Platforms.None;
+            return Platforms.NONE;
         }
 
     }
