@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObvaFen.Services.Pack;
 
 namespace ObvaFen.Services.Device
 {
@@ -20,6 +21,14 @@ namespace ObvaFen.Services.Device
             token = token.Trim();
             bool isRegister = AllRegisters(device).Any(r => string.Equals(r.Name, token, StringComparison.OrdinalIgnoreCase));
             return isRegister ? device.Name + "." + token : string.Empty;
+        }
+
+        /// <summary>
+        /// The pack entry of the named device, matched ignoring case; null when no pack has it.
+        /// </summary>
+        public static PackDeviceInfo GetPackDeviceInfo(IDeviceManager deviceManager, string deviceName)
+        {
+            return deviceManager.Devices.FirstOrDefault(d => string.Equals(d.Name, deviceName, StringComparison.OrdinalIgnoreCase));
         }
 
         internal static IEnumerable<IRegister> AllRegisters(IDevice device)

@@ -59,10 +59,4 @@ namespace ObvaFen.Services.Device
         string Component { get; }
         string Version { get; }
     }
-
-    public interface IDevicePrerequisiteManager
-    {
-        bool IsStudioVersionHonoured { get; }
-        string PrerequisiteErrorMessage { get; }
-    }
 }
