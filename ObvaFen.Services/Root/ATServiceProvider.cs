@@ -44,6 +44,16 @@ namespace ObvaFen.Services
             get { return GetService<SDialogService, IDialogService>(); }
         }
 
+        public static IToolchainService ToolchainService
+        {
+            get { return GetService<SToolchainService, IToolchainService>(); }
+        }
+
+        public static IStudioEventsService EventsService
+        {
+            get { return GetService<SStudioEventsService, IStudioEventsService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }
