@@ -54,6 +54,11 @@ namespace ObvaFen.Services
             get { return GetService<SStudioEventsService, IStudioEventsService>(); }
         }
 
+        public static INotificationService NotificationService
+        {
+            get { return GetService<SNotificationService, INotificationService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }
