@@ -1,5 +1,8 @@
 // The service locator: hands out the services that packages register with the host.
 using Microsoft.VisualStudio.Shell;
+using ObvaFen.Services.Device;
+using ObvaFen.Services.Pack;
+using ObvaFen.Services.Tool;
 
 namespace ObvaFen.Services
 {
@@ -57,6 +60,26 @@ namespace ObvaFen.Services
         public static INotificationService NotificationService
         {
             get { return GetService<SNotificationService, INotificationService>(); }
+        }
+
+        public static IDeviceInfoService DeviceService
+        {
+            get { return GetService<SDeviceInfoService, IDeviceInfoService>(); }
+        }
+
+        public static IPackService PackService
+        {
+            get { return GetService<SPackService, IPackService>(); }
+        }
+
+        public static IToolInfoService ToolService
+        {
+            get { return GetService<SToolService, IToolInfoService>(); }
+        }
+
+        public static IMakeFileBuilderService MakeBuilderService
+        {
+            get { return GetService<SMakeFileBuilderService, IMakeFileBuilderService>(); }
         }
 
         public static IStudioInfoService StudioInfoService
