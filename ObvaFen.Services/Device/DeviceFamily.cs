@@ -49,6 +49,15 @@ namespace ObvaFen.Services.Device
             return Is32BitAVRDeviceFamily(family) || Is32BitARMDeviceFamily(family);
         }
 
+        /// <summary>
+        /// The family of a device by its name, as the device service knows it; null when unknown.
+        /// </summary>
+        public static string GetDeviceFamily(string deviceName)
+        {
+            IDeviceSummary summary = ATServiceProvider.DeviceService == null ? null : ATServiceProvider.DeviceService.GetDeviceSummary(deviceName);
+            return summary == null ? null : summary.Family;
+        }
+
     }
 }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -13,19 +12,21 @@ namespace Tests.Device
 {
     /// <summary>
     /// The host the device service runs in: the pack service lists the device descriptions shipped
-    /// in the Devices folder beside the device service assembly, and statuses are recorded.
+    /// in the Devices folder beside the device service assembly. No status service: its interface
+    /// names a WPF window, which cannot load here.
     /// </summary>
     internal class DeviceHost : IDisposable
     {
-        public readonly List<IStatus> Statuses = new List<IStatus>();
-
         public DeviceHost(params PackDeviceInfo[] extraDevices)
         {
-            string folder = Path.Combine(Path.GetDirectoryName(typeof(DeviceServicePackage).Assembly.Location), "Devices");
+            string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(DeviceInfoService).Assembly.CodeBase).LocalPath), "Devices");
             var devices = Directory.GetFiles(folder, "*.xml").Select(Entry).Concat(extraDevices).ToList();
-            var host = new ServiceContainer(new DeviceServicePackage());
-            host.AddService(typeof(SPackService), new Pack { Devices = devices });
-            host.AddService(typeof(SStatusReportService), new StatusLog { Statuses = Statuses });
+            // The Shell package cannot load here: its service is created on first request, as its
+            // creator does, without the options page, which needs the Shell.
+            var deviceService = new Lazy<object>(() => new DeviceInfoService(null, null));
+            var pack = new Pack { Devices = devices };
+            var host = new Host(type => type == typeof(SDeviceInfoService) ? deviceService.Value
+                : type == typeof(SPackService) ? pack : null);
             ATServiceProvider.SetServiceProvider(host);
         }
 
@@ -46,6 +47,18 @@ namespace Tests.Device
         public static PackDeviceInfo Entry(string name, string family, string architecture, string xmlPath)
         {
             return new PackDeviceInfo(name, xmlPath, new Summary { Name = name, Family = family, Architecture = architecture }, new string[0]);
+        }
+
+        private class Host : IServiceProvider
+        {
+            private readonly Func<Type, object> services;
+
+            public Host(Func<Type, object> services)
+            {
+                this.services = services;
+            }
+
+            public object GetService(Type serviceType) => services(serviceType);
         }
 
         private class Pack : IPackService, IDeviceManager
@@ -72,28 +85,6 @@ namespace Tests.Device
             public IEnumerable<IDeviceBook> DeviceBooks => null;
             public IEnumerable<IDevicePrerequisite> DevicePrerequisites => null;
             public string GetProperty(string propertyName) => null;
-        }
-
-        private class StatusLog : IStatusReportService
-        {
-            public List<IStatus> Statuses;
-            public void ReportStatus(IStatus status) => Statuses.Add(status);
-            public void ReportStatus(IStatus status, string panelName) => Statuses.Add(status);
-            public void ReportStatusInteractive(IStatus status) => Statuses.Add(status);
-            public void ReportStatusInteractive(IStatus status, System.Windows.Window owner) => Statuses.Add(status);
-            public void WriteOutputWindow(string outputText) { }
-            public void WriteOutputWindow(string outputText, string panelName) { }
-            public void WriteOutputWindow(string outputText, string panelName, StatusSeverity severity) { }
-            public void ReportError(string message) { }
-            public void ReportError(int componentId, string message) { }
-            public void ReportError(string message, Exception ex) { }
-            public void ReportError(int componentId, string message, Exception ex) { }
-            public void ReportWarning(string message) { }
-            public void ReportWarning(int componentId, string message) { }
-            public void ReportWarning(string message, Exception ex) { }
-            public void ReportWarning(int componentId, string message, Exception ex) { }
-            public void ReportInformation(string message) { }
-            public void ReportInformation(int componentId, string message) { }
         }
     }
 }

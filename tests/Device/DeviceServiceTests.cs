@@ -13,7 +13,7 @@ namespace Tests.Device
     {
         private static IDeviceInfoService Service
         {
-            get { return ATServiceProvider.GetService<SDeviceInfoService, IDeviceInfoService>(); }
+            get { return ATServiceProvider.DeviceService; }
         }
 
         [Fact]
@@ -86,18 +86,15 @@ namespace Tests.Device
         }
 
         [Fact]
-        public void MalformedDeviceFileIsReportedAndLeftOut()
+        public void DescriptionWithoutDeviceIsLeftOut()
         {
             string file = Path.Combine(Path.GetTempPath(), "ATbroken.xml");
-            File.WriteAllText(file, "<avr-tools-device-file><devices>");
-            var host = new DeviceHost(DeviceHost.Entry("ATbroken", "ATmega", "AVR8", file));
-            using (host)
+            File.WriteAllText(file, "<avr-tools-device-file><variants/></avr-tools-device-file>");
+            using (new DeviceHost(DeviceHost.Entry("ATbroken", "ATmega", "AVR8", file)))
             {
                 Assert.Null(Service.GetDeviceFromName("ATbroken"));
-                IStatus status = host.Statuses.Single();
-                Assert.Equal(StatusSeverity.Error, status.Severity);
-                Assert.Equal(40000, status.StatusCode);
                 Assert.Equal(2, Service.GetDevices().Count());
+                Assert.Contains("ATbroken", Service.GetDevicesAsString());
             }
             File.Delete(file);
         }
