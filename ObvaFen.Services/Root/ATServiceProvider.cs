@@ -82,6 +82,16 @@ namespace ObvaFen.Services
             get { return GetService<SMakeFileBuilderService, IMakeFileBuilderService>(); }
         }
 
+        public static IDeviceSupportService DeviceSupportService
+        {
+            get { return GetService<SDeviceSupportService, IDeviceSupportService>(); }
+        }
+
+        public static ITraceService TraceService
+        {
+            get { return GetService<STraceService, ITraceService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }
