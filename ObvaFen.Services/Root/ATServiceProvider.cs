@@ -92,6 +92,16 @@ namespace ObvaFen.Services
             get { return GetService<STraceService, ITraceService>(); }
         }
 
+        public static IStartPageMRUList StartPageMRUListService
+        {
+            get { return GetService<SStartPageMRUList, IStartPageMRUList>(); }
+        }
+
+        public static IDataBreakpointService DataBreakpointService
+        {
+            get { return GetService<SDataBreakpointService, IDataBreakpointService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }
