@@ -102,6 +102,11 @@ namespace ObvaFen.Services
             get { return GetService<SDataBreakpointService, IDataBreakpointService>(); }
         }
 
+        public static IAsfService AsfService
+        {
+            get { return GetService<SAsfService, IAsfService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }

@@ -24,6 +24,7 @@ namespace ObvaFen.Services
         void ChangeHitCountCondition(string id, DataBreakpointHitCountInfo hitCountInfo, uint currentHitCount);
         void ChangeWhenHitInformation(string id, DataBreakpointTriggerInfo triggerInfo);
         void RefreshDataBreakpoints();
+        void BindAll();
         void UnbindAll();
     }
 

@@ -20,6 +20,7 @@ namespace ObvaFen.Services
         object ShowDialogGrouped(Window owner, string text, string dialogGroup, string caption, IEnumerable<object> choices);
         object ShowDialogGrouped(Window owner, string text, string dialogGroup, string caption, IEnumerable<object> choices, DialogIcon icon);
         object ShowDialogGrouped(Window owner, string text, string dialogGroup, string caption, IEnumerable<object> choices, DialogIcon icon, object defaultChoice);
+        string ShowEnhancedFolderBrowserDialog(string title, string initialDirectory);
     }
 
     public enum DialogIcon

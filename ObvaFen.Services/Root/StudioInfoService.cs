@@ -13,6 +13,7 @@ namespace ObvaFen.Services
         string ProductName { get; }
         Version ProductVersion { get; }
         string UserAppDataPath { get; }
+        string IronPythonLibPath { get; }
     }
 
     public interface IExperimentalMode

@@ -13,6 +13,7 @@ namespace Tests.ObvaFenServices
             public string ProductName { get { return "Studio"; } }
             public Version ProductVersion { get { return new Version(7, 0); } }
             public string UserAppDataPath { get { return null; } }
+            public string IronPythonLibPath { get { return null; } }
         }
 
         [Fact]
