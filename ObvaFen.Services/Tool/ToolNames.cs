@@ -46,16 +46,16 @@ namespace ObvaFen.Services.Tool
     public static class ToolName
     {
         public const string Simulator = "Simulator";
-        public const string JtagIce3 = "JTAGICE3";
-        public const string PowerDebugger = "Power Debugger";
-        public const string Stk500 = "STK500";
-        public const string Stk600 = "STK600";
-        public const string Qt600 = "QT600";
-        public const string MicroEmbeddedDebugger = "mEDBG";
-        public const string NEmbeddedDebugger = "nEDBG";
-        public const string SamIce = "SAM-ICE";
-        public const string MegaDfu = "megaDFU";
-        public const string Flip = "FLIP";
+        public const string JtagIce3 = "JtagIce3";
+        public const string PowerDebugger = "PowerDebugger";
+        public const string Stk500 = "Stk500";
+        public const string Stk600 = "Stk600";
+        public const string Qt600 = "Qt600";
+        public const string MicroEmbeddedDebugger = "MicroEmbeddedDebugger";
+        public const string NEmbeddedDebugger = "NEmbeddedDebugger";
+        public const string SamIce = "SamIce";
+        public const string MegaDfu = "MegaDfu";
+        public const string Flip = "Flip";
     }
 
     /// <summary>
