@@ -17,6 +17,8 @@ namespace ObvaFen.Services.Pack
         IDeviceManager DeviceManager { get; }
 
         IPackRepoManager PackRepoManager { get; }
+
+        IProjectComponentManager GetProjectComponentManager(IProjectHandle projectHandle);
     }
 
     /// <summary>
