@@ -82,6 +82,31 @@ namespace ObvaFen.Services
             get { return GetService<SMakeFileBuilderService, IMakeFileBuilderService>(); }
         }
 
+        public static IDeviceSupportService DeviceSupportService
+        {
+            get { return GetService<SDeviceSupportService, IDeviceSupportService>(); }
+        }
+
+        public static ITraceService TraceService
+        {
+            get { return GetService<STraceService, ITraceService>(); }
+        }
+
+        public static IStartPageMRUList StartPageMRUListService
+        {
+            get { return GetService<SStartPageMRUList, IStartPageMRUList>(); }
+        }
+
+        public static IDataBreakpointService DataBreakpointService
+        {
+            get { return GetService<SDataBreakpointService, IDataBreakpointService>(); }
+        }
+
+        public static IAsfService AsfService
+        {
+            get { return GetService<SAsfService, IAsfService>(); }
+        }
+
         public static IStudioInfoService StudioInfoService
         {
             get { return GetService<SStudioInfoService, IStudioInfoService>(); }
