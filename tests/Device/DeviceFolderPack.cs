@@ -66,6 +66,7 @@ namespace Tests.Device
             public IEnumerable<PackDeviceInfo> Devices { get; set; }
             public IDeviceManager DeviceManager => this;
             public IPackRepoManager PackRepoManager => null;
+            public IProjectComponentManager GetProjectComponentManager(IProjectHandle projectHandle) => null;
             public string GetPackPath(string deviceName) => null;
             public IDevicePrerequisiteManager GetPrerequisiteManager(string deviceName) => null;
         }
