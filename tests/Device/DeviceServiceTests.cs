@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using ObvaFen.Extensibility.Toolchain;
@@ -21,7 +22,7 @@ namespace Tests.Device
         {
             using (new DeviceHost())
             {
-                Assert.Equal(new[] { "ATmega328P", "ATSAMD10C13A" }, Service.GetDevicesAsString().OrderByDescending(n => n.StartsWith("ATmega")));
+                Assert.Equal(new[] { "ATSAMD10C13A", "ATmega328P" }, Service.GetDevicesAsString().OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Equal(new[] { "ATmega", "SAMD" }, Service.GetDevices().Select(d => d.Family).OrderBy(f => f));
                 Assert.Equal(Platforms.ARM, Service.GetPlatform("ATSAMD10C13A"));
             }
