@@ -1,0 +1,196 @@
+// The target service: connects to the debug back end over TCF, lists its tools and keeps the targets made on them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Threading;
+using ObvaFen.Services;
+using ObvaFen.Services.Tool;
+using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core;
+using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.Remote;
+
+namespace ObvaFen.Services
+{
+    public interface STargetService
+    {
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.Services.TargetService
+{
+    public interface ITargetService
+    {
+        List<KnownTool> GetTools();
+        IEnumerable<Target> GetTargets();
+        DebugTarget GetCurrentTarget();
+        DebugTarget GetLaunchedTarget();
+        KnownTool AddNonDetectableTarget(string toolType, string connectionType, string host, string port);
+        void AddTargetsChangedEventHandler(TargetsChangedEventHandler handler);
+        void RemoveTargetsChangedEventHandler(TargetsChangedEventHandler handler);
+    }
+
+    public interface ITargetService2
+    {
+        ITarget GetLaunchedTarget();
+    }
+
+    public class TargetManagerOptions
+    {
+        public bool HideUnsupportedCombos { get; set; }
+    }
+
+    public class TargetService : ITargetService, ITargetService2, STargetService
+    {
+        private static readonly TargetManagerOptions options = new TargetManagerOptions { HideUnsupportedCombos = true };
+
+        private readonly string host;
+        private readonly int port;
+        private readonly List<Target> targets = new List<Target>();
+        private readonly List<KnownTool> nonDetectable = new List<KnownTool>();
+        private Channel channel;
+        private event TargetsChangedEventHandler targetsChanged;
+
+        public static Dispatcher MainThreadDispatcher { get; set; }
+
+        public static TargetManagerOptions GetTargetManagerOptions()
+        {
+            return options;
+        }
+
+        /// <summary>
+        /// The back end is reached at host and port, as its backend settings give them.
+        /// </summary>
+        public TargetService(string host, int port)
+        {
+            this.host = host;
+            this.port = port;
+            if (MainThreadDispatcher == null)
+                MainThreadDispatcher = Dispatcher.CurrentDispatcher;
+        }
+
+        public bool IsConnected
+        {
+            get { return channel != null && channel.IsOpen; }
+        }
+
+        public IToolInfoService ToolInfoService { get; set; }
+
+        /// <summary>
+        /// Opens the channel to the back end.
+        /// </summary>
+        public IStatus Connect()
+        {
+            if (IsConnected)
+                return new Status(RemoteService.StatusId, StatusSeverity.Information, "Connected to the back end at " + host + ":" + port);
+            try
+            {
+                channel = new Channel(host, port);
+                return new Status(RemoteService.StatusId, StatusSeverity.Information, "Connected to the back end at " + host + ":" + port);
+            }
+            catch (System.Net.Sockets.SocketException ex)
+            {
+                channel = null;
+                return new Status((int)ServiceErrors.Target_StatusCode_NotConnected, StatusSeverity.Error,
+                    "Unable to connect to the back end at " + host + ":" + port + ": " + ex.Message, ex);
+            }
+        }
+
+        public void Disconnect()
+        {
+            if (channel != null)
+                channel.Dispose();
+            channel = null;
+            targets.Clear();
+            OnTargetsChanged();
+        }
+
+        public List<KnownTool> GetTools()
+        {
+            var tools = new List<KnownTool>();
+            if (Connect().IsOk())
+            {
+                object result;
+                IStatus status;
+                if (new RemoteCall(channel, "Tools").TryCommand(out result, out status, "getTools"))
+                    tools.AddRange(RemoteService.List(result).Select(RemoteService.Map).Select(p => new KnownTool(channel, p, FindToolInfo(p), this)));
+            }
+            tools.AddRange(nonDetectable);
+            return tools;
+        }
+
+        private IToolInfo FindToolInfo(Dictionary<string, object> properties)
+        {
+            if (ToolInfoService == null)
+                return null;
+            string type = RemoteService.Get<string>(properties, "Type");
+            return ToolInfoService.GetTools().FirstOrDefault(t => string.Equals(t.Type, type, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public KnownTool AddNonDetectableTarget(string toolType, string connectionType, string host, string port)
+        {
+            var properties = new Dictionary<string, object>
+            {
+                { "Type", toolType }, { "Name", toolType }, { "Connection", connectionType }, { "Host", host }, { "Port", port },
+                { "PortName", string.IsNullOrEmpty(host) ? port : null }, { "Serial", string.IsNullOrEmpty(host) ? port : host + ":" + port }
+            };
+            var tool = new KnownTool(IsConnected ? channel : null, properties, null, this);
+            nonDetectable.Add(tool);
+            OnTargetsChanged();
+            return tool;
+        }
+
+        public IEnumerable<Target> GetTargets()
+        {
+            lock (targets)
+                return targets.ToList();
+        }
+
+        /// <summary>
+        /// The debug target made last.
+        /// </summary>
+        public DebugTarget GetCurrentTarget()
+        {
+            lock (targets)
+                return targets.OfType<DebugTarget>().LastOrDefault();
+        }
+
+        public DebugTarget GetLaunchedTarget()
+        {
+            lock (targets)
+                return targets.OfType<DebugTarget>().LastOrDefault(t => t.ProcessesContextid != null);
+        }
+
+        ITarget ITargetService2.GetLaunchedTarget()
+        {
+            return GetLaunchedTarget();
+        }
+
+        internal void AddTarget(Target target)
+        {
+            lock (targets)
+                targets.Add(target);
+            OnTargetsChanged();
+        }
+
+        internal void RemoveTarget(Target target)
+        {
+            lock (targets)
+                targets.Remove(target);
+            OnTargetsChanged();
+        }
+
+        public void AddTargetsChangedEventHandler(TargetsChangedEventHandler handler)
+        {
+            targetsChanged += handler;
+        }
+
+        public void RemoveTargetsChangedEventHandler(TargetsChangedEventHandler handler)
+        {
+            targetsChanged -= handler;
+        }
+
+        private void OnTargetsChanged()
+        {
+            targetsChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,274 @@
+// Stand-in for the debug back end (the device server that drives debugger probes or the simulator; outside code,
+// not rebuilt): listens on 127.0.0.1 at the port given by --port=N, speaks TCF framing, and answers from a small
+// model of a simulated target (memory, registers, run state, breakpoints).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Web.Script.Serialization;
+
+namespace AtBackend
+{
+    class Context
+    {
+        public string Id;
+        public string Device;
+        public readonly Dictionary<string, byte[]> Memory = new Dictionary<string, byte[]>();
+        public readonly Dictionary<string, ulong> Registers = new Dictionary<string, ulong>();
+        public volatile bool Running;
+    }
+
+    class Program
+    {
+        static readonly JavaScriptSerializer json = new JavaScriptSerializer();
+        static readonly object modelLock = new object();
+        static readonly Dictionary<string, Context> contexts = new Dictionary<string, Context>();
+        static readonly Dictionary<string, ulong> breakpoints = new Dictionary<string, ulong>();
+        static Stream client;
+        static readonly object sendLock = new object();
+
+        static int Main(string[] args)
+        {
+            string portArg = args.FirstOrDefault(a => a.StartsWith("--port="));
+            int port = portArg == null ? 0 : int.Parse(portArg.Substring(7));
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Console.WriteLine("listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            while (true)
+            {
+                using (TcpClient connection = listener.AcceptTcpClient())
+                {
+                    client = connection.GetStream();
+                    Serve(client);
+                }
+            }
+        }
+
+        static void Serve(Stream stream)
+        {
+            List<string> message;
+            while ((message = Read(stream)) != null)
+            {
+                if (message.Count < 4 || message[0] != "C")
+                    continue;
+                string token = message[1];
+                object[] args = message.Skip(4).Select(a => json.DeserializeObject(a)).ToArray();
+                object result;
+                try
+                {
+                    lock (modelLock)
+                    {
+                        if (!Dispatch(message[2], message[3], args, out result))
+                        {
+                            Send("N", token);
+                            continue;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Send("R", token, json.Serialize(ex.Message), "null");
+                    continue;
+                }
+                Send("R", token, "null", json.Serialize(result));
+            }
+        }
+
+        static bool Dispatch(string service, string command, object[] a, out object result)
+        {
+            result = null;
+            switch (service + "." + command)
+            {
+                case "Tools.getTools":
+                    result = new[] { new Dictionary<string, object> { { "Type", "com.teltarex.avrdbg.tool.simulator" }, { "Name", "Simulator" },
+                        { "Serial", "SIM-1" }, { "Connection", "com.teltarex.avrdbg.connection.simulator" } } };
+                    return true;
+                case "Processes.launch":
+                    var ctx = new Context { Id = "P" + (contexts.Count + 1), Device = (string)a[1] };
+                    ctx.Memory["prog"] = new byte[0x10000];
+                    ctx.Memory["data"] = new byte[0x1000];
+                    ctx.Memory["eeprom"] = new byte[0x400];
+                    for (int i = 0; i < 32; i++)
+                        ctx.Registers["R" + i] = 0;
+                    ctx.Registers["SREG"] = 0;
+                    ctx.Registers["SP"] = 0x0FFF;
+                    ctx.Registers["PC"] = 0;
+                    contexts[ctx.Id] = ctx;
+                    result = ctx.Id;
+                    return true;
+                case "Processes.terminate":
+                    Get(a[0]).Running = false;
+                    contexts.Remove((string)a[0]);
+                    return true;
+                case "Memory.get":
+                    {
+                        byte[] mem = Space(a[0], a[1]);
+                        int addr = Convert.ToInt32(a[2]), size = Convert.ToInt32(a[3]);
+                        if (addr < 0 || addr + size > mem.Length)
+                            throw new InvalidOperationException("Address out of range");
+                        result = mem.Skip(addr).Take(size).Select(b => (int)b).ToArray();
+                        return true;
+                    }
+                case "Memory.set":
+                    {
+                        byte[] mem = Space(a[0], a[1]);
+                        int addr = Convert.ToInt32(a[2]);
+                        object[] data = (object[])a[3];
+                        if (addr < 0 || addr + data.Length > mem.Length)
+                            throw new InvalidOperationException("Address out of range");
+                        for (int i = 0; i < data.Length; i++)
+                            mem[addr + i] = Convert.ToByte(data[i]);
+                        return true;
+                    }
+                case "Registers.getChildren":
+                    {
+                        Context c = Get(a[0]);
+                        result = c.Registers.Keys.Select(k => new Dictionary<string, object> { { "ID", c.Id + "." + k }, { "Name", k },
+                            { "Size", k == "PC" ? 4 : k == "SP" ? 2 : 1 }, { "Writeable", true } }).ToArray();
+                        return true;
+                    }
+                case "Registers.get":
+                    {
+                        string[] id = ((string)a[0]).Split('.');
+                        result = Get(id[0]).Registers[id[1]];
+                        return true;
+                    }
+                case "Registers.set":
+                    {
+                        string[] id = ((string)a[0]).Split('.');
+                        Context c = Get(id[0]);
+                        if (!c.Registers.ContainsKey(id[1]))
+                            throw new InvalidOperationException("No such register " + id[1]);
+                        c.Registers[id[1]] = Convert.ToUInt64(a[1]);
+                        return true;
+                    }
+                case "Breakpoints.add":
+                    {
+                        var props = (Dictionary<string, object>)a[0];
+                        breakpoints[(string)props["ID"]] = Convert.ToUInt64(props["Location"]);
+                        return true;
+                    }
+                case "Breakpoints.remove":
+                    foreach (object id in (object[])a[0])
+                        breakpoints.Remove((string)id);
+                    return true;
+                case "RunControl.resume":
+                    {
+                        Context c = Get(a[0]);
+                        if (!c.Running)
+                        {
+                            c.Running = true;
+                            Event("RunControl", "contextResumed", json.Serialize(c.Id));
+                            new Thread(() => Run(c)) { IsBackground = true }.Start();
+                        }
+                        return true;
+                    }
+                case "RunControl.suspend":
+                    {
+                        Context c = Get(a[0]);
+                        if (c.Running)
+                        {
+                            c.Running = false;
+                            Suspended(c, "Suspended", null);
+                        }
+                        return true;
+                    }
+            }
+            return false;
+        }
+
+        // Executes one two-byte instruction a millisecond until a breakpoint address or a suspend.
+        static void Run(Context c)
+        {
+            while (true)
+            {
+                Thread.Sleep(1);
+                lock (modelLock)
+                {
+                    if (!c.Running)
+                        return;
+                    c.Registers["PC"] = (c.Registers["PC"] + 2) % (ulong)c.Memory["prog"].Length;
+                    string hit = breakpoints.Where(b => b.Value == c.Registers["PC"]).Select(b => b.Key).FirstOrDefault();
+                    if (hit != null)
+                    {
+                        c.Running = false;
+                        Suspended(c, "Breakpoint", hit);
+                        return;
+                    }
+                }
+            }
+        }
+
+        static void Suspended(Context c, string reason, string bp)
+        {
+            var state = new Dictionary<string, object>();
+            if (bp != null)
+                state["BPs"] = new[] { bp };
+            Event("RunControl", "contextSuspended", json.Serialize(c.Id), json.Serialize(c.Registers["PC"]), json.Serialize(reason), json.Serialize(state));
+        }
+
+        static Context Get(object id)
+        {
+            Context c;
+            if (!contexts.TryGetValue((string)id, out c))
+                throw new InvalidOperationException("No such context " + id);
+            return c;
+        }
+
+        static byte[] Space(object ctx, object name)
+        {
+            byte[] mem;
+            if (!Get(ctx).Memory.TryGetValue((string)name, out mem))
+                throw new InvalidOperationException("No such memory " + name);
+            return mem;
+        }
+
+        static void Event(string service, string name, params string[] args)
+        {
+            Send(new[] { "E", service, name }.Concat(args).ToArray());
+        }
+
+        static void Send(params string[] tokens)
+        {
+            var buffer = new MemoryStream();
+            foreach (string t in tokens)
+            {
+                byte[] b = Encoding.UTF8.GetBytes(t);
+                buffer.Write(b, 0, b.Length);
+                buffer.WriteByte(0);
+            }
+            buffer.WriteByte(3);
+            buffer.WriteByte(1);
+            lock (sendLock)
+                client.Write(buffer.ToArray(), 0, (int)buffer.Length);
+        }
+
+        static List<string> Read(Stream input)
+        {
+            var tokens = new List<string>();
+            var token = new MemoryStream();
+            int previous = -1;
+            while (true)
+            {
+                int b;
+                try { b = input.ReadByte(); } catch (IOException) { return null; }
+                if (b < 0)
+                    return null;
+                if (previous == 3 && b == 1)
+                    return tokens;
+                if (b == 0)
+                {
+                    tokens.Add(Encoding.UTF8.GetString(token.ToArray()));
+                    token.SetLength(0);
+                }
+                else if (b != 3)
+                    token.WriteByte((byte)b);
+                previous = b;
+            }
+        }
+    }
+}
