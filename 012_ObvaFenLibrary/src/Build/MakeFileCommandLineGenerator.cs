@@ -1,7 +1,7 @@
 namespace ObvaFen.Library.Build
 {
 	using System.Globalization;
-	using ObvaFen.Library.Resources;
+	using static ObvaFen.Library.Resources;
 	using ObvaFen.Services;
 
 	/// <summary>

@@ -677,7 +677,7 @@ namespace ObvaFen.Library.Toolchain
 			}
 
 			// Set data object on clipboard with specific format name
-			DataObject dataObject = new DataObject(Resources.ClipboadToolchainPropertyListItemsName, selectedItems);
+			DataObject dataObject = new DataObject(Library.Resources.ClipboadToolchainPropertyListItemsName, selectedItems);
 			// The data uses a private format name, so Paste and the Paste menu check only accept
 			// text copied from such an editor, not plain text.
 			Clipboard.SetDataObject(dataObject, false);
@@ -697,7 +697,7 @@ namespace ObvaFen.Library.Toolchain
 			}
 
 			// Retrieve data from clipboard with specific format name
-			string selectedItems = (string)dataObject.GetData(Resources.ClipboadToolchainPropertyListItemsName);
+			string selectedItems = (string)dataObject.GetData(Library.Resources.ClipboadToolchainPropertyListItemsName);
 			if (string.IsNullOrEmpty(selectedItems))
 			{
 				return;
@@ -771,7 +771,7 @@ namespace ObvaFen.Library.Toolchain
 						menuItem.IsEnabled = false;
 
 						IDataObject dataObject = Clipboard.GetDataObject();   
-						if (dataObject != null && !string.IsNullOrEmpty((string)dataObject.GetData(Resources.ClipboadToolchainPropertyListItemsName)))
+						if (dataObject != null && !string.IsNullOrEmpty((string)dataObject.GetData(Library.Resources.ClipboadToolchainPropertyListItemsName)))
 						{
 							menuItem.IsEnabled = true;
 						}
