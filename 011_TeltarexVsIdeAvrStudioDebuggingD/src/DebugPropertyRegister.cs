@@ -53,7 +53,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 					if (!m_registerContext.Set(value))
 					{
 						const string logMessage = @"SetRegisters, failed";
-						ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(20000, Studio.Services.StatusSeverity.Error, logMessage));
+						ATServiceProvider.StatusService.ReportStatus(new global::ObvaFen.Services.Status(20000, global::ObvaFen.Services.StatusSeverity.Error, logMessage));
 						return VSConstants.S_FALSE;
 					}
 					// The displayed value is the user's text as typed, not the doubled or

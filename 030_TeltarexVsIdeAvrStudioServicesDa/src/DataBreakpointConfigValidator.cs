@@ -35,15 +35,15 @@ namespace Teltarex.VsIde.AvrStudio.Services.DataBreakpointService
             // NullReferenceException here, before the constructor's null check can run.
             switch (config.ConfigType)
             {
-                case Studio.Services.DataBreakpointConfigType.Generic :
+                case global::ObvaFen.Services.DataBreakpointConfigType.Generic :
                     return new GenericConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.UC3 :
+                case global::ObvaFen.Services.DataBreakpointConfigType.UC3 :
                     return new UC3ConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.ARM :
+                case global::ObvaFen.Services.DataBreakpointConfigType.ARM :
                     return new ARMConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.Mega :
+                case global::ObvaFen.Services.DataBreakpointConfigType.Mega :
                     return new MegaConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.XMega :
+                case global::ObvaFen.Services.DataBreakpointConfigType.XMega :
                     return new XMegaConfigValidator(config);
                 // Any config type not listed falls through to a validator that always rejects, so
                 // a new type needs its own case here.

@@ -114,7 +114,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
             {
                 // A write-only register cannot be read back, so it is shown as 0 instead of
                 // querying the target.
-                if (reg.Register.ReadWrite == Studio.Services.Device.EnumReadWrite.WRITEONLY)
+                if (reg.Register.ReadWrite == global::ObvaFen.Services.Device.EnumReadWrite.WRITEONLY)
                 {
                     reg.Value = 0;
                     return;
@@ -178,7 +178,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
                 var target = ATServiceProvider.GetService<STargetService, ITargetService>().GetCurrentTarget();
                 // Read-only registers may still be written on a simulator; on real hardware the
                 // write is skipped.
-                if(!target.KnownTool.IsSimulator() && reg.Register.ReadWrite == Studio.Services.Device.EnumReadWrite.READONLY)
+                if(!target.KnownTool.IsSimulator() && reg.Register.ReadWrite == global::ObvaFen.Services.Device.EnumReadWrite.READONLY)
                 {
                     return;
                 }

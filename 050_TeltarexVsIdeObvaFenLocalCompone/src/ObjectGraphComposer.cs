@@ -82,7 +82,7 @@ namespace Teltarex.VsIde.ObvaFen.LocalComponentManagement
                 component.Status,
                 false,
                 _defaultRepoLocation,
-                Studio.Services.Pack.VersionMode.Automatic,
+                global::ObvaFen.Services.Pack.VersionMode.Automatic,
                 component.IsComponentInAtProject
                 );
         }

@@ -76,7 +76,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
                 var none = new List<KeyValuePair<string, string>>
                            {
                                new KeyValuePair<string, string>(DataBreakpointConditionType.Ignored.ToString(),
-                                                                Studio.Framework.EnumExtensions.GetText(DataBreakpointConditionType.Ignored))
+                                                                global::ObvaFen.Framework.EnumExtensions.GetText(DataBreakpointConditionType.Ignored))
                            };
                 return HelperUtils.GetAllValuesAndDescriptions<DataBreakpointConditionType>().Except(none);
             }

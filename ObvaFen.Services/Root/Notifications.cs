@@ -1,6 +1,7 @@
 // The notification contracts: notifications, their providers and the manager that keeps them.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
@@ -61,5 +62,19 @@ namespace ObvaFen.Services
     public interface INotificationService
     {
         INotificationManager GetNotificationManager();
+    }
+
+    /// <summary>
+    /// Service ids of the notification providers: each equals its provider's Id, so the manager
+    /// finds a provider by the Id its notifications carry.
+    /// </summary>
+    [Guid("55517124-2A71-4DA1-9AB6-D3C550839B35")]
+    public interface SXC8ToolchainNotificationProvider
+    {
+    }
+
+    [Guid("0B9C4121-03D8-45CA-BC74-F2685D861F1E")]
+    public interface SStudioCoreComponentNotificationProvider
+    {
     }
 }

@@ -46,6 +46,11 @@ namespace ObvaFen.Services
         InvalidParameter = 1001
     }
 
+    public enum ATMessageId
+    {
+        AVRGCC_PROJECTSYSTEM_MISC_ERRORS = 12000
+    }
+
     public static class ResultCode
     {
         public const int Error = 1000;

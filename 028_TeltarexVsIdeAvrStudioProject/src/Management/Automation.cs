@@ -106,7 +106,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         {
             // Delegates on each access rather than caching, so callers always get whatever
             // ATServiceProvider.Instance() currently returns.
-            get { return Studio.Services.ATServiceProvider.Instance(); }
+            get { return global::ObvaFen.Services.ATServiceProvider.Instance(); }
         }
     }
 

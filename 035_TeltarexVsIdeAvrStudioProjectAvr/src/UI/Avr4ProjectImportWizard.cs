@@ -27,7 +27,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.UI
                     {
                         AllowedFamilies = DeviceFamily.AllFamilies,
                         Device = string.Empty,
-                        Platform = Studio.Extensibility.Toolchain.Platforms.All
+                        Platform = global::ObvaFen.Extensibility.Toolchain.Platforms.All
                     };
             // One settings object is shared by the selection page and the engine, so the paths the
             // user picks reach the conversion.

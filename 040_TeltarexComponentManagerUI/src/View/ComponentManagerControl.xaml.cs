@@ -55,7 +55,7 @@ namespace Teltarex.ComponentManagerUI.View
 
 		private void HelpCommandBindingExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
-			Studio.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("Teltarex.ComponentManagerUI.View.ComponentOptions");
+			ObvaFen.Utilities.Shell.ShellServices.Help().DisplayTopicFromF1Keyword("Teltarex.ComponentManagerUI.View.ComponentOptions");
 			e.Handled = true;
 		}
 	}

@@ -97,7 +97,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 		/// </summary>
 		public virtual Window NavigateDocument() {
 			try {
-				DTE dte = Studio.Utilities.Shell.ShellServices.DTE() as DTE;
+				DTE dte = global::ObvaFen.Utilities.Shell.ShellServices.DTE() as DTE;
 				if (dte != null && File.Exists(FullFilePath)) {
 					if (dte.ItemOperations.IsFileOpen(FullFilePath, EnvDTE.Constants.vsViewKindAny)) {
 						Document openedDocument = dte.Documents.Item(FullFilePath);
@@ -114,7 +114,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 				}
 			} catch (Exception ex) {
 				string errorMesssage = "Could not open the virtual file node. " + ex.Message;
-				Studio.Services.ATServiceProvider.StatusService.ReportStatusInteractive(new global::ObvaFen.Services.Status(21500, Studio.Services.StatusSeverity.Error, errorMesssage, ex));
+				global::ObvaFen.Services.ATServiceProvider.StatusService.ReportStatusInteractive(new global::ObvaFen.Services.Status(21500, global::ObvaFen.Services.StatusSeverity.Error, errorMesssage, ex));
 			}
 			return null;
 		}
@@ -134,7 +134,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 			return VSConstants.S_OK;
 		}
 		protected bool GetTrackActiveItemProperty() {
-			DTE dte = Studio.Utilities.Shell.ShellServices.DTE() as DTE;
+			DTE dte = global::ObvaFen.Utilities.Shell.ShellServices.DTE() as DTE;
 			if (dte == null) {
 				return false;
 			}

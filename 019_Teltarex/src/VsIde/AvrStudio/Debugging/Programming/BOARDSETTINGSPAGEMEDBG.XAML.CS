@@ -12,7 +12,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming {
         }
 
         private void SetTargetPowerSwitchOn() {
-            Studio.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             ProgLogic.ExecuteToolCommand("current_measurement_off", out status);
 
             if (!status.IsOk()) {
@@ -25,7 +25,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming {
         }
 
         private void SetTargetPowerSwitchOff() {
-            Studio.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             ProgLogic.ExecuteToolCommand("current_measurement_on", out status);
 
             if (!status.IsOk()) {

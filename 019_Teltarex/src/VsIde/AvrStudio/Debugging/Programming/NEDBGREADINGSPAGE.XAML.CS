@@ -74,7 +74,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming {
             TsupValid = true;
             ProgLogic.Log("\nReading target voltage setpoint... ");
 
-            Studio.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             string value = ProgLogic.ExecuteToolCommand("get_tsup_setpoint", out status);
 
             if (!status.IsOk()) {
@@ -104,7 +104,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming {
         private void TsupWriteButton_Click(object sender, RoutedEventArgs e) {
             ProgLogic.Log("\nWriting target voltage setpoint... ");
 
-            Studio.Services.IStatus status;
+            global::ObvaFen.Services.IStatus status;
             ProgLogic.ExecuteToolCommand(string.Format("set_tsup={0}", (int)(TsupSetpoint * 1000.0)), out status);
             ProgLogic.WriteStatusToLog(status);
             if (!status.IsOk()) {

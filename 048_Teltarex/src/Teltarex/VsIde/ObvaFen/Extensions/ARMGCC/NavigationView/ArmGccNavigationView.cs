@@ -41,8 +41,8 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 		{
 			// Results are appended to a field that is never cleared, so repeated calls return
 			// entries from earlier calls as well.
-			this.GetProjectIncludeFileList(Studio.Extensibility.Toolchain.FileType.Application);
-			this.GetProjectIncludeFileList(Studio.Extensibility.Toolchain.FileType.Dependency);
+			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.Application);
+			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.Dependency);
 
 			return this._extDependencyFile;
 		}
@@ -196,7 +196,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 
 						// The application pass keeps only rooted paths, and the dependency pass
 						// keeps only relative ones.
-						if (fileType == Studio.Extensibility.Toolchain.FileType.Application && !Path.IsPathRooted(strTemp))
+						if (fileType == global::ObvaFen.Extensibility.Toolchain.FileType.Application && !Path.IsPathRooted(strTemp))
 						{
 							continue;
 						}
