@@ -704,9 +704,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 
                 Platforms familyType;
                 bool found = GetDeviceFamilyTypeFromDeviceService(device, out familyType);
-                if (found && familyType == Platforms.Avr32)
+                if (found && familyType == Platforms.AVR32)
                     return;
-                if (found && familyType == Platforms.Avr8 && (!IsJtagIceOrTeltarexIceOrEdbgOrMEdbgOrPowerdebugger(tool)))
+                if (found && familyType == Platforms.AVR8 && (!IsJtagIceOrTeltarexIceOrEdbgOrMEdbgOrPowerdebugger(tool)))
                     return;
             }
             MenuCmd.Enabled = true;
@@ -824,7 +824,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
             {
             }
 
-            familyType = Platforms.none;
+            familyType = Platforms.NONE;
             return false;
         }
 

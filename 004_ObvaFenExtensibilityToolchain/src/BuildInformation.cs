@@ -42,7 +42,11 @@ namespace ObvaFen.Extensibility.Toolchain
         /// Post Archive
         /// </summary>
         PostArchiveOnArchiveSuccessful,
-        PostArchiveOnArchiveFailure
+        PostArchiveOnArchiveFailure,
+        Post = PostLink,
+        PostBuild = PostLink,
+        AfterBuild = PostLink,
+        StandardOutputFileGeneration = PostLink
     }
 
     /// <summary>

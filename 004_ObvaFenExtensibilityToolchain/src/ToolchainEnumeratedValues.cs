@@ -19,7 +19,8 @@ namespace ObvaFen.Extensibility.Toolchain
         /// </summary>
         AVR8 = 1 << 0,
         AVR32 = 1 << 1,
-        ARM = 1 << 2
+        ARM = 1 << 2,
+        All = AVR8 | AVR32 | ARM
     }
 
     /// <summary>

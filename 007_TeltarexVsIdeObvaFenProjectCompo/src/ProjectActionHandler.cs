@@ -207,15 +207,15 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions
             ICCompilerToolchain cTc = null;
             ICppCompilerToolchain cppTc = null;
             IAssemblerToolchain asmTc = null;
-            if (projectHandle.Language == Language.CCompiler)
+            if (projectHandle.Language == Language.C)
             {
                 cTc = toolchainService.GetCCompilerToolchain(projectHandle.ToolchainName,toolchainPackManager.DefaultPackage.Name);
             }
-            else if (projectHandle.Language == Language.CppCompiler)
+            else if (projectHandle.Language == Language.CPP)
             {
                 cppTc = toolchainService.GetCppCompilerToolchain(projectHandle.ToolchainName, toolchainPackManager.DefaultPackage.Name);
             }
-            else if (projectHandle.Language == Language.Assembler)
+            else if (projectHandle.Language == Language.ASSEMBLY)
             {
                 asmTc = toolchainService.GetAssemblerToolchain(projectHandle.ToolchainName, toolchainPackManager.DefaultPackage.Name);
             }
@@ -233,7 +233,7 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions
             {
                 var strSettings = projectHandle.GetProperty("ToolchainSettings", configName);
 
-                if (projectHandle.Language == Language.Assembler)
+                if (projectHandle.Language == Language.ASSEMBLY)
                 {
                     var options = asmTc.CreateAssemblerToolchainOptions(strSettings, projectHandle.DeviceName);
                     if (optionsToRemove.Any())
@@ -251,7 +251,7 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions
                 }
                 else
                 {
-                    ProjectToolchainOptions options = (projectHandle.Language == Language.CCompiler) ? cTc.CreateProjectToolchainOptions(strSettings, projectHandle.DeviceName) : cppTc.CreateProjectToolchainOptions(strSettings, projectHandle.DeviceName);
+                    ProjectToolchainOptions options = (projectHandle.Language == Language.C) ? cTc.CreateProjectToolchainOptions(strSettings, projectHandle.DeviceName) : cppTc.CreateProjectToolchainOptions(strSettings, projectHandle.DeviceName);
 
                     if (optionsToRemove.Any())
                     {

@@ -241,7 +241,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
 			// Set the predicate only if we have device series information
 			if (!string.IsNullOrEmpty(PlatformSettingsDataSource.DeviceSeries) && !PlatformSettingsDataSource.DeviceSeries.Equals("none", StringComparison.CurrentCultureIgnoreCase))
 			{
-				if (GetDeviceType(PlatformSettingsDataSource.DeviceName) == global::ObvaFen.Extensibility.Toolchain.Platforms.Arm)
+				if (GetDeviceType(PlatformSettingsDataSource.DeviceName) == global::ObvaFen.Extensibility.Toolchain.Platforms.ARM)
 				{
 					// The lambda reads DeviceSeries when invoked, not when created, so it follows
 					// later changes to the data source.
@@ -278,15 +278,15 @@ namespace Teltarex.VsIde.AvrStudio.Project
 
 			if (DeviceFamily.Is8BitAVRDeviceFamily(devFamily))
 			{
-				return global::ObvaFen.Extensibility.Toolchain.Platforms.Avr8;
+				return global::ObvaFen.Extensibility.Toolchain.Platforms.AVR8;
 			}
 			if (DeviceFamily.Is32BitAVRDeviceFamily(devFamily))
 			{
-				return global::ObvaFen.Extensibility.Toolchain.Platforms.Avr32;
+				return global::ObvaFen.Extensibility.Toolchain.Platforms.AVR32;
 			}
 			if (DeviceFamily.Is32BitARMDeviceFamily(devFamily))
 			{
-				return global::ObvaFen.Extensibility.Toolchain.Platforms.Arm;
+				return global::ObvaFen.Extensibility.Toolchain.Platforms.ARM;
 			}
 			// Any family outside 8-bit AVR, 32-bit AVR and 32-bit ARM is unsupported and aborts
 			// control creation.
@@ -315,17 +315,17 @@ namespace Teltarex.VsIde.AvrStudio.Project
 		private IEnumerable<string> GetAllowedFamilies(string device)
 		{
 			global::ObvaFen.Extensibility.Toolchain.Platforms deviceType = GetDeviceType(device);
-			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.Avr8)
+			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.AVR8)
 			{
 				return DeviceFamily.Families8BitAVR;
 			}
 
-			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.Avr32)
+			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.AVR32)
 			{
 				return DeviceFamily.Families32BitAVR;
 			}
 
-			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.Arm)
+			if (deviceType == global::ObvaFen.Extensibility.Toolchain.Platforms.ARM)
 			{
 				return DeviceFamily.Families32BitARM;
 			}

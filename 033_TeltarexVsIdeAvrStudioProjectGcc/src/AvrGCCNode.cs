@@ -886,7 +886,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
                             extension = cToolchain.Archiver.SupportedOutputFileExtension;
                         }
                     }
-                    else if (language == ToolchainLanguage.Cpp.ToString())
+                    else if (language == ToolchainLanguage.CPP.ToString())
                     {
                         ICppCompilerToolchain cppToolchain = toolchain as ICppCompilerToolchain;
                         if (cppToolchain != null)

@@ -52,7 +52,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             return false;
         }
 
-        public override Language Language => Language.Cpp;
+        public override Language Language => Language.CPP;
 
         protected override IEnumerable<string> GetLanguageSpecificCodeFileExtensions() => new[] {".hpp",".h"};
 

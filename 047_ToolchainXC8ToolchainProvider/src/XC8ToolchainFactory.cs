@@ -42,7 +42,7 @@ namespace Toolchain.XC8ToolchainProvider
 
         public Platforms SupportedPlatform
         {
-            get { return Platforms.AVR; }
+            get { return Platforms.AVR8; }
         }
 
         public IToolchain Create(string toolchainName)

@@ -768,7 +768,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                 _taskInfo.OutputType.Equals(BuildOutputArtifactType.Executable.ToString()) ? GetLinkerCommand() : string.Empty);
             _makeFileContentBuilder.Replace(
                 "$$$ARCHIVER_COMMAND_ALL$$$",
-                _taskInfo.OutputType.Equals(BuildOutputArtifactType.ArchiveFile.ToString()) ? GetArchiverCommand() : string.Empty);
+                _taskInfo.OutputType.Equals(BuildOutputArtifactType.StaticLibrary.ToString()) ? GetArchiverCommand() : string.Empty);
 
             if (!string.IsNullOrEmpty(_taskInfo.Directory))
             {                
@@ -1025,7 +1025,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                 {
                     switch (buildActivity.BuildOrder)
                     {
-                        case BuildOrder.PostCompileSequentialAdd:
+                        case BuildOrder.PostCompile:
                             string command = " & " + buildActivity.GetActivityAsExecutableCommand();
                             // Replace changes every placeholder in the block. The first matching
                             // activity therefore fills all rules, and later post-compile
@@ -1033,12 +1033,12 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                             compilerCommand = compilerCommand.Replace("$$$POST_COMPILE$$$", command);
                             break;
 
-                        case BuildOrder.PostCompileConditionalAnd:
+                        case BuildOrder.PostCompileOnCompileSuccessful:
                             string command1 = " && " + buildActivity.GetActivityAsExecutableCommand();
                             compilerCommand = compilerCommand.Replace("$$$POST_COMPILE$$$", command1);
                             break;
 
-                        case BuildOrder.PostCompileConditionalOr:
+                        case BuildOrder.PostCompileOnCompileFailure:
                             string command2 = " || " + buildActivity.GetActivityAsExecutableCommand();
                             compilerCommand = compilerCommand.Replace("$$$POST_COMPILE$$$", command2);
                             break;
@@ -1776,19 +1776,19 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                 {
                     switch (buildActivity.BuildOrder)
                     {
-                        case BuildOrder.PostAssemblerSequentialAdd:
+                        case BuildOrder.PostAssembler:
                             string command = " & " + buildActivity.GetActivityAsExecutableCommand();
                             // As with compile, the first matching activity fills every placeholder
                             // in the block.
                             assemblerCommand = assemblerCommand.Replace("$$$POST_ASSEMBLY$$$", command);
                             break;
 
-                        case BuildOrder.PostAssemblerConditionalAnd:
+                        case BuildOrder.PostAssemblerOnAssemblerSuccessful:
                             string command1 = " && " + buildActivity.GetActivityAsExecutableCommand();
                             assemblerCommand = assemblerCommand.Replace("$$$POST_ASSEMBLY$$$", command1);
                             break;
 
-                        case BuildOrder.PostAssemblerConditionalOr:
+                        case BuildOrder.PostAssemblerOnAssemblerFailure:
                             string command2 = " || " + buildActivity.GetActivityAsExecutableCommand();
                             assemblerCommand = assemblerCommand.Replace("$$$POST_ASSEMBLY$$$", command2);
                             break;
@@ -2219,12 +2219,12 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                 {
                     switch (buildActivity.BuildOrder)
                     {
-                        case BuildOrder.PostLinkerConditionalAnd:
+                        case BuildOrder.PostLinkOnLinkSuccessful:
                             string command1 = " && " + buildActivity.GetActivityAsExecutableCommand();
                             linkerCommand = linkerCommand.Replace("$$$POST_LINK$$$", command1);
                             break;
 
-                        case BuildOrder.PostLinkerConditionalOr:
+                        case BuildOrder.PostLinkOnLinkFailure:
                             string command2 = " || " + buildActivity.GetActivityAsExecutableCommand();
                             linkerCommand = linkerCommand.Replace("$$$POST_LINK$$$", command2);
                             break;
@@ -2323,12 +2323,12 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                 {
                     switch (buildActivity.BuildOrder)
                     {
-                        case BuildOrder.PostArchiverConditionalAnd:
+                        case BuildOrder.PostArchiveOnArchiveSuccessful:
                             string command1 = " && " + buildActivity.GetActivityAsExecutableCommand();
                             archiverCommand = archiverCommand.Replace("$$$POST_ARCHIVE$$$", command1);
                             break;
 
-                        case BuildOrder.PostArchiverConditionalOr:
+                        case BuildOrder.PostArchiveOnArchiveFailure:
                             string command2 = " || " + buildActivity.GetActivityAsExecutableCommand();
                             archiverCommand = archiverCommand.Replace("$$$POST_ARCHIVE$$$", command2);
                             break;

@@ -122,7 +122,7 @@ namespace XC8ToolchainOptions.C
             }
 
             // Clean command generation
-            BuildActivity cleanCommand = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.AfterOutputGatheringAndReporting);
+            BuildActivity cleanCommand = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostLink);
             // The clean step is added whether or not any output flag is set, and it runs after
             // output gathering so that it does not remove files still being reported.
             activities.Add(cleanCommand);

@@ -88,7 +88,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
 
             foreach (var activity in activities)
             {
-                if (activity.BuildOrder == BuildOrder.Clean)
+                if (activity.BuildOrder == BuildOrder.PostClean)
                 {
                     var generatedCommandLine = activity.GetActivityAsExecutableCommand();
                     return ReplaceBuildCommandLine(generatedCommandLine);

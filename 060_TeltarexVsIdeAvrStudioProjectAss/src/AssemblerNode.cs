@@ -344,7 +344,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
 
         protected override Platforms GetDefaultDeviceType()
         {
-            return Platforms.Platform_Standalone;
+            return Platforms.AVR8;
         }
 
         public override string GetLegacyToolchainName()
@@ -406,7 +406,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
             // is kept.
             if (string.IsNullOrEmpty(this.GetProjectProperty(AssemblerProjectFileConstants.Language)))
             {
-                this.SetProjectProperty(AssemblerProjectFileConstants.Language, Language.Assembler.ToString());
+                this.SetProjectProperty(AssemblerProjectFileConstants.Language, Language.ASSEMBLY.ToString());
             }
         }
 

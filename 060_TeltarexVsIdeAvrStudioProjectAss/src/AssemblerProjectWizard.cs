@@ -55,7 +55,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
         {
             // Only 8-bit AVR families are offered; the device stays empty until the selection page
             // or the automation configuration fills it.
-            this.State = new AvrWizardState { AllowedFamilies = DeviceFamily.Families8BitAVR, Device = string.Empty, Platform = Platforms.Unspecified };
+            this.State = new AvrWizardState { AllowedFamilies = DeviceFamily.Families8BitAVR, Device = string.Empty, Platform = Platforms.NONE };
         }
 
         /// <inheritdoc />

@@ -111,3 +111,10 @@ namespace ObvaFen.Extensibility.Services
     {
     }
 }
+
+namespace ObvaFen.LanguageServices
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

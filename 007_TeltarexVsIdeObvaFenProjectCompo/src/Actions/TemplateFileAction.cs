@@ -178,15 +178,15 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions.Actions
         /// </summary>
         private bool IsThisAMainFileForThisProject(IProjectHandle projectHandle, IFileInfo fileInfo)
         {
-            if (projectHandle.Language == Language.c)
+            if (projectHandle.Language == Language.C)
             {
                 return fileInfo.SelectString == "Main file (.c)";
             }
-            else if (projectHandle.Language == Language.cpp)
+            else if (projectHandle.Language == Language.CPP)
             {
                 return fileInfo.SelectString == "Main file (.cpp)";
             }
-            else if (projectHandle.Language == Language.asm)
+            else if (projectHandle.Language == Language.ASSEMBLY)
             {
                 return fileInfo.SelectString == "Main file (.asm)";
             }

@@ -1036,11 +1036,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32
                             return cCompilerToolchain.CreateProjectToolchainOptions(string.Empty, string.Empty);
                         }
 
-                    case Language.Cpp:
+                    case Language.CPP:
                         {
                             ICppCompilerToolchain cppCompilerToolchain =
                                 _toolchainService.GetCppCompilerToolchain(
-                                    ToolchainSelector.GetToolchainNameByOldName("com.Teltarex.AVRGCC32", Language.Cpp.ToString(), ""), "Native");
+                                    ToolchainSelector.GetToolchainNameByOldName("com.Teltarex.AVRGCC32", Language.CPP.ToString(), ""), "Native");
                             return cppCompilerToolchain.CreateProjectToolchainOptions(string.Empty, string.Empty);
                         }
                 }

@@ -309,11 +309,11 @@ namespace ConvertAVRtoXC8Wizard.AVRToXC8
             var projectType = _data.GCCProject.OutputType;
             // Only executable and static library outputs have an XC8 template. Any other output
             // type is reported and throws NotSupportedException.
-            if (projectType == BuildOutputArtifactType.AVRExecutableOutputArtifactKind.ToString())
+            if (projectType == BuildOutputArtifactType.Executable.ToString())
             {
                 templateName = "xc8cprojecttemplate.zip";
             }
-            else if (projectType == BuildOutputArtifactType.LibraryOutputArtifactKind.ToString())
+            else if (projectType == BuildOutputArtifactType.StaticLibrary.ToString())
             {
                 templateName = "XC8StaticLibrary.zip";
             }

@@ -177,7 +177,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                         // whenever the language is C. Otherwise InvalidCastException is thrown.
                         options = ((ICCompilerToolchain)toolchain).CreateProjectToolchainOptions(ToolchainSettings, GetConfigProperty("avrdevice"));
                         break;
-                    case Language.Cpp:
+                    case Language.CPP:
                         options = ((ICppCompilerToolchain)toolchain).CreateProjectToolchainOptions(ToolchainSettings, GetConfigProperty("avrdevice"));
                         break;
                 }
@@ -213,7 +213,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 // throw.
                 Language language = (Language)Enum.Parse(typeof(Language), GetConfigProperty("Language"));
                 // For any language other than Asm this returns null rather than throwing.
-                if (language == Language.Asm)
+                if (language == Language.ASSEMBLY)
                 {
                     options = ((IAssemblerToolchain)projectNode.GetCurrentToolchain()).CreateAssemblerToolchainOptions(ToolchainSettings, GetConfigProperty("avrdevice"));
                 }

@@ -785,7 +785,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
 
         protected virtual Platforms GetDefaultDeviceType()
         {
-            return Platforms.Arm | Platforms.Avr8 | Platforms.Avr32;
+            return Platforms.ARM | Platforms.AVR8 | Platforms.AVR32;
         }
 
         protected virtual IEnumerable<string> GetDefaultDeviceFamilyList()
@@ -1211,7 +1211,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                     {
                         projectExtension = "cproj";
                     }
-                    else if (strLanguage == Language.Cpp.ToString())
+                    else if (strLanguage == Language.CPP.ToString())
                     {
                         projectExtension = "cppproj";
                     }

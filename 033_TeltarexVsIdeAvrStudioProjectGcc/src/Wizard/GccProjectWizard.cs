@@ -236,12 +236,12 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc.Wizard
 
       if (DeviceFamily.Is8BitAVRDeviceFamily(deviceFamily))
       {
-        return Platforms.AVR8Bit;
+        return Platforms.AVR8;
       } // fi
 
       if (DeviceFamily.Is32BitAVRDeviceFamily(deviceFamily))
       {
-        return Platforms.AVR32Bit;
+        return Platforms.AVR32;
       } // fi
 
       if (DeviceFamily.Is32BitARMDeviceFamily(deviceFamily))

@@ -30,8 +30,8 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation
         {
             // The template provider must match the Language passed to the serializer. Both say Cpp
             // here.
-            var templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.Cpp);
-            return AvrGcc32SerializeToolchainSettingsHelper.GetToolchainSettingsAsXml(this, Language.Cpp, templateProvider);
+            var templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.CPP);
+            return AvrGcc32SerializeToolchainSettingsHelper.GetToolchainSettingsAsXml(this, Language.CPP, templateProvider);
         }
 
         /// <summary>

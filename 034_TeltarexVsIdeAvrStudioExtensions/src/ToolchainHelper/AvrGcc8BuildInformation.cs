@@ -182,7 +182,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper
             }
 
             //Clean project files
-            BuildActivity genCleanCustomBuildActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.BeforeClean);
+            BuildActivity genCleanCustomBuildActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostClean);
             buildActivities.Add(genCleanCustomBuildActivity);
 
             //Size command

@@ -203,7 +203,7 @@ namespace Toolchain.XC8ToolchainProvider.CLanguage
             get
             {
                 // The version is computed from the current package on each access.
-                return new ToolchainInfo("com.norvador.xc8", this.Version, Platforms.AVR, Language.C,
+                return new ToolchainInfo("com.norvador.xc8", this.Version, Platforms.AVR8, Language.C,
                     "Norvador XC8 AVR 8-bit (C language)", "XC");
             }
         }

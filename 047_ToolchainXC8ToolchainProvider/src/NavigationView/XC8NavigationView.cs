@@ -51,8 +51,8 @@ namespace Toolchain.XC8ToolchainProvider.NavigationView
         public IList<DependenciesNavigationViewData> GetExternalDependencyFiles()
         {
             // Local entries are gathered first, then External; the list keeps that order.
-            GetProjectIncludeFileList(FileType.Local);
-            GetProjectIncludeFileList(FileType.External);
+            GetProjectIncludeFileList(FileType.IncludeFile);
+            GetProjectIncludeFileList(FileType.ExternalDependencyFile);
             return _extDependencyFile;
         }
 
@@ -87,7 +87,7 @@ namespace Toolchain.XC8ToolchainProvider.NavigationView
             {
                 //For library file (.a) only elf and a file will be generated and in this case other types of out 
                 //will not be present, hence return empty list to display in the output
-                if (BuildOutputArtifactType.Archive.ToString() == OutputType)
+                if (BuildOutputArtifactType.StaticLibrary.ToString() == OutputType)
                     return info;
 
                 // Each extension is checked separately; outputs missing on disk are dropped
@@ -200,7 +200,7 @@ namespace Toolchain.XC8ToolchainProvider.NavigationView
                     if (!string.IsNullOrEmpty(strLine) && strLine.EndsWith(":"))
                     {
                         string newinputLine = FormatInputString(strLine);
-                        if (fileType == FileType.Local)
+                        if (fileType == FileType.IncludeFile)
                         {
                             // Picking up rooted files only
                             if (Path.IsPathRooted(newinputLine) == false)
@@ -243,7 +243,7 @@ namespace Toolchain.XC8ToolchainProvider.NavigationView
                                 {
                                     File = Path.GetFileName(newinputLine),
                                     AbsolutePath = newinputLine,
-                                    FileType = FileType.External
+                                    FileType = FileType.ExternalDependencyFile
                                 };
 
                         // Contains uses the equality of DependenciesNavigationViewData, so

@@ -13,7 +13,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 	/// Exported through MEF so the host discovers this factory for assembler projects.
 	/// </summary>
 	[Export(typeof(IToolchainFactory))]
-	[SupportedLanguages(Language.Assembler)]
+	[SupportedLanguages(Language.ASSEMBLY)]
 	public class AssemblerToolchainsProvider : IToolchainFactory
 	{
 		/// <summary>

@@ -85,7 +85,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 		{
 			get
             {
-                return new ToolchainInfo (ToolchainNames.AvrAssembler, this.Version, Platforms.Windows, Language.Assembler, "AVR Assembler", "AVRASM");
+                return new ToolchainInfo (ToolchainNames.AvrAssembler, this.Version, Platforms.AVR8, Language.ASSEMBLY, "AVR Assembler", "AVRASM");
             }
 		}
 

@@ -21,7 +21,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.ToolchainHelper
 			// line.
 			List<BuildActivity> activities = new List<BuildActivity>();
 			BuildActivity clean = new BuildActivity(@"$(rm_Executable)",
-				Resource.CustomCleanCommandLine, BuildOrder.Custom);
+				Resource.CustomCleanCommandLine, BuildOrder.PostClean);
 			activities.Add(clean);			
 			
 			return activities;

@@ -71,7 +71,7 @@ namespace Toolchain.XC8ToolchainProvider.XC8Common.DeviceSupport
                     {
                         // Only devices whose platform name equals AvrASf, ignoring case, are
                         // supported.
-                        if (this.deviceInfoService.GetPlatform(deviceName).ToString().Equals(Platforms.AvrASf.ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (this.deviceInfoService.GetPlatform(deviceName).ToString().Equals(Platforms.AVR8.ToString(), StringComparison.OrdinalIgnoreCase))
                         {
                             isSupported = true;
                         }

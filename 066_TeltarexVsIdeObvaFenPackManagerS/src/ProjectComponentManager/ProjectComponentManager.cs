@@ -415,7 +415,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 			{
 				case BuildOutputArtifactType.Executable:
 					return "exe";
-				case BuildOutputArtifactType.Library:
+				case BuildOutputArtifactType.StaticLibrary:
 					return "lib";
 				default:
 					// Unknown output types fail here rather than producing an unfiltered query.
@@ -431,9 +431,9 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 			{
 				case Language.C:
 					return "Barebone C Project";
-				case Language.Cpp:
+				case Language.CPP:
 					return "Barebone Cpp Project";
-				case Language.AVRASM:
+				case Language.ASSEMBLY:
 					return "Barebone AVRASM project";
 				default:
 					// Languages outside C, Cpp and AVRASM fall back to this name; it is used as a

@@ -98,7 +98,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 
         private static Platforms GetPlatform(AvrProjectNode projectNode)
         {
-            Platforms result = Platforms.UNKNOWN;
+            Platforms result = Platforms.NONE;
             IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
             if (deviceInfoService != null)
             {

@@ -38,7 +38,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
                 string currentLanguage = _projectNode.BuildProject.GetPropertyValue("Language");
                 string deviceId = _projectNode.BuildProject.GetPropertyValue("avrdevice");
                 IDevice device = null;
-                Platforms platforms = Platforms.Unknown;
+                Platforms platforms = Platforms.NONE;
                 var deviceService = ATServiceProvider.DeviceService;
                 // Without a device service or a known device, the platform stays Unknown and no
                 // configuration is changed.
@@ -68,7 +68,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
                             projectToolchainOptions = ((ICppCompilerToolchain)_projectNode.GetCurrentToolchain()).CreateProjectToolchainOptions(toolChain, deviceId);
                         }
 
-                        if (platforms.Equals(Platforms.Avr8))
+                        if (platforms.Equals(Platforms.AVR8))
                         {
                             if (projectToolchainOptions != null)
                             {
@@ -84,7 +84,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
                                 avrProjectConfig.SetConfigurationProperty("ToolchainSettings", projectToolchainOptions.ToString());
                             }
                         }
-                        else if (platforms.Equals(Platforms.Avr32))
+                        else if (platforms.Equals(Platforms.AVR32))
                         {
                             if (projectToolchainOptions != null)
                             {

@@ -20,7 +20,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation.Gcc
 		/// <summary>
 		/// The template uses the C++ language, so the "avrgcccpp" keys below resolve against it.
 		/// </summary>
-		private readonly IToolchainOptionsXmlTemplateProvider _templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(is8Bit:true,language:Language.Cpp);
+		private readonly IToolchainOptionsXmlTemplateProvider _templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(is8Bit:true,language:Language.CPP);
 
 		public Cpp8BitArchiverSettings(Dictionary<string, string> replacableDictionary, Dictionary<string, List<string>> commonOptions)
 		{
@@ -40,7 +40,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation.Gcc
 				// Common settings are filled before the archiver settings, and both write into the
 				// same property set.
 				AvrGcc8SerializeToolchainSettingsHelper.PopulateCommonSettings(ref projectProperties, _commonOptions);
-				AvrGcc8SerializeToolchainSettingsHelper.PopulateArchiverSettings(ref projectProperties, this, Language.Cpp);
+				AvrGcc8SerializeToolchainSettingsHelper.PopulateArchiverSettings(ref projectProperties, this, Language.CPP);
 
 				// "avrgcccpp.archiver" must match the language of the template above.
 				return projectProperties.GetComputedOutput("avrgcccpp.archiver", _templateProvider, true);

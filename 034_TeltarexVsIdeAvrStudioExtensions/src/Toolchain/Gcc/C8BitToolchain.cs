@@ -31,7 +31,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
                 return
                    new ToolchainInfo("com.Teltarex.AVRGCC8.C",
                         GetVersion(GetToolFullPath("avr-gcc.exe")), 
-                        Platforms.m8Bit,
+                        Platforms.AVR8,
                         Language.C,
                          "Teltarex AVR 8-bit (C language)", "GCC");
             }

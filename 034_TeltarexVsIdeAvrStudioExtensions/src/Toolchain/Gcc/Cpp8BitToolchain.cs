@@ -29,8 +29,8 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
                 return
                    new ToolchainInfo("com.Teltarex.AVRGCC8.CPP",
                         GetVersion(GetToolFullPath("avr-g++.exe")),
-                        Platforms.m8Bit,
-                        Language.Cpp,
+                        Platforms.AVR8,
+                        Language.CPP,
                          "Teltarex AVR 8-bit (CPP language)", "GCC");
             }
         }
@@ -77,7 +77,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
         {
             return new ToolchainOptionsControlProvider()
             {
-                TemplateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(false, true, Language.Cpp),
+                TemplateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(false, true, Language.CPP),
                 HelpF1Keyword = Resources.HelpF1Keyword
             };
         }
@@ -85,7 +85,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
         public ProjectToolchainOptions CreateProjectToolchainOptions(string toolchainSettings, string deviceName)
         {
             AvrGccToolchainOptionsXmlTemplateProvider avrGccToolchainOptionsXmlTemplateProvider =
-                new AvrGccToolchainOptionsXmlTemplateProvider(false, true, Language.Cpp);
+                new AvrGccToolchainOptionsXmlTemplateProvider(false, true, Language.CPP);
             // The settings are parsed against a C++ template, but the compiler path passed along
             // is avr-gcc.exe, not avr-g++.exe.
             return AvrGcc8BitDeserializeToolchainSettingsHelper.GetAsToolchainSettings(toolchainSettings, deviceName, Info.Language, avrGccToolchainOptionsXmlTemplateProvider,
@@ -125,7 +125,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc
 
         public override IBuildInformation GetBuildInformationProvider()
         {
-            return new AvrGcc8BuildInformation(PackageInfo.BasePath, Language.Cpp);
+            return new AvrGcc8BuildInformation(PackageInfo.BasePath, Language.CPP);
         }
 
         /// <summary>

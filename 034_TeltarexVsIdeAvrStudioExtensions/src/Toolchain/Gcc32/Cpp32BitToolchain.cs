@@ -24,7 +24,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                     name: "com.Teltarex.AVRGCC32.CPP",
                     version: GetVersion(GetToolFullPath("avr32-g++.exe")),
                     platform: Platforms.AVR32,
-                    language: Language.Cpp,
+                    language: Language.CPP,
                     description: "Teltarex AVR 32-bit (CPP language)",
                     provider: "GCC");
             }
@@ -93,7 +93,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
         {
             return new ToolchainOptionsControlProvider
             {
-                TemplateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.Cpp),
+                TemplateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.CPP),
                 HelpF1Keyword = Resources.HelpF1Keyword
             };
         }
@@ -105,7 +105,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
         /// </summary>
         public ProjectToolchainOptions CreateProjectToolchainOptions(string toolchainSettings, string deviceName)
         {
-            AvrGccToolchainOptionsXmlTemplateProvider templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.Cpp);
+            AvrGccToolchainOptionsXmlTemplateProvider templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.CPP);
 
             return AvrGcc32BitDeserializeToolchainSettingsHelper.GetAsToolchainSettings(toolchainSettings, deviceName, this.Info.Language, templateProvider, this, GetDefaultIncludePaths(deviceName));
         }

@@ -71,7 +71,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc
                     toolVersionInfo = cOptions.Toolversioninfo;
                     avr8BitProjectProperties = cOptions;
                     break;
-                case Language.Cpp:
+                case Language.CPP:
                     var cppOptions = new Cpp8BitProjectToolchainOptions(replacableDictinary, deviceName, toolchain, toolPath);
                     toolVersionInfo = cppOptions.Toolversioninfo;
                     avr8BitProjectProperties = cppOptions;
@@ -88,7 +88,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc
                 avr8BitProjectProperties.CCompiler = GetCompilerSettings(defaultIncludePaths, projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, replacableDictinary);
                 // The C compiler options are filled for both languages. C++ compiler options exist
                 // only for Cpp projects and are null for C.
-                avr8BitProjectProperties.CppCompiler = language == Language.Cpp ? GetCppCompilerSettings(defaultIncludePaths, projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, replacableDictinary) : null;
+                avr8BitProjectProperties.CppCompiler = language == Language.CPP ? GetCppCompilerSettings(defaultIncludePaths, projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, replacableDictinary) : null;
                 avr8BitProjectProperties.Linker = GetLinkerSettings(projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, language, replacableDictinary);
                 avr8BitProjectProperties.Assembler = GetAssemblerSettings(projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, language, replacableDictinary);
                 avr8BitProjectProperties.Archiver = GetArchiverSettings(projectProperties, avr8BitProjectProperties.CommonOptions as Dictionary<string, List<string>>, language, replacableDictinary);

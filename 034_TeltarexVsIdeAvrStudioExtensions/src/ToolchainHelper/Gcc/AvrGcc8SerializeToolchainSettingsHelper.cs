@@ -26,7 +26,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc
             PopulateCCompilerSettings(ref toolchainProperties, (CCompilerOptions)settings.CCompiler, language);
             // The C++ compiler keys are written only for C++ projects. A C project keeps the
             // template defaults for them.
-            if (language == Language.Cpp) {
+            if (language == Language.CPP) {
                 PopulateCppCompilerSettings(ref toolchainProperties, (CppCompilerOptions)settings.CppCompiler, language);
             }
             // The linker, assembler and archiver steps run after the compiler steps. Where their

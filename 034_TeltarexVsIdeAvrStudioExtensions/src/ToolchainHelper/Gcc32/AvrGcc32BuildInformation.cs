@@ -84,7 +84,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32
             }
             // The clean step and the size step are always added, whatever the output-file flags
             // are.
-            var cleanActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.Clean);
+            var cleanActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostClean);
             buildActivities.Add(cleanActivity);
             var sizeBuildActivity = new BuildActivity(sizeExecutablePath, Resources.Size32bitCommandLine, BuildOrder.PostBuild);
             buildActivities.Add(sizeBuildActivity);

@@ -26,7 +26,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32
 
             // The C++ compiler keys are written only for C++ projects. A C project leaves them at
             // their template values.
-            if (language == Language.CPlusPlus)
+            if (language == Language.CPP)
                 PopulateCppCompilerSettings(ref toolchainProjectProperties, settings.CppCompiler, language);
 
             PopulateLinkerSettings(ref toolchainProjectProperties, settings.Linker, language);

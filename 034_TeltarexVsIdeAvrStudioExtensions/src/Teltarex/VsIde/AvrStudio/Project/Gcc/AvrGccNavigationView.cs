@@ -51,10 +51,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 		public IList<DependenciesNavigationViewData> GetExternalDependencyFiles()
 		{
 			// Get the dependency file values
-			GetProjectIncludeFileList(FileType.AbsoluteFile);
+			GetProjectIncludeFileList(FileType.ExternalDependencyFile);
 
 			// Get the dependency file values
-			GetProjectIncludeFileList(FileType.ProjectFile);
+			GetProjectIncludeFileList(FileType.IncludeFile);
 
 			// Each call appends to the same list and never clears it, so repeated calls return
 			// duplicate entries.
@@ -231,7 +231,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 
 						// The AbsoluteFile pass keeps only rooted paths. The ProjectFile pass
 						// keeps relative ones and resolves them against OutputDirectory.
-						if (fileType == FileType.AbsoluteFile)
+						if (fileType == FileType.ExternalDependencyFile)
 						{
 							if (!Path.IsPathRooted(strLine))
 								continue;
@@ -260,7 +260,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 						}
 						else
 						{
-							newEntry = new DependenciesNavigationViewData { File = Path.GetFileName(strLine), AbsolutePath = strLine, FileType = FileType.ProjectFile };
+							newEntry = new DependenciesNavigationViewData { File = Path.GetFileName(strLine), AbsolutePath = strLine, FileType = FileType.IncludeFile };
 						}
 
 						// Whether Contains removes duplicates depends on how

@@ -41,8 +41,8 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 		{
 			// Results are appended to a field that is never cleared, so repeated calls return
 			// entries from earlier calls as well.
-			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.Application);
-			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.Dependency);
+			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.IncludeFile);
+			this.GetProjectIncludeFileList(global::ObvaFen.Extensibility.Toolchain.FileType.ExternalDependencyFile);
 
 			return this._extDependencyFile;
 		}
@@ -84,7 +84,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 			try
 			{
 				// Dont look up additional output files in library project
-				if(BuildOutputArtifactType.Library.ToString() == this.OutputType)
+				if(BuildOutputArtifactType.StaticLibrary.ToString() == this.OutputType)
 				{
 					return extraOutputFiles;
 				}
@@ -196,11 +196,11 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 
 						// The application pass keeps only rooted paths, and the dependency pass
 						// keeps only relative ones.
-						if (fileType == global::ObvaFen.Extensibility.Toolchain.FileType.Application && !Path.IsPathRooted(strTemp))
+						if (fileType == global::ObvaFen.Extensibility.Toolchain.FileType.IncludeFile && !Path.IsPathRooted(strTemp))
 						{
 							continue;
 						}
-						else if (fileType == FileType.Dependency && Path.IsPathRooted(strTemp))
+						else if (fileType == FileType.ExternalDependencyFile && Path.IsPathRooted(strTemp))
 						{
 							continue;
 						}
@@ -226,7 +226,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.NavigationView
 						}
 						else
 						{
-							dependenceNavigationViewdata = new DependenciesNavigationViewData() { File = Path.GetFileName(strTemp), AbsolutePath = strTemp, FileType = FileType.Dependency };
+							dependenceNavigationViewdata = new DependenciesNavigationViewData() { File = Path.GetFileName(strTemp), AbsolutePath = strTemp, FileType = FileType.ExternalDependencyFile };
 						}
 
 						// This duplicate check depends on how DependenciesNavigationViewData

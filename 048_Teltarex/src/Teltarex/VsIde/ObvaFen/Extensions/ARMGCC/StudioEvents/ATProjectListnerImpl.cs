@@ -122,7 +122,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.StudioEvents
             {
                 projectToolchainOptions = (toolchain as CCompilerToolchain).CreateProjectToolchainOptions(toolchainSettings, projectHandle.DeviceName);
             }
-            else if (projectHandle.Language == Language.Cxx)
+            else if (projectHandle.Language == Language.CPP)
             {
                 projectToolchainOptions = (toolchain as CppCompilerToolchain).CreateProjectToolchainOptions(toolchainSettings, projectHandle.DeviceName);
             }

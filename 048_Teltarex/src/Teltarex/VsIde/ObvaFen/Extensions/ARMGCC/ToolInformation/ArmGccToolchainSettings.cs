@@ -268,7 +268,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
 
                     Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.ArmGccSerializeToolchainSettingsHelper
                         .PopulateCppCompilerSettings(
-                            ref toolchainProperties, this, _commonOptions, Language.Cpp);
+                            ref toolchainProperties, this, _commonOptions, Language.CPP);
                     return toolchainProperties.GetComputedOutput(
                         "armgcccpp.compiler",
                         _templateProvider, true);
@@ -307,7 +307,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
 
                     Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.ArmGccSerializeToolchainSettingsHelper
                         .PopulateLinkerSettings(
-                            ref toolchainProperties, this, _commonOptions, Language.Cpp);
+                            ref toolchainProperties, this, _commonOptions, Language.CPP);
                     return toolchainProperties.GetComputedOutput(
                         "armgcccpp.linker",
                         _templateProvider, true);
@@ -346,7 +346,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
                     Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.ArmGccSerializeToolchainSettingsHelper
                         .PopulateAssemblerSettings(
                             ref toolchainProperties,
-                            this, _commonOptions, Language.Cpp);
+                            this, _commonOptions, Language.CPP);
                     return toolchainProperties.GetComputedOutput(
                         "armgcccpp.assembler",
                         _templateProvider, true);
@@ -384,7 +384,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
 
                     Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.ArmGccSerializeToolchainSettingsHelper
                         .PopulatePreprocessingAssemblerSettings(
-                            ref toolchainProperties, this, _commonOptions, Language.Cpp);
+                            ref toolchainProperties, this, _commonOptions, Language.CPP);
                     return toolchainProperties.GetComputedOutput(
                         "armgcccpp.preprocessingassembler",
                         _templateProvider, true);
@@ -425,7 +425,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
                             ref toolchainProperties,
                             this,
                             _commonOptions,
-                            Language.Cpp);
+                            Language.CPP);
                     return toolchainProperties.GetComputedOutput(
                         "armgcccpp.archiver",
                         _templateProvider, true);

@@ -91,7 +91,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation
             CppToolchainOptionsXmlTemplateProvider xmlTemplateProvider
                 = new CppToolchainOptionsXmlTemplateProvider();
             return ArmGccSerializeToolchainSettingsHelper.GetToolchainSettingsAsXml(this,
-                           Language.Cpp, xmlTemplateProvider);
+                           Language.CPP, xmlTemplateProvider);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.C
                 ToolchainInfo renderInfo = new ToolchainInfo(
                     "com.Teltarex.ARMGCC.C",
                     Version,
-                    Platforms.Arm32Bit,
+                    Platforms.ARM,
                     Language.C,
                     "Teltarex ARM 32-Bit (C language)",
                     "GCC");

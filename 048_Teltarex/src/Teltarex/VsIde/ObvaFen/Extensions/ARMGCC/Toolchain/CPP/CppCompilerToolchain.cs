@@ -48,7 +48,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.Cpp
 		/// </summary>
 		public override Version Version => GetVersion(GetToolFullPath("arm-none-eabi-g++.exe"));
 
-		public override ToolchainInfo Info => new ToolchainInfo("com.Teltarex.ARMGCC.CPP", Version, Platforms.ARM32, Language.Cpp, "Teltarex ARM 32-Bit (CPP language)", "GCC");
+		public override ToolchainInfo Info => new ToolchainInfo("com.Teltarex.ARMGCC.CPP", Version, Platforms.ARM, Language.CPP, "Teltarex ARM 32-Bit (CPP language)", "GCC");
 
 		public ProjectToolchainOptions CreateProjectToolchainOptions(string toolchainSettings, string deviceName)
 		{

@@ -142,7 +142,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper.Gcc
 
             // The clean step is added whatever the settings say and uses the clean executable name
             // without the toolchain base path.
-            var cleanActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.Clean);
+            var cleanActivity = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostClean);
             customBuildActivities.Add(cleanActivity);
 
             // Size is always added after the optional conversions, so it runs even when no extra
