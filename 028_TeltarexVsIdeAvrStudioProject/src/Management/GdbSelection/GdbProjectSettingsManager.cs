@@ -156,7 +156,7 @@ using System.Globalization;
         {
             get
             {
-                Platforms result = Platforms.UNKNOWN;
+                Platforms result = Platforms.NONE;
                 string device = this._projectNode.GetProjectProperty("avrdevice");
                 global::ObvaFen.Services.Device.IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
                 if (deviceInfoService != null)
