@@ -17,6 +17,7 @@ namespace ObvaFen.Services
 
     public interface IPartPackExtension
     {
+        string PartPackInstalledPath { get; }
     }
 
     /// <summary>

@@ -66,19 +66,19 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
 		/// <returns></returns>
 		private string ValidateandUpdateDevice(string avrdeviceName, string currentProjectName)
 		{
-			var deviceInfoServiceInstance = Services.ATServiceProvider.DeviceService;
+			var deviceInfoServiceInstance = global::ObvaFen.Services.ATServiceProvider.DeviceService;
 			// When the device service is unavailable the check is skipped and the converted name
 			// is kept as is.
 			if (deviceInfoServiceInstance != null && deviceInfoServiceInstance.GetDeviceFromName(avrdeviceName) == null)
 			{
 
-				var dialogServiceInstance = Services.ATServiceProvider.DialogService;
+				var dialogServiceInstance = global::ObvaFen.Services.ATServiceProvider.DialogService;
 				if (dialogServiceInstance != null)
 				{
 					string dialogText = string.Format("The project '{0}' contains a device '{1}' which is not supported by Norvador Studio. Please select another device", currentProjectName, avrdeviceName);
 					// The warning is only informational; device selection follows whether or not
 					// the dialog service exists.
-					dialogServiceInstance.ShowDialog(null, dialogText, Services.ATServiceProvider.StudioInfoService.DisplayName, Services.DialogButtonSet.Ok, Services.DialogIcon.Warning);
+					dialogServiceInstance.ShowDialog(null, dialogText, global::ObvaFen.Services.ATServiceProvider.StudioInfoService.DisplayName, global::ObvaFen.Services.DialogButtonSet.Ok, global::ObvaFen.Services.DialogIcon.Warning);
 				}
 
 				return GetValidDevice();
