@@ -1,0 +1,217 @@
+// Stand-in for the managed project framework (outside code, not served by any registry):
+// item ids, icons, paths and the framework's helper functions.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+
+namespace Microsoft.VisualStudio.Project
+{
+    /// <summary>Objects by item id; a removed object leaves its slot free.</summary>
+    public class EventSinkCollection
+    {
+        private readonly List<object> items = new List<object>();
+
+        public int Count
+        {
+            get { return items.Count; }
+        }
+
+        public object this[uint itemId]
+        {
+            get
+            {
+                int index = (int)itemId - 1;
+                return index >= 0 && index < items.Count ? items[index] : null;
+            }
+        }
+
+        public uint Add(object item)
+        {
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (items[i] == null)
+                {
+                    items[i] = item;
+                    return (uint)(i + 1);
+                }
+            }
+            items.Add(item);
+            return (uint)items.Count;
+        }
+
+        public void Remove(object item)
+        {
+            int index = items.IndexOf(item);
+            if (index >= 0)
+            {
+                items[index] = null;
+            }
+        }
+
+        public void RemoveAt(uint itemId)
+        {
+            int index = (int)itemId - 1;
+            if (index >= 0 && index < items.Count)
+            {
+                items[index] = null;
+            }
+        }
+
+        public void SetAt(uint itemId, object item)
+        {
+            items[(int)itemId - 1] = item;
+        }
+    }
+
+    /// <summary>The icons of the tree; without the shell's image list there are no handles.</summary>
+    public class ImageHandler : IDisposable
+    {
+        public object GetIconHandle(int iconIndex)
+        {
+            return IntPtr.Zero;
+        }
+
+        public void Close()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>A path or address, absolute or relative to the project.</summary>
+    public class Url
+    {
+        private readonly Uri uri;
+        private readonly string path;
+
+        public Url(string path)
+        {
+            this.path = path;
+            Uri.TryCreate(path, UriKind.Absolute, out uri);
+        }
+
+        public Uri Uri
+        {
+            get { return uri; }
+        }
+
+        public string AbsoluteUrl
+        {
+            get { return uri == null ? path : uri.LocalPath; }
+        }
+
+        public string Dir
+        {
+            get { return Path.GetDirectoryName(AbsoluteUrl); }
+        }
+
+        /// <summary>The path of the target relative to this one (this one being a folder when it ends in a separator).</summary>
+        public string MakeRelative(Url url)
+        {
+            string basePath = AbsoluteUrl;
+            string target = url.AbsoluteUrl;
+            if (string.IsNullOrEmpty(basePath) || string.IsNullOrEmpty(target))
+            {
+                return target;
+            }
+            string baseDir = basePath.EndsWith("\\", StringComparison.Ordinal) || basePath.EndsWith("/", StringComparison.Ordinal)
+                ? basePath
+                : Path.GetDirectoryName(basePath) + Path.DirectorySeparatorChar;
+            Uri from = new Uri(Path.GetFullPath(baseDir));
+            Uri to = new Uri(Path.GetFullPath(target));
+            if (!string.Equals(from.Scheme, to.Scheme, StringComparison.OrdinalIgnoreCase))
+            {
+                return target;
+            }
+            string relative = Uri.UnescapeDataString(from.MakeRelativeUri(to).ToString());
+            return relative.Replace('/', '\\');
+        }
+    }
+
+    public static class PathExtension
+    {
+        /// <summary>A rooted path is made relative to the base; any other path is returned as it is.</summary>
+        public static string MakeRelativeIfRooted(this string path, Url baseUrl)
+        {
+            if (string.IsNullOrEmpty(path) || !Path.IsPathRooted(path))
+            {
+                return path;
+            }
+            return baseUrl.MakeRelative(new Url(path));
+        }
+    }
+
+    public static class Utilities
+    {
+        /// <summary>True while an automation (macro or add-in) call is running in the shell.</summary>
+        public static bool IsInAutomationFunction(IServiceProvider serviceProvider)
+        {
+            if (serviceProvider == null)
+            {
+                throw new ArgumentNullException("serviceProvider");
+            }
+            IVsExtensibility3 extensibility = serviceProvider.GetService(typeof(EnvDTE.IVsExtensibility)) as IVsExtensibility3;
+            if (extensibility == null)
+            {
+                return false;
+            }
+            int inAutomation;
+            ErrorHandler.ThrowOnFailure(extensibility.IsInAutomationFunction(out inAutomation));
+            return inAutomation != 0;
+        }
+
+        /// <summary>For a file name that does not exist, the project file of the same name (name.kind.ext -> name.ext), if one exists.</summary>
+        public static string GetValidProjectFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                return fileName;
+            }
+            string directory = Path.GetDirectoryName(fileName) ?? string.Empty;
+            string name = Path.GetFileNameWithoutExtension(fileName);
+            string extension = Path.GetExtension(name);
+            if (!string.IsNullOrEmpty(extension))
+            {
+                string candidate = Path.Combine(directory, Path.GetFileNameWithoutExtension(name) + extension);
+                if (File.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return fileName;
+        }
+
+        public static bool IsSameComObject(object obj1, object obj2)
+        {
+            if (obj1 == null || obj2 == null)
+            {
+                return obj1 == obj2;
+            }
+            if (!Marshal.IsComObject(obj1) || !Marshal.IsComObject(obj2))
+            {
+                return ReferenceEquals(obj1, obj2);
+            }
+            IntPtr unknown1 = Marshal.GetIUnknownForObject(obj1);
+            IntPtr unknown2 = Marshal.GetIUnknownForObject(obj2);
+            try
+            {
+                return unknown1 == unknown2;
+            }
+            finally
+            {
+                Marshal.Release(unknown1);
+                Marshal.Release(unknown2);
+            }
+        }
+
+        public static bool ContainsInvalidFileNameChars(string name)
+        {
+            return string.IsNullOrEmpty(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0;
+        }
+    }
+}
