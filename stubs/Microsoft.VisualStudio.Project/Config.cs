@@ -128,8 +128,13 @@ namespace Microsoft.VisualStudio.Project
         }
     }
 
+    public interface IProjectConfigProperties
+    {
+        string OutputPath { get; set; }
+    }
+
     [ComVisible(true)]
-    public class ProjectConfigProperties
+    public class ProjectConfigProperties : IProjectConfigProperties
     {
         private readonly ProjectConfig projectConfig;
 

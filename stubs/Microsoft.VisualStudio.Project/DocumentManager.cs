@@ -39,6 +39,13 @@ namespace Microsoft.VisualStudio.Project
         {
         }
 
+        public int Open(bool newFile, bool openWith, WindowFrameShowAction windowFrameAction)
+        {
+            Guid logicalView = Guid.Empty;
+            IVsWindowFrame windowFrame;
+            return Open(newFile, openWith, ref logicalView, IntPtr.Zero, out windowFrame, windowFrameAction);
+        }
+
         /// <summary>Opens the file with the shell's editor of its type.</summary>
         public override int Open(bool newFile, bool openWith, ref Guid logicalView, IntPtr docDataExisting, out IVsWindowFrame windowFrame, WindowFrameShowAction windowFrameAction)
         {

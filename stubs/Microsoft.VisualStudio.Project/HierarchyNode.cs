@@ -8,14 +8,99 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Microsoft.VisualStudio.Project
 {
+    public class HierarchyNodePropertyChangedEventArgs : EventArgs
+    {
+        public HierarchyNodePropertyChangedEventArgs(HierarchyNode node, int propid)
+        {
+            Node = node;
+            PropertyId = propid;
+        }
+
+        public HierarchyNode Node { get; private set; }
+
+        public int PropertyId { get; private set; }
+    }
+
     public enum DependentFileNodeSortPriority
     {
         DependentVirtualFolder = 350
     }
 
-    public abstract class HierarchyNode : IDisposable
+    public enum IconIndex
+    {
+        CompileCandidate = 57
+    }
+
+    public abstract partial class HierarchyNode : IVsUIHierarchy, IDisposable
     {
         public const int DefaultSortOrderNode = 500;
+
+        public static readonly Guid SolutionExplorer = new Guid("3AE79031-E1BC-11D0-8F78-00A0C9110057");
+
+        public enum ImageName
+        {
+            OfflineWebApp = 0,
+            WebReferencesFolder = 1,
+            OpenReferenceFolder = 2,
+            ReferenceFolder = 3,
+            Reference = 4,
+            SDLWebReference = 5,
+            DISCOWebReference = 6,
+            Folder = 7,
+            OpenFolder = 8,
+            ExcludedFolder = 9,
+            OpenExcludedFolder = 10,
+            ExcludedFile = 11,
+            DependentFile = 12,
+            MissingFile = 13,
+            WindowsForm = 14,
+            WindowsUserControl = 15,
+            WindowsComponent = 16,
+            XMLSchema = 17,
+            XMLFile = 18,
+            WebForm = 19,
+            WebService = 20,
+            WebUserControl = 21,
+            WebCustomUserControl = 22,
+            ASPPage = 23,
+            GlobalApplicationClass = 24,
+            WebConfig = 25,
+            HTMLPage = 26,
+            StyleSheet = 27,
+            ScriptFile = 28,
+            TextFile = 29,
+            SettingsFile = 30,
+            Resources = 31,
+            Bitmap = 32,
+            Icon = 33,
+            Image = 34,
+            ImageMap = 35,
+            XWorld = 36,
+            Audio = 37,
+            Video = 38,
+            CAB = 39,
+            JAR = 40,
+            DataEnvironment = 41,
+            PreviewFile = 42,
+            DanglingReference = 43,
+            XSLTFile = 44,
+            Cursor = 45,
+            AppDesignerFolder = 46,
+            Data = 47,
+            Application = 48,
+            DataSet = 49,
+            PFX = 50,
+            SNK = 51,
+            ExpandableFolder = 52,
+            File = 53,
+            NonMemberItem = 54,
+            Nonmemberitemfolder = 55,
+            OpenNonmemberitemfolder = 56,
+            ImageLast = 56
+        }
+
+        /// <summary>Raised when a property of a node changes (the shell's hierarchy events).</summary>
+        public event EventHandler<HierarchyNodePropertyChangedEventArgs> NodePropertyChanged;
 
         private NodeProperties nodeProperties;
 
@@ -166,6 +251,27 @@ namespace Microsoft.VisualStudio.Project
         public virtual object GetAutomationObject()
         {
             return null;
+        }
+
+        public object GetService(Type type)
+        {
+            return ProjectMgr == null || ProjectMgr.Site == null ? null : ProjectMgr.Site.GetService(type);
+        }
+
+        public Microsoft.VisualStudio.OLE.Interop.IServiceProvider OleServiceProvider
+        {
+            get { return GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)) as Microsoft.VisualStudio.OLE.Interop.IServiceProvider; }
+        }
+
+        /// <summary>Tells the listeners that a property (VSHPROPID) of the node changed.</summary>
+        public void OnPropertyChanged(HierarchyNode node, int propid, uint flags)
+        {
+            HierarchyNode root = ProjectMgr ?? this;
+            EventHandler<HierarchyNodePropertyChangedEventArgs> handler = root.NodePropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new HierarchyNodePropertyChangedEventArgs(node, propid));
+            }
         }
 
         public virtual void AddChild(HierarchyNode node)
@@ -330,6 +436,12 @@ namespace Microsoft.VisualStudio.Project
 
         public virtual void OnItemDeleted()
         {
+        }
+
+        /// <summary>The member node that takes the place of a non-member node included in the project.</summary>
+        protected virtual HierarchyNode CreateNodeToBeIncluded()
+        {
+            return null;
         }
 
         protected virtual NodeProperties CreatePropertiesObject()

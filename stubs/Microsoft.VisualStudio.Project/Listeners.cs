@@ -286,8 +286,34 @@ namespace Microsoft.VisualStudio.Project
         }
     }
 
+    /// <summary>Listens for the opening of projects from the time it is made.</summary>
+    public class SolutionListenerForProjectOpen : SolutionListener
+    {
+        public SolutionListenerForProjectOpen(IServiceProvider serviceProvider)
+            : base(serviceProvider)
+        {
+            Init();
+        }
+
+        public override int OnAfterOpenProject(IVsHierarchy hierarchy, int added)
+        {
+            return VSConstants.S_OK;
+        }
+    }
+
     public static class NativeMethods
     {
+        public const int WM_KEYFIRST = 0x0100;
+        public const int WM_KEYLAST = 0x0108;
+        public const int WM_MOUSEFIRST = 0x0200;
+        public const int WM_MOUSELAST = 0x020D;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        public static extern IntPtr SetParent(IntPtr hWnd, IntPtr hWndParent);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        public static extern bool IsDialogMessageA(IntPtr hDlg, ref Microsoft.VisualStudio.OLE.Interop.MSG msg);
+
         public static bool IsSamePath(string file1, string file2)
         {
             if (string.IsNullOrEmpty(file1) || string.IsNullOrEmpty(file2))

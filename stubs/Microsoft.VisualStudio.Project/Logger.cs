@@ -119,11 +119,11 @@ namespace Microsoft.VisualStudio.Project
             }
             task.Text = errorEvent.Message;
             task.HierarchyItem = hierarchy;
-            task.Navigate += (s, e) => OnTaskNavigate((Task)s);
+            task.Navigate += (s, e) => OnTaskNavigate((TaskListItem)s);
             taskProvider.Tasks.Add(task);
         }
 
-        protected virtual void OnTaskNavigate(Task task)
+        protected virtual void OnTaskNavigate(TaskListItem task)
         {
         }
 

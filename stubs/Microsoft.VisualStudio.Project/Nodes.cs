@@ -79,6 +79,11 @@ namespace Microsoft.VisualStudio.Project
             }
         }
 
+        /// <summary>Runs the custom tool of the file; files without one have nothing to run.</summary>
+        public virtual void RunGenerator()
+        {
+        }
+
         public override object GetAutomationObject()
         {
             return new Automation.OAFileItem(ProjectMgr.GetAutomationObject() as Automation.OAProject, this);

@@ -65,6 +65,16 @@ namespace Microsoft.VisualStudio.Project
             canceled = 0;
             ProjectNode node = CreateProject();
             node.Package = package as ProjectPackage;
+            if (node.Package != null)
+            {
+                foreach (SolutionListener listener in node.Package.SolutionListeners)
+                {
+                    if (listener is IProjectEvents)
+                    {
+                        node.ProjectEventsProvider = (IProjectEvents)listener;
+                    }
+                }
+            }
             node.Load(fileName, location, name, flags, ref projectGuid, out canceled);
             if (canceled == 0)
             {

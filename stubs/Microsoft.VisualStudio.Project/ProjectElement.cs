@@ -46,6 +46,8 @@ namespace Microsoft.VisualStudio.Project
             project.SetProjectFileDirty(true);
         }
 
+        public event EventHandler<EventArgs> ItemNameChanged;
+
         public bool IsVirtual { get; private set; }
 
         public MSBuild.ProjectItem Item
@@ -69,6 +71,11 @@ namespace Microsoft.VisualStudio.Project
                 {
                     item.ItemType = value;
                     itemProject.SetProjectFileDirty(true);
+                    EventHandler<EventArgs> handler = ItemNameChanged;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
                 }
             }
         }

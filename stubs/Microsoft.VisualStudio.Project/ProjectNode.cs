@@ -32,70 +32,8 @@ namespace Microsoft.VisualStudio.Project
         public string NewValue { get; private set; }
     }
 
-    public abstract partial class ProjectNode : HierarchyNode
+    public abstract partial class ProjectNode : HierarchyNode, IProjectEventsListener, IVsProject3
     {
-        public enum ImageName
-        {
-            OfflineWebApp = 0,
-            WebReferencesFolder = 1,
-            OpenReferenceFolder = 2,
-            ReferenceFolder = 3,
-            Reference = 4,
-            SDLWebReference = 5,
-            DISCOWebReference = 6,
-            Folder = 7,
-            OpenFolder = 8,
-            ExcludedFolder = 9,
-            OpenExcludedFolder = 10,
-            ExcludedFile = 11,
-            DependentFile = 12,
-            MissingFile = 13,
-            WindowsForm = 14,
-            WindowsUserControl = 15,
-            WindowsComponent = 16,
-            XMLSchema = 17,
-            XMLFile = 18,
-            WebForm = 19,
-            WebService = 20,
-            WebUserControl = 21,
-            WebCustomUserControl = 22,
-            ASPPage = 23,
-            GlobalApplicationClass = 24,
-            WebConfig = 25,
-            HTMLPage = 26,
-            StyleSheet = 27,
-            ScriptFile = 28,
-            TextFile = 29,
-            SettingsFile = 30,
-            Resources = 31,
-            Bitmap = 32,
-            Icon = 33,
-            Image = 34,
-            ImageMap = 35,
-            XWorld = 36,
-            Audio = 37,
-            Video = 38,
-            CAB = 39,
-            JAR = 40,
-            DataEnvironment = 41,
-            PreviewFile = 42,
-            DanglingReference = 43,
-            XSLTFile = 44,
-            Cursor = 45,
-            AppDesignerFolder = 46,
-            Data = 47,
-            Application = 48,
-            DataSet = 49,
-            PFX = 50,
-            SNK = 51,
-            ExpandableFolder = 52,
-            File = 53,
-            NonMemberItem = 54,
-            Nonmemberitemfolder = 55,
-            OpenNonmemberitemfolder = 56,
-            ImageLast = 56
-        }
-
         private readonly Dictionary<string, object> projectObjects = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private ConfigProvider configProvider;
         private ReferenceContainerNode referenceContainer;
@@ -116,9 +54,24 @@ namespace Microsoft.VisualStudio.Project
 
         public event EventHandler<ProjectPropertyChangedArgs> OnProjectPropertyChanged;
 
+        public bool IsProjectEventsListener { get; set; }
+
+        /// <summary>The listener whose AfterProjectFileOpened the project handles.</summary>
+        public IProjectEvents ProjectEventsProvider
+        {
+            set
+            {
+                if (value != null)
+                {
+                    IsProjectEventsListener = true;
+                    value.AfterProjectFileOpened += OnAfterProjectOpen;
+                }
+            }
+        }
+
         #region properties
 
-        public MSBuild.Project BuildProject { get; protected set; }
+        public MSBuild.Project BuildProject { get; set; }
 
         public ProjectCollection BuildEngine { get; protected set; }
 
@@ -212,10 +165,7 @@ namespace Microsoft.VisualStudio.Project
             get { return currentConfigName; }
         }
 
-        protected virtual bool SupportsProjectDesigner
-        {
-            get { return false; }
-        }
+        protected virtual bool SupportsProjectDesigner { get; set; }
 
         public override Guid ItemTypeGuid
         {
@@ -539,7 +489,7 @@ namespace Microsoft.VisualStudio.Project
             try
             {
                 var loggers = new List<Microsoft.Build.Framework.ILogger>();
-                Logger logger = GetBuildLogger(output, null);
+                Logger logger = BuildLogger ?? GetBuildLogger(output, this);
                 if (logger != null)
                 {
                     loggers.Add(logger);
@@ -550,6 +500,14 @@ namespace Microsoft.VisualStudio.Project
             {
                 BuildInProgress = false;
             }
+        }
+
+        /// <summary>The logger that the next builds write to (made for the output pane).</summary>
+        protected Logger BuildLogger { get; set; }
+
+        protected void SetOutputLogger(IVsOutputWindowPane output)
+        {
+            BuildLogger = GetBuildLogger(output, this);
         }
 
         public virtual void OnAfterBuild(EnvDTE.vsBuildAction buildAction)
@@ -649,6 +607,11 @@ namespace Microsoft.VisualStudio.Project
             return CreateFolderNodes(folder, null);
         }
 
+        public HierarchyNode CreateFolderNodes(string path)
+        {
+            return CreateFolderNodes(path, null);
+        }
+
         /// <summary>Finds or creates the folder nodes of a relative path.</summary>
         public HierarchyNode CreateFolderNodes(string path, ProjectElement element)
         {
@@ -688,6 +651,19 @@ namespace Microsoft.VisualStudio.Project
             return new FileNode(this, item);
         }
 
+        /// <summary>Adds the file to the project file and makes its node.</summary>
+        public FileNode CreateFileNode(string file)
+        {
+            return CreateFileNode(AddFileToMsBuild(file));
+        }
+
+        /// <summary>Adds the folder to the project file and makes its node.</summary>
+        public FolderNode CreateFolderNode(string path)
+        {
+            string include = path.MakeRelativeIfRooted(BaseURI).TrimEnd('\\', '/') + "\\";
+            return CreateFolderNode(path, new ProjectElement(this, include, ProjectFileConstants.Folder));
+        }
+
         public virtual DependentFileNode CreateDependentFileNode(ProjectElement item)
         {
             return new DependentFileNode(this, item);
@@ -711,6 +687,112 @@ namespace Microsoft.VisualStudio.Project
         protected virtual ReferenceContainerNode CreateReferenceContainerNode()
         {
             return new ReferenceContainerNode(this);
+        }
+
+        /// <summary>The order of two nodes in the tree: sort priority, then caption.</summary>
+        public virtual int CompareNodes(HierarchyNode node1, HierarchyNode node2)
+        {
+            if (node1.SortPriority != node2.SortPriority)
+            {
+                return node1.SortPriority.CompareTo(node2.SortPriority);
+            }
+            return string.Compare(node1.Caption, node2.Caption, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>The items of the project (all types) as evaluated for the current configuration.</summary>
+        public IEnumerable<ProjectItemInstance> GetProjectItems()
+        {
+            if (BuildProject == null)
+            {
+                return new ProjectItemInstance[0];
+            }
+            ProjectInstance instance = CurrentConfig ?? BuildProject.CreateProjectInstance();
+            return instance.Items;
+        }
+
+        /// <summary>Adds an item of the type to the project file.</summary>
+        public virtual ProjectElement CreateMsBuildFileItem(string file, string itemType)
+        {
+            return new ProjectElement(this, file, itemType);
+        }
+
+        public int ParseCanonicalName(string name, out uint itemId)
+        {
+            itemId = VSConstants.VSITEMID_NIL;
+            if (string.IsNullOrEmpty(name))
+            {
+                return VSConstants.E_INVALIDARG;
+            }
+            if (string.Equals(name, FileName, StringComparison.OrdinalIgnoreCase))
+            {
+                itemId = VSConstants.VSITEMID_ROOT;
+                return VSConstants.S_OK;
+            }
+            HierarchyNode node = FindNodeRecursively(this, Path.IsPathRooted(name) ? name : Path.Combine(ProjectFolder, name));
+            if (node == null)
+            {
+                return VSConstants.E_FAIL;
+            }
+            itemId = node.ID;
+            return VSConstants.S_OK;
+        }
+
+        /// <summary>The node under the parent whose document is the file.</summary>
+        public static HierarchyNode FindNodeRecursively(HierarchyNode parent, string fileName)
+        {
+            for (HierarchyNode child = parent.FirstChild; child != null; child = child.NextSibling)
+            {
+                string document = child.GetMkDocument();
+                if (!string.IsNullOrEmpty(document) && NativeMethods.IsSamePath(document, fileName))
+                {
+                    return child;
+                }
+                HierarchyNode found = FindNodeRecursively(child, fileName);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Adds the files under the parent node: copied into its folder (or linked), then put in the project file and the tree.</summary>
+        public virtual int AddItemWithSpecific(HierarchyNode parentNode, VSADDITEMOPERATION op, string itemName, uint filesToOpen, string[] files, IntPtr dlgOwner, uint editorFlags, ref Guid editorType, string physicalView, ref Guid logicalView, VSADDRESULT[] result, bool resultAsBool = false)
+        {
+            if (files == null || result == null || files.Length == 0 || result.Length == 0)
+            {
+                return VSConstants.E_INVALIDARG;
+            }
+            HierarchyNode parent = parentNode ?? this;
+            string folder = parent is ProjectNode ? ProjectFolder : parent.Url.TrimEnd('\\', '/');
+            foreach (string file in files)
+            {
+                string target;
+                if (op == VSADDITEMOPERATION.VSADDITEMOP_LINKTOFILE)
+                {
+                    target = file;
+                }
+                else
+                {
+                    target = Path.Combine(folder, files.Length == 1 && !string.IsNullOrEmpty(itemName) ? itemName : Path.GetFileName(file));
+                    if (!NativeMethods.IsSamePath(file, target))
+                    {
+                        Directory.CreateDirectory(folder);
+                        File.Copy(file, target, true);
+                    }
+                }
+                if (FindNodeRecursively(this, target) == null)
+                {
+                    ProjectElement element = AddFileToMsBuild(target);
+                    if (op == VSADDITEMOPERATION.VSADDITEMOP_LINKTOFILE)
+                    {
+                        element.SetMetadata(ProjectFileConstants.Link, Path.GetFileName(file));
+                    }
+                    parent.AddChild(CreateFileNode(element));
+                }
+            }
+            result[0] = VSADDRESULT.ADDRESULT_Success;
+            return VSConstants.S_OK;
         }
 
         public ReferenceContainerNode GetReferenceContainer()

@@ -144,6 +144,54 @@ namespace Microsoft.VisualStudio.Project
             }
             return baseUrl.MakeRelative(new Url(path));
         }
+
+        /// <summary>The path relative to the base path (a folder when it ends in a separator).</summary>
+        public static string MakeRelative(this string basePath, string path)
+        {
+            return new Url(basePath).MakeRelative(new Url(path));
+        }
+    }
+
+    /// <summary>Values of project-file properties and metadata.</summary>
+    public static class ProjectFileValue
+    {
+        public const string C = "C";
+        public const string CPP = "CPP";
+    }
+
+    public static class ProjectFileAttributeValue
+    {
+        public const string Code = "Code";
+        public const string Form = "Form";
+        public const string Component = "Component";
+        public const string UserControl = "UserControl";
+    }
+
+    /// <summary>A token of a template and the text that replaces it.</summary>
+    public class ReplacePairToken
+    {
+        public ReplacePairToken(string token, string replacement)
+        {
+            Token = token;
+            Replacement = replacement;
+        }
+
+        public string Token { get; private set; }
+
+        public string Replacement { get; private set; }
+    }
+
+    /// <summary>Replaces the tokens of template files.</summary>
+    public class TokenProcessor
+    {
+        public void ReplaceTokens(ref string buffer, ReplacePairToken token)
+        {
+            if (buffer == null || token == null || string.IsNullOrEmpty(token.Token))
+            {
+                return;
+            }
+            buffer = buffer.Replace(token.Token, token.Replacement ?? string.Empty);
+        }
     }
 
     public static class Utilities
