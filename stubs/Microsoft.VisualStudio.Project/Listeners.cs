@@ -286,21 +286,6 @@ namespace Microsoft.VisualStudio.Project
         }
     }
 
-    /// <summary>Listens for the opening of projects from the time it is made.</summary>
-    public class SolutionListenerForProjectOpen : SolutionListener
-    {
-        public SolutionListenerForProjectOpen(IServiceProvider serviceProvider)
-            : base(serviceProvider)
-        {
-            Init();
-        }
-
-        public override int OnAfterOpenProject(IVsHierarchy hierarchy, int added)
-        {
-            return VSConstants.S_OK;
-        }
-    }
-
     public static class NativeMethods
     {
         public const int WM_KEYFIRST = 0x0100;

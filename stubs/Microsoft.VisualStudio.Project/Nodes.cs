@@ -43,8 +43,8 @@ namespace Microsoft.VisualStudio.Project
                 File.Move(oldPath, newPath);
             }
             string include = ItemNode.GetMetadata(ProjectFileConstants.Include);
-            string folder = Path.GetDirectoryName(include);
-            ItemNode.Rename(string.IsNullOrEmpty(folder) ? label : Path.Combine(folder, label));
+            int separator = include.LastIndexOfAny(new[] { '\\', '/' });
+            ItemNode.Rename(separator < 0 ? label : include.Substring(0, separator + 1) + label);
             return VSConstants.S_OK;
         }
 
@@ -133,12 +133,12 @@ namespace Microsoft.VisualStudio.Project
         {
             get
             {
-                string path = virtualPath ?? (ItemNode == null ? string.Empty : ItemNode.GetMetadata(ProjectFileConstants.Include));
+                string path = (virtualPath ?? (ItemNode == null ? string.Empty : ItemNode.GetMetadata(ProjectFileConstants.Include))).ToFileSystemPath();
                 if (ProjectMgr != null && !Path.IsPathRooted(path))
                 {
                     path = Path.Combine(ProjectMgr.ProjectFolder, path);
                 }
-                return path.TrimEnd('\\', '/') + "\\";
+                return path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             }
         }
 
@@ -154,7 +154,7 @@ namespace Microsoft.VisualStudio.Project
             {
                 return VSConstants.S_OK;
             }
-            string oldUrl = Url.TrimEnd('\\');
+            string oldUrl = Url.TrimEnd(Path.DirectorySeparatorChar);
             string newUrl = Path.Combine(Path.GetDirectoryName(oldUrl), label);
             if (Directory.Exists(oldUrl))
             {

@@ -104,18 +104,5 @@ namespace Microsoft.VisualStudio.Project
             return VSConstants.S_OK;
         }
 
-        public bool CanCreateProjectAsynchronously(ref Guid rguidProjectID, string filename, uint flags)
-        {
-            return false;
-        }
-
-        public void OnBeforeCreateProjectAsync(ref Guid rguidProjectID, string filename, string location, string pszName, uint flags)
-        {
-        }
-
-        public IVsTask CreateProjectAsync(ref Guid rguidProjectID, string filename, string location, string pszName, uint flags)
-        {
-            return null;
-        }
     }
 }

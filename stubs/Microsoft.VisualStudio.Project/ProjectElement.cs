@@ -153,7 +153,7 @@ namespace Microsoft.VisualStudio.Project
 
         public string GetFullPathForElement()
         {
-            string path = GetMetadata(ProjectFileConstants.Include);
+            string path = GetMetadata(ProjectFileConstants.Include).ToFileSystemPath();
             if (string.IsNullOrEmpty(path))
             {
                 return string.Empty;

@@ -217,6 +217,11 @@ namespace Microsoft.VisualStudio.Project
             FileName = Path.GetFullPath(projectFile);
             if (BuildEngine == null)
             {
+                // MSBuild looks for its own location first; outside Windows it is told this assembly's.
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MSBUILD_EXE_PATH")))
+                {
+                    Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", typeof(ProjectNode).Assembly.Location);
+                }
                 BuildEngine = new ProjectCollection();
             }
             BuildProject = BuildEngine.LoadProject(FileName);
@@ -573,7 +578,7 @@ namespace Microsoft.VisualStudio.Project
             }
             foreach (ProjectElement element in dependents)
             {
-                string parentName = Path.Combine(Path.GetDirectoryName(element.Item.EvaluatedInclude), element.GetMetadata(ProjectFileConstants.DependentUpon));
+                string parentName = Path.Combine(Path.GetDirectoryName(element.Item.EvaluatedInclude.ToFileSystemPath()), element.GetMetadata(ProjectFileConstants.DependentUpon).ToFileSystemPath());
                 HierarchyNode parent = FindChild(Path.GetFullPath(Path.Combine(ProjectFolder, parentName))) ?? GetItemParentNode(element.Item.EvaluatedInclude);
                 parent.AddChild(CreateDependentFileNode(element));
             }
@@ -599,7 +604,7 @@ namespace Microsoft.VisualStudio.Project
         /// <summary>The folder node an item of the given relative path goes into; missing folders are created.</summary>
         protected HierarchyNode GetItemParentNode(string relativePath)
         {
-            string folder = Path.GetDirectoryName(relativePath.TrimEnd('\\', '/'));
+            string folder = Path.GetDirectoryName(relativePath.ToFileSystemPath().TrimEnd(Path.DirectorySeparatorChar));
             if (string.IsNullOrEmpty(folder) || Path.IsPathRooted(folder) || folder.StartsWith("..", StringComparison.Ordinal))
             {
                 return this;
@@ -621,7 +626,7 @@ namespace Microsoft.VisualStudio.Project
             for (int i = 0; i < parts.Length; i++)
             {
                 current = current.Length == 0 ? parts[i] : current + "\\" + parts[i];
-                string full = Path.GetFullPath(Path.Combine(ProjectFolder, current)) + "\\";
+                string full = Path.GetFullPath(Path.Combine(ProjectFolder, current.ToFileSystemPath()));
                 HierarchyNode folder = null;
                 for (HierarchyNode child = parent.FirstChild; child != null; child = child.NextSibling)
                 {

@@ -286,6 +286,19 @@ namespace Microsoft.VisualStudio.Project
             get { return projectPath ?? string.Empty; }
         }
 
+        /// <summary>The referenced project's path relative to this project.</summary>
+        public string ReferencedProjectRelativePath
+        {
+            get
+            {
+                if (ItemNode != null && !ItemNode.IsVirtual)
+                {
+                    return ItemNode.GetMetadata(ProjectFileConstants.Include);
+                }
+                return (projectPath ?? string.Empty).MakeRelativeIfRooted(ProjectMgr.BaseURI);
+            }
+        }
+
         public string ReferencedProjectName
         {
             get { return referencedProjectName; }

@@ -135,6 +135,12 @@ namespace Microsoft.VisualStudio.Project
 
     public static class PathExtension
     {
+        /// <summary>A path of the project file (written with backslashes) as the file system spells it.</summary>
+        internal static string ToFileSystemPath(this string path)
+        {
+            return path == null ? null : path.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
         /// <summary>A rooted path is made relative to the base; any other path is returned as it is.</summary>
         public static string MakeRelativeIfRooted(this string path, Url baseUrl)
         {
