@@ -246,29 +246,6 @@ namespace Microsoft.VisualStudio.Project.Automation
         public virtual ConfigurationManager ConfigurationManager { get { return null; } }
     }
 
-    [ComVisible(true)]
-    public class OAFileItem : OAProjectItem<FileNode>
-    {
-        public OAFileItem(OAProject project, FileNode node)
-            : base(project, node)
-        {
-        }
-    }
-
-    [ComVisible(true)]
-    public class OAFolderItem : OAProjectItem<FolderNode>
-    {
-        public OAFolderItem(OAProject project, FolderNode node)
-            : base(project, node)
-        {
-        }
-
-        public override short FileCount
-        {
-            get { return 0; }
-        }
-    }
-
     /// <summary>The items of a node, as automation sees them.</summary>
     [ComVisible(true)]
     public class OANavigableProjectItems : ProjectItems

@@ -279,7 +279,7 @@ namespace Microsoft.VisualStudio.Project
             return config;
         }
 
-        public static string ConfigCondition(string configName)
+        internal static string ConfigCondition(string configName)
         {
             return " '$(Configuration)' == '" + configName + "' ";
         }

@@ -8,19 +8,6 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Microsoft.VisualStudio.Project
 {
-    public class HierarchyNodePropertyChangedEventArgs : EventArgs
-    {
-        public HierarchyNodePropertyChangedEventArgs(HierarchyNode node, int propid)
-        {
-            Node = node;
-            PropertyId = propid;
-        }
-
-        public HierarchyNode Node { get; private set; }
-
-        public int PropertyId { get; private set; }
-    }
-
     public enum DependentFileNodeSortPriority
     {
         DependentVirtualFolder = 350
@@ -99,8 +86,6 @@ namespace Microsoft.VisualStudio.Project
             ImageLast = 56
         }
 
-        /// <summary>Raised when a property of a node changes (the shell's hierarchy events).</summary>
-        public event EventHandler<HierarchyNodePropertyChangedEventArgs> NodePropertyChanged;
 
         private NodeProperties nodeProperties;
 
@@ -139,13 +124,9 @@ namespace Microsoft.VisualStudio.Project
 
         public uint ID { get; set; }
 
-        public uint HierarchyId { get { return ID; } }
-
         public bool IsExpanded { get; set; }
 
         public bool ExcludeNodeFromScc { get; set; }
-
-        public bool HasParentNodeNameRelation { get; set; }
 
         public virtual string VirtualNodeName { get; set; }
 
@@ -179,11 +160,6 @@ namespace Microsoft.VisualStudio.Project
         public virtual bool IsNonMemberItem
         {
             get { return false; }
-        }
-
-        public virtual bool CanExecuteCommand
-        {
-            get { return true; }
         }
 
         public NodeProperties NodeProperties
@@ -263,15 +239,9 @@ namespace Microsoft.VisualStudio.Project
             get { return GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)) as Microsoft.VisualStudio.OLE.Interop.IServiceProvider; }
         }
 
-        /// <summary>Tells the listeners that a property (VSHPROPID) of the node changed.</summary>
+        /// <summary>Tells the shell that a property (VSHPROPID) of the node changed; there is no shell here.</summary>
         public void OnPropertyChanged(HierarchyNode node, int propid, uint flags)
         {
-            HierarchyNode root = ProjectMgr ?? this;
-            EventHandler<HierarchyNodePropertyChangedEventArgs> handler = root.NodePropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new HierarchyNodePropertyChangedEventArgs(node, propid));
-            }
         }
 
         public virtual void AddChild(HierarchyNode node)
@@ -378,18 +348,6 @@ namespace Microsoft.VisualStudio.Project
             }
         }
 
-        /// <summary>Children in tree order.</summary>
-        public IEnumerable<HierarchyNode> AllChildren
-        {
-            get
-            {
-                for (HierarchyNode n = FirstChild; n != null; n = n.NextSibling)
-                {
-                    yield return n;
-                }
-            }
-        }
-
         public HierarchyNode FindChild(string name)
         {
             if (string.IsNullOrEmpty(name))
@@ -421,27 +379,15 @@ namespace Microsoft.VisualStudio.Project
             IsExpanded = false;
         }
 
-        public virtual void ExpandItem(EXPANDFLAGS flags)
-        {
-            IsExpanded = flags != EXPANDFLAGS.EXPF_CollapseFolder;
-        }
-
-        public virtual void OnInvalidateItems(HierarchyNode parent)
-        {
-        }
-
-        public virtual void OnItemAdded(HierarchyNode parent, HierarchyNode child)
-        {
-        }
-
-        public virtual void OnItemDeleted()
-        {
-        }
-
         /// <summary>The member node that takes the place of a non-member node included in the project.</summary>
         protected virtual HierarchyNode CreateNodeToBeIncluded()
         {
             return null;
+        }
+
+        /// <summary>Tells the shell to refresh the node's children; there is no shell here.</summary>
+        public void OnInvalidateItems(HierarchyNode parent)
+        {
         }
 
         protected virtual NodeProperties CreatePropertiesObject()

@@ -15,7 +15,6 @@ namespace Microsoft.VisualStudio.Project
         private readonly IVsOutputWindowPane outputWindowPane;
         private readonly TaskProvider taskProvider;
         private readonly IVsHierarchy hierarchy;
-        private readonly List<string> outputLines = new List<string>();
 
         public IDEBuildLogger(IVsOutputWindowPane output, TaskProvider taskProvider, IVsHierarchy hierarchy)
         {
@@ -35,12 +34,6 @@ namespace Microsoft.VisualStudio.Project
         protected TaskProvider TaskProvider
         {
             get { return taskProvider; }
-        }
-
-        /// <summary>The lines written so far (also when there is no output pane).</summary>
-        public IList<string> OutputLines
-        {
-            get { return outputLines; }
         }
 
         public override void Initialize(IEventSource eventSource)
@@ -82,7 +75,6 @@ namespace Microsoft.VisualStudio.Project
             {
                 return;
             }
-            outputLines.Add(text);
             if (outputWindowPane != null)
             {
                 outputWindowPane.OutputStringThreadSafe(text.EndsWith(Environment.NewLine, StringComparison.Ordinal) ? text : text + Environment.NewLine);

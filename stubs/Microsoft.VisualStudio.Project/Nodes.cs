@@ -83,11 +83,6 @@ namespace Microsoft.VisualStudio.Project
         public virtual void RunGenerator()
         {
         }
-
-        public override object GetAutomationObject()
-        {
-            return new Automation.OAFileItem(ProjectMgr.GetAutomationObject() as Automation.OAProject, this);
-        }
     }
 
     public class DependentFileNode : FileNode
@@ -95,12 +90,6 @@ namespace Microsoft.VisualStudio.Project
         public DependentFileNode(ProjectNode root, ProjectElement element)
             : base(root, element)
         {
-            HasParentNodeNameRelation = false;
-        }
-
-        public override int MenuCommandId
-        {
-            get { return VsMenus.IDM_VS_CTXT_ITEMNODE; }
         }
     }
 
@@ -188,22 +177,12 @@ namespace Microsoft.VisualStudio.Project
             }
         }
 
-        protected override NodeProperties CreatePropertiesObject()
-        {
-            return new FolderNodeProperties(this);
-        }
-
         protected override void DeleteFromStorage(string path)
         {
             if (Directory.Exists(path))
             {
                 Directory.Delete(path, true);
             }
-        }
-
-        public override object GetAutomationObject()
-        {
-            return new Automation.OAFolderItem(ProjectMgr.GetAutomationObject() as Automation.OAProject, this);
         }
     }
 }

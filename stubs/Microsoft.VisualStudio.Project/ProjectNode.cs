@@ -57,7 +57,7 @@ namespace Microsoft.VisualStudio.Project
         public bool IsProjectEventsListener { get; set; }
 
         /// <summary>The listener whose AfterProjectFileOpened the project handles.</summary>
-        public IProjectEvents ProjectEventsProvider
+        internal IProjectEvents ProjectEventsProvider
         {
             set
             {
@@ -157,12 +157,6 @@ namespace Microsoft.VisualStudio.Project
         public ConfigProvider ConfigProvider
         {
             get { return configProvider ?? (configProvider = CreateConfigProvider()); }
-        }
-
-        /// <summary>Name of the configuration the project is evaluated for.</summary>
-        public string CurrentConfigName
-        {
-            get { return currentConfigName; }
         }
 
         protected virtual bool SupportsProjectDesigner { get; set; }
@@ -441,13 +435,6 @@ namespace Microsoft.VisualStudio.Project
             SetConfiguration(currentConfigName, false);
         }
 
-        /// <summary>Makes the named configuration the active one.</summary>
-        public void SetActiveConfiguration(string config)
-        {
-            currentConfigName = config;
-            SetCurrentConfiguration();
-        }
-
         public int GetCfgProvider(out IVsCfgProvider provider)
         {
             provider = ConfigProvider;
@@ -545,7 +532,7 @@ namespace Microsoft.VisualStudio.Project
             container.LoadReferencesFromBuildProject(BuildProject);
         }
 
-        protected virtual void ProcessFolders()
+        private void ProcessFolders()
         {
             foreach (ProjectItem item in BuildProject.GetItems(ProjectFileConstants.Folder))
             {
@@ -558,7 +545,7 @@ namespace Microsoft.VisualStudio.Project
         }
 
         /// <summary>Adds a node for every file item (every item type but references, folders and project properties).</summary>
-        protected virtual void ProcessFiles()
+        private void ProcessFiles()
         {
             var dependents = new List<ProjectElement>();
             foreach (ProjectItem item in BuildProject.Items)
@@ -588,7 +575,7 @@ namespace Microsoft.VisualStudio.Project
         {
         }
 
-        public virtual bool IsItemTypeFileType(string type)
+        private static bool IsItemTypeFileType(string type)
         {
             switch (type)
             {
@@ -602,7 +589,7 @@ namespace Microsoft.VisualStudio.Project
         }
 
         /// <summary>The folder node an item of the given relative path goes into; missing folders are created.</summary>
-        protected HierarchyNode GetItemParentNode(string relativePath)
+        private HierarchyNode GetItemParentNode(string relativePath)
         {
             string folder = Path.GetDirectoryName(relativePath.ToFileSystemPath().TrimEnd(Path.DirectorySeparatorChar));
             if (string.IsNullOrEmpty(folder) || Path.IsPathRooted(folder) || folder.StartsWith("..", StringComparison.Ordinal))
@@ -822,15 +809,6 @@ namespace Microsoft.VisualStudio.Project
             string itemPath = file.MakeRelativeIfRooted(BaseURI);
             string itemType = IsCodeFile(itemPath) ? ProjectFileConstants.Compile : ProjectFileConstants.None;
             return new ProjectElement(this, itemPath, itemType);
-        }
-
-        /// <summary>Adds a file to the project file and to the tree.</summary>
-        public virtual HierarchyNode AddFile(string file)
-        {
-            ProjectElement element = AddFileToMsBuild(file);
-            FileNode node = CreateFileNode(element);
-            GetItemParentNode(element.GetMetadata(ProjectFileConstants.Include)).AddChild(node);
-            return node;
         }
 
         public virtual void AddFileFromTemplate(string source, string target)

@@ -132,26 +132,6 @@ namespace Microsoft.VisualStudio.Project
     }
 
     [ComVisible(true)]
-    public class FolderNodeProperties : NodeProperties
-    {
-        public FolderNodeProperties(HierarchyNode node)
-            : base(node)
-        {
-        }
-
-        public string FolderName
-        {
-            get { return Node.Caption; }
-        }
-
-        [Browsable(false)]
-        public string FullPath
-        {
-            get { return Node.Url; }
-        }
-    }
-
-    [ComVisible(true)]
     public class ProjectNodeProperties : NodeProperties
     {
         public ProjectNodeProperties(ProjectNode node)

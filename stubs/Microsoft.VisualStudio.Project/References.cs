@@ -10,12 +10,10 @@ namespace Microsoft.VisualStudio.Project
 {
     public class ReferenceContainerNode : HierarchyNode
     {
-        public const string ReferencesNodeVirtualName = "References";
-
         public ReferenceContainerNode(ProjectNode root)
             : base(root)
         {
-            VirtualNodeName = ReferencesNodeVirtualName;
+            VirtualNodeName = "References";
             ExcludeNodeFromScc = true;
         }
 
@@ -61,6 +59,29 @@ namespace Microsoft.VisualStudio.Project
                 }
             }
             return list;
+        }
+
+        /// <summary>Adds the reference chosen in the selector to the project file and the tree.</summary>
+        public ReferenceNode AddReferenceFromSelectorData(VSCOMPONENTSELECTORDATA selectorData, string wrapperTool = null)
+        {
+            ReferenceNode node;
+            switch (selectorData.type)
+            {
+                case VSCOMPONENTTYPE.VSCOMPONENTTYPE_Project:
+                    node = CreateProjectReferenceNode(selectorData);
+                    break;
+                case VSCOMPONENTTYPE.VSCOMPONENTTYPE_Com2:
+                    node = CreateComReferenceNode(selectorData, wrapperTool);
+                    break;
+                default:
+                    node = CreateFileComponent(selectorData, wrapperTool);
+                    break;
+            }
+            if (node != null)
+            {
+                node.AddReference();
+            }
+            return node;
         }
 
         /// <summary>Adds a node for each reference item of a supported type.</summary>
@@ -129,28 +150,6 @@ namespace Microsoft.VisualStudio.Project
             return CreateAssemblyReferenceNode(selectorData.bstrFile);
         }
 
-        /// <summary>Adds the reference chosen in the selector to the project file and the tree.</summary>
-        public ReferenceNode AddReferenceFromSelectorData(VSCOMPONENTSELECTORDATA selectorData, string wrapperTool = null)
-        {
-            ReferenceNode node;
-            switch (selectorData.type)
-            {
-                case VSCOMPONENTTYPE.VSCOMPONENTTYPE_Project:
-                    node = CreateProjectReferenceNode(selectorData);
-                    break;
-                case VSCOMPONENTTYPE.VSCOMPONENTTYPE_Com2:
-                    node = CreateComReferenceNode(selectorData, wrapperTool);
-                    break;
-                default:
-                    node = CreateFileComponent(selectorData, wrapperTool);
-                    break;
-            }
-            if (node != null)
-            {
-                node.AddReference();
-            }
-            return node;
-        }
     }
 
     public abstract class ReferenceNode : HierarchyNode
@@ -297,11 +296,6 @@ namespace Microsoft.VisualStudio.Project
                 }
                 return (projectPath ?? string.Empty).MakeRelativeIfRooted(ProjectMgr.BaseURI);
             }
-        }
-
-        public string ReferencedProjectName
-        {
-            get { return referencedProjectName; }
         }
 
         /// <summary>The project's guid as written in the reference ("{guid}|path" or "{guid}").</summary>

@@ -105,11 +105,6 @@ namespace Microsoft.VisualStudio.Project
             get { return uri == null ? path : uri.LocalPath; }
         }
 
-        public string Dir
-        {
-            get { return Path.GetDirectoryName(AbsoluteUrl); }
-        }
-
         /// <summary>The path of the target relative to this one (this one being a folder when it ends in a separator).</summary>
         public string MakeRelative(Url url)
         {
