@@ -1,7 +1,6 @@
 // Stand-in for the managed project framework (outside code, not served by any registry):
 // command status flags, menu ids, project-file names and small enums.
 using System;
-using Microsoft.VisualStudio.Shell;
 
 namespace Microsoft.VisualStudio.Project
 {
@@ -38,18 +37,18 @@ namespace Microsoft.VisualStudio.Project
         Hide
     }
 
+    /// <summary>Command sets and context menus of the shell, as the shell's own VsMenus gives them.</summary>
     public static class VsMenus
     {
-        public static readonly Guid guidStandardCommandSet97 = VSConstants.GUID_VSStandardCommandSet97;
-        public static readonly Guid guidStandardCommandSet2K = VSConstants.VSStd2K;
-        public static readonly Guid guidVsUIHierarchyWindowCmds = new Guid("60481700-078B-11D1-AAF8-00A0C9055A90");
-        public static readonly Guid guidSHLMainMenu = new Guid("d309f791-903f-11d0-9efc-00a0c911004f");
-        public const int IDM_VS_CTXT_PROJNODE = 0x0402;
-        public const int IDM_VS_CTXT_FOLDERNODE = 0x0431;
-        public const int IDM_VS_CTXT_ITEMNODE = 0x0430;
-        public const int IDM_VS_CTXT_REFERENCEROOT = 0x0450;
-        public const int IDM_VS_CTXT_REFERENCE = 0x0451;
-        public const int IDM_VS_CTXT_NOCOMMANDS = 0x041A;
+        public static readonly Guid guidStandardCommandSet97 = Microsoft.VisualStudio.Shell.VsMenus.guidStandardCommandSet97;
+        public static readonly Guid guidStandardCommandSet2K = Microsoft.VisualStudio.Shell.VsMenus.guidStandardCommandSet2K;
+        public static readonly Guid guidVsUIHierarchyWindowCmds = Microsoft.VisualStudio.Shell.VsMenus.guidVsUIHierarchyWindowCmds;
+        public static readonly int IDM_VS_CTXT_PROJNODE = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_PROJNODE;
+        public static readonly int IDM_VS_CTXT_FOLDERNODE = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_FOLDERNODE;
+        public static readonly int IDM_VS_CTXT_ITEMNODE = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_ITEMNODE;
+        public static readonly int IDM_VS_CTXT_REFERENCEROOT = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_REFERENCEROOT;
+        public static readonly int IDM_VS_CTXT_REFERENCE = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_REFERENCE;
+        public static readonly int IDM_VS_CTXT_NOCOMMANDS = Microsoft.VisualStudio.Shell.VsMenus.IDM_VS_CTXT_NOCOMMANDS;
     }
 
     public static class ProjectFileConstants
@@ -58,7 +57,6 @@ namespace Microsoft.VisualStudio.Project
         public const string Name = "Name";
         public const string Compile = "Compile";
         public const string None = "None";
-        public const string Content = "Content";
         public const string Folder = "Folder";
         public const string Link = "Link";
         public const string SubType = "SubType";
@@ -77,8 +75,6 @@ namespace Microsoft.VisualStudio.Project
         public const string Configuration = "Configuration";
         public const string Platform = "Platform";
         public const string ProjectGuid = "ProjectGuid";
-        public const string AssemblyName = "AssemblyName";
-        public const string RootNamespace = "RootNamespace";
     }
 
     /// <summary>Message texts of the framework.</summary>

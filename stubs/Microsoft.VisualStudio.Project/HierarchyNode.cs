@@ -15,7 +15,7 @@ namespace Microsoft.VisualStudio.Project
 
     public enum IconIndex
     {
-        CompileCandidate = 57
+        CompileCandidate = 8
     }
 
     public abstract partial class HierarchyNode : IVsUIHierarchy, IDisposable
@@ -24,68 +24,18 @@ namespace Microsoft.VisualStudio.Project
 
         public static readonly Guid SolutionExplorer = new Guid("3AE79031-E1BC-11D0-8F78-00A0C9110057");
 
+        /// <summary>The icons of the tree that the nodes ask for by name.</summary>
         public enum ImageName
         {
-            OfflineWebApp = 0,
-            WebReferencesFolder = 1,
-            OpenReferenceFolder = 2,
-            ReferenceFolder = 3,
-            Reference = 4,
-            SDLWebReference = 5,
-            DISCOWebReference = 6,
-            Folder = 7,
-            OpenFolder = 8,
-            ExcludedFolder = 9,
-            OpenExcludedFolder = 10,
-            ExcludedFile = 11,
-            DependentFile = 12,
-            MissingFile = 13,
-            WindowsForm = 14,
-            WindowsUserControl = 15,
-            WindowsComponent = 16,
-            XMLSchema = 17,
-            XMLFile = 18,
-            WebForm = 19,
-            WebService = 20,
-            WebUserControl = 21,
-            WebCustomUserControl = 22,
-            ASPPage = 23,
-            GlobalApplicationClass = 24,
-            WebConfig = 25,
-            HTMLPage = 26,
-            StyleSheet = 27,
-            ScriptFile = 28,
-            TextFile = 29,
-            SettingsFile = 30,
-            Resources = 31,
-            Bitmap = 32,
-            Icon = 33,
-            Image = 34,
-            ImageMap = 35,
-            XWorld = 36,
-            Audio = 37,
-            Video = 38,
-            CAB = 39,
-            JAR = 40,
-            DataEnvironment = 41,
-            PreviewFile = 42,
-            DanglingReference = 43,
-            XSLTFile = 44,
-            Cursor = 45,
-            AppDesignerFolder = 46,
-            Data = 47,
-            Application = 48,
-            DataSet = 49,
-            PFX = 50,
-            SNK = 51,
-            ExpandableFolder = 52,
-            File = 53,
-            NonMemberItem = 54,
-            Nonmemberitemfolder = 55,
-            OpenNonmemberitemfolder = 56,
-            ImageLast = 56
+            Reference,
+            DanglingReference,
+            OpenFolder,
+            ExpandableFolder,
+            File,
+            NonMemberItem,
+            Nonmemberitemfolder,
+            OpenNonmemberitemfolder
         }
-
 
         private NodeProperties nodeProperties;
 

@@ -163,9 +163,6 @@ namespace Microsoft.VisualStudio.Project
     public static class ProjectFileAttributeValue
     {
         public const string Code = "Code";
-        public const string Form = "Form";
-        public const string Component = "Component";
-        public const string UserControl = "UserControl";
     }
 
     /// <summary>A token of a template and the text that replaces it.</summary>
