@@ -39,13 +39,13 @@ namespace Microsoft.VisualStudio.Project
         private ReferenceContainerNode referenceContainer;
         private ServiceProvider site;
         private TaskProvider taskProvider;
-        private ImageHandler imageHandler;
+        private NodeIcons imageHandler;
         private string currentConfigName;
         private bool isDirty;
 
         protected ProjectNode()
         {
-            ItemIdMap = new EventSinkCollection();
+            ItemIdMap = new NodeIdMap();
             ProjectMgr = this;
             ID = ItemIdMap.Add(this);
             CanProjectDeleteItems = true;
@@ -78,11 +78,11 @@ namespace Microsoft.VisualStudio.Project
         /// <summary>The evaluated project of the current configuration.</summary>
         public ProjectInstance CurrentConfig { get; protected set; }
 
-        public EventSinkCollection ItemIdMap { get; private set; }
+        public NodeIdMap ItemIdMap { get; private set; }
 
-        public ImageHandler ImageHandler
+        public NodeIcons ImageHandler
         {
-            get { return imageHandler ?? (imageHandler = new ImageHandler()); }
+            get { return imageHandler ?? (imageHandler = new NodeIcons()); }
         }
 
         public ServiceProvider Site
@@ -119,9 +119,9 @@ namespace Microsoft.VisualStudio.Project
             get { return Path.GetDirectoryName(FileName ?? string.Empty); }
         }
 
-        public Url BaseURI
+        public UrlPath BaseURI
         {
-            get { return new Url(ProjectFolder + Path.DirectorySeparatorChar); }
+            get { return new UrlPath(ProjectFolder + Path.DirectorySeparatorChar); }
         }
 
         public virtual string ProjectName

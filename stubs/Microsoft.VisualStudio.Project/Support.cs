@@ -10,7 +10,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 namespace Microsoft.VisualStudio.Project
 {
     /// <summary>Objects by item id; a removed object leaves its slot free.</summary>
-    public class EventSinkCollection
+    public class NodeIdMap
     {
         private readonly List<object> items = new List<object>();
 
@@ -51,15 +51,6 @@ namespace Microsoft.VisualStudio.Project
             }
         }
 
-        public void RemoveAt(uint itemId)
-        {
-            int index = (int)itemId - 1;
-            if (index >= 0 && index < items.Count)
-            {
-                items[index] = null;
-            }
-        }
-
         public void SetAt(uint itemId, object item)
         {
             items[(int)itemId - 1] = item;
@@ -67,29 +58,21 @@ namespace Microsoft.VisualStudio.Project
     }
 
     /// <summary>The icons of the tree; without the shell's image list there are no handles.</summary>
-    public class ImageHandler : IDisposable
+    public class NodeIcons
     {
         public object GetIconHandle(int iconIndex)
         {
             return IntPtr.Zero;
         }
-
-        public void Close()
-        {
-        }
-
-        public void Dispose()
-        {
-        }
     }
 
     /// <summary>A path or address, absolute or relative to the project.</summary>
-    public class Url
+    public class UrlPath
     {
         private readonly Uri uri;
         private readonly string path;
 
-        public Url(string path)
+        public UrlPath(string path)
         {
             this.path = path;
             Uri.TryCreate(path, UriKind.Absolute, out uri);
@@ -106,7 +89,7 @@ namespace Microsoft.VisualStudio.Project
         }
 
         /// <summary>The path of the target relative to this one (this one being a folder when it ends in a separator).</summary>
-        public string MakeRelative(Url url)
+        public string MakeRelative(UrlPath url)
         {
             string basePath = AbsoluteUrl;
             string target = url.AbsoluteUrl;
@@ -137,19 +120,19 @@ namespace Microsoft.VisualStudio.Project
         }
 
         /// <summary>A rooted path is made relative to the base; any other path is returned as it is.</summary>
-        public static string MakeRelativeIfRooted(this string path, Url baseUrl)
+        public static string MakeRelativeIfRooted(this string path, UrlPath baseUrl)
         {
             if (string.IsNullOrEmpty(path) || !Path.IsPathRooted(path))
             {
                 return path;
             }
-            return baseUrl.MakeRelative(new Url(path));
+            return baseUrl.MakeRelative(new UrlPath(path));
         }
 
         /// <summary>The path relative to the base path (a folder when it ends in a separator).</summary>
         public static string MakeRelative(this string basePath, string path)
         {
-            return new Url(basePath).MakeRelative(new Url(path));
+            return new UrlPath(basePath).MakeRelative(new UrlPath(path));
         }
     }
 
