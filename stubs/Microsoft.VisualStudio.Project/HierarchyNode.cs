@@ -20,9 +20,9 @@ namespace Microsoft.VisualStudio.Project
 
     public abstract partial class HierarchyNode : IVsUIHierarchy, IDisposable
     {
-        public const int DefaultSortOrderNode = 500;
+        private const int DefaultSortOrderNode = 500;
 
-        public static readonly Guid SolutionExplorer = new Guid("3AE79031-E1BC-11D0-8F78-00A0C9110057");
+        public static readonly Guid SolutionExplorer = VSConstants.StandardToolWindows.SolutionExplorer;
 
         /// <summary>The icons of the tree that the nodes ask for by name.</summary>
         public enum ImageName
