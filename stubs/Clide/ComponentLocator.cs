@@ -1,0 +1,134 @@
+// Stand-in for the shell automation library (outside code, not served by any registry): the service
+// locator of an environment. It gives the environment's own services, creates the components of the
+// loaded assemblies (constructor arguments resolved in turn) and asks the host for the rest.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Clide.Commands;
+using Clide.CommonComposition;
+using Clide.Events;
+using Clide.Solution;
+using CommonServiceLocator;
+using Microsoft.Practices.ServiceLocation;
+
+namespace Clide
+{
+    internal class ComponentLocator : ServiceLocatorImplBase, Microsoft.Practices.ServiceLocation.IServiceLocator
+    {
+        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+        private readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
+        private readonly DevEnv devEnv;
+        private Type[] components;
+        private int scannedAssemblies;
+
+        public ComponentLocator(DevEnv devEnv)
+        {
+            this.devEnv = devEnv;
+            services[typeof(IDevEnv)] = devEnv;
+            services[typeof(IUIThread)] = devEnv;
+            services[typeof(IStatusBar)] = devEnv;
+            services[typeof(IShellEvents)] = devEnv;
+            services[typeof(Microsoft.Practices.ServiceLocation.IServiceLocator)] = this;
+            services[typeof(IMessageBoxService)] = new MessageBoxService();
+            services[typeof(IDialogWindowFactory)] = new DialogWindowFactory();
+            services[typeof(ISettingsManager)] = new SettingsManager();
+            services[typeof(ISolutionExplorer)] = new SolutionExplorer();
+        }
+
+        protected override object DoGetInstance(Type serviceType, string key)
+        {
+            if (!string.IsNullOrEmpty(key))
+                throw new InvalidOperationException("No component named '" + key + "'.");
+
+            object instance;
+            if (services.TryGetValue(serviceType, out instance))
+                return instance;
+
+            var component = FindComponent(serviceType);
+            if (component != null)
+                return Create(component);
+
+            instance = devEnv.HostServices?.GetService(serviceType);
+            if (instance == null)
+                throw new InvalidOperationException("No component or service for " + serviceType + ".");
+            return instance;
+        }
+
+        protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+        {
+            return Components().Where(serviceType.IsAssignableFrom).Select(Create).ToList();
+        }
+
+        private Type FindComponent(Type serviceType)
+        {
+            return Components().FirstOrDefault(serviceType.IsAssignableFrom);
+        }
+
+        /// <summary>Component classes of the loaded assemblies; scanned again when more are loaded.</summary>
+        private Type[] Components()
+        {
+            lock (singletons)
+            {
+                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                if (components == null || assemblies.Length != scannedAssemblies)
+                {
+                    scannedAssemblies = assemblies.Length;
+                    components = assemblies
+                        .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "Clide"))
+                        .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                        .Where(t => t.IsClass && !t.IsAbstract && IsComponent(t))
+                        .ToArray();
+                }
+                return components;
+            }
+        }
+
+        private static bool IsComponent(Type type)
+        {
+            return type.IsDefined(typeof(ComponentAttribute), false)
+                || type.IsDefined(typeof(SettingsAttribute), false)
+                || type.IsDefined(typeof(CommandAttribute), false);
+        }
+
+        private object Create(Type type)
+        {
+            var component = type.GetCustomAttribute<ComponentAttribute>();
+            var shared = component == null || component.IsSingleton;
+            object instance;
+            lock (singletons)
+            {
+                if (shared && singletons.TryGetValue(type, out instance))
+                    return instance;
+            }
+
+            var constructors = type.GetConstructors();
+            if (constructors.Length == 0)
+                constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic);
+            var constructor = constructors.OrderByDescending(c => c.GetParameters().Length).First();
+            var args = constructor.GetParameters().Select(Resolve).ToArray();
+            instance = constructor.Invoke(args);
+
+            if (shared)
+            {
+                lock (singletons)
+                    singletons[type] = instance;
+            }
+            return instance;
+        }
+
+        private object Resolve(ParameterInfo parameter)
+        {
+            try
+            {
+                return GetInstance(parameter.ParameterType);
+            }
+            catch (ActivationException)
+            {
+                if (parameter.IsOptional)
+                    return parameter.DefaultValue;
+                throw;
+            }
+        }
+    }
+}
