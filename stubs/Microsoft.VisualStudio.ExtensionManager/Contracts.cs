@@ -40,6 +40,9 @@ namespace Microsoft.VisualStudio.ExtensionManager
     public interface IInstalledExtension : IExtension
     {
         string InstallPath { get; }
+
+        /// <summary>When it was installed; null when not known.</summary>
+        DateTimeOffset? InstalledOn { get; }
     }
 
     public interface IExtensionHeader

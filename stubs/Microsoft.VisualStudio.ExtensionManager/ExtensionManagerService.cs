@@ -26,6 +26,9 @@ namespace Microsoft.VisualStudio.ExtensionManager.Implementation
             {
                 installed.RemoveAll(e => e.Header.Identifier == extension.Header.Identifier);
                 installed.Add(extension);
+                var added = extension as InstalledExtension;
+                if (added != null && added.InstalledOn == null)
+                    added.InstalledOn = DateTimeOffset.Now;
             }
         }
 
@@ -79,6 +82,8 @@ namespace Microsoft.VisualStudio.ExtensionManager.Implementation
         public IExtensionHeader Header { get; private set; }
 
         public string InstallPath { get; private set; }
+
+        public DateTimeOffset? InstalledOn { get; set; }
 
         public List<ExtensionContent> Content { get; } = new List<ExtensionContent>();
 
