@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Windows;
 using System.Windows.Threading;
 using Clide.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -49,7 +48,8 @@ namespace Clide
 
         private DevEnv()
         {
-            dispatcher = Application.Current != null ? Application.Current.Dispatcher : Dispatcher.CurrentDispatcher;
+            // Created by the package on the host's UI thread.
+            dispatcher = Dispatcher.CurrentDispatcher;
             ServiceLocator = new ComponentLocator(this);
         }
 
