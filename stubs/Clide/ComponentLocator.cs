@@ -16,7 +16,7 @@ namespace Clide
 {
     internal class ComponentLocator : ServiceLocatorImplBase, Microsoft.Practices.ServiceLocation.IServiceLocator
     {
-        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+        private readonly Dictionary<Type, Lazy<object>> services = new Dictionary<Type, Lazy<object>>();
         private readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
         private readonly DevEnv devEnv;
         private Type[] components;
@@ -25,15 +25,26 @@ namespace Clide
         public ComponentLocator(DevEnv devEnv)
         {
             this.devEnv = devEnv;
-            services[typeof(IDevEnv)] = devEnv;
-            services[typeof(IUIThread)] = devEnv;
-            services[typeof(IStatusBar)] = devEnv;
-            services[typeof(IShellEvents)] = devEnv;
-            services[typeof(Microsoft.Practices.ServiceLocation.IServiceLocator)] = this;
-            services[typeof(IMessageBoxService)] = new MessageBoxService();
-            services[typeof(IDialogWindowFactory)] = new DialogWindowFactory();
-            services[typeof(ISettingsManager)] = new SettingsManager();
-            services[typeof(ISolutionExplorer)] = new SolutionExplorer();
+            Add(typeof(IDevEnv), () => devEnv);
+            Add(typeof(IUIThread), () => devEnv);
+            Add(typeof(IStatusBar), () => devEnv);
+            Add(typeof(IShellEvents), () => devEnv);
+            Add(typeof(Microsoft.Practices.ServiceLocation.IServiceLocator), () => this);
+            Add(typeof(ISettingsManager), () => new SettingsManager());
+            Add(typeof(ISolutionExplorer), () => new SolutionExplorer());
+            AddWindowServices();
+        }
+
+        private void Add(Type serviceType, Func<object> create)
+        {
+            services[serviceType] = new Lazy<object>(create);
+        }
+
+        /// <summary>Made on first use only: they need the WPF assemblies.</summary>
+        private void AddWindowServices()
+        {
+            Add(typeof(IMessageBoxService), () => new MessageBoxService());
+            Add(typeof(IDialogWindowFactory), () => new DialogWindowFactory());
         }
 
         protected override object DoGetInstance(Type serviceType, string key)
@@ -41,15 +52,15 @@ namespace Clide
             if (!string.IsNullOrEmpty(key))
                 throw new InvalidOperationException("No component named '" + key + "'.");
 
-            object instance;
-            if (services.TryGetValue(serviceType, out instance))
-                return instance;
+            Lazy<object> service;
+            if (services.TryGetValue(serviceType, out service))
+                return service.Value;
 
             var component = FindComponent(serviceType);
             if (component != null)
                 return Create(component);
 
-            instance = devEnv.HostServices?.GetService(serviceType);
+            var instance = devEnv.HostServices?.GetService(serviceType);
             if (instance == null)
                 throw new InvalidOperationException("No component or service for " + serviceType + ".");
             return instance;

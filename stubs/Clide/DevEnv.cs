@@ -91,7 +91,7 @@ namespace Clide
             if (dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(DispatcherPriority.Send, action);
         }
 
         void IStatusBar.ShowMessage(string message)
