@@ -18,8 +18,6 @@ namespace Clide
 
         IStatusBar StatusBar { get; }
 
-        bool IsInitialized { get; }
-
         /// <summary>Raised once the host is up.</summary>
         event EventHandler Initialized;
     }

@@ -23,10 +23,6 @@ namespace Microsoft.IdentityModel.Claims
     {
         IList<Claim> Claims { get; }
 
-        string NameClaimType { get; set; }
-
-        string RoleClaimType { get; set; }
-
         IClaimsIdentity Copy();
     }
 
