@@ -1,10 +1,10 @@
 namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 {
-    using ObvaFen.Framework;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
-    using ObvaFen.Services.Tool;
-    using ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Framework;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
+    using global::ObvaFen.Services.Tool;
+    using global::ObvaFen.Extensibility.Toolchain;
     using Teltarex.VsIde.AvrStudio.Project;
     using Teltarex.VsIde.AvrStudio.Project.Management;
     using Teltarex.VsIde.AvrStudio.Services.TargetService;
@@ -704,9 +704,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 
                 Platforms familyType;
                 bool found = GetDeviceFamilyTypeFromDeviceService(device, out familyType);
-                if (found && familyType == Platforms.Avr32)
+                if (found && familyType == Platforms.AVR32)
                     return;
-                if (found && familyType == Platforms.Avr8 && (!IsJtagIceOrTeltarexIceOrEdbgOrMEdbgOrPowerdebugger(tool)))
+                if (found && familyType == Platforms.AVR8 && (!IsJtagIceOrTeltarexIceOrEdbgOrMEdbgOrPowerdebugger(tool)))
                     return;
             }
             MenuCmd.Enabled = true;
@@ -824,7 +824,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
             {
             }
 
-            familyType = Platforms.none;
+            familyType = Platforms.NONE;
             return false;
         }
 
@@ -980,7 +980,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
                 }
             }
 
-            foreach (ObvaFen.Services.Tool.IToolInfo toolinfo in ATServiceProvider.ToolService.GetTools())
+            foreach (global::ObvaFen.Services.Tool.IToolInfo toolinfo in ATServiceProvider.ToolService.GetTools())
             {
                 if (tool.Equals(toolinfo.Name) && !string.IsNullOrEmpty(toolinfo.WebPage))
                 {

@@ -7,14 +7,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.DataBreakpointService
         /// <summary>
         /// Never null, since the constructor throws on null.
         /// </summary>
-        protected Studio.Services.DataBreakpointConfig _config;
+        protected global::ObvaFen.Services.DataBreakpointConfig _config;
 
         public const string DeviceAndToolCombinationNotSupported = "Data Breakpoint configuration is not supported by this Device and Tool combination";
         public const string LocationmaskPropertyIsNotSupported = "LocationMask property is not supported";
         public const string ConditionPropertyIsNotSupported = "Condition property is not supported";
         public const string BytecountPropertyIsNotSupported = "ByteCount property is not supported";
         public const string DatamaskPropertyIsNotSupported = "DataMask property is not supported";
-        public DataBreakpointConfigValidator(Studio.Services.DataBreakpointConfig config)
+        public DataBreakpointConfigValidator(global::ObvaFen.Services.DataBreakpointConfig config)
         {
             if (null == config )
             {
@@ -28,22 +28,22 @@ namespace Teltarex.VsIde.AvrStudio.Services.DataBreakpointService
         /// </summary>
         /// <param name="config"></param>
         /// <returns></returns>
-        public static DataBreakpointConfigValidator GetValidator(Studio.Services.DataBreakpointConfig config)
+        public static DataBreakpointConfigValidator GetValidator(global::ObvaFen.Services.DataBreakpointConfig config)
         {
             // Picks the validator from the config's own ConfigType, not from the connected target;
             // the pre-bind check compares the two separately. A null config throws
             // NullReferenceException here, before the constructor's null check can run.
             switch (config.ConfigType)
             {
-                case Studio.Services.DataBreakpointConfigType.Generic :
+                case global::ObvaFen.Services.DataBreakpointConfigType.Generic :
                     return new GenericConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.UC3 :
+                case global::ObvaFen.Services.DataBreakpointConfigType.UC3 :
                     return new UC3ConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.ARM :
+                case global::ObvaFen.Services.DataBreakpointConfigType.ARM :
                     return new ARMConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.Mega :
+                case global::ObvaFen.Services.DataBreakpointConfigType.Mega :
                     return new MegaConfigValidator(config);
-                case Studio.Services.DataBreakpointConfigType.XMega :
+                case global::ObvaFen.Services.DataBreakpointConfigType.XMega :
                     return new XMegaConfigValidator(config);
                 // Any config type not listed falls through to a validator that always rejects, so
                 // a new type needs its own case here.

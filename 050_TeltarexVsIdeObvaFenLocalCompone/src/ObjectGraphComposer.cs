@@ -82,17 +82,17 @@ namespace Teltarex.VsIde.ObvaFen.LocalComponentManagement
                 component.Status,
                 false,
                 _defaultRepoLocation,
-                Studio.Services.Pack.VersionMode.Automatic,
+                global::ObvaFen.Services.Pack.VersionMode.Automatic,
                 component.IsComponentInAtProject
                 );
         }
 
-        private IEnumerable<Studio.Services.Pack.IFileInfo> CreateFileInfos(IEnumerable<IFile> files)
+        private IEnumerable<global::ObvaFen.Services.Pack.IFileInfo> CreateFileInfos(IEnumerable<IFile> files)
         {
             // Components without files get an empty sequence rather than null.
             if (files == null)
             {
-                return Enumerable.Empty<Studio.Services.Pack.IFileInfo>();
+                return Enumerable.Empty<global::ObvaFen.Services.Pack.IFileInfo>();
             }
             return files.Select(file => new FileInfo(file.AbsolutePath,
                 file.Attribute,

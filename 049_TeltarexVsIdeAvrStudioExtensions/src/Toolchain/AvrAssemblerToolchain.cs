@@ -85,7 +85,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 		{
 			get
             {
-                return new ToolchainInfo (ToolchainNames.AvrAssembler, this.Version, Platforms.Windows, Language.Assembler, "AVR Assembler", "AVRASM");
+                return new ToolchainInfo (ToolchainNames.AvrAssembler, this.Version, Platforms.AVR8, Language.ASSEMBLY, "AVR Assembler", "AVRASM");
             }
 		}
 
@@ -177,7 +177,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
                 return verFromCache;
             }
 
-			string output = ObvaFen.Library.Toolchain.ToolchainUtils.GetUtilityVersion(toolNameWithPath, "-v");
+			string output = global::ObvaFen.Library.Toolchain.ToolchainUtils.GetUtilityVersion(toolNameWithPath, "-v");
 
 			if (!string.IsNullOrEmpty(output))
 			{

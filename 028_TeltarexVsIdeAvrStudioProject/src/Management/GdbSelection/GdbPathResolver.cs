@@ -2,9 +2,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 {
     using System;
 
-    using ObvaFen.Extensibility.Toolchain;
-    using ObvaFen.Services;
-    using ObvaFen.Services.Device;
+    using global::ObvaFen.Extensibility.Toolchain;
+    using global::ObvaFen.Services;
+    using global::ObvaFen.Services.Device;
 
     public static class GdbPathResolver
     {
@@ -98,7 +98,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection
 
         private static Platforms GetPlatform(AvrProjectNode projectNode)
         {
-            Platforms result = Platforms.UNKNOWN;
+            Platforms result = Platforms.NONE;
             IDeviceInfoService deviceInfoService = ATServiceProvider.DeviceService;
             if (deviceInfoService != null)
             {
