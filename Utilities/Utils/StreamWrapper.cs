@@ -1,7 +1,6 @@
 // Lets .NET serializers read and write a solution options stream of the shell.
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.OLE.Interop;
 
 namespace Teltarex.VsIde.AvrStudio.Utils
