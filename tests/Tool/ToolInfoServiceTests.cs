@@ -13,6 +13,10 @@ using ObvaFen.Services.Tool;
 using Teltarex.VsIde.AvrStudio.Services.ToolService;
 using Xunit;
 
+// The services are found through one static locator, and the tool service loads on a thread of its
+// own: test classes that set the locator must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Tool
 {
     [Collection("ATServiceProvider")]
