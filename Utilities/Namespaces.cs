@@ -13,3 +13,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.Utilities
     {
     }
 }
+
+namespace Teltarex.VsIde.ObvaFen.Utilities
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
