@@ -1,5 +1,5 @@
 // A most-recently-used list for an editable combo box: the newest entry first, no repeats, at most
-// Size entries.
+// the given number of entries.
 using System;
 using System.Collections.ObjectModel;
 
@@ -7,16 +7,16 @@ namespace Teltarex.VsIde.AvrStudio.Utils
 {
     public class MruList : ObservableCollection<string>
     {
+        private readonly int _size;
+
         public MruList(int size)
         {
-            Size = size;
+            _size = size;
         }
-
-        public int Size { get; private set; }
 
         /// <summary>
         /// Puts the entry at the top; an entry already in the list (any case) moves up, and the oldest
-        /// ones past Size fall off. Empty text is not added.
+        /// ones past the size fall off. Empty text is not added.
         /// </summary>
         public void AddToList(string entry)
         {
@@ -32,7 +32,7 @@ namespace Teltarex.VsIde.AvrStudio.Utils
                 }
             }
             Insert(0, entry);
-            while (Count > Size)
+            while (Count > _size)
             {
                 RemoveAt(Count - 1);
             }

@@ -2,17 +2,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 
 namespace Teltarex.VsIde.AvrStudio.Utils.ObservableLinkedList
 {
-    public class ObservableLinkedList<T> : IEnumerable<T>, INotifyCollectionChanged, INotifyPropertyChanged
+    public class ObservableLinkedList<T> : IEnumerable<T>, INotifyCollectionChanged
     {
         private readonly LinkedList<T> _list = new LinkedList<T>();
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public int Count
         {
@@ -62,7 +59,6 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ObservableLinkedList
         private void OnChanged(NotifyCollectionChangedEventArgs e)
         {
             CollectionChanged?.Invoke(this, e);
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Count"));
         }
     }
 }

@@ -9,13 +9,10 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ReadWriteCsv
 {
     public class CsvRow : List<string>
     {
-        public string LineText { get; set; }
     }
 
     public class CsvFileWriter : StreamWriter
     {
-        public CsvFileWriter(Stream stream) : base(stream) { }
-
         public CsvFileWriter(string filename) : base(filename) { }
 
         public void WriteRow(CsvRow row)
@@ -39,15 +36,12 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ReadWriteCsv
                 }
                 first = false;
             }
-            row.LineText = builder.ToString();
-            WriteLine(row.LineText);
+            WriteLine(builder.ToString());
         }
     }
 
     public class CsvFileReader : StreamReader
     {
-        public CsvFileReader(Stream stream) : base(stream) { }
-
         public CsvFileReader(string filename) : base(filename) { }
 
         /// <summary>
@@ -61,7 +55,6 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ReadWriteCsv
             {
                 return false;
             }
-            var text = new StringBuilder(line);
             var field = new StringBuilder();
             bool quoted = false;
             int pos = 0;
@@ -80,7 +73,6 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ReadWriteCsv
                         break;
                     }
                     field.Append(Environment.NewLine);
-                    text.Append(Environment.NewLine).Append(line);
                     pos = 0;
                     continue;
                 }
@@ -119,7 +111,6 @@ namespace Teltarex.VsIde.AvrStudio.Utils.ReadWriteCsv
                 }
             }
             row.Add(field.ToString());
-            row.LineText = text.ToString();
             return true;
         }
     }
