@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests.ObvaFenServices
 {
+    [Collection("ATServiceProvider")]
     public class ATServiceProviderTests
     {
         private class StudioInfo : IStudioInfoService, SStudioInfoService
