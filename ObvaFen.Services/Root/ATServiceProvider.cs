@@ -87,11 +87,6 @@ namespace ObvaFen.Services
             get { return GetService<SDeviceSupportService, IDeviceSupportService>(); }
         }
 
-        public static ITraceService TraceService
-        {
-            get { return GetService<STraceService, ITraceService>(); }
-        }
-
         public static IStartPageMRUList StartPageMRUListService
         {
             get { return GetService<SStartPageMRUList, IStartPageMRUList>(); }

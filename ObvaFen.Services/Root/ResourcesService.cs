@@ -19,11 +19,4 @@ namespace ObvaFen.Services
         string ConsumerName { get; }
         string ConsumerId { get; }
     }
-
-    /// <summary>
-    /// Service id of the target service.
-    /// </summary>
-    public interface STargetService
-    {
-    }
 }
