@@ -26,6 +26,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
 using MessageBox = System.Windows.MessageBox;
+using DialogButton = ObvaFen.Services.DialogButton;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 {

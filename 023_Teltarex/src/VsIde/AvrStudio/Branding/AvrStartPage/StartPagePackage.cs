@@ -26,6 +26,7 @@ using Microsoft.VisualStudio.VSHelp;
 using Microsoft.Win32;
 
 using Process = System.Diagnostics.Process;
+using DialogButton = ObvaFen.Services.DialogButton;
 
 namespace Teltarex.VsIde.AvrStudio.Branding.AvrStartPage
 {
