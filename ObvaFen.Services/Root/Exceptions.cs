@@ -42,4 +42,15 @@ namespace ObvaFen.Services
         {
         }
     }
+
+    /// <summary>
+    /// A project has no file of the given name.
+    /// </summary>
+    public class FileHierarchyDoesNotExistException : Exception
+    {
+        public FileHierarchyDoesNotExistException()
+            : base("The file does not exist in the project.")
+        {
+        }
+    }
 }
