@@ -115,15 +115,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             Resume,
             Go,
+            GoBreak,
             BreakDuringLaunch
         }
 
         public enum StepMode
         {
             StepInstruction = 0,
-            StepInto = 1,
-            StepOver = 2,
-            StepOut = 3
+            StepSourceLine = 1,
+            StepOverInstruction = 2,
+            StepOverSourceLine = 3,
+            StepOut = 4,
+            StepReverseOverInstruction = 5,
+            StepReverseOverSourceLine = 6
         }
 
         public class TargetHaltedEventArgs : EventArgs
@@ -190,6 +194,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             get { return symbolsProxy ?? (symbolsProxy = new SymbolsProxy(channel)); }
         }
 
+        private ResourcesProxy resourcesProxy;
+
+        public ResourcesProxy ResourcesProxy
+        {
+            get { return resourcesProxy ?? (resourcesProxy = new ResourcesProxy(channel)); }
+        }
+
         public DisassemblyProxy DisassemblyProxy
         {
             get { return disassemblyProxy ?? (disassemblyProxy = new DisassemblyProxy(channel)); }
@@ -242,9 +253,25 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return attaching;
         }
 
-        public string GetMemType(string memType)
+        /// <summary>
+        /// The back end's memory type of an address space; null for one it does not have.
+        /// </summary>
+        public string GetMemType(string addressSpace)
         {
-            return memType;
+            switch ((addressSpace ?? string.Empty).ToLowerInvariant())
+            {
+                case "prog":
+                case "flash":
+                case "progmem":
+                    return "prog";
+                case "data":
+                case "sram":
+                case "ram":
+                    return "data";
+                case "eeprom":
+                    return "eeprom";
+            }
+            return null;
         }
 
         public Dictionary<string, RegistersContext> RefreshRegisters()
@@ -509,10 +536,26 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return status;
         }
 
-        public static bool IsVoltageWithinDeviceLimits(double voltage, IDevice device, out double vccMin, out double vccMax)
+        public void GetBinaryContentDescription(out string description, string path)
         {
-            vccMin = 1.8;
-            vccMax = 5.5;
+            object result;
+            IStatus status;
+            description = Call(out result, out status, "describeFile", path, programmingProperties) ? result as string : status.Message;
+        }
+
+        /// <summary>
+        /// The operating voltage range of the device over its variants, as its description gives it.
+        /// </summary>
+        public static bool IsVoltageWithinDeviceLimits(double voltage, string deviceName, out double vccMin, out double vccMax)
+        {
+            vccMin = 0;
+            vccMax = 0;
+            var devices = ATServiceProvider.GetService<SDeviceInfoService, IDeviceInfoService>();
+            IDevice device = devices == null || deviceName == null ? null : devices.GetDeviceFromName(deviceName);
+            if (device == null || device.Variants == null || device.Variants.Count == 0)
+                return true;
+            vccMin = device.Variants.Min(v => v.VccMin);
+            vccMax = device.Variants.Max(v => v.VccMax);
             return voltage >= vccMin && voltage <= vccMax;
         }
     }

@@ -48,6 +48,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands
         {
             done?.Invoke(status, outObject);
         }
+
+        public void ReportAsDone(IStatus status, object outObject)
+        {
+            Done(status, outObject);
+        }
     }
 
     public interface ITargetCommand

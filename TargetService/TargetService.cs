@@ -36,11 +36,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
     public class TargetManagerOptions
     {
         public bool HideUnsupportedCombos { get; set; }
+        public bool CheckFirmware { get; set; }
+        public bool PickAvailDebugger { get; set; }
     }
 
     public class TargetService : ITargetService, ITargetService2, STargetService
     {
-        private static readonly TargetManagerOptions options = new TargetManagerOptions { HideUnsupportedCombos = true };
+        private static readonly TargetManagerOptions options = new TargetManagerOptions { HideUnsupportedCombos = true, CheckFirmware = true };
 
         private readonly string host;
         private readonly int port;

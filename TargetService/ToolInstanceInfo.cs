@@ -153,6 +153,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return key != null && long.TryParse(GetInterfacePropertyString(key), out clock) ? clock : 0;
         }
 
+        public void SetClock(long clock, string iface, bool debugging)
+        {
+            string key = TargetTracker.GetIfaceClockParamName(iface, !debugging);
+            if (key != null)
+                GetInterfaceProperties()[key] = clock.ToString(CultureInfo.InvariantCulture);
+        }
+
         public void SetClock(long clock, bool debugging)
         {
             string key = ClockKey(debugging);

@@ -231,17 +231,31 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return Call(out result, out status, "setDevice", deviceName, iface, options);
         }
 
-        public bool RegisterDevice(string deviceName, string iface, IDictionary<string, object> options, out IStatus status)
-        {
-            return CreateDeviceObject(out status, deviceName, iface, options);
-        }
-
         public List<Dictionary<string, object>> DetectDevices(string iface, out IStatus status)
         {
             object result;
             return Call(out result, out status, "detectDevices", iface)
                 ? RemoteService.List(result).Select(RemoteService.Map).ToList()
                 : new List<Dictionary<string, object>>();
+        }
+
+        public void DeleteDebugTarget(DebugTarget target)
+        {
+            target.TerminateDebugSession();
+            owner?.RemoveTarget(target);
+        }
+
+        /// <summary>
+        /// Sets the device and the session options of the tool for the next launch.
+        /// </summary>
+        public bool RegisterDevice(string deviceName, string iface, Dictionary<string, object> options, Dictionary<string, object> debugOptions, object projectInfo)
+        {
+            IStatus status;
+            var all = new Dictionary<string, object>(options ?? new Dictionary<string, object>());
+            if (debugOptions != null)
+                foreach (var kv in debugOptions)
+                    all[kv.Key] = kv.Value;
+            return CreateDeviceObject(out status, deviceName, iface, all);
         }
 
         public ToolInstanceInfo GetDefaultSettings()
@@ -368,6 +382,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return deviceName != null;
         }
 
+        public string ExternalTargetFamilyNameEDBG
+        {
+            get
+            {
+                object result;
+                IStatus status;
+                return tool.Call(out result, out status, "getExternalTargetFamily") ? result as string : null;
+            }
+        }
+
+        public bool SupportsInterface(string iface)
+        {
+            return tool.ToolInfo == null || tool.ToolInfo.ProgrammingInterfaces.Concat(tool.ToolInfo.DebuggingInterfaces)
+                .Any(i => string.Equals(i.Name, iface, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool ConnectWithStatus(out IStatus status)
+        {
+            object result;
+            return tool.Call(out result, out status, "connect");
+        }
+
+        public void Disconnect()
+        {
+            object result;
+            IStatus status;
+            tool.Call(out result, out status, "disconnect");
+        }
+
         public KitModeProperties GetKitModeProperties()
         {
             return new KitModeProperties(tool);
@@ -399,11 +442,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             var modes = tool.Call(out result, out status, "getKitModes") ? RemoteService.Map(result) : new Dictionary<string, object>();
             Valid = modes.Count > 0;
             ProdUri = RemoteService.Get<string>(modes, "ProdUri");
+            MBedKitUri = RemoteService.Get<string>(modes, "MBedKitUri");
+            CanSwitchMode = RemoteService.Get<bool>(modes, "CanSwitchMode");
         }
 
         public bool Valid { get; private set; }
 
         public string ProdUri { get; private set; }
+
+        public string MBedKitUri { get; private set; }
+
+        public bool CanSwitchMode { get; private set; }
 
         public bool SwitchMode(KitMode mode, bool persist, out IStatus status)
         {
@@ -489,6 +538,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             IsUsbToolListChangePollPaused = false;
         }
 
+        public static string GetIfaceClockParamName(IProgDbgInterface iface, bool programming)
+        {
+            return GetIfaceClockParamName(iface == null ? null : iface.Name, programming);
+        }
+
         public static string GetIfaceClockParamName(string iface, bool programming)
         {
             string name = (iface ?? string.Empty).ToLowerInvariant();
@@ -503,7 +557,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
     public class TargetRegister
     {
-        public TargetRegister(IRegister register, IAddressSpace addressSpace)
+        public TargetRegister(IRegister register, string addressSpace)
         {
             Name = register.Name;
             Text = register.Text;
@@ -511,7 +565,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             Size = register.Size;
             Mask = register.Mask;
             ReadWrite = register.ReadWrite;
-            AddressSpace = addressSpace == null ? null : addressSpace.Id;
+            AddressSpace = addressSpace;
         }
 
         public string Name { get; set; }
@@ -571,6 +625,24 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             public bool HasProcessedBreakpoint(ulong address, string breakpointId)
             {
                 return false;
+            }
+
+            public bool ShouldProcessBreakpoint(ulong address, string breakpointId)
+            {
+                return true;
+            }
+
+            public string OnEvalExpr(string expression)
+            {
+                return expression;
+            }
+
+            public void OnHalt(ulong pc, string reason)
+            {
+            }
+
+            public void OnResume()
+            {
             }
         }
     }

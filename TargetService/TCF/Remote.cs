@@ -212,22 +212,18 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             return List(result).Select(Convert.ToByte).ToArray();
         }
 
-        public bool SetMemory(string memType, ulong address, int wordSize, byte[] data, int mode, out MemoryError[] errors)
+        public List<MemoryError> SetMemory(string memType, ulong address, int wordSize, int count, int mode, byte[] data, out IStatus status)
         {
             object result;
-            IStatus status;
-            if (!TryCommand(out result, out status, "set", contextId(), memType, address, data.Select(b => (int)b).ToArray()))
-            {
-                errors = new[] { new MemoryError { addr = address, size = (ulong)data.Length, msg = status.Message } };
-                return false;
-            }
-            errors = new MemoryError[0];
+            int size = Math.Min(data.Length, count * wordSize);
+            if (!TryCommand(out result, out status, "set", contextId(), memType, address, data.Take(size).Select(b => (int)b).ToArray()))
+                return new List<MemoryError> { new MemoryError { addr = address, size = (ulong)size, msg = status.Message } };
             IMemoryListener[] copy;
             lock (listeners)
                 copy = listeners.ToArray();
             foreach (IMemoryListener listener in copy)
                 listener.OnMemoryChanged(contextId());
-            return true;
+            return new List<MemoryError>();
         }
     }
 
@@ -267,8 +263,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
 
         public bool Remove(List<string> ids)
         {
-            object result;
             IStatus status;
+            return Remove(ids, out status);
+        }
+
+        public bool Remove(List<string> ids, out IStatus status)
+        {
+            object result;
             if (!TryCommand(out result, out status, "remove", ids))
                 return false;
             foreach (string id in ids)
@@ -281,18 +282,29 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
 
         public bool Enable(List<string> ids)
         {
-            return SetEnabled(ids, true);
+            IStatus status;
+            return SetEnabled(ids, true, out status);
+        }
+
+        public bool Enable(List<string> ids, out IStatus status)
+        {
+            return SetEnabled(ids, true, out status);
         }
 
         public bool Disable(List<string> ids)
         {
-            return SetEnabled(ids, false);
+            IStatus status;
+            return SetEnabled(ids, false, out status);
         }
 
-        private bool SetEnabled(List<string> ids, bool enabled)
+        public bool Disable(List<string> ids, out IStatus status)
+        {
+            return SetEnabled(ids, false, out status);
+        }
+
+        private bool SetEnabled(List<string> ids, bool enabled, out IStatus status)
         {
             object result;
-            IStatus status;
             return TryCommand(out result, out status, enabled ? "enable" : "disable", ids);
         }
 
@@ -431,6 +443,61 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             };
         }
 
+        /// <summary>
+        /// Creates and evaluates an expression in a frame, with the symbol of its type.
+        /// </summary>
+        public bool Compute(string contextId, string language, string expression, out ExpressionInfo info, out ValueInfo value, out SymbolInfo symbol, out IStatus status)
+        {
+            value = null;
+            symbol = null;
+            info = Create(contextId, expression);
+            if (info == null)
+            {
+                status = new Status(StatusId, StatusSeverity.Error, "Unable to create expression " + expression);
+                return false;
+            }
+            value = Evaluate(info.ID);
+            status = new Status(StatusId, value == null ? StatusSeverity.Error : StatusSeverity.Information, expression);
+            return value != null;
+        }
+
+        public List<string> GetChildren(string contextId)
+        {
+            object result;
+            IStatus status;
+            return TryCommand(out result, out status, "getChildren", contextId) ? List(result).Select(Convert.ToString).ToList() : new List<string>();
+        }
+
+        public List<ExpressionInfo> GetChildrenRange(string parentExpression, int first, int count)
+        {
+            object result;
+            IStatus status;
+            var children = new List<ExpressionInfo>();
+            if (!TryCommand(out result, out status, "getChildrenRange", parentExpression, first, count))
+                return children;
+            foreach (var m in List(result).Select(Map))
+                children.Add(new ExpressionInfo { ID = Get<string>(m, "ID"), Expression = Get<string>(m, "Expression"), Val = Get<string>(m, "Val"), Type = Get<string>(m, "Type"), Numchildren = Get<int>(m, "Numchildren") });
+            return children;
+        }
+
+        public void Dispose(string id)
+        {
+            object result;
+            IStatus status;
+            if (id != null && contexts.Remove(id))
+                TryCommand(out result, out status, "dispose", id);
+        }
+
+        private readonly List<string> disposeQueue = new List<string>();
+
+        /// <summary>
+        /// Disposes the expression with the next flush.
+        /// </summary>
+        public void QueueDispose(string id)
+        {
+            disposeQueue.Add(id);
+        }
+
         public bool Assign(string id, string value)
         {
             object result;
@@ -440,12 +507,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
 
         public void Flush()
         {
-            contexts.Clear();
+            foreach (string id in disposeQueue)
+                Dispose(id);
+            disposeQueue.Clear();
         }
 
         public static string GetExpressionValueAsString(DebugTarget target, Func<ulong, string> stringGetter, ExpressionInfo expression,
-            SymbolInfo symbol, ValueInfo value, uint radix, ref bool canAssign)
+            SymbolInfo symbol, ValueInfo value, uint radix, ref bool canAssign, ref string typeName)
         {
+            if (symbol != null && symbol.Name != null)
+                typeName = symbol.Name;
+            canAssign = canAssign && expression != null && expression.CanAssign;
             if (value == null)
                 return expression == null ? string.Empty : expression.Val;
             if (value.Value == null)
@@ -473,11 +545,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             return new SymbolInfo { Name = Get<string>(m, "Name"), Length = Get<int>(m, "Length"), Size = Get<int>(m, "Size"), TypeClass = Get<int>(m, "TypeClass") };
         }
 
+        public List<string> GetChildren(string typeId)
+        {
+            object result;
+            IStatus status;
+            return typeId != null && TryCommand(out result, out status, "getChildren", typeId) ? List(result).Select(Convert.ToString).ToList() : new List<string>();
+        }
+
         public string Find(string contextId, string name)
         {
             object result;
             IStatus status;
             return TryCommand(out result, out status, "find", contextId, name) ? result as string : null;
+        }
+    }
+
+    public class ResourcesProxy : RemoteService
+    {
+        public ResourcesProxy(Channel channel) : base(channel, "Resources")
+        {
+        }
+
+        /// <summary>
+        /// The DWT comparators of the target and who holds them: a list of dictionaries.
+        /// </summary>
+        public object QueryDWTAllocationSummary()
+        {
+            object result;
+            IStatus status;
+            return TryCommand(out result, out status, "queryDWTAllocationSummary") ? List(result).ToList() : new List<object>();
         }
     }
 

@@ -53,6 +53,31 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public ulong RP { get; set; }
         public string File { get; set; }
         public int Line { get; set; }
+        public string Func { get; set; }
+        public List<StackArgument> Args { get; set; }
+    }
+
+    /// <summary>
+    /// An argument of a stack frame's function.
+    /// </summary>
+    public class StackArgument
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+        public string Type { get; set; }
+
+        public string GetFormattedString(bool name, bool value, bool type)
+        {
+            var parts = new List<string>();
+            if (type && Type != null)
+                parts.Add(Type);
+            if (name && Name != null)
+                parts.Add(Name);
+            string text = string.Join(" ", parts);
+            if (value && Value != null)
+                text = text.Length == 0 ? Value : text + " = " + Value;
+            return text;
+        }
     }
 
     public class ValueInfo
@@ -121,6 +146,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
     public interface IBreakpointData
     {
         Dictionary<string, object> GetProperties();
+        ulong GetAddress();
+        string GetFile();
+        int GetLine();
+        string GetFunction();
     }
 
     public class BreakpointData : IBreakpointData
@@ -136,6 +165,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         {
             return properties;
         }
+
+        private object Property(string key)
+        {
+            object value;
+            return properties.TryGetValue(key, out value) ? value : null;
+        }
+
+        public ulong GetAddress()
+        {
+            object value = Property("Location");
+            ulong address;
+            return value is string ? (ulong.TryParse((string)value, out address) ? address : 0) : Convert.ToUInt64(value ?? 0);
+        }
+
+        public string GetFile()
+        {
+            return Property("File") as string;
+        }
+
+        public int GetLine()
+        {
+            object value = Property("Line");
+            return value == null ? -1 : Convert.ToInt32(value);
+        }
+
+        public string GetFunction()
+        {
+            return Property("Function") as string;
+        }
     }
 
     public interface IBreakpoints
@@ -144,8 +202,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         bool Add(IBreakpointData breakpoint, out IStatus status);
         bool Change(IBreakpointData breakpoint);
         bool Remove(List<string> ids);
+        bool Remove(List<string> ids, out IStatus status);
         bool Enable(List<string> ids);
+        bool Enable(List<string> ids, out IStatus status);
         bool Disable(List<string> ids);
+        bool Disable(List<string> ids, out IStatus status);
         IBreakpointData GetProperties(string id);
         string GetError(string id);
     }
@@ -183,7 +244,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         void AddListener(IMemoryListener listener);
         void RemoveListener(IMemoryListener listener);
         byte[] GetMemory(string memType, ulong address, int wordSize, int count, int mode, out MemoryError[] errors);
-        bool SetMemory(string memType, ulong address, int wordSize, byte[] data, int mode, out MemoryError[] errors);
+        List<MemoryError> SetMemory(string memType, ulong address, int wordSize, int count, int mode, byte[] data, out IStatus status);
     }
 
     public interface ILineNumbers
