@@ -19,6 +19,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         Debugging
     }
 
+    public enum ToolUpgradeStatus
+    {
+        None = 0,
+        UpToDate = 1,
+        UpgradeRecommended = 2,
+        UpgradeNeeded = 4
+    }
+
     public delegate void TargetsChangedEventHandler(object sender, EventArgs e);
 
     public interface IKnownTool

@@ -512,7 +512,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             disposeQueue.Clear();
         }
 
-        public static string GetExpressionValueAsString(DebugTarget target, Func<ulong, string> stringGetter, ExpressionInfo expression,
+        public static string GetExpressionValueAsString(DebugTarget target, Func<string> stringGetter, ExpressionInfo expression,
             SymbolInfo symbol, ValueInfo value, uint radix, ref bool canAssign, ref string typeName)
         {
             if (symbol != null && symbol.Name != null)
@@ -524,7 +524,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
                 return value.Val;
             ulong number = value.GetValueAsUlong();
             if (symbol != null && symbol.TypeClass == (int)TypeClass.Pointer && stringGetter != null)
-                return "0x" + number.ToString("X") + " " + stringGetter(number);
+                return "0x" + number.ToString("X") + " " + stringGetter();
             return radix == 16 ? "0x" + number.ToString("X") : number.ToString();
         }
     }
