@@ -18,12 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         ITraceProxy TraceProxy { get; }
     }
 
-    public interface ITarget2 : ITarget
-    {
-        string ToolName { get; }
-    }
-
-    public class Target : ITarget2
+    public class Target : ITarget, ITarget2
     {
         protected readonly Channel channel;
         private ExpressionsProxy expressionsProxy;

@@ -2,9 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Threading;
 using ObvaFen.Services;
 using ObvaFen.Services.Tool;
+using Teltarex.VsIde.AvrStudio.Services.BackendService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.Remote;
 
@@ -44,8 +46,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
     {
         private static readonly TargetManagerOptions options = new TargetManagerOptions { HideUnsupportedCombos = true, CheckFirmware = true };
 
-        private readonly string host;
-        private readonly int port;
+        private readonly IBackendService backendService;
+        private string host;
+        private int port;
         private readonly List<Target> targets = new List<Target>();
         private readonly List<KnownTool> nonDetectable = new List<KnownTool>();
         private Channel channel;
@@ -59,15 +62,29 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         }
 
         /// <summary>
-        /// The back end is reached at host and port, as its backend settings give them.
+        /// The back end is reached at a fixed host and port.
         /// </summary>
-        public TargetService(string host, int port)
+        public TargetService(string host, int port) : this(null)
         {
             this.host = host;
             this.port = port;
+        }
+
+        /// <summary>
+        /// The back end is the running one of the backend service, at the host and port it was started or attached on.
+        /// </summary>
+        public TargetService(IBackendService backendService)
+        {
+            this.backendService = backendService;
+            ConnectTimeout = 10000;
             if (MainThreadDispatcher == null)
                 MainThreadDispatcher = Dispatcher.CurrentDispatcher;
         }
+
+        /// <summary>
+        /// How long a back end that is starting up is waited for, in milliseconds.
+        /// </summary>
+        public int ConnectTimeout { get; set; }
 
         public bool IsConnected
         {
@@ -83,16 +100,31 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             if (IsConnected)
                 return new Status(RemoteService.StatusId, StatusSeverity.Information, "Connected to the back end at " + host + ":" + port);
-            try
+            if (backendService != null)
             {
-                channel = new Channel(host, port);
-                return new Status(RemoteService.StatusId, StatusSeverity.Information, "Connected to the back end at " + host + ":" + port);
+                IBackend backend = backendService.Backends.FirstOrDefault(b => b.IsRunning);
+                if (backend == null)
+                    return new Status((int)ServiceErrors.Target_StatusCode_NotConnected, StatusSeverity.Error, "No back end is running");
+                host = backend.ConnectedHost;
+                port = backend.ConnectedPort;
             }
-            catch (System.Net.Sockets.SocketException ex)
+            DateTime until = DateTime.Now.AddMilliseconds(ConnectTimeout);
+            while (true)
             {
-                channel = null;
-                return new Status((int)ServiceErrors.Target_StatusCode_NotConnected, StatusSeverity.Error,
-                    "Unable to connect to the back end at " + host + ":" + port + ": " + ex.Message, ex);
+                try
+                {
+                    channel = new Channel(host, port);
+                    return new Status(RemoteService.StatusId, StatusSeverity.Information, "Connected to the back end at " + host + ":" + port);
+                }
+                catch (System.Net.Sockets.SocketException ex)
+                {
+                    channel = null;
+                    // A back end that was just started may not listen yet.
+                    if (DateTime.Now >= until)
+                        return new Status((int)ServiceErrors.Target_StatusCode_NotConnected, StatusSeverity.Error,
+                            "Unable to connect to the back end at " + host + ":" + port + ": " + ex.Message, ex);
+                    Thread.Sleep(100);
+                }
             }
         }
 

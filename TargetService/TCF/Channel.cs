@@ -61,7 +61,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
 
         public static object FromJson(string text)
         {
-            return string.IsNullOrEmpty(text) ? null : json.DeserializeObject(text);
+            return string.IsNullOrEmpty(text) || text == "null" ? null : json.DeserializeObject(text);
         }
 
         public static byte[] Frame(IEnumerable<string> tokens)
@@ -167,16 +167,30 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
                                 reply.Unknown = true;
                             else
                             {
-                                object error = message.Count > 2 ? FromJson(message[2]) : null;
-                                reply.Error = error == null ? null : error.ToString();
-                                reply.Result = message.Count > 3 ? FromJson(message[3]) : null;
+                                try
+                                {
+                                    object error = message.Count > 2 ? FromJson(message[2]) : null;
+                                    reply.Error = error == null ? null : error.ToString();
+                                    reply.Result = message.Count > 3 ? FromJson(message[3]) : null;
+                                }
+                                catch (ArgumentException ex)
+                                {
+                                    reply.Error = "Malformed reply from the back end: " + ex.Message;
+                                }
                             }
                             reply.Done.Set();
                             break;
                         case "E":
                             var args = new object[Math.Max(0, message.Count - 3)];
-                            for (int i = 0; i < args.Length; i++)
-                                args[i] = FromJson(message[i + 3]);
+                            try
+                            {
+                                for (int i = 0; i < args.Length; i++)
+                                    args[i] = FromJson(message[i + 3]);
+                            }
+                            catch (ArgumentException)
+                            {
+                                continue;
+                            }
                             EventReceived?.Invoke(message[1], message.Count > 2 ? message[2] : "", args);
                             break;
                     }

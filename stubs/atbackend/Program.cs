@@ -56,10 +56,10 @@ namespace AtBackend
                 if (message.Count < 4 || message[0] != "C")
                     continue;
                 string token = message[1];
-                object[] args = message.Skip(4).Select(a => json.DeserializeObject(a)).ToArray();
                 object result;
                 try
                 {
+                    object[] args = message.Skip(4).Select(a => a == "null" ? null : json.DeserializeObject(a)).ToArray();
                     lock (modelLock)
                     {
                         if (!Dispatch(message[2], message[3], args, out result))
