@@ -87,9 +87,19 @@ namespace ObvaFen.Services
             get { return GetService<SDeviceSupportService, IDeviceSupportService>(); }
         }
 
-        public static ITraceService TraceService
+        public static IStartPageMRUList StartPageMRUListService
         {
-            get { return GetService<STraceService, ITraceService>(); }
+            get { return GetService<SStartPageMRUList, IStartPageMRUList>(); }
+        }
+
+        public static IDataBreakpointService DataBreakpointService
+        {
+            get { return GetService<SDataBreakpointService, IDataBreakpointService>(); }
+        }
+
+        public static IAsfService AsfService
+        {
+            get { return GetService<SAsfService, IAsfService>(); }
         }
 
         public static IStudioInfoService StudioInfoService

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests.ObvaFenServices
 {
+    [Collection("ATServiceProvider")]
     public class ATServiceProviderTests
     {
         private class StudioInfo : IStudioInfoService, SStudioInfoService
@@ -13,6 +14,7 @@ namespace Tests.ObvaFenServices
             public string ProductName { get { return "Studio"; } }
             public Version ProductVersion { get { return new Version(7, 0); } }
             public string UserAppDataPath { get { return null; } }
+            public string IronPythonLibPath { get { return null; } }
         }
 
         [Fact]
