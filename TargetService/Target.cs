@@ -65,6 +65,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             get { return ProcessesContextid; }
         }
 
+        /// <summary>
+        /// The back end's context of the target's device: that of the session, else that of the tool.
+        /// </summary>
+        public IDeviceContext DeviceContext
+        {
+            get { return channel == null ? null : new DeviceContextProxy(channel, ProcessesContextid ?? Tool.ToolSerialNumber); }
+        }
+
         public ExpressionsProxy ExpressionsProxy
         {
             get { return expressionsProxy ?? (expressionsProxy = new ExpressionsProxy(channel)); }

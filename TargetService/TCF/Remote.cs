@@ -577,6 +577,34 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
         }
     }
 
+    public class DeviceContextProxy : RemoteService, IDeviceContext
+    {
+        private readonly string contextId;
+
+        public DeviceContextProxy(Channel channel, string contextId) : base(channel, "Device")
+        {
+            this.contextId = contextId;
+        }
+
+        public string GetName()
+        {
+            return Get<string>(GetProperties(), "Name");
+        }
+
+        public Dictionary<string, object> GetProperties()
+        {
+            object result;
+            IStatus status;
+            return TryCommand(out result, out status, "getContext", contextId) ? Map(result) : new Dictionary<string, object>();
+        }
+
+        public bool SpecialOperation(DeviceSpecialOperation operation, out IStatus status)
+        {
+            object result;
+            return TryCommand(out result, out status, "specialOperation", contextId, operation.ToString());
+        }
+    }
+
     public class StackTraceProxy : RemoteService
     {
         public StackTraceProxy(Channel channel) : base(channel, "StackTrace")

@@ -33,6 +33,21 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         TypeClassStructPointer = 10
     }
 
+    public enum DeviceSpecialOperation
+    {
+        DISABLE_DEBUGWIRE
+    }
+
+    /// <summary>
+    /// The device of a target as the back end holds it.
+    /// </summary>
+    public interface IDeviceContext
+    {
+        string GetName();
+        Dictionary<string, object> GetProperties();
+        bool SpecialOperation(DeviceSpecialOperation operation, out IStatus status);
+    }
+
     public class CodeLocation
     {
         public string File { get; set; }
