@@ -520,11 +520,6 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             hooks.Add(new KeyValuePair<Regex, IToolHook>(new Regex(toolNamePattern), hook));
         }
-
-        public IEnumerable<IToolHook> GetHooks(KnownTool tool)
-        {
-            return hooks.Where(h => h.Key.IsMatch(tool.ToolName ?? string.Empty)).Select(h => h.Value);
-        }
     }
 
     /// <summary>

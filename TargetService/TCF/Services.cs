@@ -2,6 +2,7 @@
 // expressions, symbols, stack trace and disassembly.
 using System;
 using System.Collections.Generic;
+using Microsoft.VisualStudio.Debugger.Interop;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services.RunControl;
 
@@ -233,6 +234,26 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public string File { get; set; }
         public int Line { get; set; }
         public string Opcode { get; set; }
+
+        /// <summary>
+        /// The line as the debugger's disassembly window takes it; the file is carried on from the line before
+        /// when the back end gives none.
+        /// </summary>
+        public DisassemblyData GetMicrosoftDisassemblyFields(string lastFile, string architecture)
+        {
+            string file = string.IsNullOrEmpty(File) ? lastFile : File;
+            return new DisassemblyData
+            {
+                dwFields = enum_DISASSEMBLY_STREAM_FIELDS.DSF_ADDRESS | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODEBYTES
+                    | enum_DISASSEMBLY_STREAM_FIELDS.DSF_OPCODE | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODELOCATIONID,
+                bstrAddress = (architecture != null && architecture.StartsWith("AVR8", StringComparison.OrdinalIgnoreCase) ? Address.ToString("X4") : Address.ToString("X8")),
+                uCodeLocationId = Address,
+                bstrCodeBytes = Bytes,
+                bstrOpcode = Opcode,
+                bstrDocumentUrl = file,
+                dwByteOffset = 0
+            };
+        }
     }
 
     public interface IRegistersContext
