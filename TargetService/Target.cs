@@ -172,10 +172,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public List<KeyValuePair<string, string>> SegmentsInLaunchedFile { get; private set; }
         public object ScriptInterface { get; set; }
 
-        public object ProcessContext
-        {
-            get { return ProcessesContextid; }
-        }
+        /// <summary>
+        /// The launched process; null until a launch.
+        /// </summary>
+        public ProcessesContext ProcessContext { get; private set; }
 
         public RegistersProxy RegistersProxy
         {
@@ -235,6 +235,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
                 if (!new RemoteCall(channel, "Processes").TryCommand(out result, out status, "launch", Tool.ToolSerialNumber, DeviceName ?? (Device == null ? null : Device.Name), file))
                     return false;
                 ProcessesContextid = (string)result;
+                ProcessContext = new ProcessesContext(ProcessesContextid, file);
                 targetIsStopped = true;
                 if (ResetBp != null)
                     ResetBp();
@@ -359,6 +360,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             if (ProcessesContextid != null)
                 new RemoteCall(channel, "Processes").TryCommand(out result, out status, "terminate", ProcessesContextid);
             ProcessesContextid = null;
+            ProcessContext = null;
         }
 
         public void TerminateDebugSessionAfterLaunch()

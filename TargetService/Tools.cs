@@ -604,7 +604,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
     /// </summary>
     public static class PythonScript
     {
-        public static object dte;
+        public static EnvDTE.DTE dte;
         public static bool nextLaunchIsAnAttach;
 
         public class OldPythonDebugHooks

@@ -61,6 +61,27 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public ulong EAddr { get; set; }
     }
 
+    /// <summary>
+    /// A process the back end runs: its context and the file it was launched from.
+    /// </summary>
+    public class ProcessesContext
+    {
+        private readonly string file;
+
+        public ProcessesContext(string id, string file)
+        {
+            ID = id;
+            this.file = file;
+        }
+
+        public string ID { get; private set; }
+
+        public string getName()
+        {
+            return file;
+        }
+    }
+
     public class StackTraceInfo
     {
         public string ID { get; set; }
