@@ -170,7 +170,12 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public bool TerminateProcessOnReturn { get; set; }
         public List<KeyValuePair<string, string>> MemSegments { get; private set; }
         public List<KeyValuePair<string, string>> SegmentsInLaunchedFile { get; private set; }
-        public object ScriptInterface { get; set; }
+        private DebuggerInterface scriptInterface;
+
+        public DebuggerInterface ScriptInterface
+        {
+            get { return scriptInterface ?? (scriptInterface = new DebuggerInterface(this)); }
+        }
 
         /// <summary>
         /// The launched process; null until a launch.
@@ -431,6 +436,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// What project scripts reach of a debug target.
+    /// </summary>
+    public class DebuggerInterface
+    {
+        public DebuggerInterface(DebugTarget target)
+        {
+            Target = target;
+        }
+
+        public DebugTarget Target { get; private set; }
     }
 
     /// <summary>
