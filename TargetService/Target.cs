@@ -165,7 +165,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public ResumeBehaviour NextResumeBehaviour { get; set; }
         public ulong AddressOfEntryPoint { get; set; }
-        public uint StopAtAddress { get; set; }
+        public ulong StopAtAddress { get; set; }
         public bool IsLaunching { get; private set; }
         public bool TerminateProcessOnReturn { get; set; }
         public List<KeyValuePair<string, string>> MemSegments { get; private set; }
@@ -461,10 +461,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         }
     }
 
+    public delegate void DeviceIdReadEventHandler(DeviceSignatures deviceSignatures, bool isExpected);
+
+    public delegate void VoltageReadEventHandler(double voltage, double vccMin, double vccMax, bool vtgIsWithinDeviceLimits);
+
     public class ProgrammingTarget : Target
     {
-        public event EventHandler DeviceIdRead;
-        public event EventHandler VoltageRead;
+        public event DeviceIdReadEventHandler DeviceIdRead;
+        public event VoltageReadEventHandler VoltageRead;
 
         private readonly Dictionary<string, object> programmingProperties = new Dictionary<string, object>();
 
@@ -488,7 +492,18 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             object result;
             IStatus status;
             if (Call(out result, out status, "readDeviceId", iface, device))
-                DeviceIdRead?.Invoke(this, EventArgs.Empty);
+            {
+                var signatures = new DeviceSignatures();
+                foreach (var kv in RemoteService.Map(result))
+                {
+                    DeviceSignatures.SignatureTypes type;
+                    if (Enum.TryParse(kv.Key, out type))
+                        signatures[type] = Convert.ToUInt32(kv.Value);
+                }
+                var expected = Device == null ? 0 : Device.Signature;
+                uint read;
+                DeviceIdRead?.Invoke(signatures, !signatures.TryGetValue(DeviceSignatures.SignatureTypes.Signature, out read) || expected == 0 || read == expected);
+            }
             return status;
         }
 
@@ -516,7 +531,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             object result;
             double voltage = Call(out result, out status, "getTargetVtg", iface, device) ? Convert.ToDouble(result) : 0;
-            VoltageRead?.Invoke(this, EventArgs.Empty);
+            double vccMin, vccMax;
+            bool within = IsVoltageWithinDeviceLimits(voltage, device, out vccMin, out vccMax);
+            VoltageRead?.Invoke(voltage, vccMin, vccMax, within);
             return voltage;
         }
 

@@ -1,5 +1,6 @@
 // Programming commands run on a programming target one after the other, reporting to a listener.
 using System.Collections.Generic;
+using System.Linq;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.Remote;
 
@@ -180,7 +181,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands
             {
                 object value;
                 if (values.TryGetValue(register.Name, out value))
-                    register.Value = System.Convert.ToUInt64(value);
+                    register.Value = System.Convert.ToUInt32(value);
             }
             Result = registers;
             return status;
@@ -219,6 +220,18 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands
 
         protected override string Name { get { return "verifyRegisters"; } }
         protected override object[] Arguments { get { return new object[] { ReadRegisters.Addresses(registers) }; } }
+
+        /// <summary>
+        /// The back end answers the differing bits of each register; any gives a mismatch.
+        /// </summary>
+        public override IStatus Execute(ProgrammingTarget target)
+        {
+            IStatus status = base.Execute(target);
+            var masks = RemoteService.Map(Result).ToDictionary(kv => kv.Key, kv => System.Convert.ToUInt32(kv.Value));
+            if (!status.IsOk() || masks.All(kv => kv.Value == 0))
+                return status;
+            return new Status(RemoteService.StatusId, StatusSeverity.Error, "Verify of registers failed", new RegistersMismatchException(masks));
+        }
     }
 
     public class GetSecurityBit : TargetCommand

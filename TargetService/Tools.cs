@@ -27,6 +27,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         UpgradeNeeded = 4
     }
 
+    /// <summary>
+    /// Error codes of the back end's tool commands.
+    /// </summary>
+    public enum ToolStatusCode
+    {
+        ResultFirmwareNotOk = 4100,
+        ResultFirmwareNotOk_UpgradeModeActive = 4101
+    }
+
+    /// <summary>
+    /// A verify found registers that differ from what was written; the mask gives the differing bits of each.
+    /// </summary>
+    public class RegistersMismatchException : Exception
+    {
+        private readonly Dictionary<string, uint> masks;
+
+        public RegistersMismatchException(Dictionary<string, uint> masks)
+            : base("Registers differ: " + string.Join(", ", masks.Keys))
+        {
+            this.masks = masks;
+        }
+
+        public uint GetMismatchMask(string registerName)
+        {
+            uint mask;
+            return masks.TryGetValue(registerName, out mask) ? mask : 0;
+        }
+    }
+
     public delegate void TargetsChangedEventHandler(object sender, EventArgs e);
 
     public interface IKnownTool
@@ -578,17 +607,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public uint Mask { get; set; }
         public EnumReadWrite ReadWrite { get; set; }
         public string AddressSpace { get; set; }
-        public ulong? ValueRead { get; set; }
+        private uint? value;
 
         public bool HasValue
         {
-            get { return ValueRead.HasValue; }
+            get { return value.HasValue; }
         }
 
-        public ulong Value
+        public uint Value
         {
-            get { return ValueRead ?? 0; }
-            set { ValueRead = value; }
+            get { return value ?? 0; }
+            set { this.value = value; }
         }
     }
 

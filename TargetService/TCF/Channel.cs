@@ -17,6 +17,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
         public TcfException(string message) : base(message)
         {
         }
+
+        public TcfException(int code, string message) : base(message)
+        {
+            Code = code;
+        }
+
+        /// <summary>
+        /// The error code of the back end's error report; 0 when it gave none.
+        /// </summary>
+        public int Code { get; private set; }
     }
 
     /// <summary>
@@ -139,7 +149,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
             if (reply.Unknown)
                 throw new TcfException("Command not recognized by the back end: " + service + "." + command);
             if (reply.Error != null)
-                throw new TcfException(reply.Error);
+                throw new TcfException(reply.ErrorCode, reply.Error);
             return reply.Result;
         }
 
@@ -169,8 +179,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
                             {
                                 try
                                 {
+                                    // An error report is a text or an object with Code and Format.
                                     object error = message.Count > 2 ? FromJson(message[2]) : null;
-                                    reply.Error = error == null ? null : error.ToString();
+                                    var report = error as Dictionary<string, object>;
+                                    reply.Error = report == null ? (error == null ? null : error.ToString()) : Convert.ToString(report.ContainsKey("Format") ? report["Format"] : "");
+                                    reply.ErrorCode = report != null && report.ContainsKey("Code") ? Convert.ToInt32(report["Code"]) : 0;
                                     reply.Result = message.Count > 3 ? FromJson(message[3]) : null;
                                 }
                                 catch (ArgumentException ex)
@@ -233,6 +246,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
             public bool Unknown;
             public string Error;
+            public int ErrorCode;
             public object Result;
         }
     }

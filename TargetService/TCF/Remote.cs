@@ -44,7 +44,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             catch (TcfException ex)
             {
                 result = null;
-                status = new Status(StatusId, StatusSeverity.Error, ex.Message, ex);
+                status = new Status(ex.Code != 0 ? ex.Code : StatusId, StatusSeverity.Error, ex.Message, ex);
                 return false;
             }
         }

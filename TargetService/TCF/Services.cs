@@ -34,6 +34,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         TypeClassStructPointer = 10
     }
 
+    public enum AccessMode
+    {
+        ReadAccess = 1,
+        WriteAccess = 2,
+        ReadWriteAccess = 3
+    }
+
     public enum DeviceSpecialOperation
     {
         DISABLE_DEBUGWIRE
