@@ -214,17 +214,15 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             get { return disassemblyProxy ?? (disassemblyProxy = new DisassemblyProxy(channel)); }
         }
 
-        private RunControlProxy RunControl
+        /// <summary>
+        /// Listens to the back end's run control events from the first launch or listener on.
+        /// </summary>
+        private void ListenToRunControl()
         {
-            get
-            {
-                if (runControl == null)
-                {
-                    runControl = new RunControlProxy(channel);
-                    runControl.AddListener(this);
-                }
-                return runControl;
-            }
+            if (runControl != null)
+                return;
+            runControl = new RunControlProxy(channel);
+            runControl.AddListener(this);
         }
 
         /// <summary>
@@ -236,7 +234,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             try
             {
                 object result;
-                var rc = RunControl;
+                ListenToRunControl();
                 if (!new RemoteCall(channel, "Processes").TryCommand(out result, out status, "launch", Tool.ToolSerialNumber, DeviceName ?? (Device == null ? null : Device.Name), file))
                     return false;
                 ProcessesContextid = (string)result;
@@ -244,7 +242,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
                 targetIsStopped = true;
                 if (ResetBp != null)
                     ResetBp();
-                return true;
+                return suspended || Resume(0, 0, out status);
             }
             finally
             {
@@ -375,7 +373,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public void AddBreakedListener(EventHandler handler)
         {
-            var rc = RunControl;
+            ListenToRunControl();
             Breaked += handler;
         }
 
@@ -386,7 +384,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public void AddRunningListener(EventHandler handler)
         {
-            var rc = RunControl;
+            ListenToRunControl();
             Running += handler;
         }
 
