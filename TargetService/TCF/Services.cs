@@ -2,6 +2,7 @@
 // expressions, symbols, stack trace and disassembly.
 using System;
 using System.Collections.Generic;
+using Microsoft.VisualStudio.Debugger.Interop;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services.RunControl;
 
@@ -33,6 +34,28 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         TypeClassStructPointer = 10
     }
 
+    public enum AccessMode
+    {
+        ReadAccess = 1,
+        WriteAccess = 2,
+        ReadWriteAccess = 3
+    }
+
+    public enum DeviceSpecialOperation
+    {
+        DISABLE_DEBUGWIRE
+    }
+
+    /// <summary>
+    /// The device of a target as the back end holds it.
+    /// </summary>
+    public interface IDeviceContext
+    {
+        string GetName();
+        Dictionary<string, object> GetProperties();
+        bool SpecialOperation(DeviceSpecialOperation operation, out IStatus status);
+    }
+
     public class CodeLocation
     {
         public string File { get; set; }
@@ -45,6 +68,27 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public ulong EAddr { get; set; }
     }
 
+    /// <summary>
+    /// A process the back end runs: its context and the file it was launched from.
+    /// </summary>
+    public class ProcessesContext
+    {
+        private readonly string file;
+
+        public ProcessesContext(string id, string file)
+        {
+            ID = id;
+            this.file = file;
+        }
+
+        public string ID { get; private set; }
+
+        public string getName()
+        {
+            return file;
+        }
+    }
+
     public class StackTraceInfo
     {
         public string ID { get; set; }
@@ -53,6 +97,31 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public ulong RP { get; set; }
         public string File { get; set; }
         public int Line { get; set; }
+        public string Func { get; set; }
+        public List<StackArgument> Args { get; set; }
+    }
+
+    /// <summary>
+    /// An argument of a stack frame's function.
+    /// </summary>
+    public class StackArgument
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+        public string Type { get; set; }
+
+        public string GetFormattedString(bool name, bool value, bool type)
+        {
+            var parts = new List<string>();
+            if (type && Type != null)
+                parts.Add(Type);
+            if (name && Name != null)
+                parts.Add(Name);
+            string text = string.Join(" ", parts);
+            if (value && Value != null)
+                text = text.Length == 0 ? Value : text + " = " + Value;
+            return text;
+        }
     }
 
     public class ValueInfo
@@ -121,6 +190,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
     public interface IBreakpointData
     {
         Dictionary<string, object> GetProperties();
+        ulong GetAddress();
+        string GetFile();
+        int GetLine();
+        string GetFunction();
     }
 
     public class BreakpointData : IBreakpointData
@@ -136,6 +209,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         {
             return properties;
         }
+
+        private object Property(string key)
+        {
+            object value;
+            return properties.TryGetValue(key, out value) ? value : null;
+        }
+
+        public ulong GetAddress()
+        {
+            object value = Property("Location");
+            ulong address;
+            return value is string ? (ulong.TryParse((string)value, out address) ? address : 0) : Convert.ToUInt64(value ?? 0);
+        }
+
+        public string GetFile()
+        {
+            return Property("File") as string;
+        }
+
+        public int GetLine()
+        {
+            object value = Property("Line");
+            return value == null ? -1 : Convert.ToInt32(value);
+        }
+
+        public string GetFunction()
+        {
+            return Property("Function") as string;
+        }
     }
 
     public interface IBreakpoints
@@ -144,8 +246,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         bool Add(IBreakpointData breakpoint, out IStatus status);
         bool Change(IBreakpointData breakpoint);
         bool Remove(List<string> ids);
+        bool Remove(List<string> ids, out IStatus status);
         bool Enable(List<string> ids);
+        bool Enable(List<string> ids, out IStatus status);
         bool Disable(List<string> ids);
+        bool Disable(List<string> ids, out IStatus status);
         IBreakpointData GetProperties(string id);
         string GetError(string id);
     }
@@ -157,6 +262,26 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public string File { get; set; }
         public int Line { get; set; }
         public string Opcode { get; set; }
+
+        /// <summary>
+        /// The line as the debugger's disassembly window takes it; the file is carried on from the line before
+        /// when the back end gives none.
+        /// </summary>
+        public DisassemblyData GetMicrosoftDisassemblyFields(string lastFile, string architecture)
+        {
+            string file = string.IsNullOrEmpty(File) ? lastFile : File;
+            return new DisassemblyData
+            {
+                dwFields = enum_DISASSEMBLY_STREAM_FIELDS.DSF_ADDRESS | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODEBYTES
+                    | enum_DISASSEMBLY_STREAM_FIELDS.DSF_OPCODE | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODELOCATIONID,
+                bstrAddress = (architecture != null && architecture.StartsWith("AVR8", StringComparison.OrdinalIgnoreCase) ? Address.ToString("X4") : Address.ToString("X8")),
+                uCodeLocationId = Address,
+                bstrCodeBytes = Bytes,
+                bstrOpcode = Opcode,
+                bstrDocumentUrl = file,
+                dwByteOffset = 0
+            };
+        }
     }
 
     public interface IRegistersContext
@@ -183,7 +308,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         void AddListener(IMemoryListener listener);
         void RemoveListener(IMemoryListener listener);
         byte[] GetMemory(string memType, ulong address, int wordSize, int count, int mode, out MemoryError[] errors);
-        bool SetMemory(string memType, ulong address, int wordSize, byte[] data, int mode, out MemoryError[] errors);
+        List<MemoryError> SetMemory(string memType, ulong address, int wordSize, int count, int mode, byte[] data, out IStatus status);
     }
 
     public interface ILineNumbers
