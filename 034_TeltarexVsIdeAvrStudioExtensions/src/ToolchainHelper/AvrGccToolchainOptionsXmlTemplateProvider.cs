@@ -27,7 +27,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper
         /// <param name="is32Bit">Whether the project is 32 bit or not</param>
         /// <param name="is8Bit">whether the project is 8 bit or not</param>
         /// <param name="language">Project language C or Cpp</param>
-        public AvrGccToolchainOptionsXmlTemplateProvider(bool is32Bit, bool is8Bit, Language language)
+        public AvrGccToolchainOptionsXmlTemplateProvider(bool is32Bit = false, bool is8Bit = false, Language language = Language.C)
         {
             // Both flags may be true; GetTemplate then prefers 32-bit, while GetId ends up with
             // the 8-bit id.
@@ -49,9 +49,9 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper
                 switch (Language)
                 {
                     case Language.C:
-                        return Properties.Resources.Gcc32Config;
+                        return Resources.Gcc32Config;
                     case Language.CPP:
-                        return Properties.Resources.Gcc32CppConfig;
+                        return Resources.Gcc32CppConfig;
                 }
             }
             else if (Is8Bit)
@@ -59,9 +59,9 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper
                 switch (Language)
                 {
                     case Language.C:
-                        return Properties.Resources.GccConfig;
+                        return Resources.GccConfig;
                     case Language.CPP:
-                        return Properties.Resources.GccCppConfig;
+                        return Resources.GccCppConfig;
                 }
             }
             // Reached when neither flag is set, or the language is neither C nor CPP.

@@ -30,8 +30,8 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                     version: GetVersion(GetToolFullPath("avr32-g++.exe")),
                     platform: Platforms.AVR32,
                     language: Language.C,
-                    description: "Teltarex AVR 32-bit (C language)",
-                    provider: "GCC");
+                    displayName: "Teltarex AVR 32-bit (C language)",
+                    type: "GCC");
             }
         }
 
@@ -45,11 +45,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             {
                 // The C flavour links through avr32-gcc, which does not pull in the C++ runtime.
                 return ToolchainComponentFactory.CreateLinkerInformation(
-                    toolPath: GetToolFullPath("avr32-gcc.exe"),
-                    fileExtensions: new string[] { ".o" },
-                    outputFileExtension: ".elf",
-                    description: "AVR32/GNU Linker",
-                    outputFileFormat: string.Empty);
+                    GetToolFullPath("avr32-gcc.exe"),
+                    new string[] { ".o" },
+                    ".elf",
+                    "AVR32/GNU Linker",
+                    string.Empty);
             }
         }
 
@@ -58,11 +58,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             get
             {
                 return ToolchainComponentFactory.CreateArchiverInformation(
-                    toolPath: GetToolFullPath("avr32-ar.exe"),
-                    fileExtensions: new string[] { ".o" },
-                    outputFileExtension: ".a",
-                    description: "AVR32/GNU Archiver",
-                    libraryFilePrefix: "lib");
+                    GetToolFullPath("avr32-ar.exe"),
+                    new string[] { ".o" },
+                    ".a",
+                    "AVR32/GNU Archiver",
+                    "lib");
             }
         }
 
@@ -71,11 +71,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             get
             {
                 return ToolchainComponentFactory.CreateAssemblerInformation(
-                    toolPath: GetToolFullPath("avr32-as.exe"),
-                    fileExtensions: new string[] { ".s" },
-                    outputFileExtension: string.Empty,
-                    description: "AVR32/GNU Assembler",
-                    outputFileFormat: string.Empty);
+                    GetToolFullPath("avr32-as.exe"),
+                    new string[] { ".s" },
+                    string.Empty,
+                    "AVR32/GNU Assembler",
+                    string.Empty);
             }
         }
 
@@ -86,10 +86,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                 // Preprocessed assembly runs through gcc so that C preprocessor directives work in
                 // .S files.
                 return ToolchainComponentFactory.CreatePreprocessingAssemblerInformation(
-                    toolPath: GetToolFullPath("avr32-gcc.exe"),
-                    fileExtensions: new string[] { ".S", ".x", ".X", ".sx" },
-                    outputFileExtension: string.Empty,
-                    description: "AVR32/GNU Preprocessing Assembler");
+                    GetToolFullPath("avr32-gcc.exe"),
+                    new string[] { ".S", ".x", ".X", ".sx" },
+                    string.Empty,
+                    "AVR32/GNU Preprocessing Assembler");
             }
         }
 
@@ -122,10 +122,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             {
                 // Only .c and .C are routed to the C compiler.
                 return ToolchainComponentFactory.CreateCCompilerInformation(
-                    toolPath: GetToolFullPath("avr32-gcc.exe"),
-                    fileExtensions: new string[] { ".c", ".C" },
-                    outputFileExtension: ".o",
-                    description: "AVR32/GNU C Compiler");
+                    GetToolFullPath("avr32-gcc.exe"),
+                    new string[] { ".c", ".C" },
+                    ".o",
+                    "AVR32/GNU C Compiler");
             }
         }
 

@@ -25,8 +25,8 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                     version: GetVersion(GetToolFullPath("avr32-g++.exe")),
                     platform: Platforms.AVR32,
                     language: Language.CPP,
-                    description: "Teltarex AVR 32-bit (CPP language)",
-                    provider: "GCC");
+                    displayName: "Teltarex AVR 32-bit (CPP language)",
+                    type: "GCC");
             }
         }
 
@@ -41,11 +41,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                 // Linking goes through g++ rather than a separate ld, taking object files as input
                 // and producing an .elf file.
                 return ToolchainComponentFactory.CreateLinkerInformation(
-                    toolPath: GetToolFullPath("avr32-g++.exe"),
-                    fileExtensions: new string[] { ".o" },
-                    outputFileExtension: ".elf",
-                    description: "AVR32/GNU Linker",
-                    outputFileFormat: string.Empty);
+                    GetToolFullPath("avr32-g++.exe"),
+                    new string[] { ".o" },
+                    ".elf",
+                    "AVR32/GNU Linker",
+                    string.Empty);
             }
         }
 
@@ -54,11 +54,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             get
             {
                 return ToolchainComponentFactory.CreateArchiverInformation(
-                    toolPath: GetToolFullPath("avr32-ar.exe"),
-                    fileExtensions: new string[] { ".o" },
-                    outputFileExtension: ".a",
-                    description: "AVR32/GNU Archiver",
-                    libraryFilePrefix: "lib");
+                    GetToolFullPath("avr32-ar.exe"),
+                    new string[] { ".o" },
+                    ".a",
+                    "AVR32/GNU Archiver",
+                    "lib");
             }
         }
 
@@ -67,11 +67,11 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             get
             {
                 return ToolchainComponentFactory.CreateAssemblerInformation(
-                    toolPath: GetToolFullPath("avr32-as.exe"),
-                    fileExtensions: new string[] { ".s" },
-                    outputFileExtension: string.Empty,
-                    description: "AVR32/GNU Assembler",
-                    outputFileFormat: string.Empty);
+                    GetToolFullPath("avr32-as.exe"),
+                    new string[] { ".s" },
+                    string.Empty,
+                    "AVR32/GNU Assembler",
+                    string.Empty);
             }
         }
 
@@ -82,10 +82,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                 // Uppercase .S and the .x/.X/.sx extensions go through the preprocessor, while
                 // lowercase .s goes to the plain assembler.
                 return ToolchainComponentFactory.CreatePreprocessingAssemblerInformation(
-                    toolPath: GetToolFullPath("avr32-g++.exe"),
-                    fileExtensions: new string[] { ".S", ".x", ".X", ".sx" },
-                    outputFileExtension: string.Empty,
-                    description: "AVR32/GNU Preprocessing Assembler");
+                    GetToolFullPath("avr32-g++.exe"),
+                    new string[] { ".S", ".x", ".X", ".sx" },
+                    string.Empty,
+                    "AVR32/GNU Preprocessing Assembler");
             }
         }
 
@@ -157,10 +157,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
                 // .c is listed here as well as for the C compiler, so C files in a C++ project can
                 // be routed to g++.
                 return ToolchainComponentFactory.CreateCppCompilerInformation(
-                    toolPath: GetToolFullPath("avr32-g++.exe"),
-                    fileExtensions: new string[] { ".c", ".cpp", ".CPP", ".cc", ".cxx", ".c++", ".cp" },
-                    outputFileExtension: ".o",
-                    description: "AVR32/GNU C++ Compiler");
+                    GetToolFullPath("avr32-g++.exe"),
+                    new string[] { ".c", ".cpp", ".CPP", ".cc", ".cxx", ".c++", ".cp" },
+                    ".o",
+                    "AVR32/GNU C++ Compiler");
             }
         }
 
@@ -169,10 +169,10 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc32
             get
             {
                 return ToolchainComponentFactory.CreateCCompilerInformation(
-                    toolPath: GetToolFullPath("avr32-gcc.exe"),
-                    fileExtensions: new string[] { ".c", ".C" },
-                    outputFileExtension: ".o",
-                    description: "AVR32/GNU C++ Compiler");
+                    GetToolFullPath("avr32-gcc.exe"),
+                    new string[] { ".c", ".C" },
+                    ".o",
+                    "AVR32/GNU C++ Compiler");
             }
         }
 

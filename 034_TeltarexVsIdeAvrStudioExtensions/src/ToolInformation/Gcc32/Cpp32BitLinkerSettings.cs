@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using ObvaFen.Extensibility.Toolchain;
+using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
+using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32;
+using ObvaFen.Library.Toolchain;
+
+namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation.Gcc32
+{
+	/// <summary>
+	/// Produces the 32-bit C++ linker command line from these options.
+	/// </summary>
+	[ClassInterface(ClassInterfaceType.AutoDual)]
+	[ComVisible(true)]
+	public class Cpp32BitLinkerSettings : LinkerOptions
+	{
+		private readonly Dictionary<string, string> _replacableDictionary;
+		private readonly Dictionary<string, List<string>> _commonOptions;
+		private readonly IToolchainOptionsXmlTemplateProvider _templateProvider = new AvrGccToolchainOptionsXmlTemplateProvider(true, false, Language.CPP);
+
+		public Cpp32BitLinkerSettings(Dictionary<string, string> replacableDictionary, Dictionary<string, List<string>> commonOptions)
+		{
+			_replacableDictionary = replacableDictionary;
+			_commonOptions = commonOptions;
+		}
+
+		public override string CommandLine
+		{
+			get
+			{
+				var projectProperties = ToolchainProjectPropertyManager.GetProjectProperties(_templateProvider);
+				projectProperties.ReplaceablePropertyDictionary = _replacableDictionary;
+
+				AvrGcc32SerializeToolchainSettingsHelper.PopulateLinkerSettings(ref projectProperties, this, Language.CPP);
+
+				return projectProperties.GetComputedOutput("avr32gcccpp.linker", _templateProvider, true);
+			}
+		}
+	}
+}
