@@ -75,6 +75,17 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.StudioEvents
             this._dte = Package.GetGlobalService(typeof(SDTE)) as DTE;
         }
 
+        public void SubscribeToOpenEvent()
+        {
+            if (_dte == null)
+            {
+                return;
+            }
+            _events = _dte.Events;
+            _solutionEvents = _events.SolutionEvents;
+            _solutionEvents.Opened += SolutionEvents_Opened;
+        }
+
         /// <summary>
         /// Adds the default flags only for projects on one of the supported toolchain names. Other
         /// projects and a null handle pass through untouched.

@@ -10,7 +10,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolchainHelper
     using global::ObvaFen.Extensibility.Toolchain;
     using global::ObvaFen.Library.Toolchain;
     using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation;
-    using Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation.ArmGccToolchainSettings;
+    using static Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.ToolInformation.ArmGccToolchainSettings;
 
 
     #endregion
