@@ -60,10 +60,13 @@ namespace Tests.GccToolchains
 
             IServiceProvider devices = ATServiceProvider.GetServiceProvider();
             var toolchains = new ToolchainService(this);
-            ATServiceProvider.SetServiceProvider(new Provider(type => type == typeof(SToolchainService) ? toolchains : devices.GetService(type)));
+            ATServiceProvider.SetServiceProvider(new Provider(type => type == typeof(SToolchainService) ? toolchains
+                : type == typeof(SStatusReportService) ? Status : devices.GetService(type)));
         }
 
         public CompositionContainer Container { get; }
+
+        public StatusLog Status { get; } = new StatusLog();
 
         public string ToolFolder { get; }
 
@@ -96,6 +99,32 @@ namespace Tests.GccToolchains
             }
         }
 
+        /// <summary>
+        /// The status log: what the providers report.
+        /// </summary>
+        internal sealed class StatusLog : IStatusReportService
+        {
+            public readonly List<string> Messages = new List<string>();
+
+            public void ReportStatus(IStatus status) => Messages.Add(status.ToString());
+            public void ReportStatus(IStatus status, string panelName) => ReportStatus(status);
+            public void ReportStatusInteractive(IStatus status) => ReportStatus(status);
+            public void ReportStatusInteractive(IStatus status, System.Windows.Window owner) => ReportStatus(status);
+            public void WriteOutputWindow(string outputText) => Messages.Add(outputText);
+            public void WriteOutputWindow(string outputText, string panelName) => Messages.Add(outputText);
+            public void WriteOutputWindow(string outputText, string panelName, StatusSeverity severity) => Messages.Add(outputText);
+            public void ReportError(string message) => Messages.Add(message);
+            public void ReportError(int componentId, string message) => Messages.Add(message);
+            public void ReportError(string message, Exception ex) => Messages.Add(message);
+            public void ReportError(int componentId, string message, Exception ex) => Messages.Add(message);
+            public void ReportWarning(string message) => Messages.Add(message);
+            public void ReportWarning(int componentId, string message) => Messages.Add(message);
+            public void ReportWarning(string message, Exception ex) => Messages.Add(message);
+            public void ReportWarning(int componentId, string message, Exception ex) => Messages.Add(message);
+            public void ReportInformation(string message) => Messages.Add(message);
+            public void ReportInformation(int componentId, string message) => Messages.Add(message);
+        }
+
         private sealed class Provider : IServiceProvider
         {
             private readonly Func<Type, object> services;
@@ -119,9 +148,7 @@ namespace Tests.GccToolchains
 
             public IToolchainPackagesManager GetPackagesManager(string toolchainName)
             {
-                var manager = new TeltarexToolchainPackagesManager(toolchainName, new[] { host.Package });
-                manager.SetDefault("Native");
-                return manager;
+                return new TeltarexToolchainPackagesManager(toolchainName, new[] { host.Package });
             }
 
             public ICCompilerToolchain GetCCompilerToolchain(string toolchainName, string packageName) => host.Toolchain<ICCompilerToolchain>(toolchainName);

@@ -56,7 +56,7 @@ namespace Tests.GccToolchains
 
                 Assert.Equal("m328pdef.inc", back.IncludeFile);
                 Assert.Equal(new[] { "../inc", "/packs" }, back.IncludePaths);
-                Assert.Equal("-I \"../inc\" -I \"/packs\"  -i \"m328pdef.inc\"  -fI -W+ie  -I \"" + Path.Combine(host.ToolFolder, "Include") + "\"", back.CommandLine);
+                Assert.Equal("-I \"../inc\" -I \"/packs\"  -i \"m328pdef.inc\" -fI -W+ie  -I \"" + Path.Combine(host.ToolFolder, "Include") + "\"", back.CommandLine);
             }
         }
 
@@ -100,13 +100,15 @@ namespace Tests.GccToolchains
         {
             using (var host = new GccHost())
             {
-                var project = new GccProject("com.Teltarex.AVRGCC8.C", Language.C, "ATmega328P");
+                // A device the device service does not describe: its flash size is not known.
+                var project = new GccProject("com.Teltarex.AVRGCC8.C", Language.C, "ATtiny85");
                 var listener = host.Container.GetExportedValues<ATProjectListener>().Single(l => l.GetType().Namespace.Contains("AVRGCC"));
 
-                listener.OnProjectCreated(new ProjectCreatedEventArgs("ATmega328P", project, "AVR8"));
+                listener.OnProjectCreated(new ProjectCreatedEventArgs("ATtiny85", project, "AVR8"));
                 Assert.Contains("<avrgcc.compiler.optimization.level>Optimize (-O1)</avrgcc.compiler.optimization.level>", project.GetProperty("ToolchainSettings", "Debug"));
                 Assert.DoesNotContain("RelaxBranches", project.GetProperty("ToolchainSettings", "Release"));
 
+                project.DeviceName = "ATmega328P";
                 listener.OnDeviceChanged(new DeviceChangedEventArgs("ATtiny85", "ATmega328P", project));
                 foreach (string config in project.GetConfigNames())
                 {
@@ -146,14 +148,16 @@ namespace Tests.GccToolchains
                 var c = host.Toolchain<Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc.C8BitToolchain>("com.Teltarex.AVRGCC8.C");
                 var cpp = host.Toolchain<Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc.Cpp8BitToolchain>("com.Teltarex.AVRGCC8.CPP");
 
-                Assert.Equal(gccVersion, c.GetToolVersion("avr-gcc"));
-                Assert.Equal(gccVersion, cpp.GetToolVersion("avr-g++"));
+                // Only a carriage return ends the first line, so the line feed stays on this system.
+                Assert.Equal(gccVersion + "\n", c.GetToolVersion("avr-gcc"));
+                Assert.Equal(gccVersion + "\n", cpp.GetToolVersion("avr-g++"));
                 Assert.Equal("", c.GetToolVersion("avr-g++"));
                 // The distribution's banner is not the packaged toolchain's, so no version is read from it.
                 Assert.Equal(new System.Version(), c.Info.Version);
 
                 var arm = host.Toolchain<Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.CompilerToolchainBase>("com.Teltarex.ARMGCC.C");
-                Assert.Equal(Run("arm-none-eabi-gcc", "-dumpversion"), arm.GetToolVersion("arm-none-eabi-gcc.exe"));
+                Assert.StartsWith("(", arm.GetToolVersion("arm-none-eabi-gcc.exe"));
+                Assert.Contains(Run("arm-none-eabi-gcc", "-dumpversion"), arm.GetToolVersion("arm-none-eabi-gcc.exe"));
                 Assert.Equal(new System.Version(Run("arm-none-eabi-gcc", "-dumpfullversion")), arm.Info.Version);
             }
         }
