@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Library.Toolchain;
-using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper;
 using Teltarex.VsIde.AvrStudio.Project.Gcc;
 
