@@ -52,6 +52,30 @@ namespace ObvaFen.Framework
             }
         }
 
+        /// <summary>
+        /// A form shown modal; the studio takes no input while it is open.
+        /// </summary>
+        public static DialogResult ShowModal(this Form form)
+        {
+            IVsUIShell uiShell = ATServiceProvider.GetService<SVsUIShell, IVsUIShell>();
+            if (uiShell != null)
+            {
+                uiShell.EnableModeless(0);
+            }
+
+            try
+            {
+                return form.ShowDialog();
+            }
+            finally
+            {
+                if (uiShell != null)
+                {
+                    uiShell.EnableModeless(1);
+                }
+            }
+        }
+
         public static bool? ShowModal(this Microsoft.Win32.CommonDialog dialog)
         {
             IVsUIShell uiShell = ATServiceProvider.GetService<SVsUIShell, IVsUIShell>();

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio.PlatformUI;
 using System.Windows.Controls;
 using ObvaFen.Services.Tasks;
 using System.IO;
+using Res = ObvaFen.Services.Impl.Resources;
 
 namespace Teltarex.Common.StatusService
 {
@@ -92,21 +93,21 @@ namespace Teltarex.Common.StatusService
         {
             // Severities other than the three named ones show the Info icon, not the Error icon
             // this starts with.
-            System.Drawing.Icon iconToSet = Resources.Error;
+            System.Drawing.Icon iconToSet = Res.Error;
 
             switch (m_status.Severity)
             {
                 case StatusSeverity.Information:
-                    iconToSet = Resources.Info;
+                    iconToSet = Res.Info;
                     break;
                 case StatusSeverity.Warning:
-                    iconToSet = Resources.Warning;
+                    iconToSet = Res.Warning;
                     break;
                 case StatusSeverity.Error:
-                    iconToSet = Resources.Error;
+                    iconToSet = Res.Error;
                     break;
                 default:
-                    iconToSet = Resources.Info;
+                    iconToSet = Res.Info;
                     break;
             }
 

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Shell.Interop;
 using EnvDTE80;
 using System.Windows;
+using Window = System.Windows.Window;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.VisualStudio.Shell;
