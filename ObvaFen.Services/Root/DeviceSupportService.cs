@@ -1,9 +1,11 @@
 // The device support service: device, tool and resource paths from the installed part packs.
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("6eb25f6e-3c2e-49e3-b2b8-6eeb9780340d")]
     public interface SDeviceSupportService
     {
     }

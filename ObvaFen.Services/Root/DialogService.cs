@@ -1,9 +1,11 @@
 // The dialog service: modal questions with a set of buttons.
 using System.Collections.Generic;
 using System.Windows;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("455ceb66-1796-4a13-a1fb-7ff2e1968c27")]
     public interface SDialogService
     {
     }

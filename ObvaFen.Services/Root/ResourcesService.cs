@@ -1,8 +1,10 @@
 // The resources service: which debug resources of the current target are in use, and by whom.
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("99284d27-ed89-4a42-b727-fa59bec663c3")]
     public interface SResourcesService
     {
     }

@@ -1,9 +1,11 @@
 // The status report service: the status log and the output window panes.
 using System;
 using System.Windows;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("01f6899c-dbab-4b83-b19b-21a53419b17f")]
     public interface SStatusReportService
     {
     }

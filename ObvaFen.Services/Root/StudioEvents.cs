@@ -1,8 +1,10 @@
 // The studio events: project creation, device changes, upgrades and debug actions.
 using System;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("81405b17-81a5-4a99-9516-f558944c6d77")]
     public interface SStudioEventsService
     {
     }

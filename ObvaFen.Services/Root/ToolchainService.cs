@@ -1,9 +1,11 @@
 // The toolchain service: the installed toolchains and their packages.
 using System.Collections.Generic;
 using ObvaFen.Extensibility.Toolchain;
+using System.Runtime.InteropServices;
 
 namespace ObvaFen.Services
 {
+    [Guid("140c9368-c9b5-420a-810e-d8b355898365")]
     public interface SToolchainService
     {
     }

@@ -1,5 +1,6 @@
 // Mono has no PresentationFramework. The status service contract names System.Windows.Window, so
-// before a test loads a status service the runtime is given an empty Window type to resolve it.
+// before a test loads a status service the runtime is given an empty Window type to resolve it, and
+// the few other types that the core services name (no WPF application runs).
 using System;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -19,10 +20,25 @@ namespace Tests.Tool
                     return;
                 }
                 var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-                builder.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+                var module = builder.DefineDynamicModule("PresentationFramework");
+                module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+                module.DefineType("System.Windows.Markup.IStyleConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
+                // No WPF application runs here: Application.Current is null.
+                var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
+                DefineNullGetter(application, "Current", application, MethodAttributes.Static);
+                application.CreateType();
                 standIn = builder;
                 AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,") ? standIn : null;
             }
+        }
+
+        private static void DefineNullGetter(TypeBuilder type, string name, Type returnType, MethodAttributes attributes)
+        {
+            var getter = type.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig | attributes, returnType, Type.EmptyTypes);
+            var il = getter.GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ret);
+            type.DefineProperty(name, PropertyAttributes.None, returnType, null).SetGetMethod(getter);
         }
     }
 }
