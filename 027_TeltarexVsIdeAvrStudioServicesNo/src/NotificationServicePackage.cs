@@ -24,6 +24,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService
     /// </summary>
     [PackageRegistration(UseManagedResourcesOnly = true)]
     [InstalledProductRegistration("#110", "#112", "1.0", IconResourceID = 400)] // Info on this package for Help/About
+    [ProvideService(typeof(SNotificationService))]
     [Guid(GuidList.guidNotificationServicePkgString)]
     public sealed class NotificationServicePackage : Package
     {
@@ -47,6 +48,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService
             // The base call must stay, since it does the MPF setup of the package's services and
             // registration with the shell.
             base.Initialize();
+            ((IServiceContainer)this).AddService(typeof(SNotificationService), (c, t) => new Implementations.NotificationService(), true);
         }
     }
 }
