@@ -34,7 +34,7 @@ namespace Teltarex.AVRStudio.Branding.CoreNotificationProvider.ASComponent
         const string UpdateFileName = "{0}/update-aws.xml";
 
         Guid _id = new Guid("0B9C4121-03D8-45CA-BC74-F2685D861F1E");
-        private readonly static Uri BaseUrl = new Uri("http://studio.download.example/update-info/");
+        private readonly static Uri BaseUrl = new Uri(Environment.GetEnvironmentVariable("STUDIO_UPDATE_INFO_URL") ?? "http://studio.download.example/update-info/");
 
        public StudioCoreComponentNotificationProvider(IWebDataReader webDataReader, Version version, INotificationManager notificationManager, bool userStarted = false)
        {            
