@@ -192,7 +192,7 @@ namespace XC8ToolchainOptions.C.ToolchainOptionsUtility
         private Dictionary<string, string> GetReplacementDictionary(string deviceName, IList<string> defaultIncludePaths, IToolchain toolchain)
         {
 
-            IDeviceSupportInformation deviceSupportInfo = new XC8ToolchainOptions.C.ToolchainOptionsUtility.XC8LanguageDeviceSupportInformation();
+            IDeviceSupportInformation deviceSupportInfo = new XC8ToolchainOptions.C.XC8LanguageDeviceSupportInformation();
             var toolchainHelper = new XC8ToolchainHelper();
             var dictionary = new Dictionary<string, string>();
             // Each key is replaced by its value in the template, so adding a key twice throws;
