@@ -5,9 +5,9 @@ namespace Toolchain.XC8ToolchainProvider.StudioEvents
     using System.Windows;
     using ObvaFen.Extensibility.Toolchain;
     using ObvaFen.Services;
-    using Toolchain.XC8ToolchainProvider.CLanguage;
-    using Toolchain.XC8ToolchainProvider.ToolchainLogic;
-    using Toolchain.XC8ToolchainProvider.XC8Common;
+    using global::Toolchain.XC8ToolchainProvider.CLanguage;
+    using global::Toolchain.XC8ToolchainProvider.ToolchainLogic;
+    using global::Toolchain.XC8ToolchainProvider.XC8Common;
 
     /// <summary>
     /// Handles events published by studio
