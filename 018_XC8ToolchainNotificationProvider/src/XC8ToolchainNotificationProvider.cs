@@ -22,7 +22,7 @@ namespace XC8ToolchainNotificationProvider
         private readonly Version _currentVersion;
         private readonly RSSFeedParser _rssParser;
 
-        private static readonly Uri SoftwareUpdatesUrl = new System.Uri("https://www.toolvendor.example/rss/Recent-MPLABXSoftware.xml");
+        private static readonly Uri SoftwareUpdatesUrl = new System.Uri(Properties.Settings.Default.SoftwareUpdatesUrl);
         private static readonly Uri DownloadUrl = new Uri("https://www.toolvendor.example/mplab/compilers?utm_source=StudioXC8&utm_medium=Install&utm_campaign=StudioCompiler");
 
         public Version LatestReleaseVersion { get; private set; } = null;
