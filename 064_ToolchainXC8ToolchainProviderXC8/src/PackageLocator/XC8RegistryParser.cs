@@ -35,7 +35,7 @@ namespace Toolchain.XC8ToolchainProvider.XC8Common.PackageLocator
                 {
                     // Find all subkey names with name starting from "MPLAB XC8 C Compiler "
                     xc8SubkeyNameList = (from subKeyame in xc8ReflectionKey.GetSubKeyNames()
-                                         where subKeyame.StartsWith("MPLAB XC8 C Compiler")
+                                         where subKeyame.StartsWith("MPLAB XC8 C Compiler", StringComparison.OrdinalIgnoreCase)
                                          select subKeyame).ToList();
                 }
 
