@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ObvaFen.Services;
+using Teltarex.AVRStudio.Branding.CoreNotificationProvider.ASComponent;
+using Teltarex.AVRStudio.Branding.CoreNotificationProvider.Utils;
+using Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations;
+using Xunit;
+
+namespace Tests.CoreServices
+{
+    /// <summary>
+    /// The update server, on a free port of 127.0.0.1; the provider reads its address from the
+    /// setting before it first asks.
+    /// </summary>
+    public class UpdateServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public string Body;
+        public string RequestedPath;
+
+        public UpdateServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string prefix = "http://127.0.0.1:" + port + "/update-info/";
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Environment.SetEnvironmentVariable("STUDIO_UPDATE_INFO_URL", prefix);
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                RequestedPath = context.Request.Url.AbsolutePath;
+                byte[] data = Encoding.UTF8.GetBytes(Body);
+                context.Response.ContentType = "text/xml";
+                context.Response.OutputStream.Write(data, 0, data.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+
+    [Collection("ATServiceProvider")]
+    public class UpdateNotificationTests : IClassFixture<UpdateServer>, IDisposable
+    {
+        private static readonly Version Installed = new Version(7, 0, 2594, 0);
+        private readonly UpdateServer server;
+        private readonly CoreHost host = new CoreHost();
+        private readonly string storePath = Path.Combine(Path.GetTempPath(), "AsNotifications-" + Guid.NewGuid().ToString("N"));
+        private readonly NotificationsManager manager;
+
+        public UpdateNotificationTests(UpdateServer server)
+        {
+            this.server = server;
+            manager = new NotificationsManager(new NotificationStore(new StoreSerializer("a.xml", storePath), new StoreSerializer("b.xml", storePath)));
+            manager.Wait();
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        private static string UpdateXml(string version)
+        {
+            return "<VisualInstallerUpdateInfo><Version>" + version + "</Version><Name>Studio</Name><Description>Release</Description>"
+                + "<UpdateInfo>Fixes</UpdateInfo><DownloadUrl>http://127.0.0.1/studio-setup.exe</DownloadUrl>"
+                + "<DownloadSize>1048576</DownloadSize></VisualInstallerUpdateInfo>";
+        }
+
+        // The update command checks at once (user started), as the upgrade dialog does.
+        private StudioCoreComponentNotificationProvider Check()
+        {
+            return new StudioCoreComponentNotificationProvider(new WebDataReader(), Installed, manager, true);
+        }
+
+        [Fact]
+        public void PostsANotificationForANewerVersion()
+        {
+            server.Body = UpdateXml("7.0.2600.0");
+            var provider = Check();
+
+            Assert.Equal("/update-info/7.0/update-aws.xml", server.RequestedPath);
+            Assert.Equal(new Version(7, 0, 2600, 0), provider.OnlineVersion);
+            var notification = manager.GetNotifications(provider.Id).Single();
+            Assert.Equal("An Update For Studio", notification.Title);
+            Assert.Equal(NotificationSeverity.Critical, notification.Severity);
+            Assert.EndsWith(":Studio:7.0.2600.0$http://127.0.0.1/studio-setup.exe", notification.Identifier);
+            Assert.StartsWith("Info: Fixes", notification.Description);
+
+            // Checking again keeps the one notification.
+            Check();
+            Assert.Single(manager.GetNotifications(provider.Id));
+            Assert.Empty(host.Errors);
+        }
+
+        [Fact]
+        public void PostsNoneForTheInstalledVersion()
+        {
+            server.Body = UpdateXml("7.0.2594.0");
+            var provider = Check();
+
+            Assert.Empty(manager.GetNotifications(provider.Id));
+            Assert.Empty(host.Errors);
+        }
+
+        [Fact]
+        public void AMalformedUpdateFileIsReportedAndPostsNothing()
+        {
+            server.Body = "<VisualInstallerUpdateInfo><Version>7.1";
+            var provider = Check();
+
+            Assert.Empty(manager.GetNotifications(provider.Id));
+            Assert.Equal("Unexpected exception from Provider", host.Errors.Single());
+        }
+    }
+}
