@@ -19,6 +19,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
     using Microsoft.Build.Framework;
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.Shell.Interop;
+    using Language = global::ObvaFen.Extensibility.Toolchain.Language;
 
     #endregion
 
@@ -188,11 +189,11 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
         {
             switch (_taskInfo.Language)
             {
-                case Language.c:
+                case Language.C:
                     _makeFileGenerateManager = new CMakeFileGenerateManager(toolchain);
                     break;
 
-                case Language.cpp:
+                case Language.CPP:
                     _makeFileGenerateManager = new CppMakeFileGenerateManager(toolchain);
                     break;
             }
@@ -280,7 +281,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
 
             switch (_taskInfo.Language)
             {
-                case Language.c:
+                case Language.C:
                 {
                     supportedExtensions.AddRange(GetCCompilerSupportedFileExtensions());
                     supportedExtensions.AddRange(GetAssemblerInfoSupportedFileExtensions());
@@ -288,7 +289,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                     return supportedExtensions;
                 }
 
-                case Language.cpp:
+                case Language.CPP:
                 {
                     supportedExtensions.AddRange(GetCppCompilerSupportedFileExtensions());
                     supportedExtensions.AddRange(GetCCompilerSupportedFileExtensions());
@@ -297,7 +298,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                     return supportedExtensions;
                 }
 
-                case Language.asm:
+                case Language.ASSEMBLY:
                 {
                     supportedExtensions.AddRange(GetAssemblerInfoSupportedFileExtensions());
                     return supportedExtensions;
@@ -424,7 +425,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
 
                 ConstructToolVersionInformation();
 
-                IProject project = _taskInfo.Project;
+                var project = _taskInfo.Project;
 
                 // Escaping is applied to the file name only. A space in it later forces per-file
                 // compile rules; see GetCompilerFileLevelCommandForFile.
@@ -649,7 +650,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
                             Guid guid;
                             // A failing HRESULT here throws. It ends the whole generation instead
                             // of skipping that project.
-                            Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(vsHierarchy.GetGuidProperty((uint)VSConstants.VSITEMID.Root, (int)__VSHPROPID2.VSHPROPID_ProjectIDGuid, out guid));
+                            Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(vsHierarchy.GetGuidProperty((uint)VSConstants.VSITEMID.Root, (int)__VSHPROPID.VSHPROPID_ProjectIDGuid, out guid));
                             projectReferenceGuid = guid.ToString();
                         }
                     }
@@ -698,7 +699,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             {
                 // The lists are appended to, not replaced, and SetCleanUpforFile adds more clean
                 // commands later in the same run.
-                List<BuildActivity> buildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
+                var buildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
                 foreach (BuildActivity buildActivity in buildActivities)
                 {
                     switch (buildActivity.BuildOrder)
@@ -1019,7 +1020,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             // activities are not even read.
             if (!string.IsNullOrEmpty(compilerCommand))
             {
-                List<BuildActivity> postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
+                var postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
 
                 foreach (BuildActivity buildActivity in postBuildActivities)
                 {
@@ -1770,7 +1771,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
         {
             if (!string.IsNullOrEmpty(assemblerCommand))
             {
-                List<BuildActivity> postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
+                var postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
 
                 foreach (BuildActivity buildActivity in postBuildActivities)
                 {
@@ -2213,7 +2214,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             // through PopulateCustomActivities instead.
             if (!string.IsNullOrEmpty(linkerCommand))
             {
-                List<BuildActivity> postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
+                var postBuildActivities = _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
 
                 foreach (BuildActivity buildActivity in postBuildActivities)
                 {
@@ -2316,7 +2317,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
         {
             if (!string.IsNullOrEmpty(archiverCommand))
             {
-                List<BuildActivity> postBuildActivities =
+                var postBuildActivities =
                     _makeFileGenerateManager.GetCustomActivities(_taskInfo.ToolchainSettings, _taskInfo.Device);
 
                 foreach (BuildActivity buildActivity in postBuildActivities)
