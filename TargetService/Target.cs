@@ -18,12 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         ITraceProxy TraceProxy { get; }
     }
 
-    public interface ITarget2 : ITarget
-    {
-        string ToolName { get; }
-    }
-
-    public class Target : ITarget2
+    public class Target : ITarget, ITarget2
     {
         protected readonly Channel channel;
         private ExpressionsProxy expressionsProxy;
@@ -68,6 +63,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public string DeviceContextId
         {
             get { return ProcessesContextid; }
+        }
+
+        /// <summary>
+        /// The back end's context of the target's device: that of the session, else that of the tool.
+        /// </summary>
+        public IDeviceContext DeviceContext
+        {
+            get { return channel == null ? null : new DeviceContextProxy(channel, ProcessesContextid ?? Tool.ToolSerialNumber); }
         }
 
         public ExpressionsProxy ExpressionsProxy
@@ -167,12 +170,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public bool TerminateProcessOnReturn { get; set; }
         public List<KeyValuePair<string, string>> MemSegments { get; private set; }
         public List<KeyValuePair<string, string>> SegmentsInLaunchedFile { get; private set; }
-        public object ScriptInterface { get; set; }
+        private DebuggerInterface scriptInterface;
 
-        public object ProcessContext
+        public DebuggerInterface ScriptInterface
         {
-            get { return ProcessesContextid; }
+            get { return scriptInterface ?? (scriptInterface = new DebuggerInterface(this)); }
         }
+
+        /// <summary>
+        /// The launched process; null until a launch.
+        /// </summary>
+        public ProcessesContext ProcessContext { get; private set; }
 
         public RegistersProxy RegistersProxy
         {
@@ -232,6 +240,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
                 if (!new RemoteCall(channel, "Processes").TryCommand(out result, out status, "launch", Tool.ToolSerialNumber, DeviceName ?? (Device == null ? null : Device.Name), file))
                     return false;
                 ProcessesContextid = (string)result;
+                ProcessContext = new ProcessesContext(ProcessesContextid, file);
                 targetIsStopped = true;
                 if (ResetBp != null)
                     ResetBp();
@@ -356,6 +365,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             if (ProcessesContextid != null)
                 new RemoteCall(channel, "Processes").TryCommand(out result, out status, "terminate", ProcessesContextid);
             ProcessesContextid = null;
+            ProcessContext = null;
         }
 
         public void TerminateDebugSessionAfterLaunch()
@@ -426,6 +436,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// What project scripts reach of a debug target.
+    /// </summary>
+    public class DebuggerInterface
+    {
+        public DebuggerInterface(DebugTarget target)
+        {
+            Target = target;
+        }
+
+        public DebugTarget Target { get; private set; }
     }
 
     /// <summary>

@@ -2,6 +2,7 @@
 // expressions, symbols, stack trace and disassembly.
 using System;
 using System.Collections.Generic;
+using Microsoft.VisualStudio.Debugger.Interop;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services.RunControl;
 
@@ -33,6 +34,21 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         TypeClassStructPointer = 10
     }
 
+    public enum DeviceSpecialOperation
+    {
+        DISABLE_DEBUGWIRE
+    }
+
+    /// <summary>
+    /// The device of a target as the back end holds it.
+    /// </summary>
+    public interface IDeviceContext
+    {
+        string GetName();
+        Dictionary<string, object> GetProperties();
+        bool SpecialOperation(DeviceSpecialOperation operation, out IStatus status);
+    }
+
     public class CodeLocation
     {
         public string File { get; set; }
@@ -43,6 +59,27 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public int ECol { get; set; }
         public ulong SAddr { get; set; }
         public ulong EAddr { get; set; }
+    }
+
+    /// <summary>
+    /// A process the back end runs: its context and the file it was launched from.
+    /// </summary>
+    public class ProcessesContext
+    {
+        private readonly string file;
+
+        public ProcessesContext(string id, string file)
+        {
+            ID = id;
+            this.file = file;
+        }
+
+        public string ID { get; private set; }
+
+        public string getName()
+        {
+            return file;
+        }
     }
 
     public class StackTraceInfo
@@ -218,6 +255,26 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         public string File { get; set; }
         public int Line { get; set; }
         public string Opcode { get; set; }
+
+        /// <summary>
+        /// The line as the debugger's disassembly window takes it; the file is carried on from the line before
+        /// when the back end gives none.
+        /// </summary>
+        public DisassemblyData GetMicrosoftDisassemblyFields(string lastFile, string architecture)
+        {
+            string file = string.IsNullOrEmpty(File) ? lastFile : File;
+            return new DisassemblyData
+            {
+                dwFields = enum_DISASSEMBLY_STREAM_FIELDS.DSF_ADDRESS | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODEBYTES
+                    | enum_DISASSEMBLY_STREAM_FIELDS.DSF_OPCODE | enum_DISASSEMBLY_STREAM_FIELDS.DSF_CODELOCATIONID,
+                bstrAddress = (architecture != null && architecture.StartsWith("AVR8", StringComparison.OrdinalIgnoreCase) ? Address.ToString("X4") : Address.ToString("X8")),
+                uCodeLocationId = Address,
+                bstrCodeBytes = Bytes,
+                bstrOpcode = Opcode,
+                bstrDocumentUrl = file,
+                dwByteOffset = 0
+            };
+        }
     }
 
     public interface IRegistersContext
