@@ -11,6 +11,13 @@ namespace Tests.Tool
     {
         private static Assembly standIn;
 
+        // Installed when the test assembly loads, before any test can fail a load of the real one.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void InstallAtLoad()
+        {
+            Install();
+        }
+
         public static void Install()
         {
             lock (typeof(PresentationFrameworkResolver))
@@ -40,5 +47,13 @@ namespace Tests.Tool
             il.Emit(OpCodes.Ret);
             type.DefineProperty(name, PropertyAttributes.None, returnType, null).SetGetMethod(getter);
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
