@@ -58,7 +58,7 @@ namespace Teltarex.AVRStudio.StartPage
         {
             // Hooked at Loaded because the hosting window can only be found once the control is in
             // a visual tree.
-            Window window = Window.GetWindow(this);
+            var window = System.Windows.Window.GetWindow(this);
             window.KeyDown += UserControl_KeyDown;
         }
         #endregion

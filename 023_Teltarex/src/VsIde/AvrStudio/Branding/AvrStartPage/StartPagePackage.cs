@@ -89,30 +89,30 @@ namespace Teltarex.VsIde.AvrStudio.Branding.AvrStartPage
                             // replacements does not matter.
                             xnRowRoot.InnerText =
                                 xnRowRoot.InnerText.Replace(
-                                    "{Installation:Product}", Branding.ProductName);
+                                    "{Installation:Product}", Utils.Branding.ProductName);
 
                             xnRowRoot.InnerText =
                                 xnRowRoot.InnerText.Replace(
-                                    "{Installation:ProductName}", Branding.DisplayName);
+                                    "{Installation:ProductName}", Utils.Branding.DisplayName);
 
                             xnRowRoot.InnerText =
                                 xnRowRoot.InnerText.Replace(
-                                    "{Installation:ProductNameAndVersion}", (Branding.DisplayName + Branding.Version));
+                                    "{Installation:ProductNameAndVersion}", (Utils.Branding.DisplayName + Utils.Branding.Version));
 
                             // Example: DisplayName "Name" and Version 7.0 give "Name 7".
                             xnRowRoot.InnerText =
                                 xnRowRoot.InnerText.Replace(
-                                    "{Installation:ProductNameAndMajorVersion}", (Branding.DisplayName + ' ' + Branding.Version.Major));
+                                    "{Installation:ProductNameAndMajorVersion}", (Utils.Branding.DisplayName + ' ' + Utils.Branding.Version.Major));
 
                             xnRowRoot.InnerText =
                                 xnRowRoot.InnerText.Replace(
-                                    "{Installation:Version}", Branding.Version.ToString(2));
+                                    "{Installation:Version}", Utils.Branding.Version.ToString(2));
 
                             // This placeholder takes the isolated shell version string, not
                             // Branding.Version.Major.
                             xnRowRoot.InnerText = xnRowRoot.InnerText.Replace(
                                   "{Installation:MajorVersion}",
-                                  Branding.IsolatedShellVersion);
+                                  Utils.Branding.IsolatedShellVersion);
                         }
                     }
                 }
