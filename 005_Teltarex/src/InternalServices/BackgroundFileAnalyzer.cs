@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.Shell;
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     /// <summary>
     /// Runs queued per-file callbacks on one background thread. A path is queued at most once while

@@ -2,7 +2,7 @@ using System;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     public class EditorClosedEventArgs : EventArgs
     {

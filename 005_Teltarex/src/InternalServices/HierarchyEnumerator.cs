@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     /// <summary>
     /// Walks an IVsHierarchy depth-first and yields item ids. An item that hosts a nested hierarchy

@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Utilities.Shell;
 using Microsoft.VisualStudio.Shell;
 
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     public class ProjectItemEventArgs: ProjectEventArgs
     {

@@ -5,7 +5,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Utilities.Shell;
 using Microsoft.VisualStudio.Shell;
 
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     /// <summary>
     /// The loaded projects come from the shared SolutionEventsDispatcher, not from the IVsSolution

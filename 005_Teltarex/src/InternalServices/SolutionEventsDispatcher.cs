@@ -6,7 +6,7 @@ using ObvaFen.Utilities.Shell;
 using Microsoft.VisualStudio.Shell;
 
 
-namespace InternalServices
+namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 {
     /// <summary>
     /// A single shared instance that turns solution events into Project objects and ProjectLoaded

@@ -26,7 +26,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.Tas
         /// </summary>
         private void Instance_CommentTaskTokensChanged(object sender, EventArgs e)
         {
-            var solution = new global::ObvaFen.LanguageServices.InternalServices.Solution();
+            var solution = new InternalServices.Solution();
             taskListManager.Clear();
             foreach (var project in solution.GetLoadedProjects())
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using LanguageServicesFactory;
 using Microsoft.VisualStudio.Shell;
+using Task = Microsoft.VisualStudio.Shell.TaskListItem;
 
 namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.TaskList
 {

@@ -7,6 +7,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.Tas
     using System.IO;
     using System.Linq;
     using Microsoft.VisualStudio.Shell;
+    using Task = Microsoft.VisualStudio.Shell.TaskListItem;
 
     /// <summary>
     /// Queues a background scan of one file and adds its tasks to the task list.

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell;
+using Task = Microsoft.VisualStudio.Shell.TaskListItem;
 using Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Interfaces;
 using Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.Services;
 using Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices;
