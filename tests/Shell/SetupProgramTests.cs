@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using Teltarex.CustomCommandLineHandler;
 using Xunit;
@@ -14,6 +15,7 @@ namespace Tests.Shell
         const string UserRoot = @"SOFTWARE\Teltarex\ObvaFen\7.0";
         readonly string root = Path.Combine(Path.GetTempPath(), "setup" + Guid.NewGuid().ToString("N"));
         readonly string install, localData, roamingData;
+        string helpCatalog;
 
         public SetupProgramTests()
         {
@@ -36,6 +38,8 @@ namespace Tests.Shell
         public void Dispose()
         {
             Directory.Delete(root, true);
+            if (helpCatalog != null)
+                Directory.Delete(helpCatalog, true);
             Registry.ClassesRoot.DeleteSubKeyTree(".atsln", false);
             Registry.ClassesRoot.DeleteSubKeyTree("obvafen.cproj.7.0", false);
         }
@@ -81,6 +85,10 @@ namespace Tests.Shell
             Assert.False(Directory.Exists(Path.Combine(install, "atbackend", "codeCache")));
             Assert.False(Directory.Exists(Path.Combine(localData, "Teltarex", "ObvaFen", "7.0")));
             Assert.True(Directory.Exists(Path.Combine(install, "ProjectTemplatesCache")));
+            // The help catalog's folder is made where its registry entry points.
+            using (var catalogs = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Help\v2.2\Catalogs"))
+                helpCatalog = catalogs.GetSubKeyNames().Select(n => Value(catalogs, n, "LocationPath") as string).Single(p => p != null).Replace('\\', '/');
+            Assert.True(File.Exists(Path.Combine(helpCatalog, "CatalogType.xml")));
 
             Assert.Equal(0, Run("/uninstall"));
 
