@@ -261,7 +261,7 @@ namespace Eldalor.DevStore.Client.Component
 			else
 			{
 				// otherwise return the main/all node.
-				node = new MarketTreeNode(rootNode, this, MarketFilterKind.Main, Resources.MarketDialogProvider_AllCategoriesLabel);
+				node = new MarketTreeNode(rootNode, this, MarketFilterKind.All, Resources.MarketDialogProvider_AllCategoriesLabel);
 				
 				((MarketTreeNode)node).PropertyChanged += OnSelectedNodeChanged;
 			}

@@ -172,7 +172,7 @@ namespace Eldalor.DevStore.Client
 
                     if (this.ImageLinkedToGravatar)
                     {
-                        this.ProfilePicture = this.LoadBitmap(GravatarHelper.GetGravatarUrlForHash(this.user.Gravatar, ImageSize, secure: true));
+                        this.ProfilePicture = this.LoadBitmap(GravatarHelper.GetGravatarUrlForHash(this.user.Gravatar, ImageSize));
                     }
                     else if (this.user.Image != null)
                     {
@@ -360,7 +360,7 @@ namespace Eldalor.DevStore.Client
             {
                 try
                 {
-                    this.devStore.Me.ChangeImage(filename, contentType, imageStream);
+                    this.devStore.Me.ChangeImage(filename, contentType, imageStream, null);
                     return true;
                 }
                 catch (ArgumentException ex)

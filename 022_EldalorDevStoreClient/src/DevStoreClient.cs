@@ -223,7 +223,7 @@ namespace Eldalor.DevStore.Client
 
             // A sign-in only counts if the user also holds, or now accepts, the current end-user
             // licence; declining undoes the sign-in.
-            if (isAuthenticated && !EnsureEula(EulaKind.EndUserLicenseAgreement))
+            if (isAuthenticated && !EnsureEula(EulaKind.User))
             {
                 //Revert
                 authenticationService.SignOut();
@@ -329,7 +329,7 @@ namespace Eldalor.DevStore.Client
             var hasCurrentEula = Me.HasCurrentEula(kind);
             if (!hasCurrentEula)
             {
-                using (var dialog = dialogFactory.CreateDialog<LicenseDialog, LicenseDialogViewModel>(devEnv.ServiceLocator))
+                var dialog = dialogFactory.CreateDialog<LicenseDialog, LicenseDialogViewModel>(devEnv.ServiceLocator);
                 {
                     var viewModel = dialog.DataContext as LicenseDialogViewModel;
                     // The kind is set only when the dialog's data context is the expected view

@@ -23,7 +23,7 @@ namespace Eldalor.DevStore.Client
 
             // This replaces any existing Authorization header for all later requests sent from
             // this client.
-            httpClient.DefaultRequestHeaders.Authorization = Authentication.SimpleWebToken.BuildAuthenticationHeader(simpleWebToken);
+            httpClient.DefaultRequestHeaders.Authorization = DevStore.Authentication.SimpleWebToken.BuildAuthenticationHeader(simpleWebToken);
         }
 
         /// <summary>

@@ -35,9 +35,18 @@ namespace Eldalor.DevStore.Client
             this.clientHost = clientHost;
         }
 
+        /// <summary>
+        /// The store's address comes from the "StoreAddress" setting in this assembly's configuration, when set.
+        /// </summary>
+        private static Uri StoreAddress(string baseAddress)
+        {
+            var store = AssemblyConfiguration.AppSetting(typeof(HttpClientFactory).Assembly, "StoreAddress");
+            return store == null ? new Uri(baseAddress) : new Uri(new Uri(store), new Uri(baseAddress).PathAndQuery);
+        }
+
         public HttpClient CreateClient(string baseAddress)
         {
-            return this.CreateClient(new Uri(baseAddress));
+            return this.CreateClient(StoreAddress(baseAddress));
         }
 
         /// <summary>
@@ -59,7 +68,7 @@ namespace Eldalor.DevStore.Client
 
         public HttpEntityClient CreateEntityClient(string baseAddress)
         {
-            return this.CreateEntityClient(new Uri(baseAddress));
+            return this.CreateEntityClient(StoreAddress(baseAddress));
         }
 
         /// <summary>
@@ -80,7 +89,7 @@ namespace Eldalor.DevStore.Client
 
         public HttpEntityConventionClient CreateEntityConventionClient(string baseAddress)
         {
-            return this.CreateEntityConventionClient(new Uri(baseAddress));
+            return this.CreateEntityConventionClient(StoreAddress(baseAddress));
         }
 
         public HttpEntityConventionClient CreateEntityConventionClient(Uri baseAddress)

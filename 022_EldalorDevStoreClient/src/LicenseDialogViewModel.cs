@@ -69,7 +69,7 @@ namespace Eldalor.DevStore.Client
 
             // The kind must be set before loading, because GetCurrentEula reads the EulaKind
             // property. The URL is derived from loadedEula, so it has to come after it.
-            eulaKind = EulaKind.Order;
+            eulaKind = EulaKind.User;
             loadedEula = GetCurrentEula();
             eulaUrl = GetEulaUrl();
             header = "In order to continue using WoVS you are required to accept the following EULA:";

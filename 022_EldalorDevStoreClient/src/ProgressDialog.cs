@@ -36,7 +36,7 @@ namespace Eldalor.DevStore.Client
         /// <summary>
         /// Flag indicating whether the cancel functionality is present.
         /// </summary>
-        public virtual bool SupportsCancel => supportsCancel;
+        public virtual bool SupportsCancel { get => supportsCancel; set => supportsCancel = value; }
 
         /// <summary>
         /// Flag indicating whether the user canceled the dialog without
@@ -58,12 +58,12 @@ namespace Eldalor.DevStore.Client
         /// Displayed message given to user regarding the long-running
         /// operation as a whole.
         /// </summary>
-        public virtual string UserMessage => userMessage.Text;
+        public virtual string UserMessage { get => userMessage.Text; set => userMessage.Text = value; }
 
         /// <summary>
         /// Display message about the progress of the long-running operation.
         /// </summary>
-        public virtual string ProgressMessage => progressMessage.Text; 
+        public virtual string ProgressMessage { get => progressMessage.Text; set => progressMessage.Text = value; } 
 
         /// <inheritdoc />
         public void Dispose()
@@ -110,11 +110,13 @@ namespace Eldalor.DevStore.Client
         object IDialogWindow.DataContext
         {
             get { return DataContext; }
+            set { DataContext = value; }
         }
 
         bool? IDialogWindow.DialogResult
         {
             get { return this.DialogResult; }
+            set { this.DialogResult = value; }
         }
 
         bool? IDialogWindow.ShowDialog()

@@ -219,7 +219,7 @@ namespace Eldalor.DevStore.Client
             var fullName = vsixProject.FullName;
             // TargetVsixContainer is taken as relative to the project folder. Path.Combine returns
             // it unchanged if it is already absolute.
-            var originalOutputPath = vsixProject.GetMsBuildPropertyValue("TargetVsixContainer");
+            var originalOutputPath = vsixProject.GetMsBuildPropertyValue("TargetVsixContainer", false);
             var pathToVsix = Path.Combine(Path.GetDirectoryName(fullName), originalOutputPath);
 
             // This only checks that the build output exists. Nothing is built here.

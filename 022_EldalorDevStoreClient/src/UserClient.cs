@@ -19,7 +19,7 @@ namespace Eldalor.DevStore.Client
         private const string ServiceResourcePath = "profile/";
 
         private Profile profile;
-        private Settings settings;
+        private Domain.Settings settings;
         private IAuthenticationContext authenticationContext;
         private IDevStoreClient devStore;
         private IDialogWindowFactory dialogFactory;
@@ -48,7 +48,7 @@ namespace Eldalor.DevStore.Client
             }
         }
 
-        public Settings Settings
+        public Domain.Settings Settings
         {
             get
             {
@@ -76,7 +76,7 @@ namespace Eldalor.DevStore.Client
             return client.Get<Profile>("me");
         }
 
-        private Settings GetSettingsFromServer()
+        private Domain.Settings GetSettingsFromServer()
         {
             var client = this.httpFactory.CreateEntityClient("https://api.storefront.example/profile/");
             // Repeats the same token header setup as the profile request, because each entity
@@ -84,7 +84,7 @@ namespace Eldalor.DevStore.Client
             client.Http.DefaultRequestHeaders.Authorization = SimpleWebToken.BuildAuthenticationHeader(
                 ClaimsIdentityExtensions.GetSwt(this.authenticationContext.User));
 
-            return client.Get<Settings>("settings");
+            return client.Get<Domain.Settings>("settings");
         }
 
         /// <summary>

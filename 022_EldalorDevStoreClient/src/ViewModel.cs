@@ -97,7 +97,7 @@ namespace Eldalor.DevStore.Client
         /// <summary>
         /// Raises the <see cref="PropertyChanged"/> event for the given property.
         /// </summary>
-        public virtual void OnPropertyChanged(string propertyName)
+        public virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             var evtArgs = new PropertyChangedEventArgs(propertyName);
             var handler = this.PropertyChanged;
