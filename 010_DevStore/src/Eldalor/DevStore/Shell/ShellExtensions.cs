@@ -81,7 +81,7 @@ namespace Eldalor.DevStore.Shell
             }
             else
             {
-                var assemblyVersion = Assembly.GetAssembly(typeof(Vsix)).GetName().Version.ToString(2);
+                var assemblyVersion = Assembly.GetAssembly(typeof(ExtensionManagerService)).GetName().Version.ToString(2);
 
                 if (productKind == (int)VSASKUEdition.Professional)
                 {
