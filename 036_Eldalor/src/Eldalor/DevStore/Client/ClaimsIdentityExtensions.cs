@@ -10,13 +10,13 @@ namespace Eldalor.DevStore.Client
         {
             // Online only when a claim of this type has the exact value "true", compared
             // case-sensitively; with no such claim the result is false.
-            return identity.Claims.Any(c => c.ClaimType == "http://www.quamerel.com/schemas/isOnline" && c.Value == "true");
+            return identity.Claims.Any(c => c.ClaimType == "http://www.wovs.com/schemas/isOnline" && c.Value == "true");
         }
 
         public static string GetSwt(this IClaimsIdentity identity)
         {
             // Returns null when the claim is absent; when several exist, the first one wins.
-            return identity.Claims.Where(c => c.ClaimType == "http://www.quamerel.com/schemas/swt").Select(c => c.Value).FirstOrDefault();
+            return identity.Claims.Where(c => c.ClaimType == "http://www.wovs.com/schemas/swt").Select(c => c.Value).FirstOrDefault();
         }
 
         public static DateTime GetExpiration(this IClaimsIdentity identity)
