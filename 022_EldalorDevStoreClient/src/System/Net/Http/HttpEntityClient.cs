@@ -87,20 +87,28 @@ namespace System.Net.Http
 	}
 
 	/// <summary>
-	/// Query over a resource: ordering, Skip and Take become $orderby, $skip and $top.
+	/// Query over a resource: ordering, then Skip and Take become $orderby, $skip and $top; the
+	/// operators after those run over the reply.
 	/// </summary>
 	internal class HttpEntityQuery<T> : IHttpEntityQuery<T>, IOrderedQueryable<T>, IQueryProvider
 	{
 		HttpClient http;
 		string resourceName;
 		HttpNameValueCollection options;
+		Type rootType;
 
 		public HttpEntityQuery(HttpClient http, string resourceName, HttpNameValueCollection options, Expression expression)
+			: this(http, resourceName, options, expression, typeof(T))
+		{
+		}
+
+		HttpEntityQuery(HttpClient http, string resourceName, HttpNameValueCollection options, Expression expression, Type rootType)
 		{
 			this.http = http;
 			this.resourceName = resourceName;
 			this.options = options;
-			this.Expression = expression ?? Expression.Constant(this);
+			this.rootType = rootType;
+			this.Expression = expression ?? Expression.Constant(this, typeof(IQueryable<T>));
 		}
 
 		public Type ElementType { get { return typeof(T); } }
@@ -116,53 +124,81 @@ namespace System.Net.Http
 
 		public IQueryable<TElement> CreateQuery<TElement>(Expression expression)
 		{
-			return new HttpEntityQuery<TElement>(this.http, this.resourceName, this.options, expression);
+			return new HttpEntityQuery<TElement>(this.http, this.resourceName, this.options, expression, this.rootType);
 		}
 
 		public object Execute(Expression expression)
 		{
-			throw new NotSupportedException();
+			return this.Execute<object>(expression);
 		}
 
 		public TResult Execute<TResult>(Expression expression)
 		{
-			throw new NotSupportedException();
+			HttpResponseMessage response;
+			long? totalCount;
+			IQueryable reply;
+			var rest = this.Local(expression, out reply, out response, out totalCount);
+			return reply.Provider.Execute<TResult>(rest);
 		}
 
 		public IHttpEntityQueryResponse<T> Execute()
 		{
+			HttpResponseMessage response;
+			long? totalCount;
+			IQueryable reply;
+			var rest = this.Local(this.Expression, out reply, out response, out totalCount);
+			return new QueryResponse(reply.Provider.CreateQuery<T>(rest).ToList(), response, totalCount);
+		}
+
+		/// <summary>
+		/// Sends the leading ordering and paging to the service and gives the rest of the query, over its reply.
+		/// </summary>
+		Expression Local(Expression expression, out IQueryable reply, out HttpResponseMessage response, out long? totalCount)
+		{
+			var calls = new List<MethodCallExpression>();
+			for (var call = expression as MethodCallExpression; call != null; call = call.Arguments[0] as MethodCallExpression)
+				calls.Insert(0, call);
+
 			var query = new HttpNameValueCollection();
 			query.Add(this.options);
 			var orderBy = new List<string>();
-			for (var call = this.Expression as MethodCallExpression; call != null; call = call.Arguments[0] as MethodCallExpression)
+			Expression server = calls.Count == 0 ? expression : calls[0].Arguments[0];
+			var stage = 0;
+			foreach (var call in calls)
 			{
+				var name = call.Method.Name;
+				var next = name == "Skip" ? 1 : name == "Take" ? 2 : name.StartsWith("OrderBy") || name.StartsWith("ThenBy") ? 0 : -1;
+				if (call.Method.DeclaringType != typeof(Queryable) || next < stage || (next > 0 && next == stage && query[name == "Skip" ? "$skip" : "$top"] != null))
+					break;
+
+				stage = next;
 				var argument = call.Arguments[1] is UnaryExpression ? ((UnaryExpression)call.Arguments[1]).Operand : ((ConstantExpression)call.Arguments[1]).Value;
-				switch (call.Method.Name)
-				{
-					case "Skip": query.Add("$skip", argument.ToString()); break;
-					case "Take": query.Add("$top", argument.ToString()); break;
-					case "OrderBy":
-					case "ThenBy":
-					case "OrderByDescending":
-					case "ThenByDescending":
-						var member = ((MemberExpression)((LambdaExpression)argument).Body).Member.Name;
-						orderBy.Insert(0, member + (call.Method.Name.EndsWith("Descending") ? " desc" : ""));
-						break;
-					default: throw new NotSupportedException(call.Method.Name);
-				}
+				if (next == 0)
+					orderBy.Add(Reflect(argument) + (name.EndsWith("Descending") ? " desc" : ""));
+				else
+					query.Add(next == 1 ? "$skip" : "$top", argument.ToString());
+				server = call;
 			}
 
 			if (orderBy.Count != 0)
 				query.Add("$orderby", string.Join(",", orderBy));
 
-			var response = this.http.Get(this.resourceName + "?" + query);
+			response = this.http.Get(this.resourceName + "?" + query);
 			if (!response.IsSuccessStatusCode)
 				throw new HttpEntityException(response);
 
 			IEnumerable<string> total;
 			long count;
-			var result = HttpEntityClient.Formatter.FromContent<List<T>>(response.Content);
-			return new QueryResponse(result, response, response.Headers.TryGetValues("X-Total-Count", out total) && long.TryParse(total.First(), out count) ? count : (long?)null);
+			totalCount = response.Headers.TryGetValues("X-Total-Count", out total) && long.TryParse(total.First(), out count) ? count : (long?)null;
+			var items = (Collections.IEnumerable)typeof(IEntityFormatter).GetMethod("FromContent").MakeGenericMethod(typeof(List<>).MakeGenericType(this.rootType))
+				.Invoke(HttpEntityClient.Formatter, new object[] { response.Content });
+			reply = items.AsQueryable();
+			return new Replace(server, Expression.Constant(reply, server.Type)).Visit(expression);
+		}
+
+		static string Reflect(object keySelector)
+		{
+			return ((MemberExpression)((LambdaExpression)keySelector).Body).Member.Name;
 		}
 
 		public IEnumerator<T> GetEnumerator()
@@ -173,6 +209,23 @@ namespace System.Net.Http
 		Collections.IEnumerator Collections.IEnumerable.GetEnumerator()
 		{
 			return this.GetEnumerator();
+		}
+
+		class Replace : ExpressionVisitor
+		{
+			Expression node;
+			Expression with;
+
+			public Replace(Expression node, Expression with)
+			{
+				this.node = node;
+				this.with = with;
+			}
+
+			public override Expression Visit(Expression node)
+			{
+				return node == this.node ? this.with : base.Visit(node);
+			}
 		}
 
 		class QueryResponse : IHttpEntityQueryResponse<T>
