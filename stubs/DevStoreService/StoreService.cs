@@ -62,9 +62,6 @@ namespace DevStoreService
         /// <summary>A route (path and query start) whose reply is cut short, not valid JSON.</summary>
         public string Malformed { get; set; }
 
-        /// <summary>Method and path of every request, in order.</summary>
-        public List<string> Requests { get; } = new List<string>();
-
         void Serve()
         {
             while (listener.IsListening)
@@ -102,8 +99,6 @@ namespace DevStoreService
             var path = request.Url.AbsolutePath.Trim('/').ToLowerInvariant();
             var query = request.QueryString;
             var user = User(request);
-            lock (Requests)
-                Requests.Add(request.HttpMethod + " " + path);
             data = null;
             body = null;
 

@@ -23,8 +23,5 @@ namespace Microsoft.Expression.Interactivity.Core
 {
     public class CallMethodAction : DependencyObject
     {
-        public object TargetObject { get; set; }
-
-        public string MethodName { get; set; }
     }
 }

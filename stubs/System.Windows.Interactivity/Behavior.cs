@@ -4,31 +4,15 @@ namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
+        /// <summary>The element the behaviour is attached to; the XAML host attaches it.</summary>
         protected T AssociatedObject { get; private set; }
 
-        public void Attach(DependencyObject associatedObject)
-        {
-            AssociatedObject = (T)associatedObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
-
         protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
     }
 
     public class EventTrigger : DependencyObject
     {
-        public string EventName { get; set; }
     }
 }

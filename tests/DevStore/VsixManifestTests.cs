@@ -14,7 +14,7 @@ namespace Tests.DevStore
             var vsix = new Vsix
             {
                 Version = "1.0.0",
-                Identifier = new VsixIdentifier { Id = "Kit.Pack", Name = "Kit Pack", Version = "1.2", SupportedProducts = new object[] { new VsixVisualStudio { Version = "10.0", Edition = new[] { "Pro" } } } },
+                Identifier = new VsixIdentifier { Name = "Kit Pack", Version = "1.2", SupportedProducts = new object[] { new VsixVisualStudio { Version = "10.0" } } },
                 Content = new VsixContent
                 {
                     Items = new object[] { new VsixCustomExtension { Type = Vsix.MarketFullPriceCustomType, Value = "25.50" } },

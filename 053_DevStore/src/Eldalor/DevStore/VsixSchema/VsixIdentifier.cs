@@ -15,12 +15,7 @@ namespace Eldalor.DevStore.VsixSchema
 	[XmlType(AnonymousType = true, Namespace = "http://schemas.microsoft.com/developer/vsx-schema/2010")]
 	public class VsixIdentifier : IVsixVersionable
 	{
-		[XmlAttribute]
-		public virtual string Id { get; set; }
-
 		public virtual string Name { get; set; }
-
-		public virtual string Author { get; set; }
 
 		public virtual string Version { get; set; }
 
@@ -37,9 +32,6 @@ namespace Eldalor.DevStore.VsixSchema
 	{
 		[XmlAttribute]
 		public virtual string Version { get; set; }
-
-		[XmlElement("Edition")]
-		public virtual string[] Edition { get; set; }
 	}
 
 	[Serializable]
@@ -48,30 +40,18 @@ namespace Eldalor.DevStore.VsixSchema
 	{
 		[XmlAttribute]
 		public virtual string Version { get; set; }
-
-		[XmlText]
-		public virtual string Value { get; set; }
 	}
 
 	[Serializable]
 	[XmlType(AnonymousType = true, Namespace = "http://schemas.microsoft.com/developer/vsx-schema/2010")]
 	public class VsixReference
 	{
-		[XmlAttribute]
-		public virtual string Id { get; set; }
-
-		public virtual string Name { get; set; }
 	}
 
 	[Serializable]
 	[XmlType(AnonymousType = true, Namespace = "http://schemas.microsoft.com/developer/vsx-schema/2010")]
 	public class VsixAssembly
 	{
-		[XmlAttribute]
-		public virtual string AssemblyName { get; set; }
-
-		[XmlText]
-		public virtual string Value { get; set; }
 	}
 
 	[Serializable]
