@@ -18,12 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         ITraceProxy TraceProxy { get; }
     }
 
-    public interface ITarget2 : ITarget
-    {
-        string ToolName { get; }
-    }
-
-    public class Target : ITarget2
+    public class Target : ITarget, ITarget2
     {
         protected readonly Channel channel;
         private ExpressionsProxy expressionsProxy;
@@ -68,6 +63,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public string DeviceContextId
         {
             get { return ProcessesContextid; }
+        }
+
+        /// <summary>
+        /// The back end's context of the target's device: that of the session, else that of the tool.
+        /// </summary>
+        public IDeviceContext DeviceContext
+        {
+            get { return channel == null ? null : new DeviceContextProxy(channel, ProcessesContextid ?? Tool.ToolSerialNumber); }
         }
 
         public ExpressionsProxy ExpressionsProxy
@@ -115,15 +118,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             Resume,
             Go,
+            GoBreak,
             BreakDuringLaunch
         }
 
         public enum StepMode
         {
             StepInstruction = 0,
-            StepInto = 1,
-            StepOver = 2,
-            StepOut = 3
+            StepSourceLine = 1,
+            StepOverInstruction = 2,
+            StepOverSourceLine = 3,
+            StepOut = 4,
+            StepReverseOverInstruction = 5,
+            StepReverseOverSourceLine = 6
         }
 
         public class TargetHaltedEventArgs : EventArgs
@@ -158,17 +165,22 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public ResumeBehaviour NextResumeBehaviour { get; set; }
         public ulong AddressOfEntryPoint { get; set; }
-        public uint StopAtAddress { get; set; }
+        public ulong StopAtAddress { get; set; }
         public bool IsLaunching { get; private set; }
         public bool TerminateProcessOnReturn { get; set; }
         public List<KeyValuePair<string, string>> MemSegments { get; private set; }
         public List<KeyValuePair<string, string>> SegmentsInLaunchedFile { get; private set; }
-        public object ScriptInterface { get; set; }
+        private DebuggerInterface scriptInterface;
 
-        public object ProcessContext
+        public DebuggerInterface ScriptInterface
         {
-            get { return ProcessesContextid; }
+            get { return scriptInterface ?? (scriptInterface = new DebuggerInterface(this)); }
         }
+
+        /// <summary>
+        /// The launched process; null until a launch.
+        /// </summary>
+        public ProcessesContext ProcessContext { get; private set; }
 
         public RegistersProxy RegistersProxy
         {
@@ -190,22 +202,27 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             get { return symbolsProxy ?? (symbolsProxy = new SymbolsProxy(channel)); }
         }
 
+        private ResourcesProxy resourcesProxy;
+
+        public ResourcesProxy ResourcesProxy
+        {
+            get { return resourcesProxy ?? (resourcesProxy = new ResourcesProxy(channel)); }
+        }
+
         public DisassemblyProxy DisassemblyProxy
         {
             get { return disassemblyProxy ?? (disassemblyProxy = new DisassemblyProxy(channel)); }
         }
 
-        private RunControlProxy RunControl
+        /// <summary>
+        /// Listens to the back end's run control events from the first launch or listener on.
+        /// </summary>
+        private void ListenToRunControl()
         {
-            get
-            {
-                if (runControl == null)
-                {
-                    runControl = new RunControlProxy(channel);
-                    runControl.AddListener(this);
-                }
-                return runControl;
-            }
+            if (runControl != null)
+                return;
+            runControl = new RunControlProxy(channel);
+            runControl.AddListener(this);
         }
 
         /// <summary>
@@ -217,14 +234,15 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             try
             {
                 object result;
-                var rc = RunControl;
+                ListenToRunControl();
                 if (!new RemoteCall(channel, "Processes").TryCommand(out result, out status, "launch", Tool.ToolSerialNumber, DeviceName ?? (Device == null ? null : Device.Name), file))
                     return false;
                 ProcessesContextid = (string)result;
+                ProcessContext = new ProcessesContext(ProcessesContextid, file);
                 targetIsStopped = true;
                 if (ResetBp != null)
                     ResetBp();
-                return true;
+                return suspended || Resume(0, 0, out status);
             }
             finally
             {
@@ -242,9 +260,25 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return attaching;
         }
 
-        public string GetMemType(string memType)
+        /// <summary>
+        /// The back end's memory type of an address space; null for one it does not have.
+        /// </summary>
+        public string GetMemType(string addressSpace)
         {
-            return memType;
+            switch ((addressSpace ?? string.Empty).ToLowerInvariant())
+            {
+                case "prog":
+                case "flash":
+                case "progmem":
+                    return "prog";
+                case "data":
+                case "sram":
+                case "ram":
+                    return "data";
+                case "eeprom":
+                    return "eeprom";
+            }
+            return null;
         }
 
         public Dictionary<string, RegistersContext> RefreshRegisters()
@@ -329,6 +363,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             if (ProcessesContextid != null)
                 new RemoteCall(channel, "Processes").TryCommand(out result, out status, "terminate", ProcessesContextid);
             ProcessesContextid = null;
+            ProcessContext = null;
         }
 
         public void TerminateDebugSessionAfterLaunch()
@@ -338,7 +373,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public void AddBreakedListener(EventHandler handler)
         {
-            var rc = RunControl;
+            ListenToRunControl();
             Breaked += handler;
         }
 
@@ -349,7 +384,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public void AddRunningListener(EventHandler handler)
         {
-            var rc = RunControl;
+            ListenToRunControl();
             Running += handler;
         }
 
@@ -402,6 +437,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
     }
 
     /// <summary>
+    /// What project scripts reach of a debug target.
+    /// </summary>
+    public class DebuggerInterface
+    {
+        public DebuggerInterface(DebugTarget target)
+        {
+            Target = target;
+        }
+
+        public DebugTarget Target { get; private set; }
+    }
+
+    /// <summary>
     /// A one-off command to a back end service.
     /// </summary>
     internal class RemoteCall : RemoteService
@@ -411,10 +459,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         }
     }
 
+    public delegate void DeviceIdReadEventHandler(DeviceSignatures deviceSignatures, bool isExpected);
+
+    public delegate void VoltageReadEventHandler(double voltage, double vccMin, double vccMax, bool vtgIsWithinDeviceLimits);
+
     public class ProgrammingTarget : Target
     {
-        public event EventHandler DeviceIdRead;
-        public event EventHandler VoltageRead;
+        public event DeviceIdReadEventHandler DeviceIdRead;
+        public event VoltageReadEventHandler VoltageRead;
 
         private readonly Dictionary<string, object> programmingProperties = new Dictionary<string, object>();
 
@@ -438,7 +490,18 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             object result;
             IStatus status;
             if (Call(out result, out status, "readDeviceId", iface, device))
-                DeviceIdRead?.Invoke(this, EventArgs.Empty);
+            {
+                var signatures = new DeviceSignatures();
+                foreach (var kv in RemoteService.Map(result))
+                {
+                    DeviceSignatures.SignatureTypes type;
+                    if (Enum.TryParse(kv.Key, out type))
+                        signatures[type] = Convert.ToUInt32(kv.Value);
+                }
+                var expected = Device == null ? 0 : Device.Signature;
+                uint read;
+                DeviceIdRead?.Invoke(signatures, !signatures.TryGetValue(DeviceSignatures.SignatureTypes.Signature, out read) || expected == 0 || read == expected);
+            }
             return status;
         }
 
@@ -466,7 +529,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             object result;
             double voltage = Call(out result, out status, "getTargetVtg", iface, device) ? Convert.ToDouble(result) : 0;
-            VoltageRead?.Invoke(this, EventArgs.Empty);
+            double vccMin, vccMax;
+            bool within = IsVoltageWithinDeviceLimits(voltage, device, out vccMin, out vccMax);
+            VoltageRead?.Invoke(voltage, vccMin, vccMax, within);
             return voltage;
         }
 
@@ -509,10 +574,26 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return status;
         }
 
-        public static bool IsVoltageWithinDeviceLimits(double voltage, IDevice device, out double vccMin, out double vccMax)
+        public void GetBinaryContentDescription(out string description, string path)
         {
-            vccMin = 1.8;
-            vccMax = 5.5;
+            object result;
+            IStatus status;
+            description = Call(out result, out status, "describeFile", path, programmingProperties) ? result as string : status.Message;
+        }
+
+        /// <summary>
+        /// The operating voltage range of the device over its variants, as its description gives it.
+        /// </summary>
+        public static bool IsVoltageWithinDeviceLimits(double voltage, string deviceName, out double vccMin, out double vccMax)
+        {
+            vccMin = 0;
+            vccMax = 0;
+            var devices = ATServiceProvider.GetService<SDeviceInfoService, IDeviceInfoService>();
+            IDevice device = devices == null || deviceName == null ? null : devices.GetDeviceFromName(deviceName);
+            if (device == null || device.Variants == null || device.Variants.Count == 0)
+                return true;
+            vccMin = device.Variants.Min(v => v.VccMin);
+            vccMax = device.Variants.Max(v => v.VccMax);
             return voltage >= vccMin && voltage <= vccMax;
         }
     }

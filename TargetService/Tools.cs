@@ -19,6 +19,43 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         Debugging
     }
 
+    public enum ToolUpgradeStatus
+    {
+        None = 0,
+        UpToDate = 1,
+        UpgradeRecommended = 2,
+        UpgradeNeeded = 4
+    }
+
+    /// <summary>
+    /// Error codes of the back end's tool commands.
+    /// </summary>
+    public enum ToolStatusCode
+    {
+        ResultFirmwareNotOk = 4100,
+        ResultFirmwareNotOk_UpgradeModeActive = 4101
+    }
+
+    /// <summary>
+    /// A verify found registers that differ from what was written; the mask gives the differing bits of each.
+    /// </summary>
+    public class RegistersMismatchException : Exception
+    {
+        private readonly Dictionary<string, uint> masks;
+
+        public RegistersMismatchException(Dictionary<string, uint> masks)
+            : base("Registers differ: " + string.Join(", ", masks.Keys))
+        {
+            this.masks = masks;
+        }
+
+        public uint GetMismatchMask(string registerName)
+        {
+            uint mask;
+            return masks.TryGetValue(registerName, out mask) ? mask : 0;
+        }
+    }
+
     public delegate void TargetsChangedEventHandler(object sender, EventArgs e);
 
     public interface IKnownTool
@@ -231,17 +268,31 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return Call(out result, out status, "setDevice", deviceName, iface, options);
         }
 
-        public bool RegisterDevice(string deviceName, string iface, IDictionary<string, object> options, out IStatus status)
-        {
-            return CreateDeviceObject(out status, deviceName, iface, options);
-        }
-
         public List<Dictionary<string, object>> DetectDevices(string iface, out IStatus status)
         {
             object result;
             return Call(out result, out status, "detectDevices", iface)
                 ? RemoteService.List(result).Select(RemoteService.Map).ToList()
                 : new List<Dictionary<string, object>>();
+        }
+
+        public void DeleteDebugTarget(DebugTarget target)
+        {
+            target.TerminateDebugSession();
+            owner?.RemoveTarget(target);
+        }
+
+        /// <summary>
+        /// Sets the device and the session options of the tool for the next launch.
+        /// </summary>
+        public bool RegisterDevice(string deviceName, string iface, Dictionary<string, object> options, Dictionary<string, object> debugOptions, object projectInfo)
+        {
+            IStatus status;
+            var all = new Dictionary<string, object>(options ?? new Dictionary<string, object>());
+            if (debugOptions != null)
+                foreach (var kv in debugOptions)
+                    all[kv.Key] = kv.Value;
+            return CreateDeviceObject(out status, deviceName, iface, all);
         }
 
         public ToolInstanceInfo GetDefaultSettings()
@@ -368,6 +419,35 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             return deviceName != null;
         }
 
+        public string ExternalTargetFamilyNameEDBG
+        {
+            get
+            {
+                object result;
+                IStatus status;
+                return tool.Call(out result, out status, "getExternalTargetFamily") ? result as string : null;
+            }
+        }
+
+        public bool SupportsInterface(string iface)
+        {
+            return tool.ToolInfo == null || tool.ToolInfo.ProgrammingInterfaces.Concat(tool.ToolInfo.DebuggingInterfaces)
+                .Any(i => string.Equals(i.Name, iface, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool ConnectWithStatus(out IStatus status)
+        {
+            object result;
+            return tool.Call(out result, out status, "connect");
+        }
+
+        public void Disconnect()
+        {
+            object result;
+            IStatus status;
+            tool.Call(out result, out status, "disconnect");
+        }
+
         public KitModeProperties GetKitModeProperties()
         {
             return new KitModeProperties(tool);
@@ -399,11 +479,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             var modes = tool.Call(out result, out status, "getKitModes") ? RemoteService.Map(result) : new Dictionary<string, object>();
             Valid = modes.Count > 0;
             ProdUri = RemoteService.Get<string>(modes, "ProdUri");
+            MBedKitUri = RemoteService.Get<string>(modes, "MBedKitUri");
+            CanSwitchMode = RemoteService.Get<bool>(modes, "CanSwitchMode");
         }
 
         public bool Valid { get; private set; }
 
         public string ProdUri { get; private set; }
+
+        public string MBedKitUri { get; private set; }
+
+        public bool CanSwitchMode { get; private set; }
 
         public bool SwitchMode(KitMode mode, bool persist, out IStatus status)
         {
@@ -463,11 +549,6 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             hooks.Add(new KeyValuePair<Regex, IToolHook>(new Regex(toolNamePattern), hook));
         }
-
-        public IEnumerable<IToolHook> GetHooks(KnownTool tool)
-        {
-            return hooks.Where(h => h.Key.IsMatch(tool.ToolName ?? string.Empty)).Select(h => h.Value);
-        }
     }
 
     /// <summary>
@@ -489,6 +570,11 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             IsUsbToolListChangePollPaused = false;
         }
 
+        public static string GetIfaceClockParamName(IProgDbgInterface iface, bool programming)
+        {
+            return GetIfaceClockParamName(iface == null ? null : iface.Name, programming);
+        }
+
         public static string GetIfaceClockParamName(string iface, bool programming)
         {
             string name = (iface ?? string.Empty).ToLowerInvariant();
@@ -503,7 +589,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
     public class TargetRegister
     {
-        public TargetRegister(IRegister register, IAddressSpace addressSpace)
+        public TargetRegister(IRegister register, string addressSpace)
         {
             Name = register.Name;
             Text = register.Text;
@@ -511,7 +597,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             Size = register.Size;
             Mask = register.Mask;
             ReadWrite = register.ReadWrite;
-            AddressSpace = addressSpace == null ? null : addressSpace.Id;
+            AddressSpace = addressSpace;
         }
 
         public string Name { get; set; }
@@ -521,17 +607,17 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public uint Mask { get; set; }
         public EnumReadWrite ReadWrite { get; set; }
         public string AddressSpace { get; set; }
-        public ulong? ValueRead { get; set; }
+        private uint? value;
 
         public bool HasValue
         {
-            get { return ValueRead.HasValue; }
+            get { return value.HasValue; }
         }
 
-        public ulong Value
+        public uint Value
         {
-            get { return ValueRead ?? 0; }
-            set { ValueRead = value; }
+            get { return value ?? 0; }
+            set { this.value = value; }
         }
     }
 
@@ -547,7 +633,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
     /// </summary>
     public static class PythonScript
     {
-        public static object dte;
+        public static EnvDTE.DTE dte;
         public static bool nextLaunchIsAnAttach;
 
         public class OldPythonDebugHooks
@@ -571,6 +657,24 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             public bool HasProcessedBreakpoint(ulong address, string breakpointId)
             {
                 return false;
+            }
+
+            public bool ShouldProcessBreakpoint(ulong address, string breakpointId)
+            {
+                return true;
+            }
+
+            public string OnEvalExpr(string expression)
+            {
+                return expression;
+            }
+
+            public void OnHalt(ulong pc, string reason)
+            {
+            }
+
+            public void OnResume()
+            {
             }
         }
     }

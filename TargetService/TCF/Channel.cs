@@ -17,6 +17,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
         public TcfException(string message) : base(message)
         {
         }
+
+        public TcfException(int code, string message) : base(message)
+        {
+            Code = code;
+        }
+
+        /// <summary>
+        /// The error code of the back end's error report; 0 when it gave none.
+        /// </summary>
+        public int Code { get; private set; }
     }
 
     /// <summary>
@@ -61,7 +71,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
 
         public static object FromJson(string text)
         {
-            return string.IsNullOrEmpty(text) ? null : json.DeserializeObject(text);
+            return string.IsNullOrEmpty(text) || text == "null" ? null : json.DeserializeObject(text);
         }
 
         public static byte[] Frame(IEnumerable<string> tokens)
@@ -139,7 +149,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
             if (reply.Unknown)
                 throw new TcfException("Command not recognized by the back end: " + service + "." + command);
             if (reply.Error != null)
-                throw new TcfException(reply.Error);
+                throw new TcfException(reply.ErrorCode, reply.Error);
             return reply.Result;
         }
 
@@ -167,16 +177,33 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
                                 reply.Unknown = true;
                             else
                             {
-                                object error = message.Count > 2 ? FromJson(message[2]) : null;
-                                reply.Error = error == null ? null : error.ToString();
-                                reply.Result = message.Count > 3 ? FromJson(message[3]) : null;
+                                try
+                                {
+                                    // An error report is a text or an object with Code and Format.
+                                    object error = message.Count > 2 ? FromJson(message[2]) : null;
+                                    var report = error as Dictionary<string, object>;
+                                    reply.Error = report == null ? (error == null ? null : error.ToString()) : Convert.ToString(report.ContainsKey("Format") ? report["Format"] : "");
+                                    reply.ErrorCode = report != null && report.ContainsKey("Code") ? Convert.ToInt32(report["Code"]) : 0;
+                                    reply.Result = message.Count > 3 ? FromJson(message[3]) : null;
+                                }
+                                catch (ArgumentException ex)
+                                {
+                                    reply.Error = "Malformed reply from the back end: " + ex.Message;
+                                }
                             }
                             reply.Done.Set();
                             break;
                         case "E":
                             var args = new object[Math.Max(0, message.Count - 3)];
-                            for (int i = 0; i < args.Length; i++)
-                                args[i] = FromJson(message[i + 3]);
+                            try
+                            {
+                                for (int i = 0; i < args.Length; i++)
+                                    args[i] = FromJson(message[i + 3]);
+                            }
+                            catch (ArgumentException)
+                            {
+                                continue;
+                            }
                             EventReceived?.Invoke(message[1], message.Count > 2 ? message[2] : "", args);
                             break;
                     }
@@ -219,6 +246,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
             public bool Unknown;
             public string Error;
+            public int ErrorCode;
             public object Result;
         }
     }

@@ -1,91 +1,15 @@
-// Trace contracts: trace sessions and sources on a target, and the event records they deliver.
+// Trace contracts: the trace service, its sessions and sources on a target, the records they collect, and the
+// back end's trace sessions.
 using System.Collections.Generic;
 using ObvaFen.Services;
-using Teltarex.VsIde.AvrStudio.Services.TargetService;
 
 namespace ObvaFen.Services
 {
-    public enum EventRecordType
+    /// <summary>
+    /// A target on which a trace session can be created.
+    /// </summary>
+    public interface ITarget2
     {
-        Unspecified,
-        Data,
-        DataTrace = Data,
-        DataTracing,
-        IndirectDataRead,
-        Instrumentation,
-        NonSequentialPc,
-        NonSequentialPCChange = NonSequentialPc,
-        NonTracing,
-        TargetResumed
-    }
-
-    public enum ITMEventRecordCategory
-    {
-        Unknown
-    }
-
-    public interface IEventRecord
-    {
-        uint Index { get; }
-        ulong Cycle { get; }
-        ulong ProgramCounter { get; }
-        ulong TimeOffsetMilliseconds { get; }
-        EventRecordType Type { get; }
-    }
-
-    public interface IDataTraceEventRecord : IEventRecord
-    {
-        ulong Address { get; }
-        ICollection<byte> DataValue { get; }
-        string Id { get; }
-        ulong Size { get; }
-    }
-
-    public interface INonSeqPCChangeEventRecord : IEventRecord
-    {
-        ulong BranchToAddress { get; }
-        bool IsExceptionRecord { get; }
-        ulong ExceptionReturn { get; }
-    }
-
-    public interface IITMEventRecord : IEventRecord
-    {
-        ITMEventRecordCategory Category { get; }
-        ICollection<byte> Packet { get; }
-    }
-
-    public interface IIDREventRecord : IEventRecord
-    {
-        byte Message { get; }
-    }
-}
-
-namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
-{
-    public enum TraceSourceType
-    {
-        Pc,
-        Intrusive,
-        Nonintrusive
-    }
-
-    public enum DataAccessType
-    {
-        Any,
-        Read,
-        Write
-    }
-
-    public enum BreakpointEventType
-    {
-        EventOnAddress,
-        EventOnAddressRange
-    }
-
-    public enum StatisticsType
-    {
-        File,
-        Function
     }
 
     public interface ITraceService
@@ -114,6 +38,89 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
         ITraceSession Session { get; }
         TraceSourceType TraceSourceType { get; }
         string Id { get; }
+    }
+
+    public enum TraceSourceType
+    {
+        Intrusive,
+        Nonintrusive,
+        Pc
+    }
+
+    public enum EventRecordType
+    {
+        Unspecified,
+        Data,
+        DataTrace = Data,
+        DataTracing = Data,
+        Instrumentation,
+        IndirectDataRead,
+        NonSequentialPc,
+        NonSequentialPCChange = NonSequentialPc,
+        TargetResumed,
+        NonTracing
+    }
+
+    public enum ITMEventRecordCategory
+    {
+        Unknown
+    }
+
+    public interface IEventRecord
+    {
+        uint Index { get; }
+        ulong Cycle { get; }
+        ulong ProgramCounter { get; }
+        ulong TimeOffsetMilliseconds { get; }
+        EventRecordType Type { get; }
+    }
+
+    public interface IDataTraceEventRecord : IEventRecord
+    {
+        ulong Address { get; }
+        ICollection<byte> DataValue { get; }
+        string Id { get; }
+        ulong Size { get; }
+    }
+
+    public interface IIDREventRecord : IEventRecord
+    {
+        byte Message { get; }
+    }
+
+    public interface IITMEventRecord : IEventRecord
+    {
+        ITMEventRecordCategory Category { get; }
+        ICollection<byte> Packet { get; }
+    }
+
+    public interface INonSeqPCChangeEventRecord : IEventRecord
+    {
+        ulong BranchToAddress { get; }
+        bool IsExceptionRecord { get; }
+        ulong ExceptionReturn { get; }
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services
+{
+    public enum DataAccessType
+    {
+        Any,
+        Read,
+        Write
+    }
+
+    public enum BreakpointEventType
+    {
+        EventOnAddress,
+        EventOnAddressRange
+    }
+
+    public enum StatisticsType
+    {
+        File,
+        Function
     }
 
     /// <summary>
