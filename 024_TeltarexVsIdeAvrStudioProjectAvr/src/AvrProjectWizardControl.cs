@@ -300,7 +300,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards
         {
             // Executing and ReportProgress show the progress bar and the wait cursor. Any other
             // status applies the final values, then hides the bar.
-            if (args.BackgroundOperationStatus == WizardPageBackgroundOperationStatus.Executing ||
+            if (args.BackgroundOperationStatus == WizardPageBackgroundOperationStatus.Start ||
                 args.BackgroundOperationStatus == WizardPageBackgroundOperationStatus.ReportProgress)
             {
                 wizardProgressControl.Visible = true;

@@ -2,6 +2,7 @@ using System;
 
 namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards
 {
+#if false // NavigationCode is built once, from IAvrWizard.cs (it also has None and Cancel)
 	/// <summary>
 	/// The possible ways the wizard control can be navigated.
 	/// </summary>   
@@ -15,6 +16,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards
 		Previous,
 		Finish
 	}
+#endif
 
 	/// <summary>
 	/// Event arguments which encapsulates wizard step navigation related

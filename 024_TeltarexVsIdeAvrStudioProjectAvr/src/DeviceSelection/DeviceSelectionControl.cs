@@ -215,7 +215,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
         this.ComboFilterDevices.Items.Add(DeviceUIConstants.IncludeAll);
       }
       // Families are listed in case-insensitive order for the current culture.
-      deviceFamilies.OrderBy(s => s, StringComparer.CurrentCultureIgnoreCase).ForEach(deviceFamilyName => this.ComboFilterDevices.Items.Add(deviceFamilyName));
+      deviceFamilies.OrderBy(s => s, StringComparer.CurrentCultureIgnoreCase).ToList().ForEach(deviceFamilyName => this.ComboFilterDevices.Items.Add(deviceFamilyName));
       if (this.ComboFilterDevices.Items.Count > 0)
       {
         this.ComboFilterDevices.SelectedIndex = 0;
