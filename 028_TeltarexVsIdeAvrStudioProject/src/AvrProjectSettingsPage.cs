@@ -310,7 +310,7 @@ namespace Teltarex.VsIde.AvrStudio.Project {
                 // The panel is placed under the native parent first, then the grid is reparented
                 // under the panel, so the grid ends up inside the page panel.
                 NativeMethods.SetParent(_parentPanel.Handle, parent);
-                wrapper = Control.FromHandle(new IntPtr(ppgridInterface.Handle));
+                wrapper = Control.FromHandle(ppgridInterface.Handle);
                 wrapper.Parent = Control.FromHandle(parent);
                 wrapper.Location = new System.Drawing.Point(3, 3);
                 wrapper.Visible = true;
@@ -318,7 +318,7 @@ namespace Teltarex.VsIde.AvrStudio.Project {
                 ppgridInterface.GridSort = 
                     _PROPERTYGRIDSORT.PGSORT_CATEGORIZED | _PROPERTYGRIDSORT.PGSORT_ALPHABETICAL
                     ;
-                NativeMethods.SetParent(new IntPtr(ppgridInterface.Handle), _parentPanel.Handle);
+                NativeMethods.SetParent(ppgridInterface.Handle, _parentPanel.Handle);
             }
             // Stops a hosting panel from showing its own scroll bars around the docked editor.
             if (wrapper is System.Windows.Forms.Panel) {

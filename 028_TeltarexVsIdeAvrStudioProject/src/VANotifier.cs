@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
             EnvDTE.DTE dte = ShellServices.DTE();
             // SendMessage is synchronous, so this call blocks until the IDE main window has
             // processed the message.
-            SendMessage(new IntPtr(dte.MainWindow.HWnd), 33310u, System.IntPtr.Zero, System.IntPtr.Zero);
+            SendMessage(dte.MainWindow.HWnd, 33310u, System.IntPtr.Zero, System.IntPtr.Zero);
         }
     }
 }

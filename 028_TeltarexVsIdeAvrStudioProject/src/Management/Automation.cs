@@ -176,7 +176,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             // Replaces any earlier selection with a tool info whose only entry is ToolType set to
             // the simulator bundle; this is the only place in this class that sets
             // ToolSelectedOnFirstDebug.
-            ToolSelectedOnFirstDebug = new ToolInstanceInfo(new Dictionary<string, object>{{"ToolType" ,Tool.ToolBundleName.Simulator}});
+            ToolSelectedOnFirstDebug = new ToolInstanceInfo(new Dictionary<string, object>{{"ToolType" ,global::ObvaFen.Services.Tool.ToolBundleName.Simulator}});
         }
 
         /// <summary>

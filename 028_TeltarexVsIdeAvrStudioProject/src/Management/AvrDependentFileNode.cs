@@ -16,7 +16,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// </summary>
         /// <param name="root">The root.</param>
         /// <param name="element">The element.</param>
-        public AvrDependentFileNode(ProjectNode root, ProjectElement element)
+        public AvrDependentFileNode(ProjectNode root, Microsoft.VisualStudio.Project.ProjectElement element)
             : base(root, element)
         {
         }

@@ -19,7 +19,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
 	using VsCommands2K							= Microsoft.VisualStudio.VSConstants.VSStd2KCmdID;
 	using VsMenus2                              = Microsoft.VisualStudio.Project.VsMenus;
 	using OleConstants                          = Microsoft.VisualStudio.OLE.Interop.Constants;
-	using OleMenus			                    = Microsoft.VisualStudio.Shell.Interop.OLEMenuItems;
+	//using OleMenus			                    = Microsoft.VisualStudio.Shell.Interop.OLEMenuItems;
 	using ProjectElement                        = Microsoft.VisualStudio.Project.ProjectElement;
 using System.Reflection;
 using Microsoft.VisualStudio.Shell;

@@ -11,7 +11,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace Teltarex.VsIde.AvrStudio.Project.Management
 {
-	public abstract class AvrFolderNode : FolderNode
+	public abstract class AvrFolderNode : Microsoft.VisualStudio.Project.FolderNode
 	{
 		#region ctor
 

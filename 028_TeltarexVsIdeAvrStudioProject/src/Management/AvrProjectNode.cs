@@ -1459,7 +1459,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
 
 
 
-        Language IProjectHandle.Language
+        global::ObvaFen.Extensibility.Toolchain.Language IProjectHandle.Language
         {
             get
             {

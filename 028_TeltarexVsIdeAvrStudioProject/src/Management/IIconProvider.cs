@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <param name="fileNode">file node</param>
         /// <param name="dirty">dirty or readonly file</param>
         /// <returns>true if <see cref="FileNode"/> has associated icon .</returns>
-        bool HasValidFileIcon(FileNode fileNode, bool dirty = false);
+        bool HasValidFileIcon(Microsoft.VisualStudio.Project.FileNode fileNode, bool dirty = false);
 
         /// <summary>
         /// Gets file icon.
@@ -22,7 +22,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <param name="fileNode">file node</param>
         /// <param name="dirty">dirty or readonly file</param>
         /// <returns>Icon handle</returns>
-        object GetFileIconHandle(FileNode fileNode, bool dirty = false);
+        object GetFileIconHandle(Microsoft.VisualStudio.Project.FileNode fileNode, bool dirty = false);
 
         /// <summary>
         /// Determines whether folder has icon.
@@ -30,7 +30,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <param name="folderNode">folder node</param>
         /// <param name="open">if folder is opened in <see cref="Hierarchy"/> window</param>
         /// <returns>true if <see cref="FolderNode"/> has associated icon </returns>
-        bool HasValidFolderIcon(FolderNode folderNode, bool open);
+        bool HasValidFolderIcon(Microsoft.VisualStudio.Project.FolderNode folderNode, bool open);
 
         /// <summary>
         /// Gets folder icon.
@@ -38,6 +38,6 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <param name="folderNode">folder node</param>
         /// <param name="open">if folder is opened in <see cref="Hierarchy"/> window</param>
         /// <returns>Icon handle</returns>
-        object GetFolderIconHandle(FolderNode folderNode, bool open);
+        object GetFolderIconHandle(Microsoft.VisualStudio.Project.FolderNode folderNode, bool open);
     }
 }

@@ -100,7 +100,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 // naming any other node type throws InvalidCastException.
                 if (ErrorHandler.Succeeded(hierarchy.ParseCanonicalName(document, out itemid)))
                 {
-                    this.InvokeGenerator((FileNode)this.projectMgr.NodeFromItemId(itemid));
+                    this.InvokeGenerator((Microsoft.VisualStudio.Project.FileNode)this.projectMgr.NodeFromItemId(itemid));
                 }
             }
         }
@@ -109,7 +109,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// Executes the single file generator and adds the output to the specifed project and file node.
         /// </summary>
         /// <param name="fileNode">File node whose custom tool is run</param>
-        protected internal virtual void InvokeGenerator(FileNode fileNode)
+        protected internal virtual void InvokeGenerator(Microsoft.VisualStudio.Project.FileNode fileNode)
         {
             if (null == fileNode)
                 throw new ArgumentNullException("fileNode");
@@ -214,7 +214,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// Runs the standard Generate path and writes its output beside the source as base name
         /// plus DefaultExtension.
         /// </summary>
-        protected virtual void GenerateCodeForSingleFlie(IVsSingleFileGenerator generator, FileNode fileNode, string moniker, string customToolNamespace)
+        protected virtual void GenerateCodeForSingleFlie(IVsSingleFileGenerator generator, Microsoft.VisualStudio.Project.FileNode fileNode, string moniker, string customToolNamespace)
         {
             // Get the extension for the generated file
             string defaultExtension;
@@ -248,7 +248,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// </summary>
         /// <param name="fileNode">The Parent node</param>
         /// <param name="dependentNodeName">The dependent node name</param>
-        private void VerifyDependentNodeEditStatus(FileNode fileNode, string dependentNodeName)
+        private void VerifyDependentNodeEditStatus(Microsoft.VisualStudio.Project.FileNode fileNode, string dependentNodeName)
         {
             // Get the generated file node
             HierarchyNode dependentNode = fileNode.FirstChild;
@@ -325,7 +325,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// <param name="size">size of the buffer</param>
         /// <param name="fileName">filename that needs to be created</param>
         /// <returns>Full path of the generated file</returns>        
-        protected virtual string UpdateGeneratedCodeFile(FileNode fileNode, byte[] data, int size, string fileName)
+        protected virtual string UpdateGeneratedCodeFile(Microsoft.VisualStudio.Project.FileNode fileNode, byte[] data, int size, string fileName)
         {
             // Output always goes in the source file's directory.
             string fullPath = Path.Combine(Path.GetDirectoryName(fileNode.GetMkDocument()), fileName);

@@ -12,7 +12,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
     class ExternalDocumentManager : FileDocumentManager
     {
         #region ctors
-        public ExternalDocumentManager(FileNode node) : base(node)
+        public ExternalDocumentManager(Microsoft.VisualStudio.Project.FileNode node) : base(node)
         {
         }
         #endregion

@@ -10,7 +10,7 @@ using VsCommands = Microsoft.VisualStudio.VSConstants.VSStd97CmdID;
 namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
 {
 	[CLSCompliant(false), ComVisible(true)]
-	public class FileNodeEx : FileNode
+	public class FileNodeEx : Microsoft.VisualStudio.Project.FileNode
 	{
 		public FileNodeEx(ProjectNode root, ProjectElement element)
 			: base(root, element)
@@ -24,7 +24,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
 				// falls through to the base node.
 				if (IsLink())
 				{
-					return VSOVERLAYICON.OI_SHORTCUT;
+					return VSOVERLAYICON.OVERLAYICON_SHORTCUT;
 				}
 			}
 			return base.GetProperty(propId);
