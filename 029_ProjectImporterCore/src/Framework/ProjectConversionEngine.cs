@@ -68,7 +68,7 @@ namespace ProjectImporter.Core.Framework
             this._as5ProjectCreatorWorkflow = new AS5ProjectCreatorWorkflow(this.conversionTarget,sourceProjectPath);
 
             WriteProjectStart(sourceProjectInfo.ProjectName);
-            ConversionSettings conversionSettings = this.conversionTarget.ConversionSettings;
+            ProjectImport.Core.Framework.ConversionSettings conversionSettings = this.conversionTarget.ConversionSettings;
 
             // The logged paths are formatted only for the log; they do not set the real file
             // names.

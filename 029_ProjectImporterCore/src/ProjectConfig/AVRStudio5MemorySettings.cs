@@ -10,7 +10,7 @@ namespace ProjectImporter.Core.ProjectConfig
     /// </summary>
     public class AVRStudio5MemorySettings
     {
-        public IList<ProjectFileUpgrader.ImportedMemorySegment> Segments;
+        public IList<Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader.ImportedMemorySegment> Segments;
         public string InitialStackAddress;
         public bool IsIntialStackAddressSpecified = false;
     }
