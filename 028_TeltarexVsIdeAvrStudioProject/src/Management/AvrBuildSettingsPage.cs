@@ -5,7 +5,7 @@ using Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls;
 using Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Utility;
 using Microsoft.VisualStudio;
 using System.Windows.Forms;
-using IAsConfigItem = Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage.IAsConfigItem;
+//using IAsConfigItem = Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage.IAsConfigItem;
 
 
 namespace Teltarex.VsIde.AvrStudio.Project.Management

@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
     using ImageListHelper = Microsoft.VisualStudio.Project.ImageListHelper;
 	using VsCommands2K				= Microsoft.VisualStudio.VSConstants.VSStd2KCmdID;
 	using VsMenus				= Microsoft.VisualStudio.Project.VsMenus;
-	using OleMenus			        = Microsoft.VisualStudio.Shell.Interop.OLEMenuItems;
+	//using OleMenus			        = Microsoft.VisualStudio.Shell.Interop.OLEMenuItems;
 	using OleConstants		        = Microsoft.VisualStudio.OLE.Interop.Constants;
     using VsShellUtilities                  = Microsoft.VisualStudio.Shell.VsShellUtilities;
     using Microsoft.VisualStudio.Shell;
@@ -70,7 +70,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
                 switch ((VsCommands2K)cmd) {
                     // Include In Project is the one command these nodes always enable; everything
                     // else goes to the base rules.
-                    case VsCommands2K.INCLUDEINPROJ:
+                    case VsCommands2K.INCLUDEINPROJECT:
                         result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
                         return VSConstants.S_OK;
                     default:
@@ -108,7 +108,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
     }
 
     [CLSCompliant(false), ComVisible(true)]
-    public class AvrNonMemberFolderNode : FolderNode {
+    public class AvrNonMemberFolderNode : Microsoft.VisualStudio.Project.FolderNode {
         private string relativePath;
 
         public AvrNonMemberFolderNode(ProjectNode root, string relativePath)
@@ -139,7 +139,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
 			{
 				switch ((VsCommands2K)cmd)
 				{
-					case VsCommands2K.INCLUDEINPROJ:
+					case VsCommands2K.INCLUDEINPROJECT:
 						result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
 						return VSConstants.S_OK;
 					// New Folder goes to the base rules; every other command on this node is
@@ -156,7 +156,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
 			// Claims every command so the OLE route can't enable anything except Include In
 			// Project.
 			handled = true;
-			if (cmdGroup == VsMenus.guidStandardCommandSet2K && (VsCommands2K)cmd == VsCommands2K.INCLUDEINPROJ)
+			if (cmdGroup == VsMenus.guidStandardCommandSet2K && (VsCommands2K)cmd == VsCommands2K.INCLUDEINPROJECT)
 			{
 				return QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
 			}

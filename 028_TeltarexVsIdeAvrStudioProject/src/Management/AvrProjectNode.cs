@@ -26,6 +26,7 @@ using Teltarex.VsIde.AvrStudio.Utils;
 using Teltarex.VsIde.AvrStudio.Utils.Internal;
 using Teltarex.VsIde.AvrStudio.Utils.Windows;
 using EnvDTE;
+using Language = ObvaFen.Extensibility.Toolchain.Language;
 using Microsoft.Build.Exceptions;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
@@ -916,7 +917,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             // strictly upward.
             if (currentAvrProjectVersion != latestProjectVersion && currentAvrProjectVersion < latestProjectVersion)
             {
-                ATProjectListenerHandler.RaiseOnBeforeProjectUpgrade(new ProjectUpgradeEventArgs(currentAvrProjectVersion.ToString(), latestProjectVersion.ToString(), this));
+                ATProjectListenerHandler.RaiseOnBeforeProjectUpgrade(new ProjectUpgradeEventArgs(currentAvrProjectVersion.ToString(), latestProjectVersion.ToString(), this, false));
             }
         }
 
@@ -956,7 +957,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         {
             if (currentAvrProjectVersion != latestProjectVersion && currentAvrProjectVersion < latestProjectVersion)
             {
-                ATProjectListenerHandler.RaiseOnAfterProjectUpgrade(new ProjectUpgradeEventArgs(currentAvrProjectVersion.ToString(), latestProjectVersion.ToString(), this));
+                ATProjectListenerHandler.RaiseOnAfterProjectUpgrade(new ProjectUpgradeEventArgs(currentAvrProjectVersion.ToString(), latestProjectVersion.ToString(), this, false));
             }
         }
 
@@ -1215,7 +1216,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                     {
                         projectExtension = "cppproj";
                     }
-                    else if (strLanguage == Language.Asm.ToString())
+                    else if (strLanguage == Language.ASSEMBLY.ToString())
                     {
                         projectExtension = "asmproj";
                     }
@@ -1459,7 +1460,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
 
 
 
-        global::ObvaFen.Extensibility.Toolchain.Language IProjectHandle.Language
+        Language IProjectHandle.Language
         {
             get
             {

@@ -80,6 +80,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Properties
 
         public const string ProjectVersion = "ProjectVersion";
 
+        public const string AsfFrameworkConfig = "AsfFrameworkConfig";
+
         public const string ToolchainName = "ToolchainName";
 
         public const string OutputFile = "OutputFile";

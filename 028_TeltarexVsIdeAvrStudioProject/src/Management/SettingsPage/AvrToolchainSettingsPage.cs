@@ -101,7 +101,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage
             {
                 ATServiceProvider.StatusService.ReportStatus(
                     new Status(ToolchainSettingsStatusCode, StatusSeverity.Critical,
-                                            string.Format(Resources.CouldNotApplyChangesToProjectPropertiesForToolchainSettings, ex.Message),
+                                            string.Format(LocalResources.Resources.CouldNotApplyChangesToProjectPropertiesForToolchainSettings, ex.Message),
                                             ex.InnerException));
                 throw;
             }
@@ -197,7 +197,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage
             {
                 ATServiceProvider.StatusService.ReportStatus(
                     new Status(ToolchainSettingsStatusCode, StatusSeverity.Critical,
-                                            string.Format(Resources.CouldNotApplyChangesToProjectPropertiesForToolchainSettings, ex.Message),
+                                            string.Format(LocalResources.Resources.CouldNotApplyChangesToProjectPropertiesForToolchainSettings, ex.Message),
                                             ex.InnerException));
                 throw;
             }
