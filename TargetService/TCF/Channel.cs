@@ -45,6 +45,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
         private readonly object sendLock = new object();
         private int nextToken;
         private volatile bool closed;
+        // Events are handed to their listeners on a thread of their own, so a listener may send commands.
+        private readonly System.Collections.Concurrent.BlockingCollection<Action> events = new System.Collections.Concurrent.BlockingCollection<Action>();
 
         public event Action<string, string, object[]> EventReceived;
 
@@ -57,6 +59,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
             client.Connect(host, port);
             stream = client.GetStream();
             new Thread(ReadLoop) { IsBackground = true, Name = "TCF reader" }.Start();
+            new Thread(() => { foreach (Action e in events.GetConsumingEnumerable()) e(); }) { IsBackground = true, Name = "TCF events" }.Start();
         }
 
         public bool IsOpen
@@ -204,7 +207,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Core
                             {
                                 continue;
                             }
-                            EventReceived?.Invoke(message[1], message.Count > 2 ? message[2] : "", args);
+                            string service = message[1], name = message.Count > 2 ? message[2] : "";
+                            events.Add(() => EventReceived?.Invoke(service, name, args));
                             break;
                     }
                 }

@@ -1,6 +1,8 @@
 // Stand-in for the debug back end (the device server that drives debugger probes or the simulator; outside code,
 // not rebuilt): listens on 127.0.0.1 at the port given by --port=N, speaks TCF framing, and answers from a small
-// model of a simulated target (memory, registers, run state, breakpoints).
+// model of a simulated target (memory, registers, run state, breakpoints). The launched program is read as a
+// listing of its lines and symbols, one a row: "line <hex address> <file> <line> <function>" or
+// "symbol <name> <hex address> <value>"; a program that is no such file has neither.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +22,8 @@ namespace AtBackend
         public readonly Dictionary<string, byte[]> Memory = new Dictionary<string, byte[]>();
         public readonly Dictionary<string, ulong> Registers = new Dictionary<string, ulong>();
         public volatile bool Running;
+        public readonly List<string[]> Lines = new List<string[]>();
+        public readonly Dictionary<string, ulong[]> Symbols = new Dictionary<string, ulong[]>();
     }
 
     class Program
@@ -28,6 +32,7 @@ namespace AtBackend
         static readonly object modelLock = new object();
         static readonly Dictionary<string, Context> contexts = new Dictionary<string, Context>();
         static readonly Dictionary<string, ulong> breakpoints = new Dictionary<string, ulong>();
+        static readonly Dictionary<string, ulong> expressions = new Dictionary<string, ulong>();
         static Stream client;
         static readonly object sendLock = new object();
 
@@ -97,6 +102,8 @@ namespace AtBackend
                     ctx.Registers["SREG"] = 0;
                     ctx.Registers["SP"] = 0x0FFF;
                     ctx.Registers["PC"] = 0;
+                    if (a.Length > 2 && a[2] != null && File.Exists((string)a[2]))
+                        Load(ctx, (string)a[2]);
                     contexts[ctx.Id] = ctx;
                     result = ctx.Id;
                     return true;
@@ -177,8 +184,57 @@ namespace AtBackend
                         }
                         return true;
                     }
+                case "LineNumbers.mapToSource":
+                    {
+                        Context c = Get(a[0]);
+                        ulong start = Convert.ToUInt64(a[1]), end = Convert.ToUInt64(a[2]);
+                        var found = new List<Dictionary<string, object>>();
+                        for (int i = 0; i < c.Lines.Count; i++)
+                        {
+                            // A line runs from its address up to the next line's.
+                            ulong from = Hex(c.Lines[i][1]), to = i + 1 < c.Lines.Count ? Hex(c.Lines[i + 1][1]) - 1 : from + 1;
+                            if (from <= end && to >= start)
+                                found.Add(new Dictionary<string, object> { { "File", c.Lines[i][2] }, { "Function", c.Lines[i][4] },
+                                    { "SLine", int.Parse(c.Lines[i][3]) }, { "ELine", int.Parse(c.Lines[i][3]) }, { "SAddr", from }, { "EAddr", to } });
+                        }
+                        result = found.ToArray();
+                        return true;
+                    }
+                case "Expressions.create":
+                    {
+                        // "&name" is the symbol's address, "name" its value.
+                        string text = ((string)a[1]).Trim();
+                        ulong[] symbol;
+                        if (!Get(a[0]).Symbols.TryGetValue(text.TrimStart('&'), out symbol))
+                            throw new InvalidOperationException("No symbol \"" + text + "\" in current context");
+                        string id = "E" + (expressions.Count + 1);
+                        expressions[id] = text.StartsWith("&") ? symbol[0] : symbol[1];
+                        result = new Dictionary<string, object> { { "ID", id }, { "Expression", text }, { "Type", "int" }, { "Size", 4 } };
+                        return true;
+                    }
+                case "Expressions.evaluate":
+                    result = new Dictionary<string, object> { { "Val", expressions[(string)a[0]].ToString() } };
+                    return true;
             }
             return false;
+        }
+
+        static void Load(Context c, string program)
+        {
+            foreach (string row in File.ReadAllLines(program))
+            {
+                string[] f = row.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (f.Length == 5 && f[0] == "line")
+                    c.Lines.Add(f);
+                else if (f.Length == 4 && f[0] == "symbol")
+                    c.Symbols[f[1]] = new[] { Hex(f[2]), ulong.Parse(f[3]) };
+            }
+            c.Lines.Sort((x, y) => Hex(x[1]).CompareTo(Hex(y[1])));
+        }
+
+        static ulong Hex(string text)
+        {
+            return Convert.ToUInt64(text.StartsWith("0x") ? text.Substring(2) : text, 16);
         }
 
         // Executes one two-byte instruction a millisecond until a breakpoint address or a suspend.
