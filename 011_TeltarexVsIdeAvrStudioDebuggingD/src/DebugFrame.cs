@@ -217,7 +217,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 foreach (string childId in children)
                 {
                     ExpressionInfo ei = m_target.ExpressionsProxy.GetContext(childId);
-                    DebugExpressionProperty dProp = new DebugExpressionProperty(m_thread, m_stackTraceInfo, childId, ei.Expression);
+                    DebugExpressionProperty dProp = new DebugExpressionProperty(m_thread, m_stackTraceInfo, childId, ei.Expression, null);
                     // The property array has one slot per child ID, filled in the order
                     // GetChildren returns them.
                     properties[i++] = dProp.ConstructDebugPropertyInfo(dwFields, nRadix);

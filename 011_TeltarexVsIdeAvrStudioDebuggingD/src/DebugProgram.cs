@@ -11,7 +11,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Debugger.Interop;
 using ObvaFen.Services;
 using ObvaFen;
-using Teltarex.AVRStudio.Internal;
+using SystemStates = Teltarex.AVRStudio.Internal.SystemStates;
 using Teltarex.VsIde.AvrStudio.Utils;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.DataBreakpointService;

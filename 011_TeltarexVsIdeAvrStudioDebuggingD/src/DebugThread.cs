@@ -4,7 +4,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Debugger.Interop;
-using Teltarex.VsIde.AvrStudio.Debugging.DebugEngine.Resources;
+using static Teltarex.VsIde.AvrStudio.Debugging.DebugEngine.Resources;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services;
 using System.Security.Principal;
 
