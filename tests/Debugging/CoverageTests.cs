@@ -11,6 +11,9 @@ using Xunit;
 
 namespace Tests.Debugging
 {
+    // The store client's tracing library has an ITraceSource of its own in the global namespace.
+    using ITraceSource = ObvaFen.Services.ITraceSource;
+
     [Collection("ATServiceProvider")]
     public class CoverageTests : IClassFixture<BackendFixture>
     {
