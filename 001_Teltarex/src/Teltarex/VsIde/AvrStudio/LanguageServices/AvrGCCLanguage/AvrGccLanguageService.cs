@@ -265,7 +265,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
             // non-empty array.
             preferences.IndentSize = (int) langPrefs[0].uIndentSize;
             preferences.TabSize = (int) langPrefs[0].uTabSize;
-            preferences.IndentStyle = langPrefs[0].IndentStyle;
+            preferences.IndentStyle = (IndentingStyle)langPrefs[0].IndentStyle;
 
             if (langPrefs[0].fInsertTabs == 1)
             {
@@ -283,7 +283,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
         {
             // Only selection-based context updates are handled; any other hint is accepted without
             // changes.
-            if ((uint)LanguageContextHint.LCH_SELECTION != dwHint)
+            if ((uint)LanguageContextHint.LCH_F1_HELP != dwHint)
             {
                 return VSConstants.S_OK;
             }
