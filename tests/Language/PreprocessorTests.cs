@@ -1,0 +1,29 @@
+using System.Linq;
+using AvrGccLanguage.PreprocessorLexing;
+using AvrGccLanguage.PreprocessorParsing;
+using Teltarex.AvrGCCLanguage.PreprocessorAST;
+using Xunit;
+
+namespace Tests.GccLanguage
+{
+    public class PreprocessorTests
+    {
+        [Fact]
+        public void DefinesIncludesAndConditionalsBecomeTheirNodes()
+        {
+            var scanner = new BackslashNewlineEscapingScanner();
+            scanner.SetSource("#include <avr/io.h>\n#define F_CPU \\\n 8000000UL\n#ifdef DEBUG\nint x;\n#else\nint y;\n#endif\n#undef F_CPU\n", 0);
+            var parser = new PreprocessorParser { scanner = scanner };
+
+            Assert.True(parser.Parse());
+            var nodes = parser.FileNode.Children;
+            Assert.Equal("<avr/io.h>", ((PPIncludeNode)nodes[0]).HeaderName);
+            Assert.Equal("F_CPU", ((PPDefineNode)nodes[1]).Identifier);
+            var condition = (PPConditionNode)nodes[2];
+            Assert.Equal("DEBUG", condition.IfNode.Identifier);
+            Assert.IsType<PPTextNode>(condition.IfNode.Children.Single());
+            Assert.IsType<PPTextNode>(condition.ElseNode.Children.Single());
+            Assert.Equal("F_CPU", ((PPUndefNode)nodes[3]).Identifier);
+        }
+    }
+}
