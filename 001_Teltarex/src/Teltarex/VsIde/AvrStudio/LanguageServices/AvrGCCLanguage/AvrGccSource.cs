@@ -46,13 +46,13 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
             SetText(line, 0, line, endColumn, newText);
         }
 
+        /// <summary>
+        /// Gives the line the indentation text in place of its own leading whitespace.
+        /// </summary>
         public void DetentOneLevel(int line, string text)
         {
-            string indent = UseTabs ? "\t" : new string(' ', IndentSize);
-            if (text.StartsWith(indent))
-            {
-                SetText(line, text.Length, text.Substring(indent.Length));
-            }
+            string current = GetLine(line);
+            SetText(line, 0, line, current.Length - current.TrimStart(' ', '\t').Length, text);
         }
 
         /// <summary>
