@@ -6,6 +6,7 @@ namespace ObvaFen.Services
         extension(ATServiceProvider)
         {
             public static ITraceService TraceService => ATServiceProvider.GetService<STraceService, ITraceService>();
+            public static Teltarex.VsIde.AvrStudio.Services.TargetService.ITargetService2 TargetService2 => ATServiceProvider.GetService<STargetService, Teltarex.VsIde.AvrStudio.Services.TargetService.ITargetService2>();
         }
     }
 }

@@ -182,13 +182,13 @@ namespace DalmeRio.LiveWatch
 			Expressions expressions = dte.Debugger.GetExpression(variable.TrimEnd('.'), false, -1).DataMembers;
 			if (expressions != null)
 			{
-				subvariables = expressions.Cast<Expression>().Select(name => name.Name).ToList();
+				subvariables = expressions.Cast<EnvDTE.Expression>().Select(name => name.Name).ToList();
 			}
 
 			Expressions collection = dte.Debugger.GetExpression(variable.TrimEnd('.'), false, -1).Collection;
 			if (collection != null)
 			{
-				subvariables.AddRange(collection.Cast<Expression>().Select(name => name.Name).ToList());
+				subvariables.AddRange(collection.Cast<EnvDTE.Expression>().Select(name => name.Name).ToList());
 			}
 
 			return subvariables;

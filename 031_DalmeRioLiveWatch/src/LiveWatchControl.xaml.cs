@@ -585,27 +585,27 @@ namespace DalmeRio.LiveWatch
                 if (IsSeggerTool(currentTarget)) {
                     return true;
                 }
-                if (!settings.ContainsKey(Resources.Frequency)) {
+                if (!settings.ContainsKey(LiveWatch.Resources.Frequency)) {
                     return false;
                 }
                 // The cast assumes the Frequency entry holds a boxed ulong; any other boxed type
                 // throws InvalidCastException here.
-                if ((ulong)settings[Resources.Frequency] == 0) {
+                if ((ulong)settings[LiveWatch.Resources.Frequency] == 0) {
                     ulong frequency = GetFrequencyByEvaluatingSystemCoreClock();
                     IDialogService ids = ATServiceProvider.DialogService;
                     if (ids != null) {
                         string message;
                         if (frequency != 0) {
-                            string message1 = "Core frequency should be specified at\n '" + Resources.LiveWatchOptionsPath + "'\n\nEvaluating '" + Resources.SystemCoreClock + "' indicates that this value could be '" + frequency + "'.\n This value might however be wrong if your clocks are not initialized." +
+                            string message1 = "Core frequency should be specified at\n '" + LiveWatch.Resources.LiveWatchOptionsPath + "'\n\nEvaluating '" + LiveWatch.Resources.SystemCoreClock + "' indicates that this value could be '" + frequency + "'.\n This value might however be wrong if your clocks are not initialized." +
                                        "\n\nDo you want to use this value?";
                             if (ids.ShowDialog((System.Windows.Window)null, message1, "Specify core frequency", DialogButtonSet.YesNo) == DialogButton.Yes) {
-                                settings[Resources.Frequency] = frequency;
+                                settings[LiveWatch.Resources.Frequency] = frequency;
                                 liveWatchOptions.CoreFrequency = frequency;
                                 return true;
                             }
                             return false;
                         }
-                        message = "Core frequency must be specified at\n '" + Resources.LiveWatchOptionsPath + "'";
+                        message = "Core frequency must be specified at\n '" + LiveWatch.Resources.LiveWatchOptionsPath + "'";
                         ids.ShowDialog((System.Windows.Window)null, message);
                         return false;
                     }
@@ -616,7 +616,7 @@ namespace DalmeRio.LiveWatch
 
         private ulong GetFrequencyByEvaluatingSystemCoreClock()
         {
-            ulong frequency = CurrentTarget.EvalExpressionMaybeCode(Resources.SystemCoreClock);
+            ulong frequency = CurrentTarget.EvalExpressionMaybeCode(LiveWatch.Resources.SystemCoreClock);
             // This sentinel comes back from the expression evaluator when the clock symbol cannot
             // be evaluated; it maps to 0, meaning "unknown frequency".
             if (frequency != 137438953456UL) {
@@ -680,7 +680,7 @@ namespace DalmeRio.LiveWatch
         private void AddDefaultTraceSourceProperties(Dictionary<string, object> properties, ExpressionInfo exprInfo, SymbolInfo symbolInfo,
                                                      ValueInfo adrValue, string variable, string accessmode)
         {
-            properties.Add(Resources.DataTraceEventType, DataAccessType.Any);
+            properties.Add(LiveWatch.Resources.DataTraceEventType, DataAccessType.Any);
             ulong locationAddress;
 
             // A pointer symbol is traced at the address it holds, so it is evaluated directly
@@ -709,7 +709,7 @@ namespace DalmeRio.LiveWatch
             }
             properties.Add("Address", symbolInfo.Name);
             properties.Add("BreakpointType", BreakpointEventType.EventOnAddressRange);
-            properties.Add(Resources.Frequency, liveWatchOptions.CoreFrequency);
+            properties.Add(LiveWatch.Resources.Frequency, liveWatchOptions.CoreFrequency);
             // Under GDB, size and type class come from sizeof and the type string, overwriting
             // what the symbol reported. Otherwise the size is the length of the value buffer, and
             // no Size entry is added when that buffer is null.

@@ -23,7 +23,7 @@ namespace DalmeRio.LiveWatch
     [ProvideToolWindow(typeof(HistoryWindow), Transient = true)]
     [ProvideOptionPage(typeof(LiveWatch.OptionsDialog), "Extensions", "Live Watch", 113, 114, true)]
     [Guid(GuidList.guidLiveWatchPkgString)]
-    public sealed class LiveWatchPackage : Package
+    public sealed partial class LiveWatchPackage : Package
     {
         private EnvDTE.SolutionEvents _solutionEvents;
         private EnvDTE.DebuggerEvents _debuggerEvents;
