@@ -15,7 +15,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
     /// Tracks whether the debugger is in break mode and gates register reads and writes on it,
     /// since target memory is only read or written while execution is paused.
     /// </summary>
-    internal class IoController
+    internal partial class IoController
     {
         #region Members
         

@@ -462,7 +462,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
 
         internal static string GetDeviceNameFromTarget()
         {
-            var s = Package.GetGlobalService(typeof(global::ObvaFen.Services.STargetService)) as Services.TargetService.ITargetService;
+            var s = Package.GetGlobalService(typeof(global::ObvaFen.Services.STargetService)) as AvrStudio.Services.TargetService.ITargetService;
             if (s == null)
                 return string.Empty;
             var target = s.GetCurrentTarget();
