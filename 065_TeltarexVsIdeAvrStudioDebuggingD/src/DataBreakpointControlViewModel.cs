@@ -18,7 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
 	/// Rows mirror the service's breakpoints. Commands change the service, and the rows follow
 	/// through the service events.
 	/// </summary>
-	internal class DataBreakpointControlViewModel : DataBreakpointViewModelBase
+	internal partial class DataBreakpointControlViewModel : DataBreakpointViewModelBase
 	{
 		private DataBreakpointInfoViewModel _currentBreakpoint;
 		private ObservableCollection<DataBreakpointInfoViewModel> _breakpoints;

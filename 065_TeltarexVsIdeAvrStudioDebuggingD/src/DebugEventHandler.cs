@@ -3,7 +3,7 @@ using EnvDTE;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
 {
-	internal class DebugEventHandler
+	internal partial class DebugEventHandler
 	{
 		private DebuggerEvents _debuggerEvents;
 		private SolutionEvents _solutionEvents;
