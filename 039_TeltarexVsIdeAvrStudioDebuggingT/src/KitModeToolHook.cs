@@ -136,7 +136,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView
 			var url = tool.IsPicKit4() || tool.IsSnap() ? tool.GetCommModeProperties().ProdUri : tool.GetKitModeProperties().MBedKitUri;
 
 			// The URL is quoted so that a URI containing spaces stays one command argument.
-			dte.ExecuteCommand("View.WebBrowser", $"\"{url.AbsoluteUri}\"");
+			dte.ExecuteCommand("View.WebBrowser", $"\"{new Uri(url).AbsoluteUri}\"");
 		}
 
 		private void ShowKitModeSelectWindow()
