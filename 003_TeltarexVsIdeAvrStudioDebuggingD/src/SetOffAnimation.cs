@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Win32;
-using Version = Teltarex.VsIde.AvrStudio.Utils.Branding.Version;
+using Version = Teltarex.VsIde.AvrStudio.Utils.Branding;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 {
@@ -48,7 +48,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 
 		public static void Execute()
 		{
-			string version = Version.Major.ToString() + "." + Version.Minor.ToString();
+			string version = Version.Version.Major.ToString() + "." + Version.Version.Minor.ToString();
 			// The key includes major.minor, so each new minor version starts without AnimateOff
 			// and is configured again.
 			string subKey = @"Software\Teltarex\ObvaFen\" + version + @"\General";
