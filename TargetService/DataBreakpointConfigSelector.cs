@@ -1,15 +1,14 @@
 using System;
-using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.ITDExtensions;
 
-namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
+namespace ObvaFen.Services
 {
 	/// <summary>
 	/// The kind of data breakpoint the current target takes: the simulator, else by the device's
 	/// architecture and the tool's interface.
 	/// </summary>
-	internal static class DataBreakpointConfigSelector
+	public static class DataBreakpointConfigSelector
 	{
 		public static DataBreakpointConfigType GetConfigType()
 		{
