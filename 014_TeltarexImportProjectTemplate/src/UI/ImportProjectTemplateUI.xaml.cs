@@ -96,7 +96,7 @@ namespace Teltarex.ImportProjectTemplate.UI
                 if (!isImportSuccessful) { return; }
 
                 _dialogServicePkg.ShowDialog(null, 
-                                             Resources.Message_Sucessfully_ImportedProjectTemplate,
+                                             ImportProjectTemplate.Resources.Message_Sucessfully_ImportedProjectTemplate,
                                              ATServiceProvider.StudioInfoService.DisplayName,
                                              null,
                                              ObvaFen.Services.DialogIcon.Information, 
@@ -122,19 +122,19 @@ namespace Teltarex.ImportProjectTemplate.UI
 
             if (string.IsNullOrEmpty(projectTemplateFilePath))
             {
-                errorText = Resources.Error_Message_Text_box_Cannot_be_empty;
+                errorText = ImportProjectTemplate.Resources.Error_Message_Text_box_Cannot_be_empty;
                 return false;
             }
 
             if (!System.IO.Path.IsPathRooted(projectTemplateFilePath))
             {
-                errorText = Resources.ErrorMessage_Should_contain_a_valid_absolute_path;
+                errorText = ImportProjectTemplate.Resources.ErrorMessage_Should_contain_a_valid_absolute_path;
                 return false;
             }
 
             if (!File.Exists(projectTemplateFilePath))
             {
-                errorText = string.Format("{0} : {1}", projectTemplateFilePath, Resources.ErrorMessage_File_DoesNotExists);
+                errorText = string.Format("{0} : {1}", projectTemplateFilePath, ImportProjectTemplate.Resources.ErrorMessage_File_DoesNotExists);
                 return false;
             }
 
@@ -145,7 +145,7 @@ namespace Teltarex.ImportProjectTemplate.UI
         {
             // The root entry is added first so the Contains filter below also drops a real folder
             // with the same name.
-            ComboBoxTemplateSaveFolder.Items.Add(Resources.Root_ProjectTemplate_Folder_Code);
+            ComboBoxTemplateSaveFolder.Items.Add(ImportProjectTemplate.Resources.Root_ProjectTemplate_Folder_Code);
 
             var projectTemplateSubFolders = new List<string>();
 
