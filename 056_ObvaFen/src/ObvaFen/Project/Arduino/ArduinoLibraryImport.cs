@@ -252,8 +252,8 @@ namespace ObvaFen.Project.Arduino
 				library.Name,
 				string.Empty,
 				SearchOption.AllDirectories,
-				isOverwriteExisting: overwrite,
-				isDefaultExcludePattern: false
+				overwrite: overwrite,
+				link: false
 				);
 
 			ArduinoFileCopyInfo sourceCopyInfo = new ArduinoFileCopyInfo
@@ -264,8 +264,8 @@ namespace ObvaFen.Project.Arduino
 				library.Name,
 				string.Empty,
 				SearchOption.AllDirectories,
-				isOverwriteExisting: overwrite,
-				isDefaultExcludePattern: false
+				overwrite: overwrite,
+				link: false
 				);
 
 			var amanager = new ArduinoSourceFilesManager(handle);

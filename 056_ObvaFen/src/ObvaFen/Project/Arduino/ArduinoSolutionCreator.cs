@@ -39,7 +39,7 @@ namespace ObvaFen.Project.Arduino
 
             if(ArduinoProjectTypeUtils.Core == null)
             {
-                Debugger.Break();
+                System.Diagnostics.Debugger.Break();
                 Exception ex = new InvalidOperationException("Project Import Handler not called before project generation completed; Programming error");
                 Logger.Error("code", ex);
                 throw ex;

@@ -190,7 +190,7 @@ namespace ObvaFen.Project.Arduino
             DTE dte = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SDTE)) as DTE;
             if (dte != null)
             {
-                return new System.IntPtr(dte.MainWindow.HWnd);
+                return dte.MainWindow.HWnd;
             }
             
             throw new NullReferenceException("Unable to get the window handle for the main window.");

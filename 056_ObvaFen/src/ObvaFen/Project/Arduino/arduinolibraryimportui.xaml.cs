@@ -257,7 +257,7 @@ namespace ObvaFen.Project.Arduino
             DTE dte = ShellServices.DTE();
             if (dte != null)
             {
-                return new IntPtr(dte.MainWindow.HWnd);
+                return dte.MainWindow.HWnd;
             }
             else
             {

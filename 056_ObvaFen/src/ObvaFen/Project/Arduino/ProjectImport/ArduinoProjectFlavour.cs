@@ -10,7 +10,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 	/// Shared copy and symbol logic for a board family. Subclasses supply the toolchain, its
 	/// options and any extra files.
 	/// </summary>
-	internal abstract class ArduinoProjectFlavour
+	internal abstract partial class ArduinoProjectFlavour
 	{
 		/// <summary>
 		/// These destination folders are relative to the project and end with a backslash.
