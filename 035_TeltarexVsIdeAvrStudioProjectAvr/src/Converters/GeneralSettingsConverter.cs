@@ -1,11 +1,11 @@
 using Teltarex.VsIde.AvrStudio.Utils.Windows;
 using ProjectImporter.Core.ProjectConfig;
 using System.Collections.Generic;
-using Extensibility = ObvaFen.Extensibility;
-using Services = ObvaFen.Services;
 
 namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
 {
+	using Extensibility = global::ObvaFen.Extensibility;
+	using Services = global::ObvaFen.Services;
 	/// <summary>
 	///  This class helps to convert the AvrStudio4 Generalsettings to AvrStudio5 General settings
 	/// </summary>
@@ -104,7 +104,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
 				{
 					AllowedFamilies = Services.Device.DeviceFamily.Families8BitAVR,
 					Device = string.Empty,
-					Platform = Extensibility.Toolchain.Platforms.Native
+					Platform = Extensibility.Toolchain.Platforms.AVR8
 				};
 
 				var wizardPage = new AvrProjectWizards.DeviceSelectionWizardPage() { State = wizardState };
