@@ -3,6 +3,7 @@ using System.Linq;
 
 namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32
 {
+#if false // declared in AVR32ToolChainPropertyModel.cs
     /// <summary>
     /// Turns the raw text or list of an option into the value stored for it.
     /// </summary>
@@ -10,6 +11,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32
     {
         object GetValue(AVR32ToolChainItemProperty itemProperty);
     }
+#endif
 
     public class AVR32ToolChainBooleanType : IAVR32ToolChainType
     {
