@@ -75,5 +75,12 @@ namespace Tests.Importers
             Assert.Equal("tones.inc", project.GetFileList().First());
             Assert.EndsWith("beep.asm", project.GetFileList().Last());
         }
+
+        [Fact]
+        public void Aps_of_an_unknown_toolchain_is_given_no_project_type()
+        {
+            var xml = GccAps.Replace("<ProjectTypeName>AVR GCC</ProjectTypeName>", "<ProjectTypeName>IAR AVR</ProjectTypeName>");
+            Assert.NotNull(Load(xml, Avr4ProjectType.NONE, (h, dir) => h));
+        }
     }
 }
