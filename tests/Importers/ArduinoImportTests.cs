@@ -8,6 +8,13 @@ using Xunit;
 
 namespace Tests.Importers
 {
+    // The preferences test points the user's config folder elsewhere for a moment: nothing runs beside it.
+    [CollectionDefinition("User folders", DisableParallelization = true)]
+    public class UserFoldersCollection
+    {
+    }
+
+    [Collection("User folders")]
     public class ArduinoImportTests
     {
         // A small Arduino installation: one AVR board with a cpu menu, one plain board, a library and a sketch.
