@@ -31,11 +31,23 @@ namespace Jungo.wdapi_dotnet
     public struct WDU_DEVICE
     {
         public WDU_DEVICE_DESCRIPTOR Descriptor;
+        public WDU_PIPE_INFO Pipe0;
+        /// <summary>
+        /// The active WDU_INTERFACE.
+        /// </summary>
+        public IntPtr pActiveInterface;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct WDU_INTERFACE
+    {
+        public IntPtr pActiveAltSetting;
     }
 
     [StructLayout(LayoutKind.Sequential)]
     public struct WDU_INTERFACE_DESCRIPTOR
     {
+        public byte bInterfaceNumber;
         public byte bNumEndpoints;
     }
 
@@ -97,7 +109,36 @@ namespace Jungo.wdapi_dotnet
         private static readonly object sync = new object();
         private static readonly Dictionary<IntPtr, Driver> drivers = new Dictionary<IntPtr, Driver>();
         private static readonly Dictionary<IntPtr, WDU_DEVICE> devices = new Dictionary<IntPtr, WDU_DEVICE>();
+        private static readonly Dictionary<IntPtr, List<byte>> echoed = new Dictionary<IntPtr, List<byte>>();
         private static int lastHandle;
+
+        /// <summary>
+        /// The kit echoes: what is written to it is read back, in order.
+        /// </summary>
+        public static uint WDU_Transfer(IntPtr hDevice, uint dwPipeNum, uint fRead, uint dwOptions, byte[] pBuffer,
+            uint dwBufferSize, ref uint pdwBytesTransferred, byte[] pSetupPacket, uint dwTimeout)
+        {
+            lock (sync)
+            {
+                if (!devices.ContainsKey(hDevice))
+                    return 0x2000000F;
+                List<byte> data;
+                if (!echoed.TryGetValue(hDevice, out data))
+                    echoed[hDevice] = data = new List<byte>();
+                if (fRead == 0)
+                {
+                    data.AddRange(pBuffer.Take((int)dwBufferSize));
+                    pdwBytesTransferred = dwBufferSize;
+                }
+                else
+                {
+                    pdwBytesTransferred = (uint)Math.Min(dwBufferSize, data.Count);
+                    data.CopyTo(0, pBuffer, 0, (int)pdwBytesTransferred);
+                    data.RemoveRange(0, (int)pdwBytesTransferred);
+                }
+            }
+            return WD_STATUS_SUCCESS;
+        }
 
         /// <summary>
         /// Opens a driver; the kits already attached that match are offered to it at once.
@@ -151,6 +192,7 @@ namespace Jungo.wdapi_dotnet
             lock (sync)
             {
                 devices.Remove(hDevice);
+                echoed.Remove(hDevice);
                 open = drivers.Values.Where(d => d.Accepted.Remove(hDevice)).ToArray();
             }
             foreach (var driver in open)
