@@ -203,7 +203,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         Boolean Open(IEnumerable<ICommunicationInterface> interfaces);
         byte[] Read(ICommunicationInterface communicationInterface);
         Int32 Write(ICommunicationInterface communicationInterface, byte[] data);
-        int ResetTarget();
+        //int ResetTarget();
         int ClearBuffer(ICommunicationInterface dgiInterface);
     }
 

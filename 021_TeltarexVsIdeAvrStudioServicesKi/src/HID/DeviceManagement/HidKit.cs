@@ -186,7 +186,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
             {
                 // A null buffer from the reader means no report arrived. It is raised as an error,
                 // never returned.
-                var status = new Status(1000, StatusSeverity.Error, "No Data", new Exception("No Data received from HID Device"), 11);
+                var status = new Status(1000, StatusSeverity.Error, "No Data", new Exception("No Data received from HID Device"), "11");
                 throw new CoreException(status);
             }
             _debugLogger.Write("Read", buffer);

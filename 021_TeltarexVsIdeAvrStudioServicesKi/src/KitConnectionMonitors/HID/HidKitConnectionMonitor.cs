@@ -66,19 +66,19 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
 
             // Only device arrival and remove-complete are acted on. Every other message and wParam
             // value is ignored.
-            if (e.Message.Msg == DBT.DeviceBroadCastMessages.WM_DEVICECHANGE)
+            if (e.Message.Msg == DBT.WM_DEVICECHANGE)
             {
                 //// http://msdn.microsoft.com/en-us/library/windows/desktop/aa363480(v=vs.85).aspx
 
                 switch (e.Message.WParam.ToInt32())
                 {
-                    case DBT.DeviceBroadCastMessages.DBT_DEVICEARRIVAL: //// The device has now been physically connected and its drivers loaded.
+                    case DBT.DBT_DEVICEARRIVAL: //// The device has now been physically connected and its drivers loaded.
                     {
                         ProcessNewHidDeviceArrival(e.Message);
                         break;
                     }
                         
-                    case DBT.DeviceBroadCastMessages.DBT_DEVICEREMOVECOMPLETE:
+                    case DBT.DBT_DEVICEREMOVECOMPLETE:
                     {
                         ProcessHidDeviceRemovalComplete(e.Message);
                         break;
