@@ -74,7 +74,7 @@ namespace Teltarex.PelmeVik
 			// never loads.
 			do
 			{
-				Thread.Sleep(1000);
+				System.Threading.Thread.Sleep(1000);
 			}
 			while (!_asfExampleSearchAutomationObject.IsExampleProjectUiLoaded);
 			// The flag is reset so the next launch waits for its own load rather than seeing this
