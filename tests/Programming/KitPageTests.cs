@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using Teltarex.PelmeVik;
+using Teltarex.PelmeVikLib;
+using Xunit;
+
+namespace Tests.Programming
+{
+    public class KitPageTests
+    {
+        const string Database =
+            "<Kits Version=\"1.2.0\" UpdateUrl=\"\"><KitInfo><KitId>XplainedMini</KitId><Title>Xplained Mini</Title>" +
+            "<KitSpecificUserPage><reg name=\"Board\" offset=\"0x10\"><parameters><param type=\"string\" name=\"Name\" offset=\"0x08\" size=\"32\" /></parameters></reg></KitSpecificUserPage>" +
+            "</KitInfo></Kits>";
+
+        [Fact]
+        public void DecodesTheKitsUserPage()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Database);
+            KitsKitInfo kit = new KitXmlDatabase().Load(file).Single();
+            byte[] data = new byte[64];
+            Encoding.ASCII.GetBytes("MINI").CopyTo(data, 0x11);
+
+            var parameters = new UserPage(kit.KitSpecificUserPage, data).GetAllParameters();
+
+            Assert.True(parameters[0].isreg);
+            Assert.Equal("Board", parameters[0].name);
+            Assert.Equal("MINI", parameters[1].value);
+        }
+
+        [Fact]
+        public void UpdatesTheKitDatabaseFromTheServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                var context = listener.GetContext();
+                context.Response.Headers.Add("ETag", "\"v2\"");
+                byte[] body = Encoding.UTF8.GetBytes(Database);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }) { IsBackground = true }.Start();
+            string home = Path.Combine(Path.GetTempPath(), "kits" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            try
+            {
+                // The update address is the options page's setting; outside the shell the page is made without its shell base.
+                var options = (OptionPageGrid)FormatterServices.GetUninitializedObject(typeof(OptionPageGrid));
+                options.UpdateURL = "http://127.0.0.1:" + port + "/KitDatabase.xml";
+                var helper = new UpdateHelper();
+                string cache = Path.Combine(Uri.UnescapeDataString(new UriBuilder(helper.KIT_DATABASE_FOLDER).Path), "KitDatabase.xml");
+
+                helper.GetUpdate(options.UpdateURL);
+                for (int i = 0; i < 200 && !File.Exists(cache); i++)
+                    Thread.Sleep(25);
+
+                var database = new KitXmlDatabase();
+                Assert.Equal("XplainedMini", database.Load(cache).Single().KitId);
+                Assert.Equal("1.2.0", database.Version);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+                listener.Stop();
+            }
+        }
+    }
+}
