@@ -331,3 +331,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands
         }
     }
 }
+
+namespace Teltarex.VsIde.AvrStudio.Services.TargetService
+{
+    /// <summary>
+    /// Carries an upgrade's progress and log reporting, scaled to minimum..maximum.
+    /// </summary>
+    public class ProgressUpdater
+    {
+        public ProgressUpdater(TargetCommands.ProgressMethodDelegate progress, TargetCommands.LogMethodDelegate log, int minimum, int maximum, object parent)
+        {
+        }
+    }
+}

@@ -4,6 +4,7 @@ using System.Linq;
 using Teltarex.Firmwareupgrade;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
+using TargetCommands = Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
 using Teltarex.VsIde.AvrStudio.Utils.Windows;
 using Microsoft.VisualStudio.PlatformUI;
 using System.Windows;
@@ -82,7 +83,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Firmwareupgrade
             // Must run before the upgrade thread starts, since ExecuteUpgradeCommand reports back
             // through this handle.
             MLogic.FirmwareUpgradeHandle = this;
-            SetDescription(Resources.FirmwareUpgradeWindowTitle);
+            SetDescription(Teltarex.Firmwareupgrade.Resources.FirmwareUpgradeWindowTitle);
             // Unknown disables the upgrade button and sets an indeterminate progress bar until the
             // firmware check below decides the real state.
             SetUpgradeStatus(Firmwareupgrade.UpgradeStatus.Unknown);
@@ -177,33 +178,33 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Firmwareupgrade
                 switch (upgradeStatus)
                 {
                     case Firmwareupgrade.UpgradeStatus.UpgradeNotStarted:
-                        textTool.Text = string.Format(Resources.FirmwareUpgradeNeeded, MLogic.ToolType);
+                        textTool.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareUpgradeNeeded, MLogic.ToolType);
                         EnableUpgradeButton = true;
                         SetProgress(0);
                         break;
                     case Firmwareupgrade.UpgradeStatus.UpgradeStarted:
-                        textTool.Text = string.Format(Resources.FirmwareUpgradeStarted, MLogic.ToolType);
+                        textTool.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareUpgradeStarted, MLogic.ToolType);
                         EnableUpgradeButton = false;
                         break;
                     case Firmwareupgrade.UpgradeStatus.UpgradeSuccess:
-                        textTool.Text = string.Format(Resources.FirmwareIsUpToDate, MLogic.ToolType);
+                        textTool.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareIsUpToDate, MLogic.ToolType);
                         // After success the button stays disabled unless the caller allowed
                         // repeated upgrades.
                         EnableUpgradeButton = allowMultipleUpgrades;
-                        textUpgradeStatus.Text = string.Format(Resources.FirmwareSuccessfullyUpgraded, MLogic.ToolType);
+                        textUpgradeStatus.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareSuccessfullyUpgraded, MLogic.ToolType);
                         // Refreshes the table from the tool, then UpdateProperties may disable the
                         // button again if a disk version is missing.
                         UpdateProperties();
                         SetProgress(100);
                         break;
                     case Firmwareupgrade.UpgradeStatus.UpgradeFailed:
-                        textTool.Text = string.Format(Resources.FirmwareUpgradeFailed, MLogic.ToolType);
+                        textTool.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareUpgradeFailed, MLogic.ToolType);
                         EnableUpgradeButton = true;
-                        textUpgradeStatus.Text = string.Format(Resources.FirmwareUpgradeFailedDetails, MLogic.ToolType);
+                        textUpgradeStatus.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareUpgradeFailedDetails, MLogic.ToolType);
                         SetProgress(100);
                         break;
                     case Firmwareupgrade.UpgradeStatus.UpgradeNotNeeded:
-                        textTool.Text = string.Format(Resources.FirmwareIsUpToDate, MLogic.ToolType);
+                        textTool.Text = string.Format(Teltarex.Firmwareupgrade.Resources.FirmwareIsUpToDate, MLogic.ToolType);
                         EnableUpgradeButton = true;
                         SetProgress(0);
                         break;

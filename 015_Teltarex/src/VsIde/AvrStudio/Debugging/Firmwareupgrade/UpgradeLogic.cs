@@ -6,6 +6,7 @@ using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using System.Windows.Input;
 using System.Threading;
 using ObvaFen.Services.Tool;
+using TargetCommands = Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.Firmwareupgrade
 {
