@@ -26,7 +26,7 @@ namespace ObvaFen.Services.Device
         /// <summary>
         /// The pack entry of the named device, matched ignoring case; null when no pack has it.
         /// </summary>
-        public static PackDeviceInfo GetPackDeviceInfo(IDeviceManager deviceManager, string deviceName)
+        public static PackDeviceInfo GetPackDeviceInfo(this IDeviceManager deviceManager, string deviceName)
         {
             return deviceManager.Devices.FirstOrDefault(d => string.Equals(d.Name, deviceName, StringComparison.OrdinalIgnoreCase));
         }

@@ -9,6 +9,8 @@ namespace ObvaFen.Services.Device
     {
         string Name { get; }
         string Id { get; }
+        ulong Start { get; }
+        ulong Size { get; }
         IList<IMemorySegment> MemorySegments { get; }
         bool IsLittleEndian { get; }
     }

@@ -108,7 +108,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             List<string> xmlFiles = new List<string>();
             if (deviceSupportService != null)
             {
-                List<String> PartPackToolsPathList = deviceSupportService.GetPartPackToolsPath();
+                List<String> PartPackToolsPathList = new List<String>(deviceSupportService.GetPartPackToolsPath());
                 foreach (string path in PartPackToolsPathList)
                 {
                     string file = System.IO.Path.Combine(path, "STK600\\targetboard.xml");

@@ -1,3 +1,4 @@
+using TargetCommands = Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
 using Teltarex.Programming;
 using Teltarex.Programming.DialogPages;
 using Teltarex.Programming.Tasks;
@@ -445,7 +446,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
 		public IProgDbgInterface SelectedInterfaceInfo { get; set; }
 
-		public Window WindowHandler
+		public System.Windows.Window WindowHandler
 		{
 			get { return this; }
 		}
@@ -672,8 +673,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
 			this.listBoxPages.Items.Add(new ProgDialogPage
 			{
-				ShortName = Resources.ToolInformationPageName,
-				LongName = Resources.ToolInformationPageName,
+				ShortName = Teltarex.Programming.Resources.ToolInformationPageName,
+				LongName = Teltarex.Programming.Resources.ToolInformationPageName,
 				PageType = DialogPageType.ToolInfo,
 				PageObject = new ToolInfoPage { Tag = this },
 			});
@@ -686,16 +687,16 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//STK600
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.BoardSettingsPageName,
-						LongName = Resources.BoardSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.BoardSettingsPageName,
+						LongName = Teltarex.Programming.Resources.BoardSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new BoardSettingsPage { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
 
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.CardStackPageName,
-						LongName = Resources.CardStackPageName,
+						ShortName = Teltarex.Programming.Resources.CardStackPageName,
+						LongName = Teltarex.Programming.Resources.CardStackPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new CardStackPage { Tag = this},
 					});
@@ -706,8 +707,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//QT600 
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.BoardSettingsPageName,
-						LongName = Resources.BoardSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.BoardSettingsPageName,
+						LongName = Teltarex.Programming.Resources.BoardSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new BoardSettingsPageQT600 { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
@@ -718,8 +719,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//STK500
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.BoardSettingsPageName,
-						LongName = Resources.BoardSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.BoardSettingsPageName,
+						LongName = Teltarex.Programming.Resources.BoardSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new BoardSettingsPageSTK500 { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
@@ -730,8 +731,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//PD
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.ToolSettingsPageName,
-						LongName = Resources.ToolSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.ToolSettingsPageName,
+						LongName = Teltarex.Programming.Resources.ToolSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new PowerDebuggerReadingsPage { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
@@ -742,8 +743,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//MEDBG
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.ToolSettingsPageName,
-						LongName = Resources.ToolSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.ToolSettingsPageName,
+						LongName = Teltarex.Programming.Resources.ToolSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new BoardSettingsPageMEdbg { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
@@ -754,8 +755,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//NEDBG
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.ToolSettingsPageName,
-						LongName = Resources.ToolSettingsPageName,
+						ShortName = Teltarex.Programming.Resources.ToolSettingsPageName,
+						LongName = Teltarex.Programming.Resources.ToolSettingsPageName,
 						PageType = DialogPageType.Other,
 						PageObject = new NEdbgReadingsPage { MainWnd = this, ProgLogic = GetProgrammingLogic() },
 					});
@@ -771,8 +772,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				//Show deviceinformation
 				this.deviceInfoPage = new ProgDialogPage
 				{
-					ShortName = Resources.DeviceInformationPageName,
-					LongName = Resources.DeviceInformationPageName,
+					ShortName = Teltarex.Programming.Resources.DeviceInformationPageName,
+					LongName = Teltarex.Programming.Resources.DeviceInformationPageName,
 					PageType = DialogPageType.Other,
 					PageObject = new DeviceInfoPage { Tag = this }
 				};
@@ -781,8 +782,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				{
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.OscillatorCalibrationPageName,
-						LongName = Resources.OscillatorCalibrationPageName,
+						ShortName = Teltarex.Programming.Resources.OscillatorCalibrationPageName,
+						LongName = Teltarex.Programming.Resources.OscillatorCalibrationPageName,
 						PageType = DialogPageType.OscillatorCalibration,
 						PageObject = new Teltarex.Programming.DialogPages.OscillatorCalibrationPage { Tag = this },
 					});
@@ -792,8 +793,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				{
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.MemoriesPageName,
-						LongName = Resources.MemoriesPageName,
+						ShortName = Teltarex.Programming.Resources.MemoriesPageName,
+						LongName = Teltarex.Programming.Resources.MemoriesPageName,
 						PageType = DialogPageType.Memories,
 						PageObject = new MemoriesPage { Tag = this},
 					});
@@ -807,8 +808,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     {
 						this.listBoxPages.Items.Add(new ProgDialogPage
 						{
-							ShortName = Resources.GPNVMBitsPageName,
-							LongName = Resources.GPNVMBitsPageName,
+							ShortName = Teltarex.Programming.Resources.GPNVMBitsPageName,
+							LongName = Teltarex.Programming.Resources.GPNVMBitsPageName,
 							PageType = DialogPageType.Fuses,
 							PageObject = new FusesPage(FusesPage.FusesPageType.GPNVMPageType) { Tag = this },
 						});
@@ -817,8 +818,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     {
 						this.listBoxPages.Items.Add(new ProgDialogPage
 						{
-							ShortName = Resources.FusesPageName,
-							LongName = Resources.FusesPageName,
+							ShortName = Teltarex.Programming.Resources.FusesPageName,
+							LongName = Teltarex.Programming.Resources.FusesPageName,
 							PageType = DialogPageType.Fuses,
 							PageObject = new FusesPage(FusesPage.FusesPageType.FusePageType) { Tag = this },
 						});
@@ -828,8 +829,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     {
 						this.listBoxPages.Items.Add(new ProgDialogPage
 						{
-							ShortName = Resources.LockBitsPageName,
-							LongName = Resources.LockBitsPageName,
+							ShortName = Teltarex.Programming.Resources.LockBitsPageName,
+							LongName = Teltarex.Programming.Resources.LockBitsPageName,
 							PageType = DialogPageType.Fuses,
 							PageObject = new FusesPage(FusesPage.FusesPageType.LockbitPageType) { Tag = this },
 						});
@@ -840,8 +841,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				{
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.ProductionSignaturesPageName,
-						LongName = Resources.ProductionSignaturesPageName,
+						ShortName = Teltarex.Programming.Resources.ProductionSignaturesPageName,
+						LongName = Teltarex.Programming.Resources.ProductionSignaturesPageName,
 						PageType = DialogPageType.Productionsignatures,
 						PageObject = new ProductionSignaturePage { Tag = this },
 					});
@@ -851,8 +852,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 				{
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.SecurityPageName,
-						LongName = Resources.SecurityPageName,
+						ShortName = Teltarex.Programming.Resources.SecurityPageName,
+						LongName = Teltarex.Programming.Resources.SecurityPageName,
 						PageType = DialogPageType.Security,
 						PageObject = new SecurityPage { Tag = this },
 					});
@@ -867,8 +868,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 					//if device supports and firmware support then show the Elf Program page
 					this.listBoxPages.Items.Add(new ProgDialogPage
 					{
-						ShortName = Resources.ProductionFilePageName,
-						LongName = Resources.ProductionFilePageName,
+						ShortName = Teltarex.Programming.Resources.ProductionFilePageName,
+						LongName = Teltarex.Programming.Resources.ProductionFilePageName,
 						PageType = DialogPageType.ElfProgram,
 						PageObject = new ElfProgramPage { Tag = this}
 					});

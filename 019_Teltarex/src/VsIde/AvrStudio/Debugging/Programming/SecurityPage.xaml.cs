@@ -1,3 +1,4 @@
+using TargetCommands = Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
 using System;
 using System.Windows;
 using System.Windows.Controls;
