@@ -64,7 +64,9 @@ namespace Tests.Programming
                 string cache = Path.Combine(Uri.UnescapeDataString(new UriBuilder(helper.KIT_DATABASE_FOLDER).Path), "KitDatabase.xml");
 
                 helper.GetUpdate(options.UpdateURL);
-                for (int i = 0; i < 200 && !File.Exists(cache); i++)
+                // The server's ETag is stored once the database is saved.
+                string etag = Path.Combine(Path.GetDirectoryName(cache), "KitDatabase-etag.txt");
+                for (int i = 0; i < 200 && !File.Exists(etag); i++)
                     Thread.Sleep(25);
 
                 var database = new KitXmlDatabase();
