@@ -10,6 +10,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Web.Script.Serialization;
+using ELFSharp.ELF;
+using ELFSharp.ELF.Segments;
 
 namespace AtBackend
 {
@@ -28,6 +30,19 @@ namespace AtBackend
         static readonly object modelLock = new object();
         static readonly Dictionary<string, Context> contexts = new Dictionary<string, Context>();
         static readonly Dictionary<string, ulong> breakpoints = new Dictionary<string, ulong>();
+        // The programming target on the tool: an ATmega328P (its signature held least significant byte first, as
+        // production files hold it), with the tool's and the bundled firmware revisions.
+        static readonly Dictionary<string, byte[]> target = new Dictionary<string, byte[]>
+        {
+            { "prog", Enumerable.Repeat((byte)0xFF, 0x8000).ToArray() }, { "eeprom", Enumerable.Repeat((byte)0xFF, 0x400).ToArray() },
+            { "fuses", new byte[] { 0x62, 0xD9, 0xFF } }, { "lockbits", new byte[] { 0xFF } }, { "signatures", new byte[] { 0x0F, 0x95, 0x1E } }
+        };
+        // Where each memory is loaded in an ELF file.
+        static readonly Dictionary<string, uint> elfBase = new Dictionary<string, uint>
+        {
+            { "prog", 0 }, { "eeprom", 0x810000 }, { "fuses", 0x820000 }, { "lockbits", 0x830000 }, { "signatures", 0x840000 }
+        };
+        static string[] firmware = { "1.0", "1.0" };
         static Stream client;
         static readonly object sendLock = new object();
 
@@ -35,6 +50,9 @@ namespace AtBackend
         {
             string portArg = args.FirstOrDefault(a => a.StartsWith("--port="));
             int port = portArg == null ? 0 : int.Parse(portArg.Substring(7));
+            string firmwareArg = args.FirstOrDefault(a => a.StartsWith("--firmware="));
+            if (firmwareArg != null)
+                firmware = firmwareArg.Substring(11).Split('/');
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
@@ -86,6 +104,40 @@ namespace AtBackend
                 case "Tools.getTools":
                     result = new[] { new Dictionary<string, object> { { "Type", "com.teltarex.avrdbg.tool.simulator" }, { "Name", "Simulator" },
                         { "Serial", "SIM-1" }, { "Connection", "com.teltarex.avrdbg.connection.simulator" } } };
+                    return true;
+                case "Tools.checkFirmware":
+                    if (new Version(firmware[0]) < new Version(firmware[1]))
+                        throw new InvalidOperationException("The tool's firmware " + firmware[0] + " is older than " + firmware[1] + ": upgrade required");
+                    result = true;
+                    return true;
+                // Programming commands: interface and device first, then the command's own arguments.
+                case "Programming.readDeviceId":
+                    result = new Dictionary<string, object> { { "Signature", target["signatures"].Reverse().Aggregate(0, (v, b) => v << 8 | b) } };
+                    return true;
+                case "Programming.erase":
+                    if (Convert.ToInt32(a[2]) == 0)
+                        foreach (string memory in new[] { "prog", "eeprom", "lockbits" })
+                            target[memory] = Enumerable.Repeat((byte)0xFF, target[memory].Length).ToArray();
+                    return true;
+                case "Programming.program":
+                    foreach (var chunk in Load((string)a[3], (string)a[2]))
+                        Array.Copy(chunk.Value, 0, target[(string)a[2]], chunk.Key, chunk.Value.Length);
+                    return true;
+                case "Programming.verify":
+                    foreach (var chunk in Load((string)a[3], (string)a[2]))
+                    {
+                        int at = Enumerable.Range(0, chunk.Value.Length).FirstOrDefault(i => target[(string)a[2]][chunk.Key + i] != chunk.Value[i]) ;
+                        if (target[(string)a[2]][chunk.Key + at] != chunk.Value[at])
+                            throw new InvalidOperationException((string)a[2] == "signatures" ? "The file's device signature does not match the device"
+                                : string.Format("Verify failed for {0} at address 0x{1:X}", a[2], chunk.Key + at));
+                    }
+                    return true;
+                case "Programming.read":
+                    File.WriteAllBytes((string)a[3], target[(string)a[2]]);
+                    return true;
+                case "Programming.readRegisters":
+                    result = ((object[])a[2]).Cast<Dictionary<string, object>>().ToDictionary(r => (string)r["Name"],
+                        r => (object)Enumerable.Range(0, Convert.ToInt32(r["Size"])).Aggregate(0, (v, i) => v | target[(string)r["AddressSpace"]][Convert.ToInt32(r["Address"]) + i] << 8 * i));
                     return true;
                 case "Processes.launch":
                     var ctx = new Context { Id = "P" + (contexts.Count + 1), Device = (string)a[1] };
@@ -209,6 +261,15 @@ namespace AtBackend
             if (bp != null)
                 state["BPs"] = new[] { bp };
             Event("RunControl", "contextSuspended", json.Serialize(c.Id), json.Serialize(c.Registers["PC"]), json.Serialize(reason), json.Serialize(state));
+        }
+
+        // The loadable segments of the ELF file that fall in the memory, at their offsets in it.
+        static IEnumerable<KeyValuePair<int, byte[]>> Load(string path, string memory)
+        {
+            uint low = elfBase[memory];
+            using (var elf = ELFReader.Load<uint>(path))
+                return elf.Segments.Where(s => s.Type == SegmentType.Load && s.FileSize > 0 && s.PhysicalAddress >= low && s.PhysicalAddress < low + 0x10000)
+                    .Select(s => new KeyValuePair<int, byte[]>((int)(s.PhysicalAddress - low), s.GetFileContents())).ToList();
         }
 
         static Context Get(object id)

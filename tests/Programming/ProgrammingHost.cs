@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ObvaFen.Services;
+using ObvaFen.Services.Device;
+using ObvaFen.Services.Pack;
+using Teltarex.VsIde.AvrStudio.Services.BackendService;
+using Teltarex.VsIde.AvrStudio.Services.DeviceService;
+using Tests.Device;
+using Tests.GccToolchains;
+using Tests.TargetService;
+
+namespace Tests.Programming
+{
+    /// <summary>
+    /// The services the programming dialog runs on: the target service on a back-end stand-in (its
+    /// tool's and the bundled firmware revisions given), the device service and a status log.
+    /// </summary>
+    internal sealed class ProgrammingHost : IDisposable
+    {
+        public readonly Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService Targets;
+        public readonly GccHost.StatusLog Status = new GccHost.StatusLog();
+        private readonly Process process;
+
+        public ProgrammingHost(string firmware = "1.0/1.0")
+        {
+            ushort port = BackendFixture.FreePort();
+            process = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "atbackend.exe"),
+                "--port=" + port + " --firmware=" + firmware) { UseShellExecute = false, RedirectStandardOutput = true });
+            process.StandardOutput.ReadLine();
+            var backends = new BackendService();
+            backends.CreateBackend(new BackendOptionsRemote("127.0.0.1", port)).Start();
+            Targets = new Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService(backends);
+            string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(DeviceInfoService).Assembly.CodeBase).LocalPath), "Devices");
+            var pack = new Pack { Devices = Directory.GetFiles(folder, "*.xml").Select(DeviceHost.Entry).ToList() };
+            var devices = new Lazy<object>(() => new DeviceInfoService(null, null));
+            ATServiceProvider.SetServiceProvider(new Provider(type =>
+                type == typeof(STargetService) ? Targets : type == typeof(SDeviceInfoService) ? devices.Value
+                : type == typeof(SPackService) ? pack : type == typeof(SStatusReportService) ? (object)Status : null));
+        }
+
+        public static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 400 && !done(); i++)
+                Thread.Sleep(25);
+        }
+
+        public void Dispose()
+        {
+            ATServiceProvider.SetServiceProvider(null);
+            Targets.Disconnect();
+            process.Kill();
+            process.WaitForExit();
+        }
+
+        private sealed class Provider : IServiceProvider
+        {
+            private readonly Func<Type, object> services;
+
+            public Provider(Func<Type, object> services)
+            {
+                this.services = services;
+            }
+
+            public object GetService(Type serviceType) => services(serviceType);
+        }
+
+        private sealed class Pack : IPackService, IDeviceManager
+        {
+            public System.Collections.Generic.IEnumerable<PackDeviceInfo> Devices { get; set; }
+            public IDeviceManager DeviceManager => this;
+            public IPackRepoManager PackRepoManager => null;
+            public IProjectComponentManager GetProjectComponentManager(IProjectHandle projectHandle) => null;
+            public string GetPackPath(string deviceName) => null;
+            public IDevicePrerequisiteManager GetPrerequisiteManager(string deviceName) => null;
+        }
+    }
+}
