@@ -42,7 +42,7 @@ namespace AtBackend
         {
             { "prog", 0 }, { "eeprom", 0x810000 }, { "fuses", 0x820000 }, { "lockbits", 0x830000 }, { "signatures", 0x840000 }
         };
-        static string[] firmware = { "1.0", "1.0" };
+        static string[] firmware;
         static Stream client;
         static readonly object sendLock = new object();
 
@@ -106,6 +106,9 @@ namespace AtBackend
                         { "Serial", "SIM-1" }, { "Connection", "com.teltarex.avrdbg.connection.simulator" } } };
                     return true;
                 case "Tools.checkFirmware":
+                    // Only a tool given firmware revisions (--firmware=tool/bundled) knows the check.
+                    if (firmware == null)
+                        return false;
                     if (new Version(firmware[0]) < new Version(firmware[1]))
                         throw new InvalidOperationException("The tool's firmware " + firmware[0] + " is older than " + firmware[1] + ": upgrade required");
                     result = true;
