@@ -4,6 +4,7 @@ using System.Linq;
 using ElfioWrapper;
 using ObvaFen.Services;
 using ObvaFen.Services.Device;
+using Teltarex.Programming;
 using Teltarex.VsIde.AvrStudio.Debugging.Programming;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
@@ -89,6 +90,27 @@ namespace Tests.Programming
                 Assert.False(status.IsOk());
                 Assert.Contains("does not match the device", status.Message);
                 Assert.Equal(0xFF, ReadEeprom(target, listener)[0]);
+            }
+        }
+
+        [Fact]
+        public void TheProductionFileOfFlashAndEepromProgramsTheDeviceItIsMadeFor()
+        {
+            using (var host = new ProgrammingHost())
+            {
+                string flash = Path.GetTempFileName(), eeprom = Path.GetTempFileName(), elf = Path.GetTempFileName();
+                File.WriteAllBytes(flash, new byte[] { 0x0C, 0x94, 0x34, 0x00 });
+                File.WriteAllBytes(eeprom, new byte[] { 0x42 });
+                IDevice device = ATServiceProvider.DeviceService.GetDeviceFromName("ATmega328P");
+                var creator = new ProductionFileCreator(device, null, null, flash, eeprom, null) { IsFlashRequired = true, IsEePromRequired = true };
+
+                creator.CreateElf(elf);
+
+                ProgrammingTarget target = host.Targets.GetTools().Single().CreateProgrammingTarget();
+                var listener = new TargetCmdListener(null, null, null);
+                IStatus status = Program(target, elf, true, listener);
+                Assert.True(status.IsOk(), status.Message);
+                Assert.Equal(0x42, ReadEeprom(target, listener)[0]);
             }
         }
 
