@@ -91,17 +91,17 @@ namespace Acme.Actions
                 {
                     switch (acmeFile.Category)
                     {
-                        case AcmeFileCategoryEnum.source:
-                        case AcmeFileCategoryEnum.header:
+                        case AcmeFileCategoryEnum.Source:
+                        case AcmeFileCategoryEnum.Header:
                             // Template files are neither imported nor given an include path.
-                            if (acmeFile.Attribute == AcmeFileAttributeEnum.template)
+                            if (acmeFile.Attribute == AcmeFileAttributeEnum.Template)
                             {
                                 //Do not add if its a template file
                                 continue;
                             }
                             // Config files also put the project config folder on the include path;
                             // several config files add it several times.
-                            if (acmeFile.Attribute == AcmeFileAttributeEnum.config)
+                            if (acmeFile.Attribute == AcmeFileAttributeEnum.Config)
                             {
                                 var relativePath = DteProjectUtils.ProjectConfigFolderName;
                                 _actions.Add(new IncludeActionInfo() { IncludeFolderPath = relativePath.ResolveIncludePath() });
@@ -113,13 +113,13 @@ namespace Acme.Actions
                                 _actions.Add(new ImportActionInfo() { File = acmeFile });
                             }
                             break;
-                        case AcmeFileCategoryEnum.include:
+                        case AcmeFileCategoryEnum.Include:
                             // For an include entry, the Name holds a folder path rather than a
                             // file.
                             var absoluteRelativePath = acmeFile.Name;
                             _actions.Add(new IncludeActionInfo() { IncludeFolderPath = absoluteRelativePath.ResolveIncludePath() });
                             break;
-                        case AcmeFileCategoryEnum.library:
+                        case AcmeFileCategoryEnum.Library:
                             _actions.AddRange(ComputeLibraryActions(acmeFile));
                             break;
                         // Any other category yields no action.
@@ -152,14 +152,14 @@ namespace Acme.Actions
                 {
                     switch (acmeFile.Category)
                     {
-                        case AcmeFileCategoryEnum.source:
-                        case AcmeFileCategoryEnum.header:
-                            if (acmeFile.Attribute == AcmeFileAttributeEnum.template)
+                        case AcmeFileCategoryEnum.Source:
+                        case AcmeFileCategoryEnum.Header:
+                            if (acmeFile.Attribute == AcmeFileAttributeEnum.Template)
                             {
                                 //Do not add if its a template file
                                 continue;
                             }
-                            if (acmeFile.Attribute == AcmeFileAttributeEnum.config)
+                            if (acmeFile.Attribute == AcmeFileAttributeEnum.Config)
                             {
                                 var relativePath = DteProjectUtils.ProjectConfigFolderName;
                                 _removeActions.Add(new RemoveIncludeActionInfo() { IncludeFolderPath = relativePath.ResolveIncludePath() });
@@ -168,11 +168,11 @@ namespace Acme.Actions
                             // before its removal is planned.
                             _removeActions.Add(new RemoveFileActionInfo() { AcmeFile = acmeFile });
                             break;
-                        case AcmeFileCategoryEnum.include:
+                        case AcmeFileCategoryEnum.Include:
                             var absoluteRelativePath = acmeFile.Name;
                             _removeActions.Add(new RemoveIncludeActionInfo() { IncludeFolderPath = absoluteRelativePath.ResolveIncludePath() });
                             break;
-                        case AcmeFileCategoryEnum.library:
+                        case AcmeFileCategoryEnum.Library:
                             _removeActions.AddRange(ComputeLibraryRemoveActions(acmeFile));
                             break;
                         default:
