@@ -2,6 +2,7 @@ using TeltarexPackManagerWrapper;
 using ObvaFen.Services.Pack;
 using Teltarex.VsIde.ObvaFen.LocalComponentManagement;
 using System.Collections.Generic;
+using ComponentQuery = TeltarexPackManagerWrapper.ComponentQuery;
 
 namespace Teltarex.VsIde.ObvaFen.PackManagerService
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TeltarexPackManagerWrapper;
 
-namespace Teltarex.VsIde.ObvaFen.PackManagerService.DeviceManager
+namespace Teltarex.VsIde.ObvaFen.PackManagerService
 {
 	//EEPROM and DATA memories may overlap or be immediately next to one another in the converted memory segments,
 	//which is what the actual device supports. 

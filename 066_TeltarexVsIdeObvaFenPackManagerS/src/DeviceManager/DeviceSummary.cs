@@ -150,7 +150,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.DeviceManager
             // GetProccessorList is called twice here, once for the null check and once for the
             // data. The projection is deferred, so each enumeration of Processors creates new
             // Processor objects.
-            return (_device == null || _device.GetProccessorList() == null ? Enumerable.Empty<TeltarexPackManagerWrapper.IProcessor>() : _device.GetProccessorList()).Select(processor => new DeviceManager.Processor()
+            return (_device == null || _device.GetProccessorList() == null ? Enumerable.Empty<TeltarexPackManagerWrapper.IProcessor>() : _device.GetProccessorList()).Select(processor => new Processor()
             {
                 Name = processor.ProcessorName,
                 Vendor = processor.Vendor,

@@ -330,7 +330,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
         {
             // Only components in status New are removed; anything else returns null with no
             // project actions run.
-            if ((component == null) || (component.Status != ResolutionStatus.New))
+            if ((component == null) || (component.Status != ResolutionStatus.ePackFound))
             {
                 return null;
             }

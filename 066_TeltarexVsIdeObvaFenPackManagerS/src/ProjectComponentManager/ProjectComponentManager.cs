@@ -153,7 +153,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 			// Only the first query is resolved; with no queries FirstOrDefault passes null to
 			// GetComponent.
 			IComponent component = _repoComponentHandler.GetComponent(deviceSpecificQueries.FirstOrDefault());
-			if (component != null && component.Status == ResolutionStatus.Found)
+			if (component != null && component.Status == ResolutionStatus.ePackFound)
 			{
 				var files = _repoComponentHandler.GetFilesIncludingDependentComponents(component);
 				files.ForEach(file =>
