@@ -57,6 +57,7 @@ namespace TeltarexPackManagerWrapper
     internal class PackRepository
     {
         private List<InstalledPack> _packs;
+        private string _signature;
 
         public PackRepository(string defaultLocation)
         {
@@ -68,15 +69,20 @@ namespace TeltarexPackManagerWrapper
 
         public List<string> Locations { get; private set; }
 
+        /// <summary>
+        /// Read again when a pack description is installed, removed or changed.
+        /// </summary>
         public List<InstalledPack> Packs
         {
             get
             {
-                if (_packs == null)
+                var files = Locations.Where(Directory.Exists)
+                    .SelectMany(l => Directory.GetFiles(l, "*.pdsc", SearchOption.AllDirectories)).ToList();
+                string signature = string.Join("|", files.Select(f => f + "@" + File.GetLastWriteTimeUtc(f).Ticks));
+                if (_packs == null || signature != _signature)
                 {
-                    _packs = Locations.Where(Directory.Exists)
-                        .SelectMany(l => Directory.GetFiles(l, "*.pdsc", SearchOption.AllDirectories))
-                        .Select(p => new InstalledPack(p)).ToList();
+                    _packs = files.Select(p => new InstalledPack(p)).ToList();
+                    _signature = signature;
                 }
                 return _packs;
             }

@@ -1,0 +1,1 @@
+#define LED_PIN 5
