@@ -51,6 +51,14 @@ namespace Tests.Packs
 
         public PackService PackService { get; }
 
+        /// <summary>
+        /// The device service, which lists its devices through the pack service.
+        /// </summary>
+        public void AddDeviceService()
+        {
+            core.Services.AddService(typeof(ObvaFen.Services.Device.SDeviceInfoService), new Teltarex.VsIde.AvrStudio.Services.DeviceService.DeviceInfoService(null, null));
+        }
+
         public List<string> Errors => core.Errors;
 
         /// <summary>
