@@ -59,6 +59,42 @@ namespace Tests.Packs
         }
 
         [Fact]
+        public void AddAndRemoveActionsRunOnTheProject()
+        {
+            using (var host = new PackHost("1.0.0"))
+            using (var project = new TestProject("ATtest2"))
+            {
+                host.AddDeviceService();
+                var device = new DeviceDetails("ATtest2");
+                var pack = new CmsisPackInfo { DeviceName = "ATtest2" };
+                string packFolder = Path.Combine(PackHost.Repository, "Teltarex", "Test_DFP", "1.0.0");
+                var led = Component("Board", "Led", "ATtest2", device, new AcmeFile { Name = "board/led_conf.h", Category = AcmeFileCategoryEnum.Header, PackBasePath = packFolder });
+                led.Files.Add(new AcmeFile { Name = "board", Category = AcmeFileCategoryEnum.Include, PackBasePath = packFolder });
+                pack.Components.Add(led);
+                var dte = new DteProject(project);
+                string header = Path.Combine(project.ProjectFolder, "board", "led_conf.h");
+
+                foreach (var action in AcmeActionBuilder.ComputeAddActions(pack, device, true))
+                {
+                    action.ActionExecutor.Execute(dte);
+                }
+
+                Assert.Equal("#define LED_PIN 5", File.ReadAllText(header).Trim());
+                Assert.Equal(new[] { "board/led_conf.h" }, dte.ProjectItems.Cast<EnvDTE.ProjectItem>().SelectMany(f => f.ProjectItems.Cast<EnvDTE.ProjectItem>().Select(i => f.Name + "/" + i.Name)));
+                Assert.Contains("../board", project.GetProperty("ToolchainSettings", "Release"));
+
+                foreach (var action in AcmeActionBuilder.ComputeRemoveActions(pack))
+                {
+                    action.ActionExecutor.Execute(dte);
+                }
+
+                Assert.False(File.Exists(header));
+                Assert.Empty(dte.ProjectItems.Cast<EnvDTE.ProjectItem>());
+                Assert.DoesNotContain("../board", project.GetProperty("ToolchainSettings", "Release"));
+            }
+        }
+
+        [Fact]
         public void ProjectConfigurationIsSavedAndLoadedAsXml()
         {
             var config = new AcmeProjectConfig
