@@ -67,6 +67,11 @@ namespace TeltarexPackManagerWrapper
 
         public string DefaultLocation { get; private set; }
 
+        /// <summary>
+        /// The packs that the pack servers' indexes listed at the last check.
+        /// </summary>
+        public List<XElement> WebIndex { get; set; } = new List<XElement>();
+
         public List<string> Locations { get; private set; }
 
         /// <summary>

@@ -176,7 +176,6 @@ namespace TeltarexPackManagerWrapper
         private const string IndexFileName = "index.pidx";
 
         private readonly PackRepository _repository;
-        private static List<XElement> _webIndex = new List<XElement>();
 
         public PackRepoService(PackRepository repository)
         {
@@ -257,10 +256,10 @@ namespace TeltarexPackManagerWrapper
                         index.AddRange(XElement.Parse(client.DownloadString(url.TrimEnd('/') + "/" + IndexFileName)).Descendants("pdsc"));
                     }
                 }
-                _webIndex = index;
+                _repository.WebIndex = index;
             }
             lastUpdatedDate = DateTime.Now.ToString(CultureInfo.InvariantCulture);
-            return _webIndex.Select(e => (string)e.Attribute("name")).Distinct(StringComparer.OrdinalIgnoreCase).Select(GetPack).ToList();
+            return _repository.WebIndex.Select(e => (string)e.Attribute("name")).Distinct(StringComparer.OrdinalIgnoreCase).Select(GetPack).ToList();
         }
 
         public string GetAtPackProperties(PackProperties reqProp)
@@ -278,7 +277,7 @@ namespace TeltarexPackManagerWrapper
         {
             var installed = _repository.Packs.Where(p => string.Equals(p.Name, packname, StringComparison.OrdinalIgnoreCase))
                 .Select(p => p.Version).ToList();
-            var web = _webIndex.Where(e => string.Equals((string)e.Attribute("name"), packname, StringComparison.OrdinalIgnoreCase))
+            var web = _repository.WebIndex.Where(e => string.Equals((string)e.Attribute("name"), packname, StringComparison.OrdinalIgnoreCase))
                 .Select(e => (string)e.Attribute("version")).ToList();
             return new Pack(packname, installed, web);
         }

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using ObvaFen.Services.Pack;
+using Xunit;
+
+namespace Tests.Packs
+{
+    [Collection("ATServiceProvider")]
+    public class PackRepositoryTests
+    {
+        private const string Index =
+            "<index><pindex>" +
+            "<pdsc vendor=\"Teltarex\" name=\"Test_DFP\" version=\"1.1.0\"/>" +
+            "<pdsc vendor=\"Teltarex\" name=\"Board_BSP\" version=\"2.0.0\"/>" +
+            "</pindex></index>";
+
+        [Fact]
+        public void UpdatesAndNewPacksComeFromThePackServerIndex()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            string requested = null;
+            var serving = Task.Run(() =>
+            {
+                var context = server.GetContext();
+                requested = context.Request.Url.AbsolutePath;
+                byte[] body = Encoding.UTF8.GetBytes(Index);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+
+            using (var host = new PackHost("1.0.0"))
+            {
+                // The installed pack names its pack server: here the local one.
+                string pdsc = Path.Combine(PackHost.Repository, "Teltarex", "Test_DFP", "1.0.0", "Teltarex.Test_DFP.pdsc");
+                var package = XElement.Load(pdsc);
+                package.Element("name").AddAfterSelf(new XElement("url", "http://127.0.0.1:" + port + "/"));
+                package.Save(pdsc);
+                var repo = (Teltarex.VsIde.ObvaFen.PackManagerService.PackRepoManager.PackRepoManager)host.PackService.PackRepoManager;
+
+                PackUpdateInfo updates = repo.GetPackUpdatesFromWeb();
+                PackInfo pack = host.PackService.PackRepoManager.GetPack("Test_DFP");
+
+                serving.Wait();
+                server.Stop();
+                Assert.Equal("/index.pidx", requested);
+                Assert.Equal(new[] { "Test_DFP" }, updates.PackUpdatesAvailable);
+                Assert.Equal(new[] { "Board_BSP" }, updates.NewPacksAvailable);
+                Assert.Equal("1.1.0", pack.LatestVersionOnWeb);
+                Assert.Equal(new[] { "1.1.0 NotInstalled", "1.0.0 Installed" }, pack.Releases.Select(r => r.Version + " " + r.InstallStatus));
+                Assert.Equal(PackHost.Repository, host.PackService.PackRepoManager.DefaultRepoPath);
+            }
+        }
+    }
+}
