@@ -24,7 +24,7 @@ namespace Tests.Packs
         /// </summary>
         public static readonly string Repository = Path.Combine(Path.GetTempPath(), "pack-repo-" + Guid.NewGuid().ToString("N"));
 
-        private static readonly string Source = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PackHost).Assembly.CodeBase).LocalPath), "Packs", "Repository");
+        private static readonly string Source = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PackHost).Assembly.CodeBase).LocalPath), "TestPacks");
 
         private readonly CoreHost core = new CoreHost();
         private readonly string previousSetting = Environment.GetEnvironmentVariable("PackRepoDir");

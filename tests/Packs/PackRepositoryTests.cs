@@ -21,6 +21,27 @@ namespace Tests.Packs
             "</pindex></index>";
 
         [Fact]
+        public void DevicePackBesideTheProgramListsTheDeviceServiceDescriptions()
+        {
+            string setting = Environment.GetEnvironmentVariable("PackRepoDir");
+            Environment.SetEnvironmentVariable("PackRepoDir", null);
+            try
+            {
+                var provider = new TeltarexPackManagerWrapper.AtPackServiceFactory().getPackDeviceService();
+                var devices = new Teltarex.VsIde.ObvaFen.PackManagerService.DeviceManager.DeviceManager(provider).Devices.ToDictionary(d => d.Name);
+
+                Assert.Equal(new[] { "ATSAMD10C13A", "ATmega328P" }, devices.Keys.OrderBy(k => k, StringComparer.Ordinal));
+                Assert.Equal(new[] { "32", "2048", "1024" }, new[] { devices["ATmega328P"].Summary.ProgMemory.Value, devices["ATmega328P"].Summary.DataMemory.Value, devices["ATmega328P"].Summary.Eeprom.Value });
+                Assert.Equal("SAMD10", devices["ATSAMD10C13A"].Summary.Subfamily);
+                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packs", "Teltarex", "Devices_DFP", "1.0.0", "atdf", "ATmega328P.xml"), devices["ATmega328P"].XmlPath);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PackRepoDir", setting);
+            }
+        }
+
+        [Fact]
         public void UpdatesAndNewPacksComeFromThePackServerIndex()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
