@@ -3,7 +3,7 @@ using TeltarexPackManagerWrapper;
 namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 {
     /// <summary>
-    /// Converts the pack reader's types to the pack reader's queries.
+    /// Converts the pack reader's component entries into its component queries.
     /// </summary>
     internal class PackServiceUtility
     {
