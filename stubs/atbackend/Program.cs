@@ -34,9 +34,7 @@ namespace AtBackend
         static readonly object modelLock = new object();
         static readonly Dictionary<string, Context> contexts = new Dictionary<string, Context>();
         static readonly Dictionary<string, ulong> breakpoints = new Dictionary<string, ulong>();
-<<<<<<< HEAD
         static readonly Dictionary<string, ulong> expressions = new Dictionary<string, ulong>();
-=======
         // The programming target on the tool: an ATmega328P (its signature held least significant byte first, as
         // production files hold it), with the tool's and the bundled firmware revisions.
         static readonly Dictionary<string, byte[]> target = new Dictionary<string, byte[]>
@@ -50,7 +48,6 @@ namespace AtBackend
             { "prog", 0 }, { "eeprom", 0x810000 }, { "fuses", 0x820000 }, { "lockbits", 0x830000 }, { "signatures", 0x840000 }
         };
         static string[] firmware;
->>>>>>> h-prog
         static Stream client;
         static readonly object sendLock = new object();
 
