@@ -678,6 +678,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             }
         }
     }
+
+    /// <summary>
+    /// A project's properties as the compiler toolchain sees them.
+    /// </summary>
+    public interface IProjectInfo
+    {
+    }
 }
 
 namespace Teltarex.VsIde.AvrStudio.Services.TargetService.ITDExtensions

@@ -24,5 +24,19 @@ namespace Teltarex.VsIde.AvrStudio.Utils
         {
             return path.Replace('\\', '/');
         }
+
+        /// <summary>
+        /// The text with $(PackRepoDir) replaced by the pack repository the PackRepoDir setting names;
+        /// unchanged when the setting is not there.
+        /// </summary>
+        public static string NormalizePackPath(this string path)
+        {
+            string packRepoDir = System.Environment.GetEnvironmentVariable("PackRepoDir");
+            if (path == null || string.IsNullOrEmpty(packRepoDir))
+            {
+                return path;
+            }
+            return path.Replace("$(PackRepoDir)", packRepoDir);
+        }
     }
 }

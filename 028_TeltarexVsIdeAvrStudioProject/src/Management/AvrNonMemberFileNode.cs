@@ -144,7 +144,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management {
 						return VSConstants.S_OK;
 					// New Folder goes to the base rules; every other command on this node is
 					// reported as unsupported.
-					case VsCommands2K.NEWFOLDER:
+					case (VsCommands2K)VSConstants.VSStd97CmdID.NewFolder:
 						return base.QueryStatusOnNode(cmdGroup, cmd, pCmdText, ref result);
 				}
 			}

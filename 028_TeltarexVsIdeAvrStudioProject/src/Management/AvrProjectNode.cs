@@ -264,13 +264,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                         projectComponentModificationTracker: new ProjectComponentModificationTracker(this, FileContentHashCalculator.GetHasher()),
                         fileBackupHandler: new FileBackupHandler(this),
                         guiComponentInfoDisplayManager: new GuiComponentInfoDisplayManager(
-                            projectcomponentmanager: _projectcomponentmanager,
-                            upgradeLocationHeaderText: "Update pack",
-                            descriptionFormatText: "The project is referring to {0} ({1}) which is not available in the system",
-                            upgradedFileType: "ProjectUpgrade",
+                            componentManager: _projectcomponentmanager,
+                            title: "Update pack",
+                            description: "The project is referring to {0} ({1}) which is not available in the system",
+                            context: "ProjectUpgrade",
                             deviceName: deviceName
                             ),
-                        updatePackage: true
+                        isApprovalNeededForUnModifiedComponents: true
                     );
 
                     bool continueProcess = false;
