@@ -401,7 +401,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
 
         private void UpdateToolList()
         {
-            List<IKnownTool> targets = m_targetService.GetTools().ToList();
+            List<IKnownTool> targets = m_targetService.GetTools().ToList<IKnownTool>();
 
             //Get new targets
             List<IKnownTool> newTargets = targets.FindAll(delegate (IKnownTool x) { return comboTools.Items.IndexOf(x) == -1; });
@@ -456,8 +456,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
             lock (comboTools)
             {
                 // Devices compatibility check here..
-                bool allowUnsupported = TargetService.TargetService.GetTargetManagerOptions() != null
-                    && !TargetService.TargetService.GetTargetManagerOptions().HideUnsupportedCombos;
+                bool allowUnsupported = Services.TargetService.TargetService.GetTargetManagerOptions() != null
+                    && !Services.TargetService.TargetService.GetTargetManagerOptions().HideUnsupportedCombos;
 
                 // Prepare item to compare
                 bool compatible = allowUnsupported || ATServiceProvider.ToolService.IsDeviceCompatibleWithTool(tool.ToolInfo.Type, currentdeviceName);
