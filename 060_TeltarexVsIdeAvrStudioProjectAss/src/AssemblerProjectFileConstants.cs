@@ -2,7 +2,7 @@ using Teltarex.VsIde.AvrStudio.Project.Management;
 
 namespace Teltarex.VsIde.AvrStudio.Project.Assembler
 {
-    public static class AssemblerProjectFileConstants
+    public static partial class AssemblerProjectFileConstants
     {
         /// <summary>
         /// Project property name holding the entry file.

@@ -112,7 +112,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
             try
             {
                 //Check for User Settings
-                if (Convert.ToBoolean(AvrStudio.Project.Management.CustomEditorSettingsContainer.GetPropertyValue("RemoveTrailingWhiteSpace")))
+                if (Convert.ToBoolean(AvrStudio.Project.CustomEditorSettingsContainer.GetPropertyValue("RemoveTrailingWhiteSpace")))
                 {
                     if (bAllOpenDocuments == false)
                     {
