@@ -4,7 +4,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using Microsoft.VisualStudio.Project;
 	using System.ComponentModel.Design;
 
-	internal class AvrGccMenus
+	partial class AvrGccMenus
 	{
 		/// <summary>
 		/// Command IDs in this set; each value must match the ID given to the same command in the

@@ -15,7 +15,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 	using Microsoft.VisualStudio.Shell;
 	using Microsoft.VisualStudio.Shell.Interop;
  
-	using Task = Microsoft.VisualStudio.Shell.Task;
+	using Task = Microsoft.VisualStudio.Shell.TaskListItem;
 
 	internal class AvrGccBuildLogger : ProjectBaseEx.IDEBuildLoggerEx
 	{

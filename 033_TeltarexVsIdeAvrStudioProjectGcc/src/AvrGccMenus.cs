@@ -7,7 +7,7 @@ using Teltarex.VsIde.AvrStudio.Project.Management;
 namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 {
     // Avr menues
-    public class AvrGccMenus : AvrMenus
+    public partial class AvrGccMenus : AvrMenus
     {
         /// <summary>
         /// Registers the GCC-specific commands with the shell menu service. Every command routes to
@@ -81,18 +81,5 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 
             return true;
         }
-
-        /// <summary>
-        /// Static fields are initialised in textual order. The GUID must therefore stay declared
-        /// above the CommandIDs that use it; if it were moved below, they would capture the field
-        /// before it is assigned.
-        /// </summary>
-        public static Guid GuidAvrGccCmdSet = new Guid(GuidStrings.guidAvrGccCmdSetString);
-        /// <summary>
-        /// These are the IDs the folder node checks when it decides whether Remove and Delete are
-        /// enabled.
-        /// </summary>
-        public static CommandID CommandRemoveFolderFromProject = new CommandID(GuidAvrGccCmdSet, GccProjectConstants.IDM_AvrGccExcludeFolderFromProject);
-        public static CommandID CommandDeleteFolder = new CommandID(GuidAvrGccCmdSet, GccProjectConstants.IDM_AvrGccDeleteFolderFromProject);
     }
 }
