@@ -71,7 +71,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.OpenObjectFileForDebugging
                 ObjectFilePath = fullobjfilepath,
                 AVRDeviceName = devname,
                 AvrToolName = "com.teltarex.avrdbg.tool.simulator",
-                FolderCreationPattern = RootFolderCreationPattern.NoRootFolder,
+                FolderCreationPattern = RootFolderCreationPattern.NoFolders,
                 IsLinkFile = true,
                 SuppressWizard = true,
                 SuppressRemapperDialog = true,
