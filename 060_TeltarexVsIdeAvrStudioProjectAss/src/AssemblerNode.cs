@@ -412,7 +412,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
 
         public ProjectToolchainOptions GetActiveToolchainData()
         {
-            DeserializedProperties currentProperties = ConfigurationManager.GetActiveConfigProperties();
+            var currentProperties = ConfigurationManager.GetActiveConfigProperties();
             return currentProperties.ToolchainOptions;
         }
 
@@ -545,7 +545,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
         {
             // Convert from UTF16 to ASCII
             bool supportEncoding =
-                Convert.ToBoolean(CustomEditorSettingsContainer.GetPropertyValue(CustomEditorSettingsConstants.SupportEncodingConversion));
+                Convert.ToBoolean(CustomEditorSettingsContainer.GetPropertyValue(CustomEditorSettingsContainer.SupportEncodingConversion));
 
             if (supportEncoding)
             {

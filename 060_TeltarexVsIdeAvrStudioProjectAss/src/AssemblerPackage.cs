@@ -35,7 +35,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
         "Assembler Project Files (*.asmproj);*.asmproj;Legacy Assembler Project Files (*.avrasmproj);*.avrasmproj",
         "asmproj", "asmproj;avrasmproj", @"ProjectTemplates", LanguageVsTemplate = "Assembler"),
     Guid("59B1D629-9DCC-43ed-A0FD-8AB0E4D622AB"),
-    ProvideObject(typeof(Management.AvrDebugSettingsPage)),
+    ProvideObject(typeof(AvrDebugSettingsPage)),
     ProvideObject(typeof(AvrAdvancedSettingsPage)),
     ProvideObject(typeof(ComponentSettingsPage)),
     ProvideAutomationObject(AssemblerPackage.AutomationName),

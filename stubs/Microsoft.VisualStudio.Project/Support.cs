@@ -165,6 +165,25 @@ namespace Microsoft.VisualStudio.Project
     /// <summary>Replaces the tokens of template files.</summary>
     public class TokenProcessor
     {
+        private readonly List<ReplacePairToken> tokens = new List<ReplacePairToken>();
+
+        /// <summary>Writes the template source to the target with the tokens replaced.</summary>
+        public void UntokenFile(string source, string destination)
+        {
+            string buffer = File.ReadAllText(source);
+            foreach (ReplacePairToken token in tokens)
+            {
+                ReplaceTokens(ref buffer, token);
+            }
+            File.WriteAllText(destination, buffer);
+        }
+
+        /// <summary>Forgets the tokens, for the next template.</summary>
+        public void Reset()
+        {
+            tokens.Clear();
+        }
+
         public void ReplaceTokens(ref string buffer, ReplacePairToken token)
         {
             if (buffer == null || token == null || string.IsNullOrEmpty(token.Token))

@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
     /// recent-projects list in step when a solution is renamed. One shared instance is reached
     /// through Instance.
     /// </summary>
-    public class AvrEditorSaveEvents
+    public partial class AvrEditorSaveEvents
     {
 
         #region Singleton Instnace
