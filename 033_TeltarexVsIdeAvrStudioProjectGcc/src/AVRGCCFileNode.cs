@@ -196,7 +196,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 
 	    protected override bool IsSupportedExtension(string toolchainName, string toolchainFlavour, string language)
 		{
-			if (language.Equals(Language.C.ToString()))
+			if (language.Equals(global::ObvaFen.Extensibility.Toolchain.Language.C.ToString()))
 			{
 				var cCompilerToolchain = ATServiceProvider.ToolchainService.GetCCompilerToolchain(toolchainName, toolchainFlavour);
 				if (cCompilerToolchain != null)
@@ -204,7 +204,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
                     return cCompilerToolchain.Compiler.SupportedInputFileExtensions.Contains(Path.GetExtension(this.FileName));
                 }
 			}
-			else if (language.Equals(Language.CPP.ToString()))
+			else if (language.Equals(global::ObvaFen.Extensibility.Toolchain.Language.CPP.ToString()))
 			{
 				var cppCompilerToolchain = ATServiceProvider.ToolchainService.GetCppCompilerToolchain(toolchainName, toolchainFlavour);
 				if (cppCompilerToolchain != null)

@@ -38,7 +38,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
     [ProvideObject(typeof(AvrGccBaseToolchainSettingsPage))]
     [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.Gcc.SettingsPage.AvrGccBuildSettingsPage))]
     [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.Gcc.SettingsPage.AvrGccBuildEventsPage))]    
-    [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.Management.AvrDebugSettingsPage))]
+    [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.AvrDebugSettingsPage))]
     [ProvideObject(typeof(AvrDeviceSettingsPage))]
     [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage.AvrAdvancedSettingsPage))]
     [ProvideObject(typeof(Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage.ComponentSettingsPage))]

@@ -523,7 +523,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
         /// <returns>Status of the query,handled or not.</returns>
         protected override QueryStatusResult QueryStatusCommandFromOleCommandTarget(Guid cmdGroup, uint cmd, out bool handled)
         {
-            if (cmdGroup == VsMenus.guidStandardCommandSet2K)
+            if (cmdGroup == Microsoft.VisualStudio.Project.VsMenus.guidStandardCommandSet2K)
             {
                 VSConstants.VSStd2KCmdID command = (VSConstants.VSStd2KCmdID)cmd;
                 switch (command)
@@ -619,7 +619,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
         /// <param name="item">An MSDBuild build item.</param>
         /// <returns>A node with the specified build action, or a node with "None" build action if an
         /// unknown value is passed.</returns>
-        public override FileNode CreateFileNode(ProjectElement item)
+        public override Microsoft.VisualStudio.Project.FileNode CreateFileNode(ProjectElement item)
         {
             if (item == null)
             {
@@ -663,7 +663,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
         /// <param name="path">The path to the node that is about to be created.</param>
         /// <param name="element">The project element associated to the new node.</param>
         /// <returns>FolderNode.</returns>
-        protected override FolderNode CreateFolderNode(string path, ProjectElement element)
+        protected override Microsoft.VisualStudio.Project.FolderNode CreateFolderNode(string path, ProjectElement element)
         {
             return new AvrGccFolderNode(this, path, element);
         }

@@ -1,6 +1,6 @@
 using ObvaFen.Services;
 using ObvaFen.Utilities.Shell;
-using Teltarex.VsIde.AvrStudio.Project.Gcc.Language;
+using Teltarex.VsIde.AvrStudio.Project.Gcc;
 using Teltarex.VsIde.AvrStudio.Project.Management;
 using EnvDTE;
 using Microsoft.VisualStudio;

@@ -27,3 +27,59 @@ namespace Teltarex.VsIde.AvrStudio.Project.Wizards
     {
     }
 }
+
+namespace Teltarex.VsIde.AvrStudio.Project.DebugDialogs
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.GccBridge
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.Exceptions
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.CDT.Utility
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.Dialogs
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.Properties
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.DataCallbacks
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Teltarex.VsIde.AvrStudio.CodeModel.DataCallbacks
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
