@@ -118,3 +118,10 @@ namespace ObvaFen.LanguageServices
     {
     }
 }
+
+namespace XMLProjectProvider
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
