@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
     /// recent-projects list in step when a solution is renamed. One shared instance is reached
     /// through Instance.
     /// </summary>
-    public class AvrEditorSaveEvents
+    public partial class AvrEditorSaveEvents
     {
 
         #region Singleton Instnace
@@ -112,7 +112,7 @@ namespace Teltarex.VsIde.AvrStudio.Project
             try
             {
                 //Check for User Settings
-                if (Convert.ToBoolean(AvrStudio.Project.Management.CustomEditorSettingsContainer.GetPropertyValue("RemoveTrailingWhiteSpace")))
+                if (Convert.ToBoolean(AvrStudio.Project.CustomEditorSettingsContainer.GetPropertyValue("RemoveTrailingWhiteSpace")))
                 {
                     if (bAllOpenDocuments == false)
                     {
