@@ -239,6 +239,14 @@ namespace AtBackend
                         }
                         return true;
                     }
+                case "RunControl.reset":
+                    {
+                        Context c = Get(a[0]);
+                        c.Running = false;
+                        c.Registers["PC"] = 0;
+                        Suspended(c, "Reset", null);
+                        return true;
+                    }
                 case "LineNumbers.mapToSource":
                     {
                         Context c = Get(a[0]);
