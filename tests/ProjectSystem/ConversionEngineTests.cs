@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.VisualStudio.Shell.Interop;
+using Teltarex.VsIde.AvrStudio.Project;
+using Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter;
+using Teltarex.VsIde.AvrStudio.Project.Management;
+using Xunit;
+
+namespace Tests.ProjectSystem
+{
+    [Collection("ATServiceProvider")]
+    public class ConversionEngineTests
+    {
+        private class FakeSolution : IAVRSolution
+        {
+            public List<string> Calls = new List<string>();
+            public IVsSolution Solution { get { return null; } }
+            public void RemoveConfiguration(AvrProject project, string configName) { }
+            public void AddConfiguration(AvrProject project, string configName) { Calls.Add("config " + configName); }
+            public AvrProjectNode GetProjectNode(AvrProject project) { return null; }
+            public void ActivateConfiguration(string configName) { }
+            public void SaveIfDirty() { }
+            public void SaveProject(AvrProject project, string projectDir, string projectName) { Calls.Add("save " + projectName); }
+            public void PrepareBuildDependency(string avrProjectName, IEnumerable<string> projectNames) { }
+            public void Commit() { Calls.Add("commit"); }
+            public void Initialize(string solutionDir, string solutionName) { Calls.Add("init " + solutionName); }
+        }
+
+        private class Engine : AVR4ConversionEngine
+        {
+            public readonly FakeSolution Made = new FakeSolution();
+            protected override IAVRSolution CreateSolution() { return Made; }
+        }
+
+        [Fact]
+        public void Aps_run_initializes_and_commits_the_solution_and_logs_the_project_steps()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                var aps = Path.Combine(dir, "blink.aps");
+                File.WriteAllText(aps,
+@"<AVRStudio>
+  <MANAGEMENT><ProjectName>blink</ProjectName><ProjectType>0</ProjectType><ProjectTypeName>AVR GCC</ProjectTypeName></MANAGEMENT>
+  <CODE_CREATION><ObjectFile>default\blink.elf</ObjectFile><EntryFile></EntryFile><SaveFolder>C:\blink\</SaveFolder></CODE_CREATION>
+  <DEBUG_TARGET><CURRENT_TARGET>AVR Simulator</CURRENT_TARGET><CURRENT_PART>ATmega328P.xml</CURRENT_PART><WATCHNAMES><Pane0/></WATCHNAMES></DEBUG_TARGET>
+  <AVRGCCPLUGIN>
+    <FILES><SOURCEFILE>main.c</SOURCEFILE></FILES>
+    <CONFIGS><CONFIG><NAME>default</NAME><USESEXTERNALMAKEFILE>NO</USESEXTERNALMAKEFILE><EXTERNALMAKEFILE>default\Makefile</EXTERNALMAKEFILE><PART>atmega328p</PART><OUTPUTFILENAME>blink</OUTPUTFILENAME><OUTPUTDIR>default\</OUTPUTDIR><OPTIONSFORALL>-Os</OPTIONSFORALL><LINKEROPTIONS></LINKEROPTIONS></CONFIG></CONFIGS>
+    <LASTCONFIG>default</LASTCONFIG><USES_WINAVR>1</USES_WINAVR><GCC_LOC></GCC_LOC><MAKE_LOC></MAKE_LOC>
+  </AVRGCCPLUGIN>
+</AVRStudio>");
+                File.WriteAllText(Path.Combine(dir, "main.c"), "int main(void) { return 0; }");
+                var outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
+
+                var engine = new Engine();
+                var log = new ProjectImporter.Core.Logging.ConversionLog();
+                engine.RegisterSinks(new[] { log });
+                engine.Initialize(aps, outDir);
+                engine.Run();
+
+                Assert.Equal("init blink", engine.Made.Calls.First());
+                Assert.Equal("commit", engine.Made.Calls.Last());
+                var project = log.XmlDom.Root.Element("Project");
+                Assert.Equal("blink", (string)project.Attribute("name"));
+                var messages = project.Elements("LogEntry").Select(e => (string)e.Element("Message")).ToList();
+                Assert.Contains("Source Project Path: " + aps, messages);
+                Assert.Contains("Completed : Copying Files", messages);
+                Assert.StartsWith(outDir, engine.ConversionLogFilePath);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
