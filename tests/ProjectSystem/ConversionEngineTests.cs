@@ -68,6 +68,8 @@ namespace Tests.ProjectSystem
                 Assert.Contains("Source Project Path: " + aps, messages);
                 Assert.Contains("Completed : Copying Files", messages);
                 Assert.StartsWith(outDir, engine.ConversionLogFilePath);
+                Assert.True(File.Exists(engine.ConversionLogFilePath));
+                Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(engine.ConversionLogFilePath), ProjectImporter.Core.Logging.ConversionLog.xsltFileName)));
             }
             finally
             {
