@@ -99,31 +99,6 @@ namespace Tests.GccToolchains
             }
         }
 
-        /// <summary>
-        /// The status log: what the providers report.
-        /// </summary>
-        internal sealed class StatusLog : IStatusReportService
-        {
-            public readonly List<string> Messages = new List<string>();
-
-            public void ReportStatus(IStatus status) => Messages.Add(status.ToString());
-            public void ReportStatus(IStatus status, string panelName) => ReportStatus(status);
-            public void ReportStatusInteractive(IStatus status) => ReportStatus(status);
-            public void ReportStatusInteractive(IStatus status, System.Windows.Window owner) => ReportStatus(status);
-            public void WriteOutputWindow(string outputText) => Messages.Add(outputText);
-            public void WriteOutputWindow(string outputText, string panelName) => Messages.Add(outputText);
-            public void WriteOutputWindow(string outputText, string panelName, StatusSeverity severity) => Messages.Add(outputText);
-            public void ReportError(string message) => Messages.Add(message);
-            public void ReportError(int componentId, string message) => Messages.Add(message);
-            public void ReportError(string message, Exception ex) => Messages.Add(message);
-            public void ReportError(int componentId, string message, Exception ex) => Messages.Add(message);
-            public void ReportWarning(string message) => Messages.Add(message);
-            public void ReportWarning(int componentId, string message) => Messages.Add(message);
-            public void ReportWarning(string message, Exception ex) => Messages.Add(message);
-            public void ReportWarning(int componentId, string message, Exception ex) => Messages.Add(message);
-            public void ReportInformation(string message) => Messages.Add(message);
-            public void ReportInformation(int componentId, string message) => Messages.Add(message);
-        }
 
         private sealed class Provider : IServiceProvider
         {

@@ -21,7 +21,7 @@ namespace Tests.Programming
     internal sealed class ProgrammingHost : IDisposable
     {
         public readonly Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService Targets;
-        public readonly GccHost.StatusLog Status = new GccHost.StatusLog();
+        public readonly StatusLog Status = new StatusLog();
         private readonly Process process;
 
         public ProgrammingHost(string firmware = "1.0/1.0")

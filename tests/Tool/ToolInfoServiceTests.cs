@@ -158,37 +158,6 @@ namespace Tests.Tool
             public IDevicePrerequisiteManager GetPrerequisiteManager(string deviceName) { return null; }
         }
 
-        private class StatusLog : IStatusReportService, SStatusReportService
-        {
-            public readonly List<string> Errors = new List<string>();
 
-            public void ReportStatus(IStatus status)
-            {
-                if (status.Severity == StatusSeverity.Error)
-                {
-                    lock (Errors)
-                    {
-                        Errors.Add(status.Message);
-                    }
-                }
-            }
-
-            public void ReportStatus(IStatus status, string panelName) { ReportStatus(status); }
-            public void ReportStatusInteractive(IStatus status) { ReportStatus(status); }
-            public void ReportStatusInteractive(IStatus status, Window owner) { ReportStatus(status); }
-            public void WriteOutputWindow(string outputText) { }
-            public void WriteOutputWindow(string outputText, string panelName) { }
-            public void WriteOutputWindow(string outputText, string panelName, StatusSeverity severity) { }
-            public void ReportError(string message) { }
-            public void ReportError(int componentId, string message) { }
-            public void ReportError(string message, Exception ex) { }
-            public void ReportError(int componentId, string message, Exception ex) { }
-            public void ReportWarning(string message) { }
-            public void ReportWarning(int componentId, string message) { }
-            public void ReportWarning(string message, Exception ex) { }
-            public void ReportWarning(int componentId, string message, Exception ex) { }
-            public void ReportInformation(string message) { }
-            public void ReportInformation(int componentId, string message) { }
-        }
     }
 }

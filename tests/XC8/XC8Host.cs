@@ -57,36 +57,7 @@ namespace Tests.XC8
             ATServiceProvider.SetServiceProvider(null);
         }
 
-        internal class StatusLog : IStatusReportService, SStatusReportService
-        {
-            public readonly List<string> Messages = new List<string>();
 
-            private void Add(string message)
-            {
-                lock (Messages)
-                {
-                    Messages.Add(message);
-                }
-            }
-
-            public void ReportStatus(IStatus status) { Add(status.Message); }
-            public void ReportStatus(IStatus status, string panelName) { Add(status.Message); }
-            public void ReportStatusInteractive(IStatus status) { Add(status.Message); }
-            public void ReportStatusInteractive(IStatus status, Window owner) { Add(status.Message); }
-            public void WriteOutputWindow(string outputText) { Add(outputText); }
-            public void WriteOutputWindow(string outputText, string panelName) { Add(outputText); }
-            public void WriteOutputWindow(string outputText, string panelName, StatusSeverity severity) { Add(outputText); }
-            public void ReportError(string message) { Add(message); }
-            public void ReportError(int componentId, string message) { Add(message); }
-            public void ReportError(string message, Exception ex) { Add(message); }
-            public void ReportError(int componentId, string message, Exception ex) { Add(message); }
-            public void ReportWarning(string message) { Add(message); }
-            public void ReportWarning(int componentId, string message) { Add(message); }
-            public void ReportWarning(string message, Exception ex) { Add(message); }
-            public void ReportWarning(int componentId, string message, Exception ex) { Add(message); }
-            public void ReportInformation(string message) { Add(message); }
-            public void ReportInformation(int componentId, string message) { Add(message); }
-        }
 
         internal class Toolchains : IToolchainService, SToolchainService, IToolchainPackagesManager
         {
