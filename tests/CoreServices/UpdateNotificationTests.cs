@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using ObvaFen.Services;
 using Teltarex.AVRStudio.Branding.CoreNotificationProvider.ASComponent;
 using Teltarex.AVRStudio.Branding.CoreNotificationProvider.Utils;
@@ -14,53 +10,13 @@ using Xunit;
 namespace Tests.CoreServices
 {
     /// <summary>
-    /// The update server, on a free port of 127.0.0.1; the provider reads its address from the
-    /// setting before it first asks.
+    /// The update server; the provider reads its address from the setting before it first asks.
     /// </summary>
-    public class UpdateServer : IDisposable
+    public class UpdateServer : LocalServer
     {
-        private readonly HttpListener listener = new HttpListener();
-
-        public string Body;
-        public string RequestedPath;
-
-        public UpdateServer()
+        public UpdateServer() : base("/update-info/")
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string prefix = "http://127.0.0.1:" + port + "/update-info/";
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            Environment.SetEnvironmentVariable("STUDIO_UPDATE_INFO_URL", prefix);
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                RequestedPath = context.Request.Url.AbsolutePath;
-                byte[] data = Encoding.UTF8.GetBytes(Body);
-                context.Response.ContentType = "text/xml";
-                context.Response.OutputStream.Write(data, 0, data.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
+            Environment.SetEnvironmentVariable("STUDIO_UPDATE_INFO_URL", Address);
         }
     }
 

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using ObvaFen.Services.Pack;
 using Xunit;
@@ -44,38 +40,22 @@ namespace Tests.Packs
         [Fact]
         public void UpdatesAndNewPacksComeFromThePackServerIndex()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            string requested = null;
-            var serving = Task.Run(() =>
-            {
-                var context = server.GetContext();
-                requested = context.Request.Url.AbsolutePath;
-                byte[] body = Encoding.UTF8.GetBytes(Index);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
+            var server = new LocalServer { Body = Index };
 
             using (var host = new PackHost("1.0.0"))
             {
                 // The installed pack names its pack server: here the local one.
                 string pdsc = Path.Combine(PackHost.Repository, "Teltarex", "Test_DFP", "1.0.0", "Teltarex.Test_DFP.pdsc");
                 var package = XElement.Load(pdsc);
-                package.Element("name").AddAfterSelf(new XElement("url", "http://127.0.0.1:" + port + "/"));
+                package.Element("name").AddAfterSelf(new XElement("url", server.Address));
                 package.Save(pdsc);
                 var repo = (Teltarex.VsIde.ObvaFen.PackManagerService.PackRepoManager.PackRepoManager)host.PackService.PackRepoManager;
 
                 PackUpdateInfo updates = repo.GetPackUpdatesFromWeb();
                 PackInfo pack = host.PackService.PackRepoManager.GetPack("Test_DFP");
 
-                serving.Wait();
-                server.Stop();
-                Assert.Equal("/index.pidx", requested);
+                server.Dispose();
+                Assert.Equal("/index.pidx", server.RequestedPath);
                 Assert.Equal(new[] { "Test_DFP" }, updates.PackUpdatesAvailable);
                 Assert.Equal(new[] { "Board_BSP" }, updates.NewPacksAvailable);
                 Assert.Equal("1.1.0", pack.LatestVersionOnWeb);

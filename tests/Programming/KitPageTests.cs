@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
@@ -38,28 +36,14 @@ namespace Tests.Programming
         [Fact]
         public void UpdatesTheKitDatabaseFromTheServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                var context = listener.GetContext();
-                context.Response.Headers.Add("ETag", "\"v2\"");
-                byte[] body = Encoding.UTF8.GetBytes(Database);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }) { IsBackground = true }.Start();
+            var server = new LocalServer { Body = Database, ETag = "\"v2\"" };
             string home = Path.Combine(Path.GetTempPath(), "kits" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             try
             {
                 // The update address is the options page's setting; outside the shell the page is made without its shell base.
                 var options = (OptionPageGrid)FormatterServices.GetUninitializedObject(typeof(OptionPageGrid));
-                options.UpdateURL = "http://127.0.0.1:" + port + "/KitDatabase.xml";
+                options.UpdateURL = server.Address + "KitDatabase.xml";
                 var helper = new UpdateHelper();
                 string cache = Path.Combine(Uri.UnescapeDataString(new UriBuilder(helper.KIT_DATABASE_FOLDER).Path), "KitDatabase.xml");
 
@@ -76,7 +60,7 @@ namespace Tests.Programming
             finally
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-                listener.Stop();
+                server.Dispose();
             }
         }
     }

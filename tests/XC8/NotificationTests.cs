@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations;
@@ -19,8 +16,7 @@ namespace Tests.XC8
         const string Item = "<rss><channel><item><title>MPLAB XC8 ReadMe</title><link>https://feed.example/docs/xc8-v2.40-readme.html</link>" +
                             "<description>Release notes</description><pubDate>Mon, 02 Nov 2026 10:00:00 GMT</pubDate></item></channel></rss>";
 
-        static readonly HttpListener server = Serve();
-        static string feed;
+        static readonly LocalServer server = new LocalServer();
 
         readonly XC8Host host = new XC8Host();
         readonly string store = Path.Combine(Path.GetTempPath(), "notes" + Guid.NewGuid().ToString("N"));
@@ -29,7 +25,7 @@ namespace Tests.XC8
         public NotificationTests()
         {
             // The release feed's address is the provider's setting, pointed at the feed served here.
-            XC8ToolchainNotificationProvider.Properties.Settings.Default.SoftwareUpdatesUrl = server.Prefixes.Single() + "feed.xml";
+            XC8ToolchainNotificationProvider.Properties.Settings.Default.SoftwareUpdatesUrl = server.Address + "feed.xml";
             manager = new NotificationsManager(new NotificationStore(new StoreSerializer("Active.xml", store), new StoreSerializer("Archive.xml", store)));
             manager.Wait();
         }
@@ -37,28 +33,6 @@ namespace Tests.XC8
         public void Dispose()
         {
             host.Dispose();
-        }
-
-        static HttpListener Serve()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    var context = listener.GetContext();
-                    byte[] body = Encoding.UTF8.GetBytes(feed);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-            return listener;
         }
 
         static void WaitFor(Func<bool> done)
@@ -72,7 +46,7 @@ namespace Tests.XC8
         [Fact]
         public void ANewerReleaseInTheFeedIsPostedAsANotification()
         {
-            feed = Item;
+            server.Body = Item;
             var provider = new Provider(new RSSRetriever(), new Version(2, 31), manager);
             WaitFor(() => manager.GetNotifications(provider.Id).Any());
 
@@ -84,7 +58,7 @@ namespace Tests.XC8
         [Fact]
         public void NoNotificationWhenTheInstalledCompilerIsTheNewest()
         {
-            feed = Item;
+            server.Body = Item;
             var provider = new Provider(new RSSRetriever(), new Version(2, 40), manager);
             WaitFor(() => provider.LatestReleaseVersion != null);
 
@@ -95,7 +69,7 @@ namespace Tests.XC8
         [Fact]
         public void AFeedWithoutTheCompilerItemIsReportedAndPostsNothing()
         {
-            feed = "<rss><channel><item><title>Other tool</title></item></channel></rss>";
+            server.Body = "<rss><channel><item><title>Other tool</title></item></channel></rss>";
             var provider = new Provider(new RSSRetriever(), new Version(2, 31), manager);
             WaitFor(() => host.Status.Messages.Any());
 
