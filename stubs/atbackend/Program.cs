@@ -110,6 +110,12 @@ namespace AtBackend
                     result = new[] { new Dictionary<string, object> { { "Type", "com.teltarex.avrdbg.tool.simulator" }, { "Name", "Simulator" },
                         { "Serial", "SIM-1" }, { "Connection", "com.teltarex.avrdbg.connection.simulator" } } };
                     return true;
+                case "Tools.selfTest":
+                    // Only the attached simulator answers its self-test.
+                    if ((string)a[0] != "SIM-1")
+                        throw new InvalidOperationException("No tool " + a[0] + " is attached");
+                    result = "Self-test passed";
+                    return true;
                 case "Tools.checkFirmware":
                     // Only a tool given firmware revisions (--firmware=tool/bundled) knows the check.
                     if (firmware == null)

@@ -30,9 +30,12 @@ namespace Tests.DebugWindows
             Assert.Equal("127.0.0.1:4712", properties.SerialNumber);
             Assert.Equal("Unknown", properties.Type);
 
-            // The back end knows no such tool: the self-test fails with its answer.
+            // The attached tool passes its self-test; the back end knows no such tool as the added one, whose
+            // self-test fails with the back end's answer.
             string details;
             IStatus status;
+            Assert.True(backend.Service.GetTools().First().RunToolSelfTest(out details, out status));
+            Assert.Equal("Self-test passed", details);
             Assert.False(ip.RunToolSelfTest(out details, out status));
             Assert.Equal(StatusSeverity.Error, status.Severity);
             Assert.Equal(status.Message, details);

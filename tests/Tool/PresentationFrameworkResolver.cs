@@ -30,6 +30,8 @@ namespace Tests.Tool
                 var module = builder.DefineDynamicModule("PresentationFramework");
                 module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
                 module.DefineType("System.Windows.Markup.IStyleConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
+                // The base of the views that view models and controllers keep in a field (I/O view).
+                module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public).CreateType();
                 // No WPF application runs here: Application.Current is null.
                 var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
                 DefineNullGetter(application, "Current", application, MethodAttributes.Static);
