@@ -1,13 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.Shell.Interop;
+using ObvaFen.Services;
+using Teltarex.VsIde.AvrStudio.Project;
+using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse;
+using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Wizard;
+using Teltarex.VsIde.AvrStudio.Project.Management;
 using Xunit;
 
 namespace Tests.Importers
 {
+    [Collection("ATServiceProvider")]
     public class EclipseWorkspaceImportTests
     {
-        private static void WriteProject(string workspace, string name, string natures, bool withCProject)
+        private const string Avr32Natures = "<nature>com.teltarex.avr32.core.nature</nature><nature>org.eclipse.cdt.managedbuilder.core.managedBuildNature</nature>";
+
+        /// <summary>A managed-build .cproject with one Debug configuration whose compiler tool is the one named.</summary>
+        private static string CProject(string name, string compiler)
+        {
+            return @"<?xml version='1.0'?><cproject><storageModule moduleId='org.eclipse.cdt.core.settings'><cconfiguration>
+  <storageModule moduleId='cdtBuildSystem' version='4.0.0'>
+    <configuration name='Debug' parent='com.teltarex.avr32.managedbuild.config.Debug' artifactName='${ProjName}' buildArtefactType='org.eclipse.cdt.build.core.buildArtefactType.exe'>
+      <folderInfo resourcePath=''><toolChain><builder buildPath='${workspace_loc:/" + name + @"/Debug}'/>
+        <tool name='" + compiler + @"'><option superClass='avr32.c.compiler.option.mcu' value='-mpart=uc3a0512' valueType='string'/></tool>
+      </toolChain></folderInfo>
+      <sourceEntries><entry name='src' excluding='old.c'/></sourceEntries>
+    </configuration>
+  </storageModule></cconfiguration></storageModule></cproject>";
+        }
+
+        private static string WriteProject(string workspace, string name, string natures, string cproject)
         {
             var dir = Directory.CreateDirectory(Path.Combine(workspace, name)).FullName;
             File.WriteAllText(Path.Combine(dir, ".project"),
@@ -21,10 +50,11 @@ namespace Tests.Importers
   <natures>" + natures + @"</natures>
   <linkedResources><link><name>src/board.c</name><type>1</type><location>C:/boards/board.c</location></link></linkedResources>
 </projectDescription>");
-            if (withCProject)
+            if (cproject != null)
             {
-                File.WriteAllText(Path.Combine(dir, ".cproject"), "<?xml version='1.0'?><cproject/>");
+                File.WriteAllText(Path.Combine(dir, ".cproject"), cproject);
             }
+            return dir;
         }
 
         [Fact]
@@ -33,9 +63,9 @@ namespace Tests.Importers
             var ws = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             try
             {
-                WriteProject(ws, "blink", "<nature>com.teltarex.avr32.core.nature</nature><nature>org.eclipse.cdt.managedbuilder.core.managedBuildNature</nature><nature>org.eclipse.cdt.core.ccnature</nature>", true);
-                WriteProject(ws, "plain", "<nature>org.eclipse.cdt.core.cnature</nature>", true);
-                WriteProject(ws, "half", "<nature>org.eclipse.cdt.managedbuilder.core.managedBuildNature</nature>", false);
+                WriteProject(ws, "blink", Avr32Natures + "<nature>org.eclipse.cdt.core.ccnature</nature>", "<?xml version='1.0'?><cproject/>");
+                WriteProject(ws, "plain", "<nature>org.eclipse.cdt.core.cnature</nature>", "<?xml version='1.0'?><cproject/>");
+                WriteProject(ws, "half", "<nature>org.eclipse.cdt.managedbuilder.core.managedBuildNature</nature>", null);
 
                 var projects = new EclipseWorkspace(new DirectoryInfo(ws)).GetProjects().ToDictionary(p => p.ProjectDirectoryInfo.Name);
 
@@ -52,6 +82,120 @@ namespace Tests.Importers
             }
             finally
             {
+                Directory.Delete(ws, true);
+            }
+        }
+
+        private class FakeSolution : IAVRSolution
+        {
+            public List<string> Calls = new List<string>();
+            public IVsSolution Solution { get { return null; } }
+            public void RemoveConfiguration(AvrProject project, string configName) { }
+            public void AddConfiguration(AvrProject project, string configName) { }
+            public AvrProjectNode GetProjectNode(AvrProject project) { return null; }
+            public void ActivateConfiguration(string configName) { }
+            public void SaveIfDirty() { }
+            public void SaveProject(AvrProject project, string projectDir, string projectName) { }
+            public void PrepareBuildDependency(string avrProjectName, IEnumerable<string> projectNames) { }
+            public void Commit() { Calls.Add("commit"); }
+            public void Initialize(string solutionDir, string solutionName) { Calls.Add("init " + solutionName); }
+        }
+
+        /// <summary>The wizard's engine, creating its solution in this test instead of the shell.</summary>
+        private class Engine : AVR32ConversionEngine
+        {
+            public readonly FakeSolution Made = new FakeSolution();
+            protected override IAVRSolution CreateSolution() { return Made; }
+        }
+
+        /// <summary>The host's device service as the conversion asks it: the platform of a device.</summary>
+        private class Devices : ObvaFen.Services.Device.IDeviceInfoService, ObvaFen.Services.Device.SDeviceInfoService
+        {
+            public ObvaFen.Extensibility.Toolchain.Platforms GetPlatform(string name) { return name.StartsWith("AT32") ? ObvaFen.Extensibility.Toolchain.Platforms.AVR32 : ObvaFen.Extensibility.Toolchain.Platforms.AVR8; }
+            public IEnumerable<ObvaFen.Services.Device.IDevice> GetDevices() { throw new NotSupportedException(); }
+            public IEnumerable<ObvaFen.Services.Device.IDevice> GetDevices(ObvaFen.Services.Device.DeviceSignatures signatures) { throw new NotSupportedException(); }
+            public IEnumerable<string> GetDevicesAsString() { throw new NotSupportedException(); }
+            public ObvaFen.Services.Device.IDevice GetDeviceFromName(string name) { throw new NotSupportedException(); }
+            public IEnumerable<ObvaFen.Services.Device.IDeviceSummary> GetDeviceSummaries() { throw new NotSupportedException(); }
+            public ObvaFen.Services.Device.IDeviceSummary GetDeviceSummary(string deviceName) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void Project_page_lists_the_workspace_and_its_engine_imports_the_chosen_project()
+        {
+            var ws = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var status = new StatusLog();
+            var services = new ServiceContainer();
+            services.AddService(typeof(SStatusReportService), status);
+            ATServiceProvider.SetServiceProvider(services);
+            try
+            {
+                var blink = WriteProject(ws, "blink", Avr32Natures, CProject("blink", "32-bit AVR/GNU C Compiler"));
+                Directory.CreateDirectory(Path.Combine(blink, "src"));
+                File.WriteAllText(Path.Combine(blink, "src", "main.c"), "int main(void) { return 0; }");
+                File.WriteAllText(Path.Combine(blink, "src", "old.c"), "");
+                Directory.CreateDirectory(Path.Combine(blink, "Debug"));
+                File.WriteAllText(Path.Combine(blink, "Debug", "blink.elf"), "");
+                // An 8-bit compiler is no toolchain of this importer: the project has no device.
+                WriteProject(ws, "eight", Avr32Natures, CProject("eight", "AVR/GNU C Compiler"));
+                WriteProject(ws, "half", Avr32Natures, null);
+                var outDir = Path.Combine(ws, "out");
+
+                var engine = new Engine();
+                var log = new ProjectImporter.Core.Logging.ConversionLog();
+                engine.RegisterSinks(new[] { log });
+                using (var form = new Form())
+                using (var page = new EclipseProjectsSelectionPage(engine))
+                {
+                    form.Controls.Add(page);
+                    form.Show();
+                    Func<string, Control> control = name => (Control)typeof(EclipseProjectsSelectionPage)
+                        .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+                    control("textBoxAvr32WorkspaceLocation").Text = ws;
+                    var find = (Button)control("button_FindProject");
+                    find.PerformClick();
+                    for (var until = DateTime.Now.AddSeconds(30); !find.Enabled && DateTime.Now < until; Thread.Sleep(10))
+                    {
+                        Application.DoEvents();
+                    }
+
+                    var projects = (CheckedListBox)control("checkedListBoxProjects");
+                    Assert.Equal(new[] { "blink" }, projects.Items.Cast<object>().Select(p => p.ToString()));
+                    var rejected = ((ListView)control("lstViewInvalidProject")).Items.Cast<ListViewItem>().ToDictionary(i => i.Text, i => i.SubItems[1].Text);
+                    Assert.Equal("No Device Information available.", rejected["eight"]);
+                    Assert.Equal("Unsupported AVR32 Project directory", rejected["half"]);
+
+                    string reason;
+                    Assert.False(page.TryLeavePage(out reason));
+                    Assert.Equal("Please choose atleast one project", reason);
+
+                    // Checking a project names the solution after it; the folder was set to the workspace.
+                    projects.SetItemChecked(0, true);
+                    Assert.Equal("blink", control("textBoxSolutionName").Text);
+                    Assert.Equal(ws, control("textBoxSolutionFolderPath").Text);
+                    control("textBoxSolutionFolderPath").Text = outDir;
+                    Assert.True(page.TryLeavePage(out reason));
+                    form.Close();
+                }
+
+                // Without a device service the page takes any named device; the conversion asks for its platform.
+                services.AddService(typeof(ObvaFen.Services.Device.SDeviceInfoService), new Devices());
+                engine.Run();
+
+                Assert.Equal(new[] { "init blink", "commit" }, engine.Made.Calls);
+                var project = log.XmlDom.Root.Element("Project");
+                Assert.Equal("blink", (string)project.Attribute("name"));
+                var messages = project.Elements("LogEntry").Select(e => (string)e.Element("Message")).ToList();
+                Assert.True(messages.Contains("Completed : Copying Files"), string.Join("\n", messages));
+                Assert.Contains("Source Project Path: " + Path.Combine(blink, ".project"), messages);
+                Assert.True(File.Exists(Path.Combine(outDir, "blink", "src", "main.c")));
+                Assert.False(File.Exists(Path.Combine(outDir, "blink", "src", "old.c")));
+                Assert.False(Directory.Exists(Path.Combine(outDir, "blink", "Debug")));
+            }
+            finally
+            {
+                ATServiceProvider.SetServiceProvider(null);
                 Directory.Delete(ws, true);
             }
         }
