@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse;
 using Teltarex.VsIde.AvrStudio.Project.Gcc;
@@ -18,8 +17,6 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter
     /// project is read again from the workspace with its conversion settings and becomes a 32-bit
     /// GCC project.
     /// </summary>
-    [ClassInterface(ClassInterfaceType.AutoDual)]
-    [ComVisible(true)]
     public class AVR32ConversionEngine : AVRConversionEngine
     {
         private string workspaceLocation;

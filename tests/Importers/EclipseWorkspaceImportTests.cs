@@ -1,15 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
+using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services;
+using ObvaFen.Services.Device;
 using Teltarex.VsIde.AvrStudio.Project;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter;
+using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse;
 using Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Wizard;
 using Teltarex.VsIde.AvrStudio.Project.Management;
@@ -109,27 +111,37 @@ namespace Tests.Importers
         }
 
         /// <summary>The host's device service as the conversion asks it: the platform of a device.</summary>
-        private class Devices : ObvaFen.Services.Device.IDeviceInfoService, ObvaFen.Services.Device.SDeviceInfoService
+        private class Devices : IDeviceInfoService, SDeviceInfoService
         {
-            public ObvaFen.Extensibility.Toolchain.Platforms GetPlatform(string name) { return name.StartsWith("AT32") ? ObvaFen.Extensibility.Toolchain.Platforms.AVR32 : ObvaFen.Extensibility.Toolchain.Platforms.AVR8; }
-            public IEnumerable<ObvaFen.Services.Device.IDevice> GetDevices() { throw new NotSupportedException(); }
-            public IEnumerable<ObvaFen.Services.Device.IDevice> GetDevices(ObvaFen.Services.Device.DeviceSignatures signatures) { throw new NotSupportedException(); }
+            public Platforms GetPlatform(string name) { return name.StartsWith("AT32") ? Platforms.AVR32 : Platforms.AVR8; }
+            public IEnumerable<IDevice> GetDevices() { throw new NotSupportedException(); }
+            public IEnumerable<IDevice> GetDevices(DeviceSignatures signatures) { throw new NotSupportedException(); }
             public IEnumerable<string> GetDevicesAsString() { throw new NotSupportedException(); }
-            public ObvaFen.Services.Device.IDevice GetDeviceFromName(string name) { throw new NotSupportedException(); }
-            public IEnumerable<ObvaFen.Services.Device.IDeviceSummary> GetDeviceSummaries() { throw new NotSupportedException(); }
-            public ObvaFen.Services.Device.IDeviceSummary GetDeviceSummary(string deviceName) { throw new NotSupportedException(); }
+            public IDevice GetDeviceFromName(string name) { throw new NotSupportedException(); }
+            public IEnumerable<IDeviceSummary> GetDeviceSummaries() { throw new NotSupportedException(); }
+            public IDeviceSummary GetDeviceSummary(string deviceName) { throw new NotSupportedException(); }
+        }
+
+        private class Services : IServiceProvider
+        {
+            private readonly Dictionary<Type, object> services;
+            public Services(Dictionary<Type, object> services) { this.services = services; }
+            public object GetService(Type serviceType) { object service; return services.TryGetValue(serviceType, out service) ? service : null; }
         }
 
         [Fact]
         public void Project_page_lists_the_workspace_and_its_engine_imports_the_chosen_project()
         {
             var ws = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            var status = new StatusLog();
-            var services = new ServiceContainer();
-            services.AddService(typeof(SStatusReportService), status);
-            ATServiceProvider.SetServiceProvider(services);
+            var services = new Dictionary<Type, object> { { typeof(SStatusReportService), new StatusLog() } };
+            using (var toolchains = new Tests.GccToolchains.GccHost())
             try
             {
+                // The toolchain options are made by the installed 32-bit GCC toolchain.
+                services[typeof(SToolchainService)] = ATServiceProvider.ToolchainService;
+                AVR32ToAVRStudio5ToolChainGenerator.SetToolchainService(ATServiceProvider.ToolchainService);
+                ATServiceProvider.SetServiceProvider(new Services(services));
+
                 var blink = WriteProject(ws, "blink", Avr32Natures, CProject("blink", "32-bit AVR/GNU C Compiler"));
                 Directory.CreateDirectory(Path.Combine(blink, "src"));
                 File.WriteAllText(Path.Combine(blink, "src", "main.c"), "int main(void) { return 0; }");
@@ -180,7 +192,7 @@ namespace Tests.Importers
                 }
 
                 // Without a device service the page takes any named device; the conversion asks for its platform.
-                services.AddService(typeof(ObvaFen.Services.Device.SDeviceInfoService), new Devices());
+                services[typeof(SDeviceInfoService)] = new Devices();
                 engine.Run();
 
                 Assert.Equal(new[] { "init blink", "commit" }, engine.Made.Calls);
@@ -189,13 +201,14 @@ namespace Tests.Importers
                 var messages = project.Elements("LogEntry").Select(e => (string)e.Element("Message")).ToList();
                 Assert.True(messages.Contains("Completed : Copying Files"), string.Join("\n", messages));
                 Assert.Contains("Source Project Path: " + Path.Combine(blink, ".project"), messages);
+                Assert.DoesNotContain("Skipped reading Toolchain Settings from source project. It is either invalid or not provided.", messages);
                 Assert.True(File.Exists(Path.Combine(outDir, "blink", "src", "main.c")));
                 Assert.False(File.Exists(Path.Combine(outDir, "blink", "src", "old.c")));
                 Assert.False(Directory.Exists(Path.Combine(outDir, "blink", "Debug")));
             }
             finally
             {
-                ATServiceProvider.SetServiceProvider(null);
+                AVR32ToAVRStudio5ToolChainGenerator.SetToolchainService(null);
                 Directory.Delete(ws, true);
             }
         }
