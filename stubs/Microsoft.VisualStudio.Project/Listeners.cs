@@ -129,6 +129,31 @@ namespace Microsoft.VisualStudio.Project
         }
     }
 
+    /// <summary>
+    /// Hands the open of a project of this framework on to its node: a node that no project-events
+    /// listener serves (not made by a factory of a package) gets its after-open handling here, so each
+    /// node handles its open once. Constructing it joins it to the package's solution listeners.
+    /// </summary>
+    public class SolutionListenerForProjectOpen : SolutionListener
+    {
+        public SolutionListenerForProjectOpen(ProjectPackage package)
+            : base(package)
+        {
+            package.SolutionListeners.Add(this);
+            Init();
+        }
+
+        public override int OnAfterOpenProject(IVsHierarchy hierarchy, int added)
+        {
+            ProjectNode node = hierarchy as ProjectNode;
+            if (node != null && !node.IsProjectEventsListener)
+            {
+                node.HandleAfterProjectOpen(this, new AfterProjectFileOpenedEventArgs(added != 0));
+            }
+            return VSConstants.S_OK;
+        }
+    }
+
     /// <summary>Base of the listeners of the solution build manager's events.</summary>
     public abstract class UpdateSolutionEventsListener : IVsUpdateSolutionEvents3, IVsUpdateSolutionEvents2, IDisposable
     {

@@ -295,6 +295,11 @@ namespace Microsoft.VisualStudio.Project
         {
         }
 
+        internal void HandleAfterProjectOpen(object sender, AfterProjectFileOpenedEventArgs e)
+        {
+            OnAfterProjectOpen(sender, e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && !IsClosed)
