@@ -1,0 +1,206 @@
+using System;
+using System.ComponentModel.Design;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Microsoft.Build.Evaluation;
+using Microsoft.Build.Execution;
+using Microsoft.Build.Framework;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using ObvaFen.Services;
+using Teltarex.VsIde.AvrStudio.MakeBuilderService;
+using Teltarex.VsIde.AvrStudio.Project.Compiler;
+using Tests.GccToolchains;
+using Xunit;
+
+namespace Tests.ProjectTypes
+{
+    /// <summary>
+    /// A user's project built the way the project system builds it: MSBuild loads the project, which
+    /// imports the project type's targets; their tasks run make or the assembler; the project type's
+    /// build logger puts the diagnostics on the error list.
+    /// </summary>
+    [Collection("ATServiceProvider")]
+    public class ProjectBuildTests
+    {
+        // The project types' assemblies and the targets files shipped beside them (not their shadow copies).
+        private static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(RunCompilerTask).Assembly.CodeBase).LocalPath);
+
+        private static string ProjectFolder(GccHost host)
+        {
+            // make and the GNU shell utilities of the system take the makefile builder's settings.
+            var options = (MakeFileBuilderOptions)FormatterServices.GetUninitializedObject(typeof(MakeFileBuilderOptions));
+            options.FullPathToMakeExecutable = "/usr/bin/make";
+            options.ShellUtilsBasePath = "/bin";
+            var services = new ServiceContainer(ATServiceProvider.GetServiceProvider());
+            services.AddService(typeof(SMakeFileBuilderService), new MakeFileBuilderServiceImpl(options));
+            ATServiceProvider.SetServiceProvider(services);
+            return Path.GetDirectoryName(host.ToolFolder);
+        }
+
+        private static string WriteProject(string folder, string name, string targets, string properties, params string[] sources)
+        {
+            string path = Path.Combine(folder, name);
+            File.WriteAllText(path, "<Project DefaultTargets=\"Build\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\n"
+                + "<PropertyGroup><ToolchainFlavour>Native</ToolchainFlavour><OutputType>Executable</OutputType><avrdevice>ATmega328P</avrdevice>" + properties + "</PropertyGroup>\n"
+                + "<ItemGroup>" + string.Concat(sources.Select(s => "<Compile Include=\"" + s + "\" />")) + "</ItemGroup>\n"
+                + "<Import Project=\"" + Path.Combine(Bin, targets) + "\" />\n</Project>\n");
+            return path;
+        }
+
+        /// <summary>A project type's build logger (internal to it), as its project node makes it.</summary>
+        private static ILogger Logger(Type anyOfTheProjectType, string name, BuildEngine engine, params object[] arguments)
+        {
+            var logger = (ILogger)Activator.CreateInstance(anyOfTheProjectType.Assembly.GetType(name), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
+            if (engine != null)
+            {
+                logger.Initialize(engine);
+            }
+            return logger;
+        }
+
+        private static ProjectCollection Collection()
+        {
+            // MSBuild finds its toolset beside the assembly the variable names: no MSBuild.exe runs here.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MSBUILD_EXE_PATH")))
+            {
+                Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", typeof(ProjectCollection).Assembly.Location);
+            }
+            return new ProjectCollection();
+        }
+
+        /// <summary>
+        /// The Build target of a GCC project. MSBuild evaluates the project and its targets, but can't
+        /// load the GCC tasks under Mono (it reads every type of their assembly, and that holds WPF
+        /// controls, whose framework Mono lacks): the engine runs them as the target hands them over.
+        /// </summary>
+        private static bool BuildC(string projectFile, BuildEngine engine)
+        {
+            using (var collection = Collection())
+            {
+                ProjectInstance project = collection.LoadProject(projectFile).CreateProjectInstance();
+                Func<string, string> p = project.GetPropertyValue;
+                var compile = new RunCompilerTask
+                {
+                    BuildEngine = engine, Project = p("MSBuildProjectName"), ProjectFile = p("MSBuildProjectFullPath"), Directory = p("MSBuildProjectDirectory"),
+                    Configuration = p("Configuration"), ToolchainName = p("ToolchainName"), ToolchainFlavour = p("ToolchainFlavour"), Language = p("Language"),
+                    OutputType = p("OutputType"), OutputFileName = p("OutputFileName"), OutputFileExtension = p("OutputFileExtension"), AvrDevice = p("avrdevice"),
+                    ContentList = project.GetItems("Compile").ToArray<ITaskItem>(),
+                };
+                var verify = new RunOutputFileVerifyTask
+                {
+                    BuildEngine = engine, Project = compile.Project, Directory = compile.Directory, Configuration = compile.Configuration,
+                    ToolchainName = compile.ToolchainName, ToolchainFlavour = compile.ToolchainFlavour, Language = compile.Language,
+                    OutputType = compile.OutputType, OutputFileName = compile.OutputFileName, OutputFileExtension = compile.OutputFileExtension, AvrDevice = compile.AvrDevice,
+                };
+                return compile.Execute() && verify.Execute();
+            }
+        }
+
+        private static ILogger GccLogger(BuildEngine engine, TaskProvider errorList, string folder)
+        {
+            return Logger(typeof(RunCompilerTask), "Teltarex.VsIde.AvrStudio.Project.Gcc.AvrGccBuildLogger", engine,
+                null, errorList, null, Path.Combine(folder, "Debug"), "com.Teltarex.AVRGCC8.C", "Native", "C");
+        }
+
+        /// <summary>The error list as the shell keeps it: a task provider registered with the task list.</summary>
+        private static TaskProvider ErrorList()
+        {
+            var services = new ServiceContainer();
+            services.AddService(typeof(SVsTaskList), new TaskList());
+            return new TaskProvider(services);
+        }
+
+        private sealed class TaskList : SVsTaskList, IVsTaskList
+        {
+            public int RegisterTaskProvider(IVsTaskProvider pProvider, out uint pdwProviderCookie) { pdwProviderCookie = 1; return VSConstants.S_OK; }
+            public int UnregisterTaskProvider(uint dwProviderCookie) => VSConstants.S_OK;
+            public int RefreshTasks(uint dwProviderCookie) => VSConstants.S_OK;
+            public int UpdateProviderInfo(uint dwProviderCookie) => VSConstants.S_OK;
+            public int AutoFilter(VSTASKCATEGORY cat) => VSConstants.S_OK;
+            public int AutoFilter2(ref Guid guidCustomView) => VSConstants.S_OK;
+            public int DumpOutput(uint dwReserved, VSTASKCATEGORY cat, Microsoft.VisualStudio.OLE.Interop.IStream pstmOutput, out int pfOutputWritten) { pfOutputWritten = 0; return VSConstants.S_OK; }
+            public int EnumTaskItems(out IVsEnumTaskItems ppenum) { ppenum = null; return VSConstants.E_NOTIMPL; }
+            public int RegisterCustomCategory(ref Guid guidCat, uint dwSortOrder, VSTASKCATEGORY[] pCat) => VSConstants.E_NOTIMPL;
+            public int UnregisterCustomCategory(VSTASKCATEGORY catAssigned) => VSConstants.E_NOTIMPL;
+            public int SetSilentOutputMode(int fSilent) => VSConstants.S_OK;
+        }
+
+        private const string CProject = "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName><Language>C</Language>";
+
+        [Fact]
+        public void ACProjectOfTwoSourcesBuildsIntoAnElfAndAHexFile()
+        {
+            using (var host = new GccHost())
+            {
+                string folder = ProjectFolder(host);
+                File.WriteAllText(Path.Combine(folder, "main.c"), "void toggle(void);\nint main(void) { for (;;) toggle(); }\n");
+                File.WriteAllText(Path.Combine(folder, "led.c"), "#include <avr/io.h>\nvoid toggle(void) { PORTB ^= 1; }\n");
+                string project = WriteProject(folder, "Blink.cproj", "AvrGcc.targets", CProject, "main.c", "led.c");
+                var errorList = ErrorList();
+                var engine = new BuildEngine();
+                GccLogger(engine, errorList, folder);
+
+                Assert.True(BuildC(project, engine));
+
+                Assert.Empty(errorList.Tasks);
+                Assert.True(File.Exists(Path.Combine(folder, "Debug", "Blink.elf")));
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "Blink.hex")));
+            }
+        }
+
+        [Fact]
+        public void ASourceThatDoesNotCompileFailsTheBuildWithItsErrorOnTheList()
+        {
+            using (var host = new GccHost())
+            {
+                string folder = ProjectFolder(host);
+                File.WriteAllText(Path.Combine(folder, "main.c"), "int main(void)\n{\n  return x;\n}\n");
+                string project = WriteProject(folder, "Broken.cproj", "AvrGcc.targets", CProject, "main.c");
+                var errorList = ErrorList();
+                var engine = new BuildEngine();
+                GccLogger(engine, errorList, folder);
+
+                Assert.False(BuildC(project, engine));
+
+                var error = errorList.Tasks.Cast<ErrorTask>().First(t => t.ErrorCategory == TaskErrorCategory.Error);
+                Assert.Contains("undeclared", error.Text);
+                // make runs in the output folder: the file is named from there.
+                Assert.Equal(Path.Combine(folder, "main.c"), Path.GetFullPath(Path.Combine(folder, "Debug", error.Document)));
+                Assert.Equal(2, error.Line);
+                Assert.False(File.Exists(Path.Combine(folder, "Debug", "Broken.elf")));
+            }
+        }
+
+        [Fact]
+        public void AnAssemblerProjectBuildsItsEntryFile()
+        {
+            using (var host = new GccHost())
+            {
+                string folder = ProjectFolder(host);
+                Process.Start("ln", "-s \"" + Path.Combine(Bin, "AvrAssembler", "avrasm2.exe") + "\" \"" + Path.Combine(host.ToolFolder, "avrasm2.exe") + "\"").WaitForExit();
+                File.WriteAllText(Path.Combine(folder, "main.asm"), ".device ATmega328P\n.org 0\n  ldi r16, 0x20\n  out 0x04, r16\nloop:\n  rjmp loop\n");
+                string project = WriteProject(folder, "Beep.asmproj", "Assembler.targets",
+                    "<ToolchainName>com.Teltarex.AVRAssembler</ToolchainName><Language>Assembler</Language><EntryFile>$(MSBuildProjectDirectory)/main.asm</EntryFile>"
+                    // The assembler's options name no output and no source: the project's other flags do.
+                    + "<ToolchainSettings><AvrAssembler><avrasm.assembler.general.OtherFlags>-o \"%24(OutputFileNameWithFullPath).hex\" \"%24(EntryFile)\"</avrasm.assembler.general.OtherFlags></AvrAssembler></ToolchainSettings>", "main.asm");
+                var errorList = ErrorList();
+
+                // The assembler's tasks load into MSBuild, which builds the project with the project type's logger.
+                var logger = Logger(typeof(Teltarex.VsIde.AvrStudio.Project.Assembler.RunAssemblerTask), "Teltarex.VsIde.AvrStudio.Project.Assembler.AssemblerBuildLogger", null,
+                    null, errorList, null, "com.Teltarex.AVRAssembler", "Native", "Assembler");
+                using (var collection = Collection())
+                {
+                    Assert.True(collection.LoadProject(project).Build("Build", new[] { logger }));
+                }
+
+                Assert.DoesNotContain(errorList.Tasks.Cast<ErrorTask>(), t => t.ErrorCategory == TaskErrorCategory.Error);
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "Beep.hex")));
+            }
+        }
+    }
+}
