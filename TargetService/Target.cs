@@ -242,6 +242,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
                 targetIsStopped = true;
                 if (ResetBp != null)
                     ResetBp();
+                // The process stops at its start: the listeners registered for the launch hear of it.
+                if (suspended && Breaked != null)
+                    Breaked(this, new TargetHaltedEventArgs { PC = (uint)RefreshRegisters()["PC"].m_val, Reason = "Launched", ContextStateData = new Dictionary<string, object>() });
                 return suspended || Resume(0, 0, out status);
             }
             finally
@@ -309,7 +312,12 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public bool SDM_Continue(string message, out IStatus error)
         {
-            return Resume(0, 0, out error);
+            object result;
+            if (NextResumeBehaviour != ResumeBehaviour.Go)
+                return Resume(0, 0, out error);
+            // After the launch the program runs on to its entry point: the back end stops there.
+            targetIsStopped = false;
+            return new RemoteCall(channel, "RunControl").TryCommand(out result, out error, "resume", ProcessesContextid, 0, 0, StopAtAddress);
         }
 
         public void WaitForSDMToProcessEarlierBreaks()
@@ -399,7 +407,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         {
             if (context != ProcessesContextid)
                 return;
-            targetIsStopped = true;
+            // The debugger marks the target stopped as it handles the halt (it tells a step's halt by the state before).
             Breaked?.Invoke(this, new TargetHaltedEventArgs { PC = (uint)pc, Reason = reason, ContextStateData = parms });
         }
 

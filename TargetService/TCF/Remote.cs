@@ -412,20 +412,29 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             IStatus status;
             if (!TryCommand(out result, out status, "create", contextId, expression))
                 return null;
-            var m = Map(result);
-            var info = new ExpressionInfo
-            {
-                ID = Get<string>(m, "ID"), Expression = expression, ExprPath = Get<string>(m, "ExprPath"), Type = Get<string>(m, "Type"),
-                Size = Get<int>(m, "Size"), Numchildren = Get<int>(m, "Numchildren"), CanAssign = Get<bool>(m, "CanAssign")
-            };
+            var info = Info(Map(result), expression);
             if (info.ID != null)
                 contexts[info.ID] = info;
             return info;
         }
 
+        private static ExpressionInfo Info(Dictionary<string, object> m, string expression)
+        {
+            return new ExpressionInfo
+            {
+                ID = Get<string>(m, "ID"), Expression = expression ?? Get<string>(m, "Expression"), ExprPath = Get<string>(m, "ExprPath"), Type = Get<string>(m, "Type"),
+                Size = Get<int>(m, "Size"), Numchildren = Get<int>(m, "Numchildren"), CanAssign = Get<bool>(m, "CanAssign")
+            };
+        }
+
         public ExpressionInfo GetContext(string id)
         {
             ExpressionInfo info;
+            object result;
+            IStatus status;
+            // A context that the back end made (a frame's local) is read from it.
+            if (id != null && !contexts.ContainsKey(id) && TryCommand(out result, out status, "getContext", id))
+                contexts[id] = Info(Map(result), null);
             return id != null && contexts.TryGetValue(id, out info) ? info : null;
         }
 
@@ -518,8 +527,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             if (symbol != null && symbol.Name != null)
                 typeName = symbol.Name;
             canAssign = canAssign && expression != null && expression.CanAssign;
+            // Without a value the caller shows its own error text.
             if (value == null)
-                return expression == null ? string.Empty : expression.Val;
+                return expression == null ? null : expression.Val;
             if (value.Value == null)
                 return value.Val;
             ulong number = value.GetValueAsUlong();
@@ -621,7 +631,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
             foreach (object item in List(result))
             {
                 var m = Map(item);
-                frames.Add(new StackTraceInfo { ID = Get<string>(m, "ID"), IP = Get<ulong>(m, "IP"), FP = Get<ulong>(m, "FP"), RP = Get<ulong>(m, "RP"), File = Get<string>(m, "File"), Line = Get<int>(m, "Line") });
+                frames.Add(new StackTraceInfo { ID = Get<string>(m, "ID"), IP = Get<ulong>(m, "IP"), FP = Get<ulong>(m, "FP"), RP = Get<ulong>(m, "RP"), File = Get<string>(m, "File"), Line = Get<int>(m, "Line"), Func = Get<string>(m, "Func") });
             }
             return frames;
         }

@@ -1,8 +1,9 @@
 // Stand-in for the debug back end (the device server that drives debugger probes or the simulator; outside code,
 // not rebuilt): listens on 127.0.0.1 at the port given by --port=N, speaks TCF framing, and answers from a small
 // model of a simulated target (memory, registers, run state, breakpoints). The launched program is read as a
-// listing of its lines and symbols, one a row: "line <hex address> <file> <line> <function>" or
-// "symbol <name> <hex address> <value>"; a program that is no such file has neither.
+// listing of its lines, symbols and locals, one a row: "line <hex address> <file> <line> <function>",
+// "symbol <name> <hex address> <value>" or "local <function> <name> <value>"; a program that is no such file has
+// none. A process has one stack frame, that of the line at its PC.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,7 @@ namespace AtBackend
         public volatile bool Running;
         public readonly List<string[]> Lines = new List<string[]>();
         public readonly Dictionary<string, ulong[]> Symbols = new Dictionary<string, ulong[]>();
+        public readonly List<string[]> Locals = new List<string[]>();
     }
 
     class Program
@@ -34,7 +36,7 @@ namespace AtBackend
         static readonly object modelLock = new object();
         static readonly Dictionary<string, Context> contexts = new Dictionary<string, Context>();
         static readonly Dictionary<string, ulong> breakpoints = new Dictionary<string, ulong>();
-        static readonly Dictionary<string, ulong> expressions = new Dictionary<string, ulong>();
+        static readonly Dictionary<string, Dictionary<string, object>> expressions = new Dictionary<string, Dictionary<string, object>>();
         // The programming target on the tool: an ATmega328P (its signature held least significant byte first, as
         // production files hold it), with the tool's and the bundled firmware revisions.
         static readonly Dictionary<string, byte[]> target = new Dictionary<string, byte[]>
@@ -211,7 +213,17 @@ namespace AtBackend
                 case "Breakpoints.add":
                     {
                         var props = (Dictionary<string, object>)a[0];
-                        breakpoints[(string)props["ID"]] = Convert.ToUInt64(props["Location"]);
+                        ulong location = Convert.ToUInt64(props.ContainsKey("Location") ? props["Location"] : 0);
+                        // A source line is bound to the first address of its code.
+                        if (props.ContainsKey("File"))
+                        {
+                            Context c = Get(((object[])props["ContextIds"])[0]);
+                            int row = LineAt(c, (string)props["File"], Convert.ToInt32(props["Line"]));
+                            if (row < 0)
+                                throw new InvalidOperationException("No code at " + props["File"] + ":" + props["Line"]);
+                            location = Hex(c.Lines[row][1]);
+                        }
+                        breakpoints[(string)props["ID"]] = location;
                         return true;
                     }
                 case "Breakpoints.remove":
@@ -221,11 +233,27 @@ namespace AtBackend
                 case "RunControl.resume":
                     {
                         Context c = Get(a[0]);
-                        if (!c.Running)
+                        int mode = a.Length > 1 ? Convert.ToInt32(a[1]) : 0;
+                        if (mode > 4)
+                            throw new InvalidOperationException("Unsupported step mode " + mode);
+                        if (!c.Running && mode > 0)
+                        {
+                            // Steps: 1 and 3 execute one instruction, 2 and 4 run to the start of the next source line.
+                            Event("RunControl", "contextResumed", json.Serialize(c.Id));
+                            ulong size = (ulong)c.Memory["prog"].Length;
+                            int n = 0;
+                            do
+                                c.Registers["PC"] = (c.Registers["PC"] + 2) % size;
+                            while (mode % 2 == 0 && !c.Lines.Any(l => Hex(l[1]) == c.Registers["PC"]) && ++n < (int)size / 2);
+                            Suspended(c, "Step", null);
+                        }
+                        else if (!c.Running)
                         {
                             c.Running = true;
+                            // A stop address, when given, ends the run there.
+                            ulong? stopAt = a.Length > 3 && a[3] != null ? Convert.ToUInt64(a[3]) : (ulong?)null;
                             Event("RunControl", "contextResumed", json.Serialize(c.Id));
-                            new Thread(() => Run(c)) { IsBackground = true }.Start();
+                            new Thread(() => Run(c, stopAt)) { IsBackground = true }.Start();
                         }
                         return true;
                     }
@@ -247,6 +275,15 @@ namespace AtBackend
                         Suspended(c, "Reset", null);
                         return true;
                     }
+                case "LineNumbers.mapToMemory":
+                    {
+                        Context c = Get(a[0]);
+                        int row = LineAt(c, (string)a[1], Convert.ToInt32(a[2]));
+                        ulong from = row < 0 ? 0 : Hex(c.Lines[row][1]);
+                        result = row < 0 ? new object[0] : new[] { new Dictionary<string, object> { { "File", c.Lines[row][2] }, { "Function", c.Lines[row][4] },
+                            { "SLine", int.Parse(c.Lines[row][3]) }, { "ELine", int.Parse(c.Lines[row][3]) }, { "SAddr", from }, { "EAddr", row + 1 < c.Lines.Count ? Hex(c.Lines[row + 1][1]) - 1 : from + 1 } } };
+                        return true;
+                    }
                 case "LineNumbers.mapToSource":
                     {
                         Context c = Get(a[0]);
@@ -265,19 +302,54 @@ namespace AtBackend
                     }
                 case "Expressions.create":
                     {
-                        // "&name" is the symbol's address, "name" its value.
+                        // "&name" is the symbol's address, "name" its value; in a frame a local of its function comes first.
                         string text = ((string)a[1]).Trim();
+                        Context c = Get(a[0]);
+                        string[] local = ((string)a[0]).Contains(".") ? FrameLocals(c).FirstOrDefault(l => l[2] == text) : null;
                         ulong[] symbol;
-                        if (!Get(a[0]).Symbols.TryGetValue(text.TrimStart('&'), out symbol))
+                        if (local == null && !c.Symbols.TryGetValue(text.TrimStart('&'), out symbol))
                             throw new InvalidOperationException("No symbol \"" + text + "\" in current context");
-                        string id = "E" + (expressions.Count + 1);
-                        expressions[id] = text.StartsWith("&") ? symbol[0] : symbol[1];
-                        result = new Dictionary<string, object> { { "ID", id }, { "Expression", text }, { "Type", "int" }, { "Size", 4 } };
+                        result = NewExpression(text, local != null ? ulong.Parse(local[3]) : text.StartsWith("&") ? c.Symbols[text.TrimStart('&')][0] : c.Symbols[text][1]);
                         return true;
                     }
-                case "Expressions.evaluate":
-                    result = new Dictionary<string, object> { { "Val", expressions[(string)a[0]].ToString() } };
+                case "Expressions.getChildren":
+                    result = FrameLocals(Get(a[0])).Select(l => NewExpression(l[2], ulong.Parse(l[3]))["ID"]).ToArray();
                     return true;
+                case "Expressions.getContext":
+                    result = expressions[(string)a[0]];
+                    return true;
+                case "Expressions.evaluate":
+                    result = new Dictionary<string, object> { { "Val", expressions[(string)a[0]]["Value"].ToString() } };
+                    return true;
+                case "StackTrace.getChildren":
+                    {
+                        Context c = Get(a[0]);
+                        int row = LineOf(c, c.Registers["PC"]);
+                        var frame = new Dictionary<string, object> { { "ID", c.Id + ".F0" }, { "IP", c.Registers["PC"] }, { "FP", c.Registers["SP"] }, { "Line", -1 } };
+                        if (row >= 0)
+                        {
+                            frame["File"] = c.Lines[row][2];
+                            frame["Line"] = int.Parse(c.Lines[row][3]);
+                            frame["Func"] = c.Lines[row][4];
+                        }
+                        result = new[] { frame };
+                        return true;
+                    }
+                case "Disassembly.disassemble":
+                    {
+                        // Each two-byte word of program memory, decoded, with the source line it belongs to.
+                        Context c = Get(a[0]);
+                        byte[] prog = c.Memory["prog"];
+                        var lines = new List<Dictionary<string, object>>();
+                        for (int i = 0, at = Convert.ToInt32(a[1]); i < Convert.ToInt32(a[2]) && at + 1 < prog.Length; i++, at += 2)
+                        {
+                            int row = LineOf(c, (ulong)at);
+                            lines.Add(new Dictionary<string, object> { { "Address", at }, { "Bytes", string.Format("{0:X2} {1:X2}", prog[at], prog[at + 1]) },
+                                { "Opcode", Decode(prog[at] | prog[at + 1] << 8, at) }, { "File", row < 0 ? null : c.Lines[row][2] }, { "Line", row < 0 ? 0 : int.Parse(c.Lines[row][3]) } });
+                        }
+                        result = lines.ToArray();
+                        return true;
+                    }
             }
             return false;
         }
@@ -291,8 +363,51 @@ namespace AtBackend
                     c.Lines.Add(f);
                 else if (f.Length == 4 && f[0] == "symbol")
                     c.Symbols[f[1]] = new[] { Hex(f[2]), ulong.Parse(f[3]) };
+                else if (f.Length == 4 && f[0] == "local")
+                    c.Locals.Add(f);
             }
             c.Lines.Sort((x, y) => Hex(x[1]).CompareTo(Hex(y[1])));
+        }
+
+        // The row of the line that holds the address: a line runs from its address up to the next line's.
+        static int LineOf(Context c, ulong address)
+        {
+            int row = c.Lines.FindLastIndex(l => Hex(l[1]) <= address);
+            return row >= 0 && (row + 1 < c.Lines.Count || address < Hex(c.Lines[row][1]) + 2) ? row : -1;
+        }
+
+        // The first row of code of a source line; -1 for a line with no code.
+        static int LineAt(Context c, string file, int line)
+        {
+            return c.Lines.FindIndex(l => string.Equals(Path.GetFileName(l[2]), Path.GetFileName(file), StringComparison.OrdinalIgnoreCase) && int.Parse(l[3]) == line);
+        }
+
+        // The locals of the function that the frame's PC is in.
+        static IEnumerable<string[]> FrameLocals(Context c)
+        {
+            int row = LineOf(c, c.Registers["PC"]);
+            return row < 0 ? Enumerable.Empty<string[]>() : c.Locals.Where(l => l[1] == c.Lines[row][4]);
+        }
+
+        static Dictionary<string, object> NewExpression(string text, ulong value)
+        {
+            string id = "E" + (expressions.Count + 1);
+            expressions[id] = new Dictionary<string, object> { { "ID", id }, { "Expression", text }, { "Type", "int" }, { "Size", 4 }, { "Value", value } };
+            return expressions[id];
+        }
+
+        // A few AVR instructions by name; any other word as data.
+        static string Decode(int word, int at)
+        {
+            if (word == 0)
+                return "NOP";
+            if (word == 0x9508)
+                return "RET";
+            if ((word & 0xF000) == 0xE000)
+                return string.Format("LDI R{0}, 0x{1:X2}", 16 + (word >> 4 & 0xF), (word >> 4 & 0xF0) | (word & 0xF));
+            if ((word & 0xF000) == 0xC000)
+                return string.Format("RJMP 0x{0:X4}", at + 2 + (((word & 0xFFF) ^ 0x800) - 0x800) * 2);
+            return string.Format(".dw 0x{0:X4}", word);
         }
 
         static ulong Hex(string text)
@@ -301,7 +416,7 @@ namespace AtBackend
         }
 
         // Executes one two-byte instruction a millisecond until a breakpoint address or a suspend.
-        static void Run(Context c)
+        static void Run(Context c, ulong? stopAt)
         {
             while (true)
             {
@@ -312,10 +427,10 @@ namespace AtBackend
                         return;
                     c.Registers["PC"] = (c.Registers["PC"] + 2) % (ulong)c.Memory["prog"].Length;
                     string hit = breakpoints.Where(b => b.Value == c.Registers["PC"]).Select(b => b.Key).FirstOrDefault();
-                    if (hit != null)
+                    if (hit != null || c.Registers["PC"] == stopAt)
                     {
                         c.Running = false;
-                        Suspended(c, "Breakpoint", hit);
+                        Suspended(c, hit != null ? "Breakpoint" : "Suspended", hit);
                         return;
                     }
                 }
@@ -326,7 +441,7 @@ namespace AtBackend
         {
             var state = new Dictionary<string, object>();
             if (bp != null)
-                state["BPs"] = new[] { bp };
+                state["BreakpointID"] = bp;
             Event("RunControl", "contextSuspended", json.Serialize(c.Id), json.Serialize(c.Registers["PC"]), json.Serialize(reason), json.Serialize(state));
         }
 
@@ -342,7 +457,8 @@ namespace AtBackend
         static Context Get(object id)
         {
             Context c;
-            if (!contexts.TryGetValue((string)id, out c))
+            // A frame's id names its process before the dot.
+            if (!contexts.TryGetValue(((string)id).Split('.')[0], out c))
                 throw new InvalidOperationException("No such context " + id);
             return c;
         }
