@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using Microsoft.Build.Exceptions;
+using Microsoft.VisualStudio.ComponentModelHost;
 using ObvaFen.Extensibility.Toolchain;
+using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Project.Management;
 using Teltarex.VsIde.AvrStudio.Project.Management.GdbSelection;
 using Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader;
@@ -11,8 +16,89 @@ using Xunit;
 
 namespace Tests.ProjectSystem
 {
+    [Collection("ATServiceProvider")]
     public class ProjectReloadTests
     {
+        [Fact]
+        public void AFileWithoutAVersionIsTakenThroughEveryUpgraderOnLoad()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string file = Path.Combine(dir, "Blink.cproj");
+            File.WriteAllText(file, "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup>" +
+                "<avrdevice>ATtest1</avrdevice><Language>C</Language><ToolchainName>com.Teltarex.AVRGCC8</ToolchainName><OutputFile>blink.elf</OutputFile></PropertyGroup>" +
+                "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><UsesExternalMakeFile>True</UsesExternalMakeFile><ToolchainSettings><AvrGcc>" +
+                "<avrgcc.assembler.debugging.DebugLevel>Maximum (-g3)</avrgcc.assembler.debugging.DebugLevel></AvrGcc></ToolchainSettings>" +
+                "<MemorySettings><MemorySettings><MemorySegment><Type>Flash</Type><Name>.boot</Name><Address>0x1000</Address></MemorySegment></MemorySettings></MemorySettings></PropertyGroup></Project>");
+            using (var gcc = new Tests.GccToolchains.GccHost())
+            {
+                using (var packs = new Tests.Packs.PackHost("1.0.0"))
+                {
+                    packs.AddDeviceService();
+                    ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                    Guid iid = Guid.Empty;
+                    int canceled;
+                    new Node().Load(file, null, null, 0, ref iid, out canceled);
+                    Assert.Empty(packs.Errors);
+                }
+            }
+            var saved = System.Xml.Linq.XDocument.Load(file).Descendants().ToLookup(e => e.Name.LocalName, e => e.Value);
+            string[] files = Directory.GetFiles(dir).Select(Path.GetFileName).ToArray();
+            Directory.Delete(dir, true);
+            Assert.Equal("7.0", saved["ProjectVersion"].Single());
+            // Beta 1 to 2: an output type; 5.0 to 5.1: a backup named after 5.0, the output file split, the
+            // memory settings as linker options, the math library and a tool entry; 5.1 to 6.0: the
+            // assembler's default debug level; 6.0 to 6.1: the math library by its new name and the
+            // external makefile's targets; 6.2 to 7.0: the device's components and their properties.
+            Assert.Equal("Executable", saved["OutputType"].Single());
+            Assert.Equal(new[] { "Blink.componentinfo.xml", "Blink.cproj", "Blink_5_0.cproj" }, files.OrderBy(f => f));
+            Assert.Equal(new[] { "blink", ".elf", "" }, new[] { "OutputFileName", "OutputFileExtension", "avrtool" }.Select(n => saved[n].Single()));
+            Assert.False(saved.Contains("OutputFile") || saved.Contains("MemorySettings") || saved.Contains("UseGlobalToolchain"));
+            Assert.Equal(".boot=0x1000", saved["avrgcc.linker.memorysettings.Flash"].Single());
+            Assert.Equal("Default (-Wa,-g)", saved["avrgcc.assembler.debugging.DebugLevel"].Single());
+            Assert.Equal("libm", saved["avrgcc.linker.libraries.Libraries"].Single());
+            Assert.Equal("all", saved["BuildTarget"].Single());
+            Assert.Equal("0x100", saved["StartupStackSize"].Single());
+        }
+
+        /// <summary>
+        /// The shell's component model with the toolchain providers' exports, and the toolchain
+        /// service on the installed AVR GCC: one package, the default one.
+        /// </summary>
+        private sealed class Toolchains : IServiceProvider, IToolchainService, SToolchainService, IToolchainPackagesManager, IComponentModel, SComponentModel
+        {
+            private readonly Tests.GccToolchains.GccHost gcc;
+            private readonly IServiceProvider host;
+
+            public Toolchains(Tests.GccToolchains.GccHost gcc, IServiceProvider host)
+            {
+                this.gcc = gcc;
+                this.host = host;
+            }
+
+            public object GetService(Type serviceType) => serviceType == typeof(SToolchainService) || serviceType == typeof(SComponentModel) ? this : host.GetService(serviceType);
+            public ComposablePartCatalog DefaultCatalog => gcc.Container.Catalog;
+            public ExportProvider DefaultExportProvider => gcc.Container;
+            public ICompositionService DefaultCompositionService => gcc.Container;
+            public ComposablePartCatalog GetCatalog(string catalogName) => gcc.Container.Catalog;
+            public IEnumerable<T> GetExtensions<T>() where T : class => gcc.Container.GetExportedValues<T>();
+            T IComponentModel.GetService<T>() => gcc.Container.GetExportedValue<T>();
+            public IToolchainPackagesManager GetPackagesManager(string toolchainName) => this;
+            public ToolchainPackage DefaultPackage => gcc.Package;
+            public ToolchainPackage Find(string packageName) => gcc.Package;
+            public IEnumerable<ToolchainPackage> GetInstalledPackages() => new[] { gcc.Package };
+            public void Add(ToolchainPackage package) => throw new NotSupportedException();
+            public void Delete(string packageName) => throw new NotSupportedException();
+            public void Modify(ToolchainPackage old, ToolchainPackage current) => throw new NotSupportedException();
+            public void SetDefault(string packageName) => throw new NotSupportedException();
+            public event EventHandler<PackageChangedEventArgs> ToolchainPackageChanged { add { } remove { } }
+            public ICCompilerToolchain GetCCompilerToolchain(string toolchainName, string packageName) => gcc.Toolchain<ICCompilerToolchain>(toolchainName);
+            public ICppCompilerToolchain GetCppCompilerToolchain(string toolchainName, string packageName) => gcc.Toolchain<ICppCompilerToolchain>(toolchainName);
+            public IAssemblerToolchain GetAssemblerToolchain(string toolchainName, string packageName) => gcc.Toolchain<IAssemblerToolchain>(toolchainName);
+            public IEnumerable<IToolchain> GetAllToolchains() => throw new NotSupportedException();
+            public IToolchain GetToolchain(string toolchainName, string packageName) => gcc.Toolchain<IToolchain>(toolchainName);
+            public IToolchain GetDefaultToolchain(string toolchainName) => gcc.Toolchain<IToolchain>(toolchainName);
+        }
+
         [Fact]
         public void EachOlderVersionIsUpgradedStepByStepToTheCurrentOne()
         {
@@ -86,6 +172,8 @@ namespace Tests.ProjectSystem
             }
 
             public override string GetLegacyToolchainName() => "AVRGCC8";
+
+            protected override Microsoft.VisualStudio.Project.ConfigProvider CreateConfigProvider() => new Teltarex.VsIde.AvrStudio.Project.Gcc.AvrGccConfigProvider(this);
         }
     }
 }
