@@ -3,6 +3,7 @@ using System.Linq;
 using ObvaFen.Services;
 using ObvaFen.Services.Pack;
 using ObvaFen.Services.Tool;
+using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection;
 using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.UI;
 using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.UI.Pages.DeviceSelection;
 using Teltarex.VsIde.AvrStudio.Services.DeviceService;
@@ -45,8 +46,9 @@ namespace Tests.ProjectSystem
             {
                 // The tool service reports each tool it adds to the studio's status service.
                 Tool.PresentationFrameworkResolver.Install();
-                ATServiceProvider.SetServiceProvider(new WithStatus(ATServiceProvider.GetServiceProvider()));
-                var tools = LoadTools();
+                var host = new WithStatus(ATServiceProvider.GetServiceProvider());
+                ATServiceProvider.SetServiceProvider(host);
+                var tools = host.Tools = LoadTools();
                 var ice = tools.GetToolInfo(IceType).Single();
 
                 var forMega = new ToolDeviceCompatibilityChecker(tools, ATServiceProvider.DeviceService, "ATmega328P");
@@ -54,6 +56,10 @@ namespace Tests.ProjectSystem
                 Assert.False(forMega.IsToolCompatible(null));
                 Assert.False(forMega.AreCompatible(ice, "ATSAMD10C13A"));
                 Assert.Throws<InvalidOperationException>(() => forMega.AreCompatible(ice, "ATtiny85"));
+
+                // The device list's information panel shows the tools the selected device's pack lists.
+                Assert.Equal(new[] { IceType, ToolBundleName.Simulator }.OrderBy(t => t), new DebuggerInfo("ATmega328P").compatibleToolInfos.Select(t => t.Type).OrderBy(t => t));
+                Assert.Empty(new DebuggerInfo("ATSAMD10C13A").compatibleToolInfos);
             }
         }
 
@@ -61,6 +67,7 @@ namespace Tests.ProjectSystem
         {
             private readonly IServiceProvider host;
             private readonly object status = new StatusSink().GetTransparentProxy();
+            public IToolInfoService Tools;
 
             public WithStatus(IServiceProvider host)
             {
@@ -69,7 +76,7 @@ namespace Tests.ProjectSystem
 
             public object GetService(Type serviceType)
             {
-                return serviceType == typeof(SStatusReportService) ? status : host.GetService(serviceType);
+                return serviceType == typeof(SStatusReportService) ? status : serviceType == typeof(SToolService) ? Tools : host.GetService(serviceType);
             }
         }
 
