@@ -67,6 +67,11 @@ namespace Tests.ProjectSystem
                 var messages = project.Elements("LogEntry").Select(e => (string)e.Element("Message")).ToList();
                 Assert.Contains("Source Project Path: " + aps, messages);
                 Assert.Contains("Completed : Copying Files", messages);
+                // Saving the solution runs on the shell's UI dispatcher, which is not here: that step
+                // fails, the project is marked failed, and the run still commits and saves its log.
+                Assert.EndsWith("[Activity : Saving ObvaFen 7.0 Solution]", messages.Last());
+                Assert.StartsWith("Conversion Failed:Project Import Failed", messages.Last());
+                Assert.Equal("Failure", (string)project.Attribute("status"));
                 Assert.StartsWith(outDir, engine.ConversionLogFilePath);
                 Assert.True(File.Exists(engine.ConversionLogFilePath));
                 Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(engine.ConversionLogFilePath), ProjectImporter.Core.Logging.ConversionLog.xsltFileName)));
