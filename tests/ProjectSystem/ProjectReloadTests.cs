@@ -30,16 +30,14 @@ namespace Tests.ProjectSystem
                 "<avrgcc.assembler.debugging.DebugLevel>Maximum (-g3)</avrgcc.assembler.debugging.DebugLevel></AvrGcc></ToolchainSettings>" +
                 "<MemorySettings><MemorySettings><MemorySegment><Type>Flash</Type><Name>.boot</Name><Address>0x1000</Address></MemorySegment></MemorySettings></MemorySettings></PropertyGroup></Project>");
             using (var gcc = new Tests.GccToolchains.GccHost())
+            using (var packs = new Tests.Packs.PackHost("1.0.0"))
             {
-                using (var packs = new Tests.Packs.PackHost("1.0.0"))
-                {
-                    packs.AddDeviceService();
-                    ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
-                    Guid iid = Guid.Empty;
-                    int canceled;
-                    new Node().Load(file, null, null, 0, ref iid, out canceled);
-                    Assert.Empty(packs.Errors);
-                }
+                packs.AddDeviceService();
+                ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                Guid iid = Guid.Empty;
+                int canceled;
+                new Node().Load(file, null, null, 0, ref iid, out canceled);
+                Assert.Empty(packs.Errors);
             }
             var saved = System.Xml.Linq.XDocument.Load(file).Descendants().ToLookup(e => e.Name.LocalName, e => e.Value);
             string[] files = Directory.GetFiles(dir).Select(Path.GetFileName).ToArray();
