@@ -44,6 +44,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
         /// </summary>
         private Management.ConfigurationManager _configurationManager;
 
+        public AvrGCCNode()
+        {
+            _configurationManager = base.ConfigurationManager;
+        }
+
         /// <summary>
         /// Language of the project
         /// </summary>

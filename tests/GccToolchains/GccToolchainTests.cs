@@ -56,7 +56,7 @@ namespace Tests.GccToolchains
 
                 Assert.Equal("m328pdef.inc", back.IncludeFile);
                 Assert.Equal(new[] { "../inc", "/packs" }, back.IncludePaths);
-                Assert.Equal("-I \"../inc\" -I \"/packs\"  -i \"m328pdef.inc\" -fI -W+ie  -I \"" + Path.Combine(host.ToolFolder, "Include") + "\"", back.CommandLine);
+                Assert.Equal("-I \"../inc\" -I \"/packs\"  -i \"m328pdef.inc\" -fI -o \"$(OutputFileNameWithFullPath).hex\" -W+ie \"$(EntryFile)\"  -I \"" + Path.Combine(host.ToolFolder, "Include") + "\"", back.CommandLine);
             }
         }
 

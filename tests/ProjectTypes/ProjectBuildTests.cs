@@ -186,8 +186,7 @@ namespace Tests.ProjectTypes
                 File.WriteAllText(Path.Combine(folder, "main.asm"), ".device ATmega328P\n.org 0\n  ldi r16, 0x20\n  out 0x04, r16\nloop:\n  rjmp loop\n");
                 string project = WriteProject(folder, "Beep.asmproj", "Assembler.targets",
                     "<ToolchainName>com.Teltarex.AVRAssembler</ToolchainName><Language>Assembler</Language><EntryFile>$(MSBuildProjectDirectory)/main.asm</EntryFile>"
-                    // The assembler's options name no output and no source: the project's other flags do.
-                    + "<ToolchainSettings><AvrAssembler><avrasm.assembler.general.OtherFlags>-o \"%24(OutputFileNameWithFullPath).hex\" \"%24(EntryFile)\"</avrasm.assembler.general.OtherFlags></AvrAssembler></ToolchainSettings>", "main.asm");
+                    + "<ToolchainSettings><AvrAssembler /></ToolchainSettings>", "main.asm");
                 var errorList = ErrorList();
 
                 // The assembler's tasks load into MSBuild, which builds the project with the project type's logger.
