@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
 using ObvaFen.Services;
 using ObvaFen.Services.Device;
 using ObvaFen.Services.Pack;
+using Teltarex.VsIde.AvrStudio.Debugging.Programming;
 using Teltarex.VsIde.AvrStudio.Services.BackendService;
 using Teltarex.VsIde.AvrStudio.Services.DeviceService;
 using Tests.Device;
@@ -24,6 +28,30 @@ namespace Tests.Programming
         public readonly StatusLog Status = new StatusLog();
         private readonly Process process;
 
+        static ProgrammingHost()
+        {
+            // Mono has no PresentationCore: the logic's busy cursor names its Cursors (on the dialog, absent here).
+            var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+            var module = core.DefineDynamicModule("PresentationCore");
+            Type cursor = module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public).CreateType();
+            TypeBuilder cursors = module.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            MethodBuilder appStarting = cursors.DefineMethod("get_AppStarting", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, cursor, Type.EmptyTypes);
+            appStarting.GetILGenerator().Emit(OpCodes.Ldnull);
+            appStarting.GetILGenerator().Emit(OpCodes.Ret);
+            cursors.DefineProperty("AppStarting", PropertyAttributes.None, cursor, null).SetGetMethod(appStarting);
+            cursors.CreateType();
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationCore,") ? core : null;
+            // The WPF dialog's type can't load; once its load has failed, the runtime compiles the logic's
+            // calls on the dialog, which the logic skips without one.
+            try
+            {
+                new ProgrammingLogic().SetGuiInWorkMode();
+            }
+            catch (TypeLoadException)
+            {
+            }
+        }
+
         public ProgrammingHost(string firmware = "1.0/1.0")
         {
             ushort port = BackendFixture.FreePort();
@@ -39,6 +67,34 @@ namespace Tests.Programming
             ATServiceProvider.SetServiceProvider(new Provider(type =>
                 type == typeof(STargetService) ? Targets : type == typeof(SDeviceInfoService) ? devices.Value
                 : type == typeof(SPackService) ? pack : type == typeof(SStatusReportService) ? (object)Status : null));
+        }
+
+        /// <summary>
+        /// The programming logic as the dialog sets it up: its log and progress, then the tool, the device
+        /// and the interface chosen.
+        /// </summary>
+        public ProgrammingLogic Logic(string device = "ATmega328P")
+        {
+            var logic = new ProgrammingLogic { LogHandler = message => { lock (Log) Log.Add(message); }, Progress = p => progress = p };
+            logic.SelectTool(Targets.GetTools().Single());
+            IStatus status;
+            logic.SelectDevice(device, out status);
+            logic.SelectInterface("ISP");
+            return logic;
+        }
+
+        public readonly List<string> Log = new List<string>();
+        private volatile int progress;
+
+        /// <summary>
+        /// Starts a job of the logic and waits until its command set has run to the end or failed.
+        /// </summary>
+        public void Run(Action job)
+        {
+            progress = 0;
+            int errors = Status.Errors.Count;
+            job();
+            WaitFor(() => progress == 100 || Status.Errors.Count > errors);
         }
 
         public static void WaitFor(Func<bool> done)

@@ -7,7 +7,6 @@ using ObvaFen.Services.Device;
 using Teltarex.Programming;
 using Teltarex.VsIde.AvrStudio.Debugging.Programming;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
-using Teltarex.VsIde.AvrStudio.Services.TargetService.TargetCommands;
 using Xunit;
 
 namespace Tests.Programming
@@ -25,53 +24,46 @@ namespace Tests.Programming
             return elf;
         }
 
-        // The commands the programming logic sends for the production file page: the signature checked
-        // first, then flash and EEPROM programmed and verified, after a chip erase when asked.
-        private static IStatus Program(ProgrammingTarget target, string elf, bool erase, TargetCmdListener listener)
+        // The memories the production file page programs: the signature checked first, then flash and EEPROM
+        // programmed and verified.
+        private static List<MemoryOperation> Memories()
         {
-            var commands = new List<ITargetCommand>();
-            if (erase)
-                commands.Add(new ChipErase("ISP", "ATmega328P", 0, "", listener));
-            commands.Add(new VerifyMemory("signatures", "ISP", "ATmega328P", elf, listener, false));
-            foreach (string memory in new[] { "prog", "eeprom" })
+            return new List<MemoryOperation>
             {
-                commands.Add(new WriteMemory(memory, "ISP", "ATmega328P", elf, erase, false, listener));
-                commands.Add(new VerifyMemory(memory, "ISP", "ATmega328P", elf, listener, false));
-            }
-            return target.SetupProgrammingSessionAndExecuteCommandSet(new TargetCommandSet(commands, listener));
+                new MemoryOperation { MemoryName = "signatures", Verify = true },
+                new MemoryOperation { MemoryName = "prog", Program = true, Verify = true },
+                new MemoryOperation { MemoryName = "eeprom", Program = true, Verify = true }
+            };
         }
 
-        private static byte[] ReadEeprom(ProgrammingTarget target, TargetCmdListener listener)
+        private static byte[] ReadEeprom(ProgrammingHost host, ProgrammingLogic logic)
         {
             string read = Path.GetTempFileName();
-            Assert.True(new ReadMemory("eeprom", "ISP", "ATmega328P", read, listener).Execute(target).IsOk());
+            host.Run(() => logic.Read("eeprom", read));
             return File.ReadAllBytes(read);
         }
 
         [Fact]
-        public void ProgramsAndVerifiesFlashAndEepromThenReadsSignatureAndFuses()
+        public void ProgramsAndVerifiesAnElfThenReadsTheEepromAndTheDeviceSignature()
         {
             using (var host = new ProgrammingHost())
             {
-                ProgrammingTarget target = host.Targets.GetTools().Single().CreateProgrammingTarget();
-                var listener = new TargetCmdListener(null, null, null);
+                ProgrammingLogic logic = host.Logic();
                 string elf = Elf(new byte[] { 0x0C, 0x94, 0x34, 0x00 }, new byte[] { 0xA5, 0x5A }, new byte[] { 0x0F, 0x95, 0x1E });
 
-                IStatus status = Program(target, elf, true, listener);
+                host.Run(() => logic.ProgramMemories(Memories(), elf, true));
 
-                Assert.True(status.IsOk(), status.Message);
-                Assert.Equal(new byte[] { 0xA5, 0x5A, 0xFF }, ReadEeprom(target, listener).Take(3));
+                Assert.Empty(host.Status.Errors);
+                Assert.Equal(new byte[] { 0xA5, 0x5A, 0xFF }, ReadEeprom(host, logic).Take(3));
 
+                // The dialog's signature read.
                 DeviceSignatures signatures = null;
-                target.DeviceIdRead += (read, matches) => signatures = read;
-                Assert.True(target.CheckDevice("ISP", "ATmega328P", listener).IsOk());
+                bool expected = false;
+                logic.ProgTarget.DeviceIdRead += (read, matches) => { signatures = read; expected = matches; };
+                Assert.True(logic.GetDeviceInfo().IsOk());
                 Assert.Equal(0x1E950FU, signatures[DeviceSignatures.SignatureTypes.Signature]);
-
-                // The fuse registers as the logic lists them from the device.
-                IDevice device = ATServiceProvider.DeviceService.GetDeviceFromName("ATmega328P");
-                List<TargetRegister> fuses = device.GetRegister("Fuses").SelectMany(g => g.Registers, (g, r) => new TargetRegister(r, g.AddressSpace.Name)).ToList();
-                Assert.True(new ReadRegisters("ISP", "ATmega328P", ref fuses, listener).Execute(target).IsOk());
-                Assert.Equal(0x62U, fuses.Single(f => f.Name == "LOW").Value);
+                Assert.True(expected);
+                Assert.Equal("OK", host.Log.Last());
             }
         }
 
@@ -80,37 +72,35 @@ namespace Tests.Programming
         {
             using (var host = new ProgrammingHost())
             {
-                ProgrammingTarget target = host.Targets.GetTools().Single().CreateProgrammingTarget();
-                var listener = new TargetCmdListener(null, null, null);
+                ProgrammingLogic logic = host.Logic();
                 // Built for a device whose signature is 1E 98 02.
                 string elf = Elf(new byte[] { 0x0C, 0x94 }, new byte[] { 0x11 }, new byte[] { 0x02, 0x98, 0x1E });
 
-                IStatus status = Program(target, elf, false, listener);
+                host.Run(() => logic.ProgramMemories(Memories(), elf, false));
 
-                Assert.False(status.IsOk());
-                Assert.Contains("does not match the device", status.Message);
-                Assert.Equal(0xFF, ReadEeprom(target, listener)[0]);
+                Assert.Contains(host.Status.Errors, e => e.Contains("does not match the device"));
+                Assert.Equal(0xFF, ReadEeprom(host, logic)[0]);
             }
         }
 
         [Fact]
-        public void TheProductionFileOfFlashAndEepromProgramsTheDeviceItIsMadeFor()
+        public void TheProductionFileHoldsTheFusesReadFromTheDeviceAndItsSignature()
         {
             using (var host = new ProgrammingHost())
             {
-                string flash = Path.GetTempFileName(), eeprom = Path.GetTempFileName(), elf = Path.GetTempFileName();
+                ProgrammingLogic logic = host.Logic();
+                string flash = Path.GetTempFileName(), elf = Path.GetTempFileName();
                 File.WriteAllBytes(flash, new byte[] { 0x0C, 0x94, 0x34, 0x00 });
-                File.WriteAllBytes(eeprom, new byte[] { 0x42 });
-                IDevice device = ATServiceProvider.DeviceService.GetDeviceFromName("ATmega328P");
-                var creator = new ProductionFileCreator(device, null, null, flash, eeprom, null) { IsFlashRequired = true, IsEePromRequired = true };
+                var creator = new ProductionFileCreator(logic.Device, logic, null) { FlashFilePath = flash, IsFlashRequired = true, IsFusesRequired = true };
 
                 creator.CreateElf(elf);
 
-                ProgrammingTarget target = host.Targets.GetTools().Single().CreateProgrammingTarget();
-                var listener = new TargetCmdListener(null, null, null);
-                IStatus status = Program(target, elf, true, listener);
-                Assert.True(status.IsOk(), status.Message);
-                Assert.Equal(0x42, ReadEeprom(target, listener)[0]);
+                using (var file = ELFSharp.ELF.ELFReader.Load<uint>(elf))
+                    Assert.Equal(new byte[] { 0x62, 0xD9 }, file.Segments.Single(s => s.PhysicalAddress == 0x820000).GetFileContents());
+                // The page's verify of the file against the device.
+                host.Run(() => logic.VerifyMemories(new List<string> { "signatures", "fuses" }, elf));
+                Assert.Empty(host.Status.Errors);
+                Assert.Contains(host.Log, m => m.StartsWith("verify"));
             }
         }
 

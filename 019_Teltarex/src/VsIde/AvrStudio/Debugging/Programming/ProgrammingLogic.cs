@@ -465,7 +465,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             // so no status is returned. They belong to the current target and are lost when
             // ProgTarget is reset.
             ProgTarget.AddProgrammingProperties(propertiesMap);
-            MainHandle.progress(100);
+            MainHandle?.progress(100);
         }
 
         /// <summary>
