@@ -28,6 +28,17 @@ namespace AtBackend
         public readonly Dictionary<string, ulong[]> Symbols = new Dictionary<string, ulong[]>();
     }
 
+    // An error the back end reports with its code: 131584 for a tool whose firmware must be upgraded.
+    class CodedException : Exception
+    {
+        public readonly int Code;
+
+        public CodedException(int code, string message) : base(message)
+        {
+            Code = code;
+        }
+    }
+
     class Program
     {
         static readonly JavaScriptSerializer json = new JavaScriptSerializer();
@@ -94,7 +105,9 @@ namespace AtBackend
                 }
                 catch (Exception ex)
                 {
-                    Send("R", token, json.Serialize(ex.Message), "null");
+                    // A coded error goes as an error report with its code, any other as its message.
+                    var coded = ex as CodedException;
+                    Send("R", token, json.Serialize(coded == null ? (object)ex.Message : new Dictionary<string, object> { { "Code", coded.Code }, { "Format", ex.Message } }), "null");
                     continue;
                 }
                 Send("R", token, "null", json.Serialize(result));
@@ -115,7 +128,7 @@ namespace AtBackend
                     if (firmware == null)
                         return false;
                     if (new Version(firmware[0]) < new Version(firmware[1]))
-                        throw new InvalidOperationException("The tool's firmware " + firmware[0] + " is older than " + firmware[1] + ": upgrade required");
+                        throw new CodedException(131584, "The tool's firmware " + firmware[0] + " is older than " + firmware[1] + ": upgrade required");
                     result = true;
                     return true;
                 // Programming commands: interface and device first, then the command's own arguments.

@@ -116,6 +116,8 @@ namespace Tests.Programming
                 logic.CheckFirmwareForSelectedTool(out status);
                 Assert.False(status.IsOk());
                 Assert.Contains("older", status.Message);
+                // The code on which the dialog opens the firmware upgrade dialog.
+                Assert.Equal(131584, status.StatusCode);
             }
         }
     }

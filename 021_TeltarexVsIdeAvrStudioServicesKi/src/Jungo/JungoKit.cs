@@ -14,7 +14,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     /// Kit on the vendor USB driver. All device access goes through the IJungoDevice held by its
     /// JungoKitInfo.
     /// </summary>
-    internal class JungoKit : IJungoKit
+    internal class JungoKit : IJungoKit, IConnectionInfo
     {
         private readonly JungoKitInfo _jungoKitInfo;
 

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Jungo.wdapi_dotnet;
+using Microsoft.VisualStudio.ComponentModelHost;
+using ObvaFen.Services;
+using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService;
+using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.CommonInterfaces;
+using Teltarex.VsIde.AvrStudio.Services.KitCommunication.LibJungoUSB.MEFWrapper;
+using Xunit;
+using Ole = Microsoft.VisualStudio.OLE.Interop;
+
+namespace Tests.Programming
+{
+    [Collection("ATServiceProvider")]
+    public class KitCommunicationTests
+    {
+        // A kit with the command (2) and response (131) pipes on its active setting.
+        private static WDU_DEVICE Kit(ushort vid, ushort pid)
+        {
+            int size = Marshal.SizeOf(typeof(WDU_PIPE_INFO));
+            IntPtr pipes = Marshal.AllocHGlobal(2 * size);
+            Marshal.StructureToPtr(new WDU_PIPE_INFO { dwNumber = 2 }, pipes, false);
+            Marshal.StructureToPtr(new WDU_PIPE_INFO { dwNumber = 131 }, pipes + size, false);
+            IntPtr setting = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WDU_ALTERNATE_SETTING)));
+            Marshal.StructureToPtr(new WDU_ALTERNATE_SETTING { Descriptor = new WDU_INTERFACE_DESCRIPTOR { bNumEndpoints = 2 }, pPipes = pipes }, setting, false);
+            IntPtr iface = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WDU_INTERFACE)));
+            Marshal.StructureToPtr(new WDU_INTERFACE { pActiveAltSetting = setting }, iface, false);
+            return new WDU_DEVICE { Descriptor = new WDU_DEVICE_DESCRIPTOR { idVendor = vid, idProduct = pid }, pActiveInterface = iface };
+        }
+
+        [Fact]
+        public void ReportsAJungoKitAttachedAndDetachedAndTalksToIt()
+        {
+            var status = new StatusLog();
+            ATServiceProvider.SetServiceProvider(new Shell(status));
+            // The shell's component model holds the USB manager that the Jungo library exports.
+            Shell.Model = new ComponentModel(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)));
+            Shell.Site();
+            // As the package creates the service: started before it is handed out.
+            IInternalKitCommunicationService started = new KitCommunicationService();
+            started.StartService();
+            var service = (IKitCommunicationService)started;
+            var attached = new List<IKit>();
+            var detached = new List<IKit>();
+            service.OnKitAttached += (s, e) => attached.Add(e.Kit);
+            service.OnKitDetached += (s, e) => detached.Add(e.Kit);
+            try
+            {
+                service.SubscribeJungoKit(0x03EB, 0x2114);
+                wdu_lib_decl.AttachDevice(Kit(0x03EB, 0x9999));
+                IntPtr handle = wdu_lib_decl.AttachDevice(Kit(0x03EB, 0x2114));
+
+                // Kits of the other buses this machine may have are left aside.
+                var kit = Assert.Single(attached.OfType<IJungoKit>());
+                Assert.Equal(0x2114, kit.ProductId);
+                Assert.Contains(kit, service.GetAttachedKits());
+                Assert.True(kit.Open());
+                Assert.Equal(3, kit.Write(new byte[] { 1, 2, 3 }));
+                Assert.Equal(new byte[] { 1, 2, 3 }, kit.Read(64));
+
+                wdu_lib_decl.DetachDevice(handle);
+                Assert.Same(kit, Assert.Single(detached));
+                Assert.DoesNotContain(kit, service.GetAttachedKits());
+            }
+            finally
+            {
+                started.StopService();
+                Shell.Model = null;
+                ATServiceProvider.SetServiceProvider(null);
+            }
+        }
+
+        /// <summary>
+        /// The shell as the kit service meets it: the status service, and the global provider of its
+        /// component model.
+        /// </summary>
+        private sealed class Shell : IServiceProvider, Ole.IServiceProvider
+        {
+            public static ComponentModel Model;
+            private static bool sited;
+            private readonly StatusLog status;
+
+            public Shell(StatusLog status)
+            {
+                this.status = status;
+            }
+
+            public static void Site()
+            {
+                if (sited)
+                    return;
+                sited = true;
+                try
+                {
+                    Microsoft.VisualStudio.Shell.ServiceProvider.CreateFromSetSite(new Shell(null));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The provider is set before it logs its siting to the shell's activity log, absent here.
+                }
+            }
+
+            public object GetService(Type serviceType) => serviceType == typeof(SStatusReportService) ? status : null;
+
+            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+            {
+                ppvObject = guidService == typeof(SComponentModel).GUID && Model != null ? Marshal.GetIUnknownForObject(Model) : IntPtr.Zero;
+                return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
+            }
+        }
+
+        private sealed class ComponentModel : IComponentModel
+        {
+            private readonly CompositionContainer container;
+
+            public ComponentModel(CompositionContainer container)
+            {
+                this.container = container;
+            }
+
+            public ComposablePartCatalog DefaultCatalog { get { return container.Catalog; } }
+            public ExportProvider DefaultExportProvider { get { return container; } }
+            public System.ComponentModel.Composition.ICompositionService DefaultCompositionService { get { return container; } }
+            public ComposablePartCatalog GetCatalog(string catalogName) { return container.Catalog; }
+            public IEnumerable<T> GetExtensions<T>() where T : class { return container.GetExportedValues<T>(); }
+            public T GetService<T>() where T : class { return container.GetExportedValue<T>(); }
+        }
+    }
+}
