@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Jungo.wdapi_dotnet;
 using Microsoft.VisualStudio.ComponentModelHost;
+using Microsoft.VisualStudio.Shell;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService;
 using Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.CommonInterfaces;
@@ -35,11 +37,13 @@ namespace Tests.Programming
         [Fact]
         public void ReportsAJungoKitAttachedAndDetachedAndTalksToIt()
         {
-            var status = new StatusLog();
-            ATServiceProvider.SetServiceProvider(new Shell(status));
-            // The shell's component model holds the USB manager that the Jungo library exports.
-            Shell.Model = new ComponentModel(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)));
-            Shell.Site();
+            // The shell's component model holds the USB manager that the Jungo library exports; the kit
+            // service asks the shell's global provider for it.
+            var model = new ComponentModel(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)));
+            FieldInfo global = typeof(ServiceProvider).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Single(f => f.FieldType == typeof(ServiceProvider));
+            object before = global.GetValue(null);
+            global.SetValue(null, new ServiceProvider(new Shell(model)));
+            ATServiceProvider.SetServiceProvider(new Shell(null));
             // As the package creates the service: started before it is handed out.
             IInternalKitCommunicationService started = new KitCommunicationService();
             started.StartService();
@@ -69,46 +73,29 @@ namespace Tests.Programming
             finally
             {
                 started.StopService();
-                Shell.Model = null;
                 ATServiceProvider.SetServiceProvider(null);
+                global.SetValue(null, before);
             }
         }
 
         /// <summary>
-        /// The shell as the kit service meets it: the status service, and the global provider of its
-        /// component model.
+        /// The shell as the kit service meets it: its status service, and its component model.
         /// </summary>
         private sealed class Shell : IServiceProvider, Ole.IServiceProvider
         {
-            public static ComponentModel Model;
-            private static bool sited;
-            private readonly StatusLog status;
+            private readonly StatusLog status = new StatusLog();
+            private readonly ComponentModel model;
 
-            public Shell(StatusLog status)
+            public Shell(ComponentModel model)
             {
-                this.status = status;
-            }
-
-            public static void Site()
-            {
-                if (sited)
-                    return;
-                sited = true;
-                try
-                {
-                    Microsoft.VisualStudio.Shell.ServiceProvider.CreateFromSetSite(new Shell(null));
-                }
-                catch (InvalidOperationException)
-                {
-                    // The provider is set before it logs its siting to the shell's activity log, absent here.
-                }
+                this.model = model;
             }
 
             public object GetService(Type serviceType) => serviceType == typeof(SStatusReportService) ? status : null;
 
             public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
             {
-                ppvObject = guidService == typeof(SComponentModel).GUID && Model != null ? Marshal.GetIUnknownForObject(Model) : IntPtr.Zero;
+                ppvObject = guidService == typeof(SComponentModel).GUID && model != null ? Marshal.GetIUnknownForObject(model) : IntPtr.Zero;
                 return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
             }
         }

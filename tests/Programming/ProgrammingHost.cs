@@ -73,12 +73,12 @@ namespace Tests.Programming
         /// The programming logic as the dialog sets it up: its log and progress, then the tool, the device
         /// and the interface chosen.
         /// </summary>
-        public ProgrammingLogic Logic(string device = "ATmega328P")
+        public ProgrammingLogic Logic()
         {
             var logic = new ProgrammingLogic { LogHandler = message => { lock (Log) Log.Add(message); }, Progress = p => progress = p };
             logic.SelectTool(Targets.GetTools().Single());
             IStatus status;
-            logic.SelectDevice(device, out status);
+            logic.SelectDevice("ATmega328P", out status);
             logic.SelectInterface("ISP");
             return logic;
         }
