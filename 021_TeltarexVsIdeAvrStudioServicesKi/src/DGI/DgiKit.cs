@@ -8,7 +8,7 @@ using System.Threading;
 
 namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationService.DGI
 {
-    internal class DgiKit : IDgiKit
+    internal class DgiKit : IDgiKit, IConnectionInfo
     {        
         /// <summary>
         /// This list is shared by all instances. It carries the serials of kits switched out of

@@ -10,7 +10,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     /// bits and DTR take effect only at the next Open. The timeouts are applied again on each Read
     /// and Write.
     /// </summary>
-    class SerialKit : ISerialKit
+    class SerialKit : ISerialKit, IConnectionInfo
     {
         private SerialPort _serialPort;
         private readonly SerialKitInfo _serialKitInfo;

@@ -12,7 +12,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
     /// Opens a HID kit with three handles: one for control calls such as flushing, one overlapped
     /// handle for reading, and an optional one for writing.
     /// </summary>
-    internal class HidKit : IHidKit
+    internal class HidKit : IHidKit, IConnectionInfo
     {
         InputReportReader _inputReportReader;
 
