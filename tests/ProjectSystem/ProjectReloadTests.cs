@@ -36,7 +36,7 @@ namespace Tests.ProjectSystem
                 ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
                 Guid iid = Guid.Empty;
                 int canceled;
-                new Node().Load(file, null, null, 0, ref iid, out canceled);
+                new Teltarex.CProjectSystem.CProjectNode().Load(file, null, null, 0, ref iid, out canceled);
                 Assert.Empty(packs.Errors);
             }
             var saved = System.Xml.Linq.XDocument.Load(file).Descendants().ToLookup(e => e.Name.LocalName, e => e.Value);
@@ -123,7 +123,7 @@ namespace Tests.ProjectSystem
             {
                 Guid iid = Guid.Empty;
                 int canceled;
-                var error = Assert.Throws<InvalidProjectFileException>(() => new Node().Load(file, null, null, 0, ref iid, out canceled));
+                var error = Assert.Throws<InvalidProjectFileException>(() => new Teltarex.CProjectSystem.CProjectNode().Load(file, null, null, 0, ref iid, out canceled));
                 Assert.Contains("Incorrect project version (7.1)", error.Message);
             }
             finally
@@ -161,17 +161,6 @@ namespace Tests.ProjectSystem
             public Tuple<string, string, string, string> GetGdbPathFromGlobalOverride() => Global;
             public Tuple<string, string, string, string> GetGdbPathFromToolChain() => Toolchain;
             public Tuple<string, string, string, string> GetGdbPathFromProject() => Project;
-        }
-
-        private sealed class Node : AvrProjectNode
-        {
-            public override void AddLanguageProperty()
-            {
-            }
-
-            public override string GetLegacyToolchainName() => "AVRGCC8";
-
-            protected override Microsoft.VisualStudio.Project.ConfigProvider CreateConfigProvider() => new Teltarex.VsIde.AvrStudio.Project.Gcc.AvrGccConfigProvider(this);
         }
     }
 }
