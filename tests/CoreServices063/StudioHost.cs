@@ -95,23 +95,5 @@ namespace Tests.CoreServices063
             public int GetName(ref string pbstrPaneName) { pbstrPaneName = Name; return VSConstants.S_OK; }
             public int SetName(string pszPaneName) { Name = pszPaneName; return VSConstants.S_OK; }
         }
-
-        // The component model over a MEF container of the given exports.
-        private sealed class ComponentModel : IComponentModel, SComponentModel
-        {
-            private readonly CompositionContainer container;
-
-            public ComponentModel(CompositionContainer container)
-            {
-                this.container = container;
-            }
-
-            public ComposablePartCatalog DefaultCatalog { get { return container.Catalog; } }
-            public ExportProvider DefaultExportProvider { get { return container; } }
-            public System.ComponentModel.Composition.ICompositionService DefaultCompositionService { get { return container; } }
-            public ComposablePartCatalog GetCatalog(string catalogName) { return container.Catalog; }
-            public IEnumerable<T> GetExtensions<T>() where T : class { return container.GetExportedValues<T>(); }
-            public T GetService<T>() where T : class { return container.GetExportedValue<T>(); }
-        }
     }
 }

@@ -99,22 +99,5 @@ namespace Tests.Programming
                 return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
             }
         }
-
-        private sealed class ComponentModel : IComponentModel
-        {
-            private readonly CompositionContainer container;
-
-            public ComponentModel(CompositionContainer container)
-            {
-                this.container = container;
-            }
-
-            public ComposablePartCatalog DefaultCatalog { get { return container.Catalog; } }
-            public ExportProvider DefaultExportProvider { get { return container; } }
-            public System.ComponentModel.Composition.ICompositionService DefaultCompositionService { get { return container; } }
-            public ComposablePartCatalog GetCatalog(string catalogName) { return container.Catalog; }
-            public IEnumerable<T> GetExtensions<T>() where T : class { return container.GetExportedValues<T>(); }
-            public T GetService<T>() where T : class { return container.GetExportedValue<T>(); }
-        }
     }
 }
