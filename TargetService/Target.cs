@@ -291,9 +291,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public bool Resume(int mode, int count, out IStatus error)
         {
+            return Resume(out error, ProcessesContextid, mode, count);
+        }
+
+        private bool Resume(out IStatus error, params object[] args)
+        {
             object result;
             targetIsStopped = false;
-            bool ok = new RemoteCall(channel, "RunControl").TryCommand(out result, out error, "resume", ProcessesContextid, mode, count);
+            bool ok = new RemoteCall(channel, "RunControl").TryCommand(out result, out error, "resume", args);
             if (!ok)
                 targetIsStopped = true;
             return ok;
@@ -312,12 +317,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
 
         public bool SDM_Continue(string message, out IStatus error)
         {
-            object result;
             if (NextResumeBehaviour != ResumeBehaviour.Go)
                 return Resume(0, 0, out error);
             // After the launch the program runs on to its entry point: the back end stops there.
-            targetIsStopped = false;
-            return new RemoteCall(channel, "RunControl").TryCommand(out result, out error, "resume", ProcessesContextid, 0, 0, StopAtAddress);
+            return Resume(out error, ProcessesContextid, 0, 0, StopAtAddress);
         }
 
         public void WaitForSDMToProcessEarlierBreaks()
