@@ -298,9 +298,7 @@ namespace AtBackend
                     {
                         Context c = Get(a[0]);
                         int row = LineAt(c, (string)a[1], Convert.ToInt32(a[2]));
-                        ulong from = row < 0 ? 0 : Hex(c.Lines[row][1]);
-                        result = row < 0 ? new object[0] : new[] { new Dictionary<string, object> { { "File", c.Lines[row][2] }, { "Function", c.Lines[row][4] },
-                            { "SLine", int.Parse(c.Lines[row][3]) }, { "ELine", int.Parse(c.Lines[row][3]) }, { "SAddr", from }, { "EAddr", row + 1 < c.Lines.Count ? Hex(c.Lines[row + 1][1]) - 1 : from + 1 } } };
+                        result = row < 0 ? new object[0] : new[] { LineRange(c, row) };
                         return true;
                     }
                 case "LineNumbers.mapToSource":
@@ -310,11 +308,9 @@ namespace AtBackend
                         var found = new List<Dictionary<string, object>>();
                         for (int i = 0; i < c.Lines.Count; i++)
                         {
-                            // A line runs from its address up to the next line's.
-                            ulong from = Hex(c.Lines[i][1]), to = i + 1 < c.Lines.Count ? Hex(c.Lines[i + 1][1]) - 1 : from + 1;
-                            if (from <= end && to >= start)
-                                found.Add(new Dictionary<string, object> { { "File", c.Lines[i][2] }, { "Function", c.Lines[i][4] },
-                                    { "SLine", int.Parse(c.Lines[i][3]) }, { "ELine", int.Parse(c.Lines[i][3]) }, { "SAddr", from }, { "EAddr", to } });
+                            var range = LineRange(c, i);
+                            if ((ulong)range["SAddr"] <= end && (ulong)range["EAddr"] >= start)
+                                found.Add(range);
                         }
                         result = found.ToArray();
                         return true;
@@ -393,6 +389,14 @@ namespace AtBackend
         {
             int row = c.Lines.FindLastIndex(l => Hex(l[1]) <= address);
             return row >= 0 && (row + 1 < c.Lines.Count || address < Hex(c.Lines[row][1]) + 2) ? row : -1;
+        }
+
+        // A row's source line and its addresses: a line runs from its address up to the next line's.
+        static Dictionary<string, object> LineRange(Context c, int row)
+        {
+            ulong from = Hex(c.Lines[row][1]), to = row + 1 < c.Lines.Count ? Hex(c.Lines[row + 1][1]) - 1 : from + 1;
+            return new Dictionary<string, object> { { "File", c.Lines[row][2] }, { "Function", c.Lines[row][4] },
+                { "SLine", int.Parse(c.Lines[row][3]) }, { "ELine", int.Parse(c.Lines[row][3]) }, { "SAddr", from }, { "EAddr", to } };
         }
 
         // The first row of code of a source line; -1 for a line with no code.
