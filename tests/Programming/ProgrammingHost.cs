@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading;
 using ObvaFen.Services;
 using ObvaFen.Services.Device;
@@ -30,17 +28,6 @@ namespace Tests.Programming
 
         static ProgrammingHost()
         {
-            // Mono has no PresentationCore: the logic's busy cursor names its Cursors (on the dialog, absent here).
-            var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-            var module = core.DefineDynamicModule("PresentationCore");
-            Type cursor = module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public).CreateType();
-            TypeBuilder cursors = module.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            MethodBuilder appStarting = cursors.DefineMethod("get_AppStarting", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, cursor, Type.EmptyTypes);
-            appStarting.GetILGenerator().Emit(OpCodes.Ldnull);
-            appStarting.GetILGenerator().Emit(OpCodes.Ret);
-            cursors.DefineProperty("AppStarting", PropertyAttributes.None, cursor, null).SetGetMethod(appStarting);
-            cursors.CreateType();
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationCore,") ? core : null;
             // The WPF dialog's type can't load; once its load has failed, the runtime compiles the logic's
             // calls on the dialog, which the logic skips without one.
             try

@@ -1,6 +1,6 @@
 // Mono has no PresentationFramework. The status service contract names System.Windows.Window, so
 // before a test loads a status service the runtime is given an empty Window type to resolve it, and
-// the few other types that the core services name (no WPF application runs).
+// the few other types that the core services name (no WPF application runs); likewise PresentationCore.
 using System;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -38,6 +38,14 @@ namespace Tests.Tool
                 application.CreateType();
                 standIn = builder;
                 AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,") ? standIn : null;
+                // Nor PresentationCore: the programming logic's busy cursor names its Cursors (on the dialog, absent here).
+                var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+                var coreModule = core.DefineDynamicModule("PresentationCore");
+                Type cursor = coreModule.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public).CreateType();
+                var cursors = coreModule.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+                DefineNullGetter(cursors, "AppStarting", cursor, MethodAttributes.Static);
+                cursors.CreateType();
+                AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationCore,") ? core : null;
             }
         }
 
