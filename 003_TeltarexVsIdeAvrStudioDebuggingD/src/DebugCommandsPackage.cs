@@ -96,6 +96,15 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
                 Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Entering constructor for: {0}", this.ToString()));
         }
 
+        protected override void Initialize()
+        {
+            base.Initialize();
+            AppendShellFolderToPathVariableAtProcessLevel();
+            this.dte = (DTE)GetGlobalService(typeof(DTE));
+            this.dteEvents = this.dte.Events.DTEEvents;
+            this.dteEvents.OnStartupComplete += this.DoitWhenGUIloaded;
+        }
+
         private ITargetService TargetServiceObj
         {
             get
