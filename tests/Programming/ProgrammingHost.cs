@@ -39,7 +39,7 @@ namespace Tests.Programming
             }
         }
 
-        public ProgrammingHost(string firmware = "1.0/1.0")
+        public ProgrammingHost(string firmware = "1.0/1.0", params PackDeviceInfo[] extraDevices)
         {
             ushort port = BackendFixture.FreePort();
             process = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "atbackend.exe"),
@@ -49,7 +49,7 @@ namespace Tests.Programming
             backends.CreateBackend(new BackendOptionsRemote("127.0.0.1", port)).Start();
             Targets = new Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService(backends);
             string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(DeviceInfoService).Assembly.CodeBase).LocalPath), "Devices");
-            var pack = new Pack { Devices = Directory.GetFiles(folder, "*.xml").Select(DeviceHost.Entry).ToList() };
+            var pack = new Pack { Devices = Directory.GetFiles(folder, "*.xml").Select(DeviceHost.Entry).Concat(extraDevices).ToList() };
             var devices = new Lazy<object>(() => new DeviceInfoService(null, null));
             ATServiceProvider.SetServiceProvider(new Provider(type =>
                 type == typeof(STargetService) ? Targets : type == typeof(SDeviceInfoService) ? devices.Value

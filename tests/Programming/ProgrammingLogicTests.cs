@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using ObvaFen.Services.Device;
 using Teltarex.Programming;
 using Teltarex.VsIde.AvrStudio.Debugging.Programming;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
+using Tests.Device;
 using Xunit;
 
 namespace Tests.Programming
@@ -64,6 +66,27 @@ namespace Tests.Programming
                 Assert.Equal(0x1E950FU, signatures[DeviceSignatures.SignatureTypes.Signature]);
                 Assert.True(expected);
                 Assert.Equal("OK", host.Log.Last());
+            }
+        }
+
+        [Fact]
+        public void TheSignatureReadIsRefusedWhenAnotherDeviceIsSelected()
+        {
+            // An ATmega168PA (1E 94 0B) described as the ATmega328P is, but for its signature.
+            string atmega168pa = Path.GetTempFileName();
+            File.WriteAllText(atmega168pa, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", "ATmega328P.xml"))
+                .Replace("0x95", "0x94").Replace("0x0F", "0x0B"));
+            using (var host = new ProgrammingHost(extraDevices: DeviceHost.Entry("ATmega168PA", "ATmega", "AVR8", atmega168pa)))
+            {
+                ProgrammingLogic logic = host.Logic();
+                IStatus status;
+                Assert.True(logic.SelectDevice("ATmega168PA", out status));
+                bool expected = true;
+                logic.ProgTarget.DeviceIdRead += (read, matches) => expected = matches;
+
+                logic.GetDeviceInfo();
+
+                Assert.False(expected);
             }
         }
 

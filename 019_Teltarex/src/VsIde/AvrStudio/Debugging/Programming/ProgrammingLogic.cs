@@ -902,6 +902,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             {
                 var listener = new TargetCmdListener(Log, Progress, GenericDoneIgnoreResultObject);
                 targetCommandListener = listener;
+                ProgTarget.Device = Device;
                 status = ProgTarget.CheckDevice(SelectedInterface, selectedDevice, listener);
             }
             else
