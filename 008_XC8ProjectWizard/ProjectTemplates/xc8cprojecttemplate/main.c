@@ -1,0 +1,8 @@
+#include <xc.h>
+
+int main(void)
+{
+    while (1)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+#include <avr/io.h>
+
+int main(void)
+{
+    while (1)
+    {
+    }
+}

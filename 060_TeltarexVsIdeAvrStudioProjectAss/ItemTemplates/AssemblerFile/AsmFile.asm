@@ -1,0 +1,6 @@
+;
+; $safeitemname$.asm
+;
+; Created: $date$
+; Author : $user$
+;

@@ -1,0 +1,5 @@
+;
+; $safeprojectname$
+;
+start:
+    rjmp start
