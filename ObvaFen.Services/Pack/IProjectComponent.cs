@@ -58,10 +58,10 @@ namespace ObvaFen.Services.Pack
     {
         Automatic,
         Latest,
-        LastKnownReleased,
+        LastKnownReleased = Latest,
         Specific,
         Select,
-        Fixed
+        Fixed = Specific
     }
 
     /// <summary>
