@@ -67,12 +67,18 @@ namespace ObvaFen.Services.Pack
     {
         private readonly bool m_add;
         private readonly bool m_remove;
+        private readonly bool m_removeMainFile;
         private readonly bool m_readCompleteDb;
 
+        /// <summary>
+        /// A new project gets the main file; an upgrade neither removes nor adds it, so the user's
+        /// main file stays.
+        /// </summary>
         public ComponentActionSetting(bool check = true, bool add = true, bool remove = true, bool upgrade = true, bool newProject = false, bool readCompleteDb = false)
         {
-            m_add = add;
+            m_add = newProject || add && !upgrade;
             m_remove = remove;
+            m_removeMainFile = remove && !upgrade;
             m_readCompleteDb = readCompleteDb;
         }
 
@@ -80,7 +86,7 @@ namespace ObvaFen.Services.Pack
 
         public bool OpenMainFileWhenAddingComponent { get { return m_add; } }
 
-        public bool RemoveMainFileWhenRemovingComponent { get { return m_remove; } }
+        public bool RemoveMainFileWhenRemovingComponent { get { return m_removeMainFile; } }
 
         public bool RemoveTemplateFilesWhenRemovingComponent { get { return m_remove; } }
 

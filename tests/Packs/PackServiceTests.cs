@@ -4,6 +4,7 @@ using System.Linq;
 using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services.Pack;
 using Teltarex.ComponentManagerUI;
+using Teltarex.ComponentManagerUI.ViewModel;
 using Teltarex.VsIde.AvrStudio.Utils;
 using Teltarex.VsIde.ObvaFen.PackManagerService;
 using Xunit;
@@ -105,6 +106,48 @@ namespace Tests.Packs
                 Assert.Equal(string.Empty, project.GetProperty("StartupStackSize", "Debug"));
                 Assert.Empty(manager.ProjectComponentsPresentInProject);
                 Assert.DoesNotContain("Startup", File.ReadAllText(project.StoreFile));
+            }
+        }
+
+        [Fact]
+        public void UpgradeKeepsTheUsersMainFile()
+        {
+            using (var host = new PackHost("1.0.0"))
+            using (var project = new TestProject("ATtest1"))
+            {
+                IProjectComponentManager manager = host.PackService.GetProjectComponentManager(project);
+                string main = Path.Combine(project.ProjectFolder, "main.c");
+
+                // The settings the project node gives a new project's device components.
+                manager.AddDeviceComponents(new ComponentAttributeInfo("ATtest1", null, BuildOutputArtifactType.Executable, Language.C, null),
+                    new ComponentActionSetting(check: true, add: false, remove: false, upgrade: false, newProject: true));
+                Assert.Contains("return 0;", File.ReadAllText(main));
+
+                File.WriteAllText(main, "int main(void) { for (;;); }");
+                host.Install("1.1.0");
+                manager.UpgradeAllComponents(new ComponentActionSetting());
+
+                Assert.Equal("1.1.0", manager.ProjectComponents.Single().CVersion);
+                Assert.Equal("int main(void) { for (;;); }", File.ReadAllText(main));
+            }
+        }
+
+        [Fact]
+        public void UseLatestMovesTheComponentToTheNewestPack()
+        {
+            using (var host = new PackHost("1.0.0"))
+            using (var project = new TestProject("ATtest1"))
+            {
+                IProjectComponentManager manager = host.PackService.GetProjectComponentManager(project);
+                manager.AddDeviceComponents(new ComponentAttributeInfo("ATtest1", null, BuildOutputArtifactType.Executable, Language.C, null), new ComponentActionSetting());
+                host.Install("1.1.0");
+
+                // The mode the component manager page sets for "Use latest".
+                manager.UpdateComponentVersionMode(manager.ProjectComponents.Single(), new ComponentActionSetting(), VersionMode.LastKnownReleased);
+
+                IProjectComponent startup = manager.ProjectComponents.Single();
+                Assert.Equal("1.1.0", startup.CVersion);
+                Assert.True(new ComponentVersionSelectorControlVM(manager, startup).UseLatestVersion);
             }
         }
 
