@@ -262,8 +262,8 @@ namespace Acme.Actions
 
                 foreach (var path in srcPaths)
                 {
-                    // Src entries are used here as they stand, without the pack base path.
-                    relativePath = path;
+                    // Resolved against the pack base path, as the include path was added.
+                    relativePath = Path.Combine(acmeComponentFile.PackBasePath, path);
                     libraryRemoveActions.Add(new RemoveIncludeActionInfo() { IncludeFolderPath = relativePath.ReplaceWithAltDirectorySeparator() });
                 }
             }

@@ -22,7 +22,7 @@ namespace Acme.Actions.ActionExecutor.Add
                 dynamic toolchain = ((Project)projectObject).Object ;
                 // The callback runs once per build configuration, so every configuration gets the
                 // same flags.
-                toolchain.ModifyAllConfigurations(toolchain.ConfigurationManager, new Action<object>(AddMiscOptionsForFloatingSupport));
+                toolchain.ConfigurationManager.ModifyAllConfigurations(new Action<object>(AddMiscOptionsForFloatingSupport));
             }
             catch(Exception e)
             {

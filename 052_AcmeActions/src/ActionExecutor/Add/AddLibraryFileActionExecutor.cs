@@ -21,7 +21,7 @@ namespace Acme.Actions.ActionExecutor.Add
             try
             {
                 dynamic toolchainManager = ((Project)projectObject).Object;
-                toolchainManager.ModifyAllConfigurations(toolchainManager.ConfigurationManager, new Action<object>(AddLibraryName));
+                toolchainManager.ConfigurationManager.ModifyAllConfigurations(new Action<object>(AddLibraryName));
             }
             catch (Exception e)
             {

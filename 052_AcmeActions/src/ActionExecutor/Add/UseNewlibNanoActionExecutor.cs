@@ -25,7 +25,7 @@ namespace Acme.Actions.ActionExecutor.Add
                 var project = ((Project)projectObject).Object as dynamic;
                 // Applies the same setter to every build configuration through the dynamic project
                 // object, so a missing member fails only at run time.
-                project.ModifyAllConfigurations(project.ConfigurationManager, new Action<object>(this.SetUseNewlibNano));
+                project.ConfigurationManager.ModifyAllConfigurations(new Action<object>(this.SetUseNewlibNano));
             }
             catch (Exception ex)
             {
