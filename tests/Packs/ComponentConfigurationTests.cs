@@ -95,6 +95,42 @@ namespace Tests.Packs
         }
 
         [Fact]
+        public void LibraryComponentIsAddedWithItsRteHeaderAndRemoved()
+        {
+            using (var host = new PackHost("1.0.0"))
+            using (var project = new TestProject("ATtest2"))
+            {
+                host.AddDeviceService();
+                var device = new DeviceDetails("ATtest2");
+                string packFolder = Path.Combine(PackHost.Repository, "Teltarex", "Test_DFP", "1.0.0");
+                var led = Component("Board", "Led", "ATtest2", device, new AcmeFile { Name = "lib/libled.a", Src = "board", Category = AcmeFileCategoryEnum.Library, PackBasePath = packFolder });
+                led.RteComponentsDotH = "#define RTE_BOARD_LED";
+                var pack = new CmsisPackInfo { DeviceName = "ATtest2" };
+                pack.Components.Add(led);
+                var dte = new DteProject(project);
+                File.WriteAllText(Path.Combine(project.ProjectFolder, "main.c"), string.Empty);
+                dte.ProjectItems.AddFromFile("main.c");
+                string include = Path.Combine(packFolder, "board");
+
+                foreach (var action in AcmeActionBuilder.ComputeAddActions(pack, device, false))
+                {
+                    action.ActionExecutor.Execute(dte);
+                }
+
+                Assert.Contains("#define RTE_BOARD_LED", File.ReadAllText(Path.Combine(project.ProjectFolder, "config", "RTE_Components.h")));
+                Assert.Contains("libled.a", project.GetProperty("ToolchainSettings", "Release"));
+                Assert.Contains(include, project.GetProperty("ToolchainSettings", "Release"));
+
+                foreach (var action in AcmeActionBuilder.ComputeRemoveActions(pack))
+                {
+                    action.ActionExecutor.Execute(dte);
+                }
+
+                Assert.DoesNotContain(include, project.GetProperty("ToolchainSettings", "Release"));
+            }
+        }
+
+        [Fact]
         public void ProjectConfigurationIsSavedAndLoadedAsXml()
         {
             var config = new AcmeProjectConfig
