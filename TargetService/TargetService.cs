@@ -12,6 +12,7 @@ using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.Remo
 
 namespace ObvaFen.Services
 {
+    [System.Runtime.InteropServices.Guid("1ff088e9-8048-49f6-b3da-4e982765a568")]
     public interface STargetService
     {
     }

@@ -44,6 +44,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
   // This attribute is needed to let the shell know that this package exposes some menus.
   [ProvideMenuResource("Menus.ctmenu", 1)]
   [ProvideService(typeof(SDataBreakpointDialogService))]
+  [ProvideService(typeof(SDataBreakpointService))]
   // This attribute registers a tool window exposed by this package.
   [ProvideToolWindow(typeof(DataBreakpointToolWindow))]
   [ProvideAutoLoad(UIContextGuids80.NoSolution)]
@@ -120,6 +121,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
       ServiceCreatorCallback callback = CreateService;
 
       ((IServiceContainer)dataBreakpointPackage).AddService(typeof(SDataBreakpointDialogService), callback, true);
+      // The data breakpoint service, promoted too, binds its breakpoints on the targets of the target service.
+      ((IServiceContainer)dataBreakpointPackage).AddService(typeof(SDataBreakpointService), (c, t) => new Services.DataBreakpointService.DataBreakpointService(
+        new Services.DataBreakpointService.DataBreakpointProxy(ATServiceProvider.GetService<STargetService, ITargetService>())), true);
     }
 
     /// <summary>

@@ -1,11 +1,13 @@
 // The data breakpoint contracts: breakpoints on data locations, their settings and their events.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Windows;
 using Microsoft.VisualStudio.Debugger.Interop;
 
 namespace ObvaFen.Services
 {
+    [Guid("804f0a80-c801-4b4b-a8b8-4fc951b13b49")]
     public interface SDataBreakpointService
     {
     }
@@ -28,6 +30,7 @@ namespace ObvaFen.Services
         void UnbindAll();
     }
 
+    [Guid("b4392e99-cbb2-44d7-8f32-9526f2719b66")]
     public interface SDataBreakpointDialogService
     {
     }

@@ -466,7 +466,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Internal.Services.
                 return false;
             }
             value = Evaluate(info.ID);
-            status = new Status(StatusId, value == null ? StatusSeverity.Error : StatusSeverity.Information, expression);
+            // The symbol is that of the value's type; a value is computed with no status.
+            symbol = value == null ? null : new SymbolsProxy(channel).GetContext(value.Type);
+            status = value == null ? new Status(StatusId, StatusSeverity.Error, expression) : null;
             return value != null;
         }
 

@@ -334,7 +334,11 @@ namespace AtBackend
                     result = expressions[(string)a[0]];
                     return true;
                 case "Expressions.evaluate":
-                    result = new Dictionary<string, object> { { "Val", expressions[(string)a[0]]["Value"].ToString() } };
+                    result = new Dictionary<string, object> { { "Val", expressions[(string)a[0]]["Value"].ToString() }, { "Type", expressions[(string)a[0]]["Type"] } };
+                    return true;
+                case "Symbols.getContext":
+                    // The one type of the model: a 4-byte integer (type class 2).
+                    result = new Dictionary<string, object> { { "Name", a[0] }, { "Size", 4 }, { "TypeClass", 2 } };
                     return true;
                 case "StackTrace.getChildren":
                     {

@@ -41,13 +41,20 @@ namespace Tests.CoreServices063
 
         public readonly OutputWindow Output = new OutputWindow();
 
+        private readonly ServiceContainer shell = new ServiceContainer(new StudioServiceProvider());
+
         public StudioHost(params Type[] exports)
         {
-            var shell = new ServiceContainer(new StudioServiceProvider());
             var componentModel = new ComponentModel(new CompositionContainer(new TypeCatalog(exports)));
             shell.AddService(typeof(SVsOutputWindow), (container, type) => Output);
             shell.AddService(typeof(SComponentModel), (container, type) => componentModel);
             ATServiceProvider.SetServiceProvider(shell);
+        }
+
+        // A service of another package, promoted to the shell.
+        public void AddService(Type serviceType, object service)
+        {
+            shell.AddService(serviceType, service);
         }
 
         public void Dispose()

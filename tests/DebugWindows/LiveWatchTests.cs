@@ -1,11 +1,23 @@
 using DalmeRio.LiveWatch;
+using ObvaFen.Services;
+using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services;
+using Tests.Debugging;
+using Tests.TargetService;
 using Xunit;
 
 namespace Tests.DebugWindows
 {
-    public class LiveWatchTests
+    [Collection("ATServiceProvider")]
+    public class LiveWatchTests : IClassFixture<BackendFixture>
     {
+        private readonly BackendFixture backend;
+
+        public LiveWatchTests(BackendFixture backend)
+        {
+            this.backend = backend;
+        }
+
         private static string Show(string expression, TypeClass type, params byte[] bytes)
         {
             var watch = new TraceDataInfo(expression, type, "0x100", "", true, null, "Write", true, bytes.Length, null);
@@ -33,6 +45,25 @@ namespace Tests.DebugWindows
             var watch = new TraceDataInfo("count", TypeClass.Int, "0x100", "", true, null, "Write", true, 4, null);
             Assert.Null(ValueWatch.GetValue(new byte[] { 1, 2 }, watch, false, true));
             Assert.Equal("Input bytes do not match size", ValueWatch.GetLastError());
+        }
+
+        [Fact]
+        public void AWatchIsAddedForASymbolWithItsType()
+        {
+            using (var host = new DebugHost(backend))
+            {
+                DebugTarget target = host.Launch("line 0x0040 main.c 5 main", "symbol counter 0x0100 42");
+                // As the window adds a watch: the expression computed in the first frame with no status, then its
+                // symbol's type and size make the watch.
+                ExpressionInfo info;
+                ValueInfo value;
+                SymbolInfo symbol;
+                IStatus status;
+                Assert.True(target.ExpressionsProxy.Compute(target.GetCurrentStacks()[0].ID, "C", "counter", out info, out value, out symbol, out status));
+                Assert.Null(status);
+                var watch = new TraceDataInfo("counter", (TypeClass)symbol.TypeClass, symbol.Name, "", true, null, "Write", true, symbol.Size, null);
+                Assert.Equal("42", ValueWatch.GetValue(new byte[] { 42, 0, 0, 0 }, watch, false, true));
+            }
         }
     }
 }

@@ -13,6 +13,7 @@ using IConnectionPoint = Microsoft.VisualStudio.OLE.Interop.IConnectionPoint;
 using IConnectionPointContainer = Microsoft.VisualStudio.OLE.Interop.IConnectionPointContainer;
 using ObvaFen.Services;
 using ObvaFen.Services.Device;
+using Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint;
 using Teltarex.VsIde.AvrStudio.Debugging.DebugEngine;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Tests.TargetService;
@@ -233,8 +234,9 @@ namespace Tests.Debugging
         /// </summary>
         private Session Start(DebugHost host)
         {
-            // The host's data breakpoint service (with none set) and its automation object, which the engine looks for.
-            host.AddService(typeof(SDataBreakpointService), HostObject.Create<IDataBreakpointService>());
+            // The data breakpoint service as its package makes it (the engine binds its breakpoints at launch), and the
+            // host's automation object, which the engine looks for.
+            host.AddService(typeof(SDataBreakpointService), ((IServiceProvider)new DataBreakpointPackage()).GetService(typeof(SDataBreakpointService)));
             PythonScript.dte = HostObject.Create<EnvDTE.DTE>();
             string program = Path.Combine(Path.GetTempPath(), "app" + Guid.NewGuid().ToString("N") + ".elf");
             File.WriteAllLines(program, Listing);

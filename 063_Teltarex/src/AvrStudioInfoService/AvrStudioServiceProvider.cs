@@ -44,6 +44,7 @@ namespace Teltarex.AvrStudioInfoService
     [ProvideService(typeof(SDialogService))]
     [ProvideService(typeof(STraceService))]
     [ProvideService(typeof(SResourcesService))]
+    [ProvideService(typeof(STargetService))]
 
     [InstalledProductRegistration("#110", "#112", "1.0", IconResourceID = 400)]
     [ProvideAutomationObject(AutomationConfigurationCreator.AutomationName)]

@@ -40,6 +40,11 @@ namespace Teltarex.AvrStudioInfoService
             if (type == typeof(SResourcesService))
                 return new ObvaFen.Services.ResourcesService.ResourcesService();
 
+            if (type == typeof(STargetService))
+                return new Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService(
+                    ATServiceProvider.GetService<Teltarex.VsIde.AvrStudio.Services.BackendService.SBackendService, Teltarex.VsIde.AvrStudio.Services.BackendService.IBackendService>())
+                    { ToolInfoService = ATServiceProvider.ToolService };
+
             // Reached only for a type listed in ProvideService without a matching case here.
             throw new Exception(string.Format("Teltarex Studio was unable to create an instance for the requested service. {0}", type.ToString()));
         }
