@@ -2,10 +2,12 @@
 // the service that lists the installed extensions, their headers, content items and targets.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Microsoft.VisualStudio.ExtensionManager
 {
-    /// <summary>Registration type of the extension manager service.</summary>
+    /// <summary>Registration type of the extension manager service, under the shell's id of that service.</summary>
+    [Guid("8D0AA9CC-8465-42F3-AD6E-DFDE28CCC75D")]
     public interface SVsExtensionManager
     {
     }

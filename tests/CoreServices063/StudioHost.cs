@@ -1,5 +1,5 @@
 // The shell as the core services package meets it: the services that the package promotes, the
-// shell's output window and its component model with the toolchain exports.
+// shell's output window, its component model with the toolchain exports and its extension manager.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
@@ -8,10 +8,12 @@ using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Text;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.ComponentModelHost;
+using Microsoft.VisualStudio.ExtensionManager.Implementation;
 using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Services;
 using Teltarex.AvrStudioInfoService;
@@ -41,6 +43,13 @@ namespace Tests.CoreServices063
 
         public readonly OutputWindow Output = new OutputWindow();
 
+        // The extension manager, which the packages ask the shell's global provider for by the shell's id of it.
+        public readonly ExtensionManagerService Extensions = new ExtensionManagerService();
+
+        private static readonly FieldInfo GlobalProvider = typeof(Microsoft.VisualStudio.Shell.ServiceProvider)
+            .GetFields(BindingFlags.Static | BindingFlags.NonPublic).First(f => f.FieldType == typeof(Microsoft.VisualStudio.Shell.ServiceProvider));
+        private readonly object globalProvider = GlobalProvider.GetValue(null);
+
         public StudioHost(params Type[] exports)
         {
             var shell = new ServiceContainer(new StudioServiceProvider());
@@ -48,11 +57,27 @@ namespace Tests.CoreServices063
             shell.AddService(typeof(SVsOutputWindow), (container, type) => Output);
             shell.AddService(typeof(SComponentModel), (container, type) => componentModel);
             ATServiceProvider.SetServiceProvider(shell);
+            GlobalProvider.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new GlobalServices(Extensions)));
         }
 
         public void Dispose()
         {
             ATServiceProvider.SetServiceProvider(null);
+            GlobalProvider.SetValue(null, globalProvider);
+        }
+
+        private sealed class GlobalServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+        {
+            private readonly object extensions;
+
+            public GlobalServices(object extensions) { this.extensions = extensions; }
+
+            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+            {
+                bool found = guidService == typeof(SExtensionManager).GUID;
+                ppvObject = found ? Marshal.GetIUnknownForObject(extensions) : IntPtr.Zero;
+                return found ? VSConstants.S_OK : VSConstants.E_NOINTERFACE;
+            }
         }
 
         public sealed class OutputWindow : IVsOutputWindow, SVsOutputWindow

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Linq;
+using Microsoft.VisualStudio.ExtensionManager.Implementation;
 using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services;
+using Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.Toolchain.Gcc;
 using Xunit;
 
 namespace Tests.CoreServices063
@@ -43,6 +46,23 @@ namespace Tests.CoreServices063
                 var toolchains = ATServiceProvider.ToolchainService.GetAllToolchains().Cast<Toolchain>();
                 Assert.Equal(new[] { "com.teltarex.test.C" }, toolchains.Select(t => t.Name));
                 Assert.Throws<ToolchainNotFoundException>(() => ATServiceProvider.ToolchainService.GetPackagesManager("com.teltarex.test.Retired"));
+            }
+        }
+
+        [Fact]
+        public void ListsTheAvrGccToolchainsOnTheFlavourThatTheExtensionManagerKeeps()
+        {
+            // An AVR GCC flavour installed as an extension of the shell.
+            var flavour = new InstalledExtension(new ExtensionHeader { Identifier = "avrgcc.3.7", Name = "AVR GCC 3.7" }, "/opt/avrgcc-3.7");
+            flavour.Content.Add(new ExtensionContent("com.Teltarex.AVRGCC8", ""));
+            flavour.Content.Add(new ExtensionContent("ToolchainType", "3.7"));
+            var factory = typeof(C8BitToolchain).Assembly.GetType("Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.AVRGCCToolchainFactory");
+            using (var host = new StudioHost(factory))
+            {
+                host.Extensions.Install(flavour);
+                // A toolchain not yet set up on a package takes the first flavour found.
+                var c = ATServiceProvider.ToolchainService.GetAllToolchains().OfType<C8BitToolchain>().Single();
+                Assert.Equal(Path.Combine("/opt/avrgcc-3.7", "avr8-gnu-toolchain", "bin"), c.PackageInfo.BasePath);
             }
         }
     }
