@@ -52,27 +52,19 @@ namespace Tests.CoreServices
         }
 
         [Fact]
-        public void GeneratesAMakefileThatBuildsTheProject()
+        public void AHeaderChangeRebuildsTheFileThatIncludesIt()
         {
-            var service = new MakeFileBuilderServiceImpl(null);
-            service.GenerateMakeFile(new GccToolchain(), TaskInfo("main.c", "src/led.c", "src/led.h"));
+            new MakeFileBuilderServiceImpl(null).GenerateMakeFile(new GccToolchain(), TaskInfo("main.c", "src/led.c", "src/led.h"));
+            Assert.Equal(0, Make("all"));
 
-            string makefile = File.ReadAllText(Path.Combine(projectDir, "Debug", "Makefile"));
-            Assert.Equal(makefile, service.GetMakeFileContent());
-            Assert.Contains("OBJS :=  \\\nmain.o \\\nsrc/led.o", makefile);
-            Assert.Contains("src/%.o: ../src/%.c", makefile);
-            Assert.Contains("\"/usr/bin/avr-gcc\" -mmcu=atmega328p -Os", makefile);
-            Assert.DoesNotContain("$$$", makefile);
-            Assert.True(Directory.Exists(Path.Combine(projectDir, "Debug", "src")));
+            // The object is newer than its source, older than the header changed since.
+            string led = Path.Combine(projectDir, "Debug", "src", "led.o");
+            File.SetLastWriteTimeUtc(Path.Combine(projectDir, "src", "led.c"), DateTime.UtcNow.AddHours(-2));
+            File.SetLastWriteTimeUtc(led, DateTime.UtcNow.AddHours(-1));
+            File.AppendAllText(Path.Combine(projectDir, "src", "led.h"), "void blink(void);\n");
+            Assert.Equal(0, Make("all"));
 
-            if (File.Exists("/usr/bin/make") && File.Exists("/usr/bin/avr-gcc"))
-            {
-                Assert.Equal(0, Make("all"));
-                Assert.True(File.Exists(Path.Combine(projectDir, "Debug", "Blink.elf")));
-                Assert.True(File.Exists(Path.Combine(projectDir, "Debug", "src", "led.d")));
-                Assert.Equal(0, Make("clean"));
-                Assert.False(File.Exists(Path.Combine(projectDir, "Debug", "Blink.elf")));
-            }
+            Assert.True(File.GetLastWriteTimeUtc(led) > DateTime.UtcNow.AddMinutes(-10));
         }
 
         [Fact]
@@ -147,7 +139,7 @@ namespace Tests.CoreServices
             {
                 return new Options
                 {
-                    CCompiler = new CompilerFlags("-mmcu=" + deviceName.ToLowerInvariant() + " -Os -MD -MP -MF \"$(@:%.o=%.d)\" -MT\"$(@:%.o=%.d)\" -MT\"$(@:%.o=%.o)\""),
+                    CCompiler = new CompilerFlags("-mmcu=" + deviceName.ToLowerInvariant() + " -Os"),
                     Linker = new LinkerFlags("-mmcu=" + deviceName.ToLowerInvariant()),
                 };
             }
