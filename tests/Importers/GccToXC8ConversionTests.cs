@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using ConvertAVRtoXC8Wizard.Logger;
+using Toolchain.XC8ToolchainProvider.XC8Common.GCCProject;
 using Xunit;
 
 namespace Tests.Importers
@@ -33,6 +37,33 @@ namespace Tests.Importers
             var project = log.XmlDom.Root.Element("Project");
             Assert.Equal("SuccessWithErrors", (string)project.Attribute("status"));
             Assert.Equal(new[] { "Info", "Warning" }, project.Elements("LogEntry").Select(e => (string)e.Element("Type")));
+        }
+
+        [Fact]
+        public void The_build_events_reach_the_saved_xc8_project()
+        {
+            const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8events-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                string gccFile = Path.Combine(dir, "Blink.cproj");
+                File.WriteAllText(gccFile, "<Project xmlns=\"" + Ns + "\"><PropertyGroup><ProjectVersion>6.2</ProjectVersion><avrdevice>ATmega328P</avrdevice><OutputType>Executable</OutputType>" +
+                    "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \">" +
+                    "<PreBuildEvent>echo pre</PreBuildEvent><PostBuildEvent>echo post</PostBuildEvent></PropertyGroup></Project>");
+                string xc8File = Path.Combine(dir, "BlinkXC8.cproj");
+                File.WriteAllText(xc8File, "<Project xmlns=\"" + Ns + "\"><PropertyGroup Condition=\" '$(Configuration)' == 'Debug_XC8' \" /></Project>");
+                var node = new GccToXC8FilesConversionTests.Node(xc8File);
+
+                new ConvertAVRtoXC8Wizard.Converters.ProjectBuildOptionsConverter(new GCCProjectFileParser(gccFile).GCCProject, node, node).Convert();
+
+                var saved = XDocument.Load(xc8File).Descendants().ToDictionary(e => e.Name.LocalName, e => e.Value);
+                Assert.Equal("echo pre", saved["PreBuildEvent"]);
+                Assert.Equal("echo post", saved["PostBuildEvent"]);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

@@ -51,7 +51,8 @@ namespace Tests.Importers
             }
         }
 
-        private sealed class Node : AvrProjectNode
+        /// <summary>The XC8 project's node: a GCC project's node, with its configurations.</summary>
+        internal sealed class Node : AvrProjectNode
         {
             public Node(string file)
             {
@@ -69,6 +70,8 @@ namespace Tests.Importers
             }
 
             public override string GetLegacyToolchainName() => "AVRGCC8";
+
+            protected override Microsoft.VisualStudio.Project.ConfigProvider CreateConfigProvider() => new Teltarex.VsIde.AvrStudio.Project.Gcc.AvrGccConfigProvider(this);
         }
     }
 }

@@ -24,6 +24,7 @@ namespace ConvertAVRtoXC8Wizard.Converters
         public override void Convert()
         {
             SetBuildOptions();
+            ProjectNode.SaveProject();
             writeLog(new LogEntry(LogSeverity.Success, "Completed adding build events"));
         }
 
