@@ -122,9 +122,9 @@ namespace XC8ToolchainOptions.C
             }
 
             // Clean command generation
-            BuildActivity cleanCommand = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostLink);
-            // The clean step is added whether or not any output flag is set, and it runs after
-            // output gathering so that it does not remove files still being reported.
+            BuildActivity cleanCommand = new BuildActivity(Resources.CleanExecutable, Resources.CustomCleanCommandLine, BuildOrder.PostClean);
+            // The clean step is added whether or not any output flag is set; it runs when the
+            // project is cleaned.
             activities.Add(cleanCommand);
             //End of Clean Command generation //
 

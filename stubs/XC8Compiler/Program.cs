@@ -1,9 +1,11 @@
 // Stand-in for the XC8 compiler driver (xc8-cc.exe, and xc8.exe for the version query; outside code, not on
-// this machine): "--ver" answers the compiler version; a link ("-o out.elf in.o ...") writes the output from the
-// object files it is given and, with "-Wl,--memorysummary,FILE", a memory-usage XML whose used program and data
-// bytes are the sizes of the objects' ELF sections. Device memory sizes are not known here: length and free are 0.
+// this machine): "--ver" answers the compiler version; compiling and linking go to Debian's avr-gcc (the device
+// given as -mmcu, no device pack); a link ("-o out.elf in.o ...") with "-Wl,--memorysummary,FILE" also writes a
+// memory-usage XML whose used program and data bytes are the sizes of the objects' ELF sections. Device memory
+// sizes are not known here: length and free are 0.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -22,30 +24,28 @@ namespace XC8Compiler
                 Console.WriteLine("XC8 C Compiler V" + Version);
                 return 0;
             }
-            int o = Array.IndexOf(args, "-o");
-            var inputs = args.Where(a => a.EndsWith(".o", StringComparison.OrdinalIgnoreCase)).ToList();
-            if (o < 0 || o + 1 >= args.Length || inputs.Count == 0)
+            var gcc = Process.Start(new ProcessStartInfo("avr-gcc", string.Join(" ", args
+                .Where(a => !a.StartsWith("-mdfp=") && !a.StartsWith("-Wl,--memorysummary,"))
+                .Select(a => "\"" + (a.StartsWith("-mcpu=") ? "-mmcu=" + a.Substring(6).ToLowerInvariant() : a).Replace("\"", "\\\"") + "\""))) { UseShellExecute = false });
+            gcc.WaitForExit();
+            if (gcc.ExitCode != 0 || args.Contains("-c"))
             {
-                Console.Error.WriteLine("xc8-cc: error: no input files or no output");
-                return 1;
+                return gcc.ExitCode;
             }
+            var inputs = args.Where(a => a.EndsWith(".o", StringComparison.OrdinalIgnoreCase)).ToList();
             long program = 0, data = 0;
-            using (var output = File.Create(args[o + 1]))
+            foreach (string input in inputs)
             {
-                foreach (string input in inputs)
+                byte[] bytes = File.ReadAllBytes(input);
+                foreach (var section in Sections(bytes))
                 {
-                    byte[] bytes = File.ReadAllBytes(input);
-                    output.Write(bytes, 0, bytes.Length);
-                    foreach (var section in Sections(bytes))
+                    if (IsOneOf(section.Key, ".text", ".rodata", ".progmem", ".data"))
                     {
-                        if (IsOneOf(section.Key, ".text", ".rodata", ".progmem", ".data"))
-                        {
-                            program += section.Value;
-                        }
-                        if (IsOneOf(section.Key, ".data", ".bss", ".noinit"))
-                        {
-                            data += section.Value;
-                        }
+                        program += section.Value;
+                    }
+                    if (IsOneOf(section.Key, ".data", ".bss", ".noinit"))
+                    {
+                        data += section.Value;
                     }
                 }
             }

@@ -32,6 +32,11 @@ namespace Tests.ProjectTypes
 
         private static string ProjectFolder(GccHost host)
         {
+            return ProjectFolder(Path.GetDirectoryName(host.ToolFolder));
+        }
+
+        private static string ProjectFolder(string folder)
+        {
             // make and the GNU shell utilities of the system take the makefile builder's settings.
             var options = (MakeFileBuilderOptions)FormatterServices.GetUninitializedObject(typeof(MakeFileBuilderOptions));
             options.FullPathToMakeExecutable = "/usr/bin/make";
@@ -39,7 +44,7 @@ namespace Tests.ProjectTypes
             var services = new ServiceContainer(ATServiceProvider.GetServiceProvider());
             services.AddService(typeof(SMakeFileBuilderService), new MakeFileBuilderServiceImpl(options));
             ATServiceProvider.SetServiceProvider(services);
-            return Path.GetDirectoryName(host.ToolFolder);
+            return folder;
         }
 
         private static string WriteProject(string folder, string name, string targets, string properties, params string[] sources)
@@ -173,6 +178,27 @@ namespace Tests.ProjectTypes
                 Assert.Equal(Path.Combine(folder, "main.c"), Path.GetFullPath(Path.Combine(folder, "Debug", error.Document)));
                 Assert.Equal(2, error.Line);
                 Assert.False(File.Exists(Path.Combine(folder, "Debug", "Broken.elf")));
+            }
+        }
+
+        [Fact]
+        public void AnXC8ProjectBuildsFromItsTemplateSettingsIntoItsHexAndEepFilesThatItsCleanRemoves()
+        {
+            using (new Tests.XC8.XC8Host())
+            {
+                string folder = ProjectFolder(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8-project-" + Guid.NewGuid().ToString("N"))).FullName);
+                File.WriteAllText(Path.Combine(folder, "main.c"), "#include <avr/eeprom.h>\nuint8_t EEMEM start = 1;\nint main(void) { return eeprom_read_byte(&start); }\n");
+                string project = WriteProject(folder, "App.cproj", "AvrGcc.targets", "<ToolchainName>com.norvador.xc8</ToolchainName><Language>C</Language>", "main.c");
+
+                Assert.True(BuildC(project, new BuildEngine()));
+
+                string hex = Path.Combine(folder, "Debug", "App.hex");
+                Assert.StartsWith(":", File.ReadAllText(hex));
+                Assert.StartsWith(":0100000001", File.ReadAllText(Path.Combine(folder, "Debug", "App.eep")));
+                // The project's clean runs the makefile's clean target in the output folder.
+                Process.Start(new ProcessStartInfo("make", "clean") { WorkingDirectory = Path.Combine(folder, "Debug"), UseShellExecute = false }).WaitForExit();
+                Assert.False(File.Exists(hex));
+                Directory.Delete(folder, true);
             }
         }
 

@@ -1,16 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
+using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services;
+using Toolchain.XC8ToolchainProvider;
 
 namespace Tests.XC8
 {
     /// <summary>
     /// The host the XC8 parts run in: a status service that keeps what is reported, and a toolchain
-    /// service whose XC8 packages manager holds one package, the compiler stand-in folder.
+    /// service whose XC8 packages manager holds one package, the compiler stand-in folder, and which
+    /// gives the XC8 toolchain on that package.
     /// </summary>
     internal class XC8Host : IDisposable
     {
@@ -18,20 +21,22 @@ namespace Tests.XC8
         public readonly ServiceContainer Services = new ServiceContainer();
 
         /// <summary>
-        /// The folder of the compiler stand-in, copied beside the tests as xc8-cc.exe and xc8.exe.
+        /// The compiler's folder as make and the shell start its tools: xc8-cc.exe and xc8.exe start the
+        /// compiler stand-in built beside the tests with mono (no Windows program starts by itself here),
+        /// and Debian's objcopy is there as avr-objcopy.exe.
         /// </summary>
-        public static string CompilerFolder
+        public static readonly string CompilerFolder = ToolFolder();
+
+        private static string ToolFolder()
         {
-            get
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8-" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string tool in new[] { "xc8-cc.exe", "xc8.exe" })
             {
-                string folder = AppDomain.CurrentDomain.BaseDirectory;
-                string version = Path.Combine(folder, "xc8.exe");
-                if (!File.Exists(version))
-                {
-                    File.Copy(Path.Combine(folder, "xc8-cc.exe"), version);
-                }
-                return folder;
+                File.WriteAllText(Path.Combine(folder, tool), "#!/bin/sh\nexec mono \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xc8-cc.exe") + "\" \"$@\"\n");
+                Process.Start("chmod", "+x \"" + Path.Combine(folder, tool) + "\"").WaitForExit();
             }
+            Process.Start("ln", "-s /usr/bin/avr-objcopy \"" + Path.Combine(folder, "avr-objcopy.exe") + "\"").WaitForExit();
+            return folder;
         }
 
         public static readonly ToolchainPackage Package = new ToolchainPackage("XC8_2.31", CompilerFolder, true);
@@ -74,7 +79,7 @@ namespace Tests.XC8
             public ICppCompilerToolchain GetCppCompilerToolchain(string toolchainName, string packageName) { throw new NotSupportedException(); }
             public IAssemblerToolchain GetAssemblerToolchain(string toolchainName, string packageName) { throw new NotSupportedException(); }
             public IEnumerable<IToolchain> GetAllToolchains() { throw new NotSupportedException(); }
-            public IToolchain GetToolchain(string toolchainName, string packageName) { throw new NotSupportedException(); }
+            public IToolchain GetToolchain(string toolchainName, string packageName) { return new XC8ToolchainFactory(this).Create(toolchainName); }
             public IToolchain GetDefaultToolchain(string toolchainName) { throw new NotSupportedException(); }
         }
     }
