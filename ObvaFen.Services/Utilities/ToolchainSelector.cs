@@ -11,6 +11,7 @@ namespace ObvaFen.Utilities
         private const string AvrGcc8 = "com.Teltarex.AVRGCC8";
         private const string AvrGcc32 = "com.Teltarex.AVRGCC32";
         private const string ArmGcc = "com.Teltarex.ARMGCC";
+        private const string AvrAssembler = "com.Teltarex.AVRAssembler";
 
         private static readonly string[] OldNames = { AvrGcc8, AvrGcc32, ArmGcc };
 
@@ -30,10 +31,14 @@ namespace ObvaFen.Utilities
         }
 
         /// <summary>
-        /// The GCC toolchain of the device's platform for the language.
+        /// The GCC toolchain of the device's platform for the language; the assembler's for assembly.
         /// </summary>
         public static string GetToolchain(string deviceName, string language)
         {
+            if (string.Equals(language, Language.ASSEMBLY.ToString(), StringComparison.OrdinalIgnoreCase))
+            {
+                return AvrAssembler;
+            }
             Platforms platform = ATServiceProvider.DeviceService.GetPlatform(deviceName);
             string family = platform == Platforms.ARM ? ArmGcc : platform == Platforms.AVR32 ? AvrGcc32 : AvrGcc8;
             return family + "." + LanguageSuffix(language);
