@@ -2,8 +2,14 @@ using System;
 using System.IO;
 using System.Security;
 using System.Windows.Forms;
+using ObvaFen.Extensibility.Toolchain;
+using ObvaFen.Services.Device;
+using ObvaFen.Utilities;
 using ObvaFen.Utilities.Shell;
+using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards;
+using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.WizardExtensions;
 using Teltarex.VsIde.AvrStudio.Project.Management;
+using Teltarex.VsIde.AvrStudio.Utils.Windows;
 
 namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
 {
@@ -32,7 +38,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
         public bool IAmFromIntegrationTest { get; set; }
 
         /// <summary>
-        /// Returns the project file's path, or null when the user cancelled the choice of the object file.
+        /// Returns the project file's path, or null when the user cancelled the choice of the object file or device.
         /// </summary>
         public string CreateObjProject()
         {
@@ -56,6 +62,14 @@ namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
             {
                 throw new FileNotFoundException("The object file does not exist.", objectFile);
             }
+            if (string.IsNullOrEmpty(_parameters.AVRDeviceName) && !(_parameters.SuppressWizard || IAmFromIntegrationTest))
+            {
+                _parameters.AVRDeviceName = DeviceChosenByUser();
+                if (_parameters.AVRDeviceName == null)
+                {
+                    return null;
+                }
+            }
 
             string projectFolder = _parameters.FolderCreationPattern == RootFolderCreationPattern.NoFolders
                 ? _parameters.ProjectParentFolderLocation
@@ -73,25 +87,46 @@ namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
 @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Project DefaultTargets=""Build"" ToolsVersion=""14.0"" xmlns=""http://schemas.microsoft.com/developer/msbuild/2003"">
   <PropertyGroup>
+    <ProjectVersion>{6}</ProjectVersion>
     <ProjectGuid>{0}</ProjectGuid>
     <Name>{1}</Name>
     <AssemblyName>{1}</AssemblyName>
     <avrdevice>{2}</avrdevice>
     <avrtool>{3}</avrtool>
+    <ObjectProjectType>{7}</ObjectProjectType>
+    <ToolchainName>{8}</ToolchainName>
+    <ToolchainFlavour>Native</ToolchainFlavour>
+    <Language>C</Language>
     <OutputType>Executable</OutputType>
-    <OutputFile>{4}</OutputFile>
+    <OutputFileName>{4}</OutputFileName>
+    <OutputFileExtension>{9}</OutputFileExtension>
   </PropertyGroup>
   <ItemGroup>
 {5}  </ItemGroup>
 </Project>
 ", Guid.NewGuid().ToString("B").ToUpperInvariant(), Escape(_parameters.ProjectName), Escape(_parameters.AVRDeviceName),
-                Escape(_parameters.AvrToolName), Escape(Path.GetFileName(objectFile)), items));
+                Escape(_parameters.AvrToolName), Escape(Path.GetFileNameWithoutExtension(objectFile)), items, AvrProjectVersion.LatestProjectVersion,
+                Escape(Path.GetExtension(objectFile).TrimStart('.')), ToolchainSelector.GetToolchain(_parameters.AVRDeviceName, Language.C.ToString()),
+                Escape(Path.GetExtension(objectFile))));
 
             if (!IAmFromIntegrationTest)
             {
                 ShellServices.DTE().Solution.AddFromFile(projectPath, false);
             }
             return projectPath;
+        }
+
+        /// <summary>
+        /// The device chosen on the device selection page; null when the user cancels.
+        /// </summary>
+        private static string DeviceChosenByUser()
+        {
+            var state = new AvrWizardState { AllowedFamilies = DeviceFamily.AllFamilies, Device = string.Empty, Platform = Platforms.ARM | Platforms.AVR8 | Platforms.AVR32 };
+            var host = new AvrControlHost(state, new DeviceSelectionWizardPage { State = state });
+            host.SetDteMainWindowAsOwner();
+            bool? chosen = host.ShowModal();
+            host.Close();
+            return chosen == true ? state.Device : null;
         }
 
         private string ItemFor(string file, string projectFolder)
