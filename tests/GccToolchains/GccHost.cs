@@ -90,7 +90,7 @@ namespace Tests.GccToolchains
             Directory.Delete(Path.GetDirectoryName(ToolFolder), true);
         }
 
-        private sealed class NoServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+        internal sealed class NoServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
         {
             public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
             {

@@ -59,13 +59,14 @@ namespace Tests.ProjectSystem
         }
 
         /// <summary>
-        /// The shell's component model with the toolchain providers' exports, and the toolchain
-        /// service on the installed AVR GCC: one package, the default one.
+        /// The shell's component model with the toolchain providers' exports, the toolchain
+        /// service on the installed AVR GCC (one package, the default one) and the studio events.
         /// </summary>
-        private sealed class Toolchains : IServiceProvider, IToolchainService, SToolchainService, IToolchainPackagesManager, IComponentModel, SComponentModel
+        internal sealed class Toolchains : IServiceProvider, IToolchainService, SToolchainService, IToolchainPackagesManager, IComponentModel, SComponentModel
         {
             private readonly Tests.GccToolchains.GccHost gcc;
             private readonly IServiceProvider host;
+            private readonly Teltarex.EventsService.StudioEventsServiceImpl events = new Teltarex.EventsService.StudioEventsServiceImpl();
 
             public Toolchains(Tests.GccToolchains.GccHost gcc, IServiceProvider host)
             {
@@ -73,7 +74,8 @@ namespace Tests.ProjectSystem
                 this.host = host;
             }
 
-            public object GetService(Type serviceType) => serviceType == typeof(SToolchainService) || serviceType == typeof(SComponentModel) ? this : host.GetService(serviceType);
+            public object GetService(Type serviceType) => serviceType == typeof(SToolchainService) || serviceType == typeof(SComponentModel) ? this
+                : serviceType == typeof(SStudioEventsService) ? events : host.GetService(serviceType);
             public ComposablePartCatalog DefaultCatalog => gcc.Container.Catalog;
             public ExportProvider DefaultExportProvider => gcc.Container;
             public ICompositionService DefaultCompositionService => gcc.Container;
@@ -95,6 +97,34 @@ namespace Tests.ProjectSystem
             public IEnumerable<IToolchain> GetAllToolchains() => throw new NotSupportedException();
             public IToolchain GetToolchain(string toolchainName, string packageName) => gcc.Toolchain<IToolchain>(toolchainName);
             public IToolchain GetDefaultToolchain(string toolchainName) => gcc.Toolchain<IToolchain>(toolchainName);
+        }
+
+        [Fact]
+        public void AnObjectFileProjectOpensOnItsDeviceAndToolchain()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(dir, "blink.elf"), "");
+            using (var gcc = new Tests.GccToolchains.GccHost())
+            using (var packs = new Tests.Packs.PackHost("1.0.0"))
+            {
+                packs.AddDeviceService();
+                ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                var creator = new Teltarex.VsIde.AvrStudio.Project.ObjProjects.ObjProjectsCreator(new Teltarex.VsIde.AvrStudio.Project.ObjProjects.CreationParameters
+                {
+                    ProjectName = "Blink", ProjectParentFolderLocation = dir, ObjectFilePath = Path.Combine(dir, "blink.elf"), AVRDeviceName = "ATtest1",
+                }) { IAmFromIntegrationTest = true };
+                string file = creator.CreateObjProject();
+                Guid iid = Guid.Empty;
+                int canceled;
+                var node = new Teltarex.CProjectSystem.CProjectNode();
+                node.SetSite(new Tests.GccToolchains.GccHost.NoServices());
+                node.Load(file, null, null, 0, ref iid, out canceled);
+
+                Assert.Empty(packs.Errors);
+                Assert.Equal("com.Teltarex.AVRGCC8.C", node.GetProjectProperty("ToolchainName"));
+                Assert.NotNull(node.GetCurrentToolchain());
+            }
+            Directory.Delete(dir, true);
         }
 
         [Fact]

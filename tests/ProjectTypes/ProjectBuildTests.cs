@@ -12,9 +12,12 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Services;
+using ProjectImport.Core.Framework;
 using Teltarex.VsIde.AvrStudio.MakeBuilderService;
 using Teltarex.VsIde.AvrStudio.Project.Compiler;
+using Teltarex.VsIde.AvrStudio.Project.Management;
 using Tests.GccToolchains;
+using Tests.Packs;
 using Xunit;
 
 namespace Tests.ProjectTypes
@@ -30,6 +33,14 @@ namespace Tests.ProjectTypes
         // The project types' assemblies and the targets files shipped beside them (not their shadow copies).
         private static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(RunCompilerTask).Assembly.CodeBase).LocalPath);
 
+        // MSBuild runs from the tests' folder (not from a shadow copy), where the project types'
+        // targets are, as it runs from the project system's folder in the program.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void RunMSBuildFromTheTestsFolder()
+        {
+            Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", Path.Combine(Bin, "Microsoft.Build.dll"));
+        }
+
         private static string ProjectFolder(GccHost host)
         {
             // make and the GNU shell utilities of the system take the makefile builder's settings.
@@ -40,6 +51,18 @@ namespace Tests.ProjectTypes
             services.AddService(typeof(SMakeFileBuilderService), new MakeFileBuilderServiceImpl(options));
             ATServiceProvider.SetServiceProvider(services);
             return Path.GetDirectoryName(host.ToolFolder);
+        }
+
+        /// <summary>The assembler in the tool folder: its stand-in.</summary>
+        private static void LinkAssembler(GccHost host)
+        {
+            Process.Start("ln", "-s \"" + Path.Combine(Bin, "AvrAssembler", "avrasm2.exe") + "\" \"" + Path.Combine(host.ToolFolder, "avrasm2.exe") + "\"").WaitForExit();
+        }
+
+        private static ILogger AssemblerLogger(TaskProvider errorList)
+        {
+            return Logger(typeof(Teltarex.VsIde.AvrStudio.Project.Assembler.RunAssemblerTask), "Teltarex.VsIde.AvrStudio.Project.Assembler.AssemblerBuildLogger", null,
+                null, errorList, null, "com.Teltarex.AVRAssembler", "Native", "Assembler");
         }
 
         private static string WriteProject(string folder, string name, string targets, string properties, params string[] sources)
@@ -182,7 +205,7 @@ namespace Tests.ProjectTypes
             using (var host = new GccHost())
             {
                 string folder = ProjectFolder(host);
-                Process.Start("ln", "-s \"" + Path.Combine(Bin, "AvrAssembler", "avrasm2.exe") + "\" \"" + Path.Combine(host.ToolFolder, "avrasm2.exe") + "\"").WaitForExit();
+                LinkAssembler(host);
                 File.WriteAllText(Path.Combine(folder, "main.asm"), ".device ATmega328P\n.org 0\n  ldi r16, 0x20\n  out 0x04, r16\nloop:\n  rjmp loop\n");
                 string project = WriteProject(folder, "Beep.asmproj", "Assembler.targets",
                     "<ToolchainName>com.Teltarex.AVRAssembler</ToolchainName><Language>Assembler</Language><EntryFile>$(MSBuildProjectDirectory)/main.asm</EntryFile>"
@@ -190,15 +213,103 @@ namespace Tests.ProjectTypes
                 var errorList = ErrorList();
 
                 // The assembler's tasks load into MSBuild, which builds the project with the project type's logger.
-                var logger = Logger(typeof(Teltarex.VsIde.AvrStudio.Project.Assembler.RunAssemblerTask), "Teltarex.VsIde.AvrStudio.Project.Assembler.AssemblerBuildLogger", null,
-                    null, errorList, null, "com.Teltarex.AVRAssembler", "Native", "Assembler");
                 using (var collection = Collection())
                 {
-                    Assert.True(collection.LoadProject(project).Build("Build", new[] { logger }));
+                    Assert.True(collection.LoadProject(project).Build("Build", new[] { AssemblerLogger(errorList) }));
                 }
 
                 Assert.DoesNotContain(errorList.Tasks.Cast<ErrorTask>(), t => t.ErrorCategory == TaskErrorCategory.Error);
                 Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "Beep.hex")));
+            }
+        }
+
+        /// <summary>The import's assembler project, saved as the solution saves it (the shell's solution is not here).</summary>
+        private sealed class AssemblerImport : Teltarex.VsIde.AvrStudio.Project.Assembler.AVRAssemblerConversionTarget
+        {
+            public AssemblerImport(ConversionSettings settings) : base(null, settings, null) { }
+
+            public string Save()
+            {
+                string path = Path.Combine(ConversionSettings.ProjectPath, Project.Name + Project.Extension);
+                using (var writer = new StreamWriter(path))
+                {
+                    Project.Save(writer);
+                }
+                return path;
+            }
+        }
+
+        [Fact]
+        public void ImportedProjectsHaveTheirBuildAndAnAssemblerOneBuildsWithTheAssembler()
+        {
+            using (var host = new GccHost())
+            {
+                string folder = ProjectFolder(host);
+                LinkAssembler(host);
+                File.WriteAllText(Path.Combine(folder, "main.asm"), ".device ATmega328P\n.org 0\nloop:\n  rjmp loop\n");
+
+                // The import's project made from the general settings of an assembler .aps, then saved.
+                Teltarex.VsIde.AvrStudio.Project.Assembler.AvrProjectFactoryRegistrar.Register();
+                var import = new AssemblerImport(new ConversionSettings { ProjectPath = folder });
+                import.CreateProject();
+                import.UpdateGeneralSettings(new ProjectImporter.Core.ProjectConfig.AVRStudio5GeneralSettings
+                {
+                    ProjectName = "beep", DeviceName = "ATmega328P", ToolName = "com.teltarex.avrdbg.tool.simulator", OutputFile = "beep.obj", Language = "ASSEMBLY",
+                });
+                var errorList = ErrorList();
+                using (var collection = Collection())
+                {
+                    Assert.True(collection.LoadProject(import.Save()).Build("Build", new[] { AssemblerLogger(errorList) }));
+                }
+
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "beep.hex")));
+
+                // The GCC import's project has its Build target too.
+                Teltarex.VsIde.AvrStudio.Project.Gcc.AvrProjectFactoryRegistrar.Register();
+                using (var writer = new StreamWriter(Path.Combine(folder, "blink.cproj")))
+                {
+                    AvrProjectFactory.Create(Teltarex.VsIde.AvrStudio.Project.Gcc.AvrProjectFactoryRegistrar.Gcc8ProjectType).Save(writer);
+                }
+                using (var collection = Collection())
+                {
+                    Assert.True(collection.LoadProject(Path.Combine(folder, "blink.cproj")).Targets.ContainsKey("Build"));
+                }
+            }
+        }
+
+        [Fact]
+        public void ANewAssemblerProjectIncludesItsDevicesHeaderFromThePack()
+        {
+            using (var host = new GccHost())
+            using (var packs = new PackHost())
+            {
+                // The pack repository holds the pack shipped with the program.
+                string shipped = Path.Combine(Bin, "packs");
+                foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(PackHost.Repository + file.Substring(shipped.Length)));
+                    File.Copy(file, PackHost.Repository + file.Substring(shipped.Length));
+                }
+                packs.AddDeviceService();
+                ATServiceProvider.SetServiceProvider(new Tests.ProjectSystem.ProjectReloadTests.Toolchains(host, ATServiceProvider.GetServiceProvider()));
+                string folder = ProjectFolder(host);
+                LinkAssembler(host);
+                string template = WriteProject(folder, "Assembler.asmproj", "Assembler.targets", "<ProjectVersion>7.0</ProjectVersion><ToolchainName>com.Teltarex.AVRAssembler</ToolchainName><Language>ASSEMBLY</Language>"
+                    + "<EntryFile>$(MSBuildProjectDirectory)/main.asm</EntryFile><ToolchainSettings Condition=\" '$(Configuration)' == 'Debug' \" />", "main.asm");
+                string projectFolder = Directory.CreateDirectory(Path.Combine(folder, "Beep")).FullName;
+                // Neither .device nor .include: the device's header comes first.
+                File.WriteAllText(Path.Combine(projectFolder, "main.asm"), ".org 0\n  ldi r16, 0x20\n  out DDRB, r16\nloop:\n  rjmp loop\n");
+                Teltarex.VsIde.AvrStudio.Project.CustomEditorSettingsContainer.SetPropertyValue(Teltarex.VsIde.AvrStudio.Project.CustomEditorSettingsContainer.SupportEncodingConversion, false);
+                var node = new Teltarex.VsIde.AvrStudio.Project.Assembler.AssemblerNode(null);
+                node.SetSite(new GccHost.NoServices());
+                Guid iid = Guid.Empty;
+                int canceled;
+                node.Load(template, projectFolder, "Beep", (uint)__VSCREATEPROJFLAGS.CPF_CLONEFILE, ref iid, out canceled);
+                Assert.Empty(packs.Errors);
+
+                var errorList = ErrorList();
+                Assert.True(node.BuildProject.Build("Build", new[] { AssemblerLogger(errorList) }));
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(projectFolder, "Debug", "Beep.hex")));
             }
         }
     }
