@@ -25,7 +25,7 @@ namespace Tests.Shell
             foreach (string table in tables)
             {
                 string dir = Path.GetDirectoryName(table);
-                string project = Directory.GetFiles(dir, "*.csproj").Single();
+                string project = Path.Combine(dir, Path.GetFileName(dir) + ".csproj");
                 string name = XDocument.Load(project).Descendants("AssemblyName").Select(e => e.Value).FirstOrDefault() ?? Path.GetFileNameWithoutExtension(project);
                 Type[] types;
                 try { types = Assembly.LoadFrom(Directory.GetFiles(Path.Combine(dir, "bin"), name + ".dll", SearchOption.AllDirectories).First()).GetTypes(); }
