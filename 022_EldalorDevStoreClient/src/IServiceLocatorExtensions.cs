@@ -64,8 +64,10 @@ namespace Eldalor.DevStore.Client
                     {
                         try
                         {
-                            // Any failure to resolve is swallowed and the property is left null.
-                            value = serviceLocator.GetInstance(pi.PropertyType);
+                            // Any failure to resolve is swallowed and the property is left null. A
+                            // property marked with WithTypeAttribute is resolved by its contract type.
+                            var withType = pi.GetCustomAttributes(typeof(WithTypeAttribute), true).FirstOrDefault() as WithTypeAttribute;
+                            value = serviceLocator.GetInstance(withType?.ContractType ?? pi.PropertyType);
                             if (value != null)
                             {
                                 pi.SetValue(instance, value, null);

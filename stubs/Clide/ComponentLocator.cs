@@ -1,6 +1,7 @@
 // Stand-in for the shell automation library (outside code, not served by any registry): the service
 // locator of an environment. It gives the environment's own services, creates the components of the
-// loaded assemblies (constructor arguments resolved in turn) and asks the host for the rest.
+// loaded assemblies (constructor arguments resolved in turn; a Func<T> is the factory that a component's
+// property gives, else one resolving T) and asks the host for the rest.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +57,15 @@ namespace Clide
             if (services.TryGetValue(serviceType, out service))
                 return service.Value;
 
+            // A factory of a service, as the library's container gives: the one a component's
+            // property gives, else one that resolves the service anew on each call.
+            if (serviceType.IsGenericType && serviceType.GetGenericTypeDefinition() == typeof(Func<>))
+            {
+                var factory = Components().SelectMany(t => t.GetProperties()).FirstOrDefault(p => p.PropertyType == serviceType);
+                return factory != null ? factory.GetValue(Create(factory.DeclaringType))
+                    : Delegate.CreateDelegate(serviceType, this, typeof(ServiceLocatorImplBase).GetMethod("GetInstance", Type.EmptyTypes).MakeGenericMethod(serviceType.GetGenericArguments()));
+            }
+
             var component = FindComponent(serviceType);
             if (component != null)
                 return Create(component);
@@ -68,12 +78,25 @@ namespace Clide
 
         protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
         {
-            return Components().Where(serviceType.IsAssignableFrom).Select(Create).ToList();
+            return Components().Where(t => Provides(t, serviceType)).Select(Create).ToList();
         }
 
         private Type FindComponent(Type serviceType)
         {
-            return Components().FirstOrDefault(serviceType.IsAssignableFrom);
+            return Components().FirstOrDefault(t => Provides(t, serviceType));
+        }
+
+        /// <summary>A class that can't be loaded here (one naming WPF types under Mono) provides nothing.</summary>
+        private static bool Provides(Type component, Type serviceType)
+        {
+            try
+            {
+                return serviceType.IsAssignableFrom(component);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>Component classes of the loaded assemblies; scanned again when more are loaded.</summary>

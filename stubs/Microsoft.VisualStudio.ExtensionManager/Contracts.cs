@@ -6,6 +6,7 @@ using System.Collections.Generic;
 namespace Microsoft.VisualStudio.ExtensionManager
 {
     /// <summary>Registration type of the extension manager service.</summary>
+    [System.Runtime.InteropServices.Guid("5a6c6f0b-0b8e-4c4b-9d3a-7f1e2c3d4b5a")]
     public interface SVsExtensionManager
     {
     }
