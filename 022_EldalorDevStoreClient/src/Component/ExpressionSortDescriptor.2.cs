@@ -3,6 +3,7 @@ namespace Eldalor.DevStore.Client.Component
     using Microsoft.VisualStudio.ExtensionsExplorer;
     using Properties;
     using System;
+    using System.Linq;
     using System.Linq.Expressions;
     using System.Windows;
 
@@ -14,8 +15,7 @@ namespace Eldalor.DevStore.Client.Component
     internal class ExpressionSortDescriptor<TSource, TKey> : ExpressionSortDescriptor
     {
         /// <summary>
-        /// Kept as an expression tree rather than a delegate, so a query provider can translate it;
-        /// the base Sort does not apply it.
+        /// Kept as an expression tree rather than a delegate, so a query provider can translate it.
         /// </summary>
         private Expression<Func<TSource, TKey>> keySelector;
 
@@ -31,6 +31,18 @@ namespace Eldalor.DevStore.Client.Component
         {
             get => this.keySelector;
             private set => this.keySelector = value;
+        }
+
+        /// <summary>
+        /// Orders the items by the key in the descriptor's direction; the query provider sends the
+        /// ordering to the store.
+        /// </summary>
+        public override IQueryable<T> Sort<T>(IQueryable<T> items)
+        {
+            var source = (IQueryable<TSource>)items;
+            return (IQueryable<T>)(this.Direction == System.ComponentModel.ListSortDirection.Ascending
+                ? source.OrderBy(this.KeySelector)
+                : source.OrderByDescending(this.KeySelector));
         }
     }
 }

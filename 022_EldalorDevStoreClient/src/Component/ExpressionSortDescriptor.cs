@@ -51,8 +51,8 @@ namespace Eldalor.DevStore.Client.Component
         }
 
         /// <summary>
-        /// The base performs no ordering and returns the query as it is; Compare likewise reports
-        /// every pair as equal.
+        /// The base performs no ordering and returns the query as it is; the typed descriptor orders
+        /// by its key. Compare reports every pair as equal.
         /// </summary>
         public virtual IQueryable<T> Sort<T>(IQueryable<T> items)
         {
