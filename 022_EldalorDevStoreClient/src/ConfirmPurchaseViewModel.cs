@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Input;
@@ -25,6 +26,29 @@ namespace Eldalor.DevStore.Client
         IDevStoreClient devStore;
         IHttpClientFactory httpFactory;
         string releaseName;
+
+        public ConfirmPurchaseViewModel(IAuthenticationContext authenticationContext, IAuthenticationService authenticationService, Clide.IMessageBoxService userMessageService, Clide.IUIThread uiThread, IDevStoreClient devStore, IHttpClientFactory httpFactory)
+        {
+            Guard.NotNull(() => authenticationContext, authenticationContext);
+            Guard.NotNull(() => userMessageService, userMessageService);
+            Guard.NotNull(() => httpFactory, httpFactory);
+
+            this.authenticationContext = authenticationContext;
+            this.authenticationService = authenticationService;
+            this.userMessageService = userMessageService;
+            this.uiThread = uiThread;
+            this.devStore = devStore;
+            this.httpFactory = httpFactory;
+
+            // The checkout goes through the first payment option the store offers.
+            paymentOptionsStore = new PaymentOptionsStore(authenticationContext, httpFactory, userMessageService);
+            PaymentOptions = new ObservableCollection<CheckoutUrl>();
+            AddRange(PaymentOptions, paymentOptionsStore.GetPaymentData() ?? new List<CheckoutUrl>());
+            checkoutUrl = PaymentOptions.FirstOrDefault();
+
+            CheckOutCreditsCommand = new Clide.DelegateCommand<Clide.IDialogWindow>(CheckOutCredits);
+            CloseDialogCommand = new Clide.DelegateCommand<Clide.IDialogWindow>(CloseDialog);
+        }
 
         public virtual ObservableCollection<CheckoutUrl> PaymentOptions { get; private set; }
 

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
+using Eldalor.DevStore.Domain;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace System.Net.Http
 {
@@ -287,12 +289,46 @@ namespace System.Net.Http
 		public T FromContent<T>(HttpContent content)
 		{
 			using (var reader = new JsonTextReader(new StringReader(content.ReadAsString())))
-				return JsonSerializer.CreateDefault().Deserialize<T>(reader);
+			{
+				var serializer = JsonSerializer.CreateDefault();
+				serializer.Converters.Add(new ProductKindConverter());
+				return serializer.Deserialize<T>(reader);
+			}
 		}
 
 		public HttpContent ToContent<T>(T entity)
 		{
 			return new JsonContent(entity);
+		}
+	}
+
+	/// <summary>
+	/// Reads a product as the kind its Kind names: a VSIX or MSI product, else a plain product.
+	/// </summary>
+	internal class ProductKindConverter : JsonConverter
+	{
+		public override bool CanWrite { get { return false; } }
+
+		public override bool CanConvert(Type objectType)
+		{
+			return objectType == typeof(Product);
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
+
+			var json = JObject.Load(reader);
+			var kind = json["Kind"] == null ? ProductKind.Other : json["Kind"].ToObject<ProductKind>();
+			var product = kind == ProductKind.Vsix ? new VsixProduct() : kind == ProductKind.Msi ? new MsiProduct() : new Product();
+			serializer.Populate(json.CreateReader(), product);
+			return product;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			throw new NotSupportedException();
 		}
 	}
 }
