@@ -1,6 +1,7 @@
 // Stand-in for the store's web service (outside code, not rebuilt here): it serves the routes the
-// store client calls from the catalogue it is given, on 127.0.0.1 and a free port. Nobody is signed
-// in and nothing is paid for unless the test's own call says otherwise (a sign-in code it accepts).
+// store client calls from the catalogue it is given, on 127.0.0.1 and a free port (or the one it is
+// given). Nobody is signed in and nothing is paid for unless the test's own call says otherwise (a
+// sign-in code it accepts): a release with a price is answered "Payment required.".
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -10,6 +11,7 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using Eldalor.DevStore.Authentication;
@@ -30,6 +32,12 @@ namespace DevStoreService
         public Dictionary<Guid, byte[]> Packages { get; } = new Dictionary<Guid, byte[]>();
 
         public Eula Eula { get; set; }
+
+        /// <summary>The category of each product, by product id.</summary>
+        public Dictionary<Guid, Guid> ProductCategories { get; } = new Dictionary<Guid, Guid>();
+
+        /// <summary>The profile of the signed-in user.</summary>
+        public Profile Profile { get; set; } = new Profile { DisplayName = "user" };
     }
 
     public class StoreService : IDisposable
@@ -41,12 +49,13 @@ namespace DevStoreService
         readonly HashSet<string> tokens = new HashSet<string>();
         readonly HashSet<string> accepted = new HashSet<string>();
 
-        public StoreService(Catalogue catalogue)
+        /// <summary>Serves on the given port, else on a free one.</summary>
+        public StoreService(Catalogue catalogue, int port = 0)
         {
             this.catalogue = catalogue;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
+            var probe = new TcpListener(IPAddress.Loopback, port);
             probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             Address = new Uri("http://127.0.0.1:" + port + "/");
             listener.Prefixes.Add(Address.ToString());
@@ -125,7 +134,8 @@ namespace DevStoreService
                         accepted.Add(user);
                         return 200;
                     case "products/purchase":
-                        return user == null ? Text(out body, 401, "Not signed in.") : Text(out body, 402, "Payment required.");
+                        var order = JsonConvert.DeserializeObject<PurchaseOrder>(content);
+                        return user == null ? Text(out body, 401, "Not signed in.") : Unpaid(order.ReleaseId.ToString(), out body) ?? Json(out body, order);
                 }
 
                 return Text(out body, 404, "No such resource.");
@@ -148,7 +158,14 @@ namespace DevStoreService
                 case "reviews/count":
                     return Json(out body, catalogue.Reviews.Count(r => r.ProductId == query["id"]));
                 case "products/canpurchase":
-                    return user == null ? Text(out body, 401, "Not signed in.") : Text(out body, 402, "Payment required.");
+                    return user == null ? Text(out body, 401, "Not signed in.") : Json(out body, true);
+                case "profile/me":
+                    return user == null ? Text(out body, 401, "Not signed in.") : Json(out body, catalogue.Profile);
+                case "payments/urls":
+                    var checkout = Address + "payments/checkout?custom=$custom$&amount=$amount$&item=$itemname$&tax=$tax$";
+                    return user == null ? Text(out body, 401, "Not signed in.") : Json(out body, new[] { new CheckoutUrl { Name = "Card", Url = checkout } });
+                case "payments/checkout":
+                    return Unpaid(query["custom"].Split('|')[1], out body) ?? 200;
                 case "eula/current":
                     return Json(out body, catalogue.Eula);
                 case "eula/has":
@@ -162,6 +179,9 @@ namespace DevStoreService
                 return 200;
             }
 
+            if (path.StartsWith("products/getdownloadurl/"))
+                return user == null ? Text(out body, 401, "Not signed in.") : Unpaid(id, out body) ?? Json(out body, Address + "products/get/" + id);
+
             if (path.StartsWith("products/info/"))
             {
                 var product = catalogue.Products.FirstOrDefault(p => p.Id.ToString() == id);
@@ -171,11 +191,28 @@ namespace DevStoreService
             return Text(out body, 404, "No such resource.");
         }
 
-        /// <summary>Products whose name holds the search text; with installed products, only newer versions of those.</summary>
+        /// <summary>
+        /// Nothing is paid for: 402 for a release with a price, null (no refusal) for a free one.
+        /// </summary>
+        int? Unpaid(string releaseId, out string body)
+        {
+            var release = catalogue.Products.Select(p => p.CurrentRelease).First(r => r.Id.ToString() == releaseId);
+            body = null;
+            return release.FullPrice > 0 ? Text(out body, 402, "Payment required.") : (int?)null;
+        }
+
+        /// <summary>
+        /// Products of the category (category="id"), all products for kind="updates", else those whose
+        /// name holds the search text; with installed products, only newer versions of those.
+        /// </summary>
         IEnumerable<Product> Products(NameValueCollection query)
         {
             var search = query["search"] ?? string.Empty;
-            var products = catalogue.Products.Where(p => p.Name.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
+            var category = Regex.Match(search, "^category=\"(.*)\"$");
+            Guid id;
+            var products = category.Success ? catalogue.Products.Where(p => catalogue.ProductCategories.TryGetValue(p.Id, out id) && id.ToString() == category.Groups[1].Value)
+                : search == "kind=\"updates\"" ? catalogue.Products
+                : catalogue.Products.Where(p => p.Name.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
             if (query["installedProducts"] != null)
             {
                 var installed = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(query["installedProducts"]);
