@@ -1,19 +1,30 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data.Services.Client;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Clide;
 using Clide.Events;
 using DevStoreService;
+using Eldalor.DevStore;
 using Eldalor.DevStore.Client;
 using Eldalor.DevStore.Client.Authentication;
+using Eldalor.DevStore.Client.Component;
 using Eldalor.DevStore.Client.Infrastructure;
 using Eldalor.DevStore.Domain;
+using Microsoft.VisualStudio.ExtensionManager;
 using Microsoft.VisualStudio.ExtensionManager.Implementation;
+using Microsoft.VisualStudio.ExtensionManager.UI;
+using Microsoft.VisualStudio.Shell.Interop;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -24,6 +35,10 @@ namespace Tests.DevStore
     /// </summary>
     public class StoreClientTests : IDisposable
     {
+        /// <summary>The store package, sited once in a shell; its client is bound to the service's port.</summary>
+        static readonly Lazy<ShellPackage> Studio = new Lazy<ShellPackage>(StoreShell.Site);
+        static int port;
+
         readonly Catalogue catalogue = new Catalogue();
         readonly StoreService service;
         readonly AuthenticationContext context = new AuthenticationContext(new AuthenticationServiceStatus());
@@ -43,7 +58,8 @@ namespace Tests.DevStore
             catalogue.Categories.Add(new Category { Id = Guid.NewGuid(), Name = "Device packs" });
             catalogue.Reviews.Add(new ProductReview { Id = Guid.NewGuid(), ProductId = catalogue.Products[0].Id.ToString(), Title = "Works", Rating = 5 });
             catalogue.Eula = new Eula { Id = Guid.NewGuid(), Kind = (byte)EulaKind.User, Version = new EntityVersion("2.0"), Content = new Blob { Id = Guid.NewGuid() } };
-            service = new StoreService(catalogue);
+            service = new StoreService(catalogue, port);
+            port = service.Address.Port;
             File.WriteAllText(typeof(DevStoreClient).Assembly.Location + ".config",
                 "<configuration><appSettings><add key=\"StoreAddress\" value=\"" + service.Address + "\" /></appSettings></configuration>");
 
@@ -66,6 +82,75 @@ namespace Tests.DevStore
         {
             service.SignInCode = SignInDialog.Code;
             Assert.True(authentication.Authenticate().Result);
+        }
+
+        /// <summary>The locator of the sited store package's environment.</summary>
+        static Microsoft.Practices.ServiceLocation.IServiceLocator Locator => DevEnv.Get(Studio.Value.GetType().GUID).ServiceLocator;
+
+        /// <summary>Signs the package's client in with the token that a sign-in left in the protected store.</summary>
+        IDevStoreClient SignInStudio()
+        {
+            Locator.GetInstance<IAuthenticationService>().SignOut();
+            SignIn();
+            Assert.True(Locator.GetInstance<IAuthenticationService>().Authenticate().Result);
+            return Locator.GetInstance<IDevStoreClient>();
+        }
+
+        [Fact]
+        public void TheClientIsCreatedByItsPackagesHost()
+        {
+            var provider = (IServiceProvider)Studio.Value;
+
+            // The package hands its client to the updates provider it serves.
+            Assert.NotNull(provider.GetService(typeof(Eldalor.DevStore.Client.Notifications.SExtensionGalleryUpdatesNotificationProvider)));
+            Assert.IsType<DevStoreClient>(Locator.GetInstance<IDevStoreClient>());
+            Assert.Equal(new[] { "IntegratedShell", "Pro" }, Locator.GetInstance<IDevStoreClientHost>().SKUs.Select(s => s.Key));
+            Assert.Equal("Device packs", Locator.GetInstance<IDevStoreClient>().GetCategories().Single().Name);
+        }
+
+        [Fact]
+        public void BrowsingIsSortedByDownloads()
+        {
+            var mostDownloads = new ExpressionSortDescriptor<Product, int>("Most Downloads", x => x.DownloadCount, ListSortDirection.Descending);
+            var node = new MarketTreeNode(null, new SortSource { CurrentSortDescriptor = mostDownloads }, MarketFilterKind.All, "All");
+            Locator.ResolveDependencies(node);
+
+            // The node's query of a page (its entries' view models name WPF images, which Mono lacks).
+            var query = (IQueryable<Product>)typeof(MarketTreeNode).GetMethod("GetSortedExtensions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(node, new object[] { node.DevStoreClient });
+            Assert.Equal(catalogue.Products.OrderByDescending(p => p.DownloadCount).Take(15).Select(p => p.Name), query.Take(15).Execute().Select(p => p.Name));
+        }
+
+        [Fact]
+        public void TheUpdatesNodeListsAnOlderInstalledExtension()
+        {
+            var installed = (ExtensionManagerService)Locator.GetInstance<SVsExtensionManager>();
+            installed.Install(new InstalledExtension(new ExtensionHeader { Identifier = "pack3", Version = new Version(1, 0) }, "pack3"));
+            var node = new MarketTreeNode(null, new SortSource(), MarketFilterKind.Updates, "Updates");
+            Locator.ResolveDependencies(node);
+
+            node.ShowCount();
+
+            Assert.Equal("Updates (1)", node.Name);
+            Assert.Same(installed, node.ExtensionManager);
+        }
+
+        [Fact]
+        public void AFreeVsixIsDownloadedAndInstalled()
+        {
+            var release = new Release { Id = Guid.NewGuid(), Name = "Kit 2.0", ExtraBlobs = new List<Blob>() };
+            var kit = new VsixProduct { Id = Guid.NewGuid(), ExtensionId = "kit", Name = "Kit", Version = new EntityVersion("2.0"), CurrentRelease = release };
+            catalogue.Products.Add(kit);
+            catalogue.Packages[release.Id] = Vsix("kit", "2.0");
+            var client = SignInStudio();
+
+            // The entry's install steps (its view model names WPF images, which Mono lacks).
+            Assert.IsType<VsixProduct>(client.GetProduct(kit.Id.ToString()));
+            var file = Path.GetTempFileName();
+            using (var web = new WebClient())
+                web.DownloadFile(client.GetDownloadUrl(release.Id.ToString()), file);
+            Assert.True(new ExtensionInstallDialog().DownloadAndInstallExtension(new VSGalleryEntry { DownloadUrl = file }, null));
+
+            Assert.Equal(new Version(2, 0), extensions.GetInstalledExtension("kit").Header.Version);
         }
 
         [Fact]
@@ -147,16 +232,24 @@ namespace Tests.DevStore
         }
 
         [Fact]
-        public void APurchaseIsRefusedAsUnpaid()
+        public void APurchaseIsAnsweredUnpaid()
         {
-            SignIn();
             var release = catalogue.Products[0].CurrentRelease;
-
+            release.FullPrice = 25m;
+            var client = SignInStudio();
             string message;
-            Assert.False(client.CanPurchase(release, out message));
-            Assert.Equal("Payment required.", message);
+            Assert.True(client.CanPurchase(release, out message));
+
+            // The confirm dialog's context: it checks out with the store's payment option, or closes.
+            var confirm = Locator.GetInstance<ConfirmPurchaseViewModel>();
+            Assert.StartsWith(service.Address + "payments/checkout?", confirm.PaymentOptions.Single().Url);
+            var view = new View();
+            confirm.CloseDialogCommand.Execute(view);
+            Assert.False(view.DialogResult);
+
             var refused = Assert.Throws<DataServiceClientException>(() => client.Purchase(release));
             Assert.Equal((int)HttpStatusCode.PaymentRequired, refused.StatusCode);
+            Assert.Equal(HttpStatusCode.PaymentRequired, Assert.Throws<HttpEntityException>(() => client.GetDownloadUrl(release.Id.ToString())).Response.StatusCode);
         }
 
         [Fact]
@@ -168,6 +261,88 @@ namespace Tests.DevStore
 
             service.Malformed = "/products/info";
             Assert.ThrowsAny<JsonException>(() => client.GetProduct(catalogue.Products[0].Id.ToString()));
+        }
+
+        /// <summary>A VSIX package with its manifest.</summary>
+        static byte[] Vsix(string id, string version)
+        {
+            var package = new MemoryStream();
+            using (var zip = new ZipArchive(package, ZipArchiveMode.Create))
+            using (var manifest = new StreamWriter(zip.CreateEntry("extension.vsixmanifest").Open()))
+                manifest.Write("<PackageManifest><Metadata><Identity Id=\"" + id + "\" Version=\"" + version + "\" Publisher=\"Kits\" /></Metadata></PackageManifest>");
+            return package.ToArray();
+        }
+
+        class SortSource : IVsSortDataDescriptorSource
+        {
+            public ExpressionSortDescriptor CurrentSortDescriptor { get; set; }
+
+            public IList<Microsoft.VisualStudio.ExtensionsExplorer.IVsSortDescriptor> SortDescriptors => null;
+        }
+
+        class View : IDialogWindow
+        {
+            public object DataContext { get; set; }
+            public bool? DialogResult { get; set; }
+            public bool? ShowDialog() => DialogResult;
+            public void Close() { }
+        }
+
+        /// <summary>
+        /// The shell that sites the store package (it does not run here): its activity log, shell
+        /// properties (a Professional edition), settings and extension manager. A service answers
+        /// S_OK with empty results, but what is given.
+        /// </summary>
+        class StoreShell : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+        {
+            readonly Dictionary<Guid, object> services = new Dictionary<Guid, object>();
+
+            public static ShellPackage Site()
+            {
+                var shell = new StoreShell();
+                shell.services[typeof(SVsActivityLog).GUID] = Fake<IVsActivityLog>();
+                shell.services[typeof(IVsShell).GUID] = Fake<IVsShell>(new Dictionary<string, object> { { "GetProperty", 2000 } });
+                shell.services[typeof(SVsSettingsManager).GUID] = Fake<IVsSettingsManager>(new Dictionary<string, object> { { "GetReadOnlySettingsStore", Fake<IVsSettingsStore>() } });
+                shell.services[typeof(SVsExtensionManager).GUID] = new ExtensionManagerService();
+                var package = new ShellPackage();
+                ((IVsPackage)package).SetSite(shell);
+                return package;
+            }
+
+            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+            {
+                object service;
+                ppvObject = services.TryGetValue(guidService, out service) ? Marshal.GetIUnknownForObject(service) : IntPtr.Zero;
+                return service == null ? unchecked((int)0x80004002) : 0;
+            }
+
+            static T Fake<T>(Dictionary<string, object> outs = null)
+            {
+                return (T)new Service(typeof(T), outs ?? new Dictionary<string, object>()).GetTransparentProxy();
+            }
+
+            class Service : RealProxy
+            {
+                readonly Dictionary<string, object> outs;
+
+                public Service(Type type, Dictionary<string, object> outs) : base(type)
+                {
+                    this.outs = outs;
+                }
+
+                public override IMessage Invoke(IMessage message)
+                {
+                    var call = (IMethodCallMessage)message;
+                    var args = call.Args;
+                    foreach (var parameter in call.MethodBase.GetParameters().Where(p => p.IsOut))
+                    {
+                        var type = parameter.ParameterType.GetElementType();
+                        object value;
+                        args[parameter.Position] = outs.TryGetValue(call.MethodName, out value) ? value : type.IsValueType ? Activator.CreateInstance(type) : null;
+                    }
+                    return new ReturnMessage(0, args, args.Length, call.LogicalCallContext, call);
+                }
+            }
         }
 
         /// <summary>The user's part in the sign-in dialog: the verification code the web page gave.</summary>

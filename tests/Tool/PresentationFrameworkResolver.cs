@@ -32,6 +32,9 @@ namespace Tests.Tool
                 module.DefineType("System.Windows.Markup.IStyleConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
                 // The base of the views that view models and controllers keep in a field (I/O view).
                 module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public).CreateType();
+                // The message box choices that the store client's message service names.
+                foreach (var name in new[] { "MessageBoxButton", "MessageBoxImage", "MessageBoxResult" })
+                    module.DefineEnum("System.Windows." + name, TypeAttributes.Public, typeof(int)).CreateType();
                 // No WPF application runs here: Application.Current is null.
                 var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
                 DefineNullGetter(application, "Current", application, MethodAttributes.Static);
