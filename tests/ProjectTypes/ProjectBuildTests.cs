@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.IO;
@@ -14,6 +15,8 @@ using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Services;
 using ProjectImport.Core.Framework;
 using Teltarex.VsIde.AvrStudio.MakeBuilderService;
+using Teltarex.VsIde.AvrStudio.Project.Assembler;
+using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.WizardExtensions;
 using Teltarex.VsIde.AvrStudio.Project.Compiler;
 using Teltarex.VsIde.AvrStudio.Project.Management;
 using Tests.GccToolchains;
@@ -77,6 +80,14 @@ namespace Tests.ProjectTypes
                 + "<PropertyGroup><ToolchainFlavour>Native</ToolchainFlavour><OutputType>Executable</OutputType><avrdevice>ATmega328P</avrdevice>" + properties + "</PropertyGroup>\n"
                 + "<ItemGroup>" + string.Concat(sources.Select(s => "<Compile Include=\"" + s + "\" />")) + "</ItemGroup>\n"
                 + "<Import Project=\"" + Path.Combine(Bin, targets) + "\" />\n</Project>\n");
+            return path;
+        }
+
+        /// <summary>A project made from a shipped New Project template, its parameters replaced as the host replaces them.</summary>
+        private static string FromTemplate(string template, string path, Dictionary<string, string> replacements)
+        {
+            string text = File.ReadAllText(Path.Combine(Bin, "ProjectTemplates", template));
+            File.WriteAllText(path, replacements.Aggregate(text, (t, r) => t.Replace(r.Key, r.Value)));
             return path;
         }
 
@@ -205,6 +216,23 @@ namespace Tests.ProjectTypes
         }
 
         [Fact]
+        public void ANewCProjectBuildsFromItsTemplate()
+        {
+            using (var host = new GccHost())
+            {
+                string folder = ProjectFolder(host);
+                File.Copy(Path.Combine(Bin, "ProjectTemplates", "GccCExecutable", "main.c"), Path.Combine(folder, "main.c"));
+                // The wizard's replacements for the device chosen: its call to the project file customizer.
+                var replacements = new Dictionary<string, string> { { "$safeprojectname$", "Blink" } };
+                ProjectFileCustomizer.PerformCustomChangesToProjectFile(ref replacements, "ATmega328P", false);
+                string project = FromTemplate(Path.Combine("GccCExecutable", "GccCExecutable.cproj"), Path.Combine(folder, "Blink.cproj"), replacements);
+
+                Assert.True(BuildC(project, new BuildEngine()));
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "Blink.hex")));
+            }
+        }
+
+        [Fact]
         public void AnXC8ProjectBuildsFromItsTemplateSettingsIntoItsHexAndEepFilesThatItsCleanRemoves()
         {
             using (new Tests.XC8.XC8Host())
@@ -320,8 +348,12 @@ namespace Tests.ProjectTypes
                 ATServiceProvider.SetServiceProvider(new Tests.ProjectSystem.ProjectReloadTests.Toolchains(host, ATServiceProvider.GetServiceProvider()));
                 string folder = ProjectFolder(host);
                 LinkAssembler(host);
-                string template = WriteProject(folder, "Assembler.asmproj", "Assembler.targets", "<ProjectVersion>7.0</ProjectVersion><ToolchainName>com.Teltarex.AVRAssembler</ToolchainName><Language>ASSEMBLY</Language>"
-                    + "<EntryFile>$(MSBuildProjectDirectory)/main.asm</EntryFile><ToolchainSettings Condition=\" '$(Configuration)' == 'Debug' \" />", "main.asm");
+                // The wizard's replacements for the device chosen (its device page is WPF: the wizard isn't constructed).
+                var wizard = (AssemblerProjectWizard)FormatterServices.GetUninitializedObject(typeof(AssemblerProjectWizard));
+                wizard.State = new AvrWizardState { Device = "ATmega328P" };
+                var replacements = new Dictionary<string, string> { { "$safeprojectname$", "Beep" } };
+                typeof(AssemblerProjectWizard).GetMethod("PerformCustomChangesToProjectFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wizard, new object[] { replacements });
+                string template = FromTemplate(Path.Combine("AssemblerProject", "AssemblerProject.asmproj"), Path.Combine(folder, "AssemblerProject.asmproj"), replacements);
                 string projectFolder = Directory.CreateDirectory(Path.Combine(folder, "Beep")).FullName;
                 // Neither .device nor .include: the device's header comes first.
                 File.WriteAllText(Path.Combine(projectFolder, "main.asm"), ".org 0\n  ldi r16, 0x20\n  out DDRB, r16\nloop:\n  rjmp loop\n");
