@@ -33,6 +33,7 @@ namespace Tests.DevStore
     /// <summary>
     /// The store client against the store service stand-in, its address set in the client's configuration.
     /// </summary>
+    [Collection("ATServiceProvider")]
     public class StoreClientTests : IDisposable
     {
         /// <summary>The store package, sited once in a shell; its client is bound to the service's port.</summary>

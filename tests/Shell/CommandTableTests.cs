@@ -28,7 +28,9 @@ namespace Tests.Shell
                 string project = Path.Combine(dir, Path.GetFileName(dir) + ".csproj");
                 string name = XDocument.Load(project).Descendants("AssemblyName").Select(e => e.Value).FirstOrDefault() ?? Path.GetFileNameWithoutExtension(project);
                 Type[] types;
-                try { types = Assembly.LoadFrom(Directory.GetFiles(Path.Combine(dir, "bin"), name + ".dll", SearchOption.AllDirectories).First()).GetTypes(); }
+                // The tests' own copy where they reference the part, so that no second copy of it is loaded.
+                string own = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".dll");
+                try { types = Assembly.LoadFrom(File.Exists(own) ? own : Directory.GetFiles(Path.Combine(dir, "bin"), name + ".dll", SearchOption.AllDirectories).First()).GetTypes(); }
                 catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
                 Func<string, object[]> constants = n => types.Select(t => Field(t, n)).Where(f => f != null).Select(f => f.GetValue(null)).ToArray();
 
