@@ -6,10 +6,8 @@ using ObvaFen.Extensibility.Toolchain;
 using ObvaFen.Services.Device;
 using ObvaFen.Utilities;
 using ObvaFen.Utilities.Shell;
-using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards;
 using Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.WizardExtensions;
 using Teltarex.VsIde.AvrStudio.Project.Management;
-using Teltarex.VsIde.AvrStudio.Utils.Windows;
 
 namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
 {
@@ -122,11 +120,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ObjProjects
         private static string DeviceChosenByUser()
         {
             var state = new AvrWizardState { AllowedFamilies = DeviceFamily.AllFamilies, Device = string.Empty, Platform = Platforms.ARM | Platforms.AVR8 | Platforms.AVR32 };
-            var host = new AvrControlHost(state, new DeviceSelectionWizardPage { State = state });
-            host.SetDteMainWindowAsOwner();
-            bool? chosen = host.ShowModal();
-            host.Close();
-            return chosen == true ? state.Device : null;
+            return AvrProjectNode.ChooseDevice(state) ? state.Device : null;
         }
 
         private string ItemFor(string file, string projectFolder)

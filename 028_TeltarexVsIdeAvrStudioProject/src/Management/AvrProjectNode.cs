@@ -886,6 +886,23 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 Device = string.Empty,
                 Platform = GetDefaultDeviceType()
             };
+            if (ChooseDevice(wizardState))
+            {
+                device = wizardState.Device;
+            }
+            else
+            {
+                ErrorHandler.ThrowOnFailure(VSConstants.E_ABORT);
+            }
+
+            return device;
+        }
+
+        /// <summary>
+        /// Shows the device selection page on the state; true when the user chose a device.
+        /// </summary>
+        public static bool ChooseDevice(AvrWizardState wizardState)
+        {
             var page = new DeviceSelectionWizardPage
             {
                 State = wizardState
@@ -899,16 +916,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
 
             host.Close();
 
-            if (showModal.HasValue && showModal.Value == true)
-            {
-                device = page.State.Device;
-            }
-            else
-            {
-                ErrorHandler.ThrowOnFailure(VSConstants.E_ABORT);
-            }
-
-            return device;
+            return showModal.HasValue && showModal.Value == true;
         }
 
         private void CheckAndRaiseOnBeforeProjectUpgrade(AvrProjectVersion currentAvrProjectVersion, AvrProjectVersion latestProjectVersion)
