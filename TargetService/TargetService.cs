@@ -52,6 +52,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         private int port;
         private readonly List<Target> targets = new List<Target>();
         private readonly List<KnownTool> nonDetectable = new List<KnownTool>();
+        private readonly HashSet<string> listed = new HashSet<string>();
         private Channel channel;
         private event TargetsChangedEventHandler targetsChanged;
 
@@ -149,6 +150,15 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
                     tools.AddRange(RemoteService.List(result).Select(RemoteService.Map).Select(p => new KnownTool(channel, p, FindToolInfo(p), this)));
             }
             tools.AddRange(nonDetectable);
+            // A tool that comes onto the list is announced to the hooks that match its name.
+            lock (listed)
+            {
+                foreach (KnownTool tool in tools.Where(t => !listed.Contains(t.ToolSerialNumber)))
+                    foreach (IToolHook hook in StudioInterface.singleton.GetToolHooks(tool.Name))
+                        hook.ToolEvent(tool.ToolSdk, "connected");
+                listed.Clear();
+                listed.UnionWith(tools.Select(t => t.ToolSerialNumber));
+            }
             return tools;
         }
 

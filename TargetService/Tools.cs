@@ -385,6 +385,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
             this.tool = tool;
         }
 
+        public string ToolName
+        {
+            get { return tool.ToolName; }
+        }
+
+        public string ToolSerialNumber
+        {
+            get { return tool.ToolSerialNumber; }
+        }
+
         public bool IsPicKit4()
         {
             return (tool.ToolName ?? string.Empty).IndexOf("PICkit 4", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -548,6 +558,14 @@ namespace Teltarex.VsIde.AvrStudio.Services.TargetService
         public void RegisterToolConnectHandler(string toolNamePattern, IToolHook hook)
         {
             hooks.Add(new KeyValuePair<Regex, IToolHook>(new Regex(toolNamePattern), hook));
+        }
+
+        /// <summary>
+        /// The hooks whose pattern matches the tool's name.
+        /// </summary>
+        public List<IToolHook> GetToolHooks(string toolName)
+        {
+            return hooks.Where(h => h.Key.IsMatch(toolName)).Select(h => h.Value).ToList();
         }
     }
 

@@ -55,6 +55,7 @@ namespace Teltarex.PelmeVik
         protected override void Initialize()
         {
             Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Entering Initialize() of: {0}", this.ToString()));
+            Teltarex.VsIde.AvrStudio.Services.TargetService.StudioInterface.singleton.RegisterToolConnectHandler(@".*", new KitToolHook());
         }
 
         // Uses the shell's options page when it can. If GetDialogPage throws, a single local

@@ -14,13 +14,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView {
 	public class TargetsWindow : ToolWindowPane {
 		private readonly ITargetService targetService;
 		private readonly ListBox tools = new ListBox();
+		private readonly System.Windows.Forms.ContextMenuStrip menu = new System.Windows.Forms.ContextMenuStrip();
 
 		public TargetsWindow() : base(null) {
 			Caption = "Targets";
 			targetService = ATServiceProvider.GetService<STargetService, ITargetService>();
-			var selfTest = new MenuItem { Header = "Self test..." };
-			selfTest.Click += (s, e) => ShowSelfTest();
-			tools.ContextMenu = new ContextMenu { Items = { selfTest } };
+			menu.Items.Add("Self test...", null, (s, e) => ShowSelfTest());
+			tools.MouseRightButtonUp += (s, e) => ShowMenu();
 			Content = tools;
 			Refresh();
 			if (targetService != null) {
@@ -34,6 +34,20 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView {
 		internal void Refresh() {
 			tools.ItemsSource = targetService == null ? null : targetService.GetTools();
 			tools.DisplayMemberPath = "Name";
+		}
+
+		/// <summary>
+		/// Shows the selected tool's context menu with the items of the hooks that match its name.
+		/// </summary>
+		private void ShowMenu() {
+			var item = tools.SelectedItem as IKnownTool;
+			if (item == null) {
+				return;
+			}
+			foreach (IToolHook hook in StudioInterface.singleton.GetToolHooks(item.Name)) {
+				hook.ToolMenuShowing(item.ToolSdk, menu);
+			}
+			menu.Show(System.Windows.Forms.Cursor.Position);
 		}
 
 		private void ShowSelfTest() {

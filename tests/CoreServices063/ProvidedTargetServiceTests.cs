@@ -1,4 +1,6 @@
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Windows.Forms;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Services.BackendService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
@@ -26,6 +28,37 @@ namespace Tests.CoreServices063
                 var service = ATServiceProvider.GetService<STargetService, Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService>();
                 Assert.Equal("Simulator", service.GetTools().Single().ToolName);
                 service.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AHookIsToldOfAToolThatComesOntoTheList()
+        {
+            var hook = new Hook();
+            StudioInterface.singleton.RegisterToolConnectHandler("^Simulator$", hook);
+            using (var studio = new StudioHost())
+            {
+                studio.AddService(typeof(SBackendService), backend.Backends);
+                var service = ATServiceProvider.GetService<STargetService, Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService>();
+                Assert.Contains(service.GetTools().Single().ToolSdk, hook.Connected);
+                // A tool already on the list is not announced again.
+                Assert.DoesNotContain(service.GetTools().Single().ToolSdk, hook.Connected);
+                service.Disconnect();
+            }
+        }
+
+        private class Hook : IToolHook
+        {
+            public readonly ConcurrentBag<ToolSDK> Connected = new ConcurrentBag<ToolSDK>();
+
+            public void ToolEvent(ToolSDK t, string theEvent)
+            {
+                if (theEvent == "connected")
+                    Connected.Add(t);
+            }
+
+            public void ToolMenuShowing(ToolSDK t, ContextMenuStrip menu)
+            {
             }
         }
     }
