@@ -115,7 +115,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
                 mcs.AddCommand(deviceCommand);
 
                 // Create the Highlight Change Toggle command
-                CommandID toggleHighlightCommandID = new CommandID(GuidList.guidIoViewCmdSet, 4880);
+                CommandID toggleHighlightCommandID = new CommandID(GuidList.guidIoViewCmdSet, (int)PkgCmdIDList.cmdidToggleHighlight);
                 OleMenuCommand toggleHighlight = new OleMenuCommand(new EventHandler(ToggleHighlight), toggleHighlightCommandID);
                 toggleHighlight.Checked = true;
                 mcs.AddCommand(toggleHighlight);
@@ -163,7 +163,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
 
             OleMenuCommandService mcs = GetService(typeof(IMenuCommandService)) as OleMenuCommandService;
 
-            CommandID toggleMenuCmdID = new CommandID(GuidList.guidIoViewCmdSet, 4880);
+            CommandID toggleMenuCmdID = new CommandID(GuidList.guidIoViewCmdSet, (int)PkgCmdIDList.cmdidToggleHighlight);
             // The checkmark is copied from the view after the toggle, so the menu always shows the
             // state the view actually has.
             mcs.FindCommand(toggleMenuCmdID).Checked = ioview.IsChangeHighlighted;

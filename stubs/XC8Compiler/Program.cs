@@ -1,6 +1,7 @@
 // Stand-in for the XC8 compiler driver (xc8-cc.exe, and xc8.exe for the version query; outside code, not on
 // this machine): "--ver" answers the compiler version; compiling and linking go to Debian's avr-gcc (the device
-// given as -mmcu, no device pack); a link ("-o out.elf in.o ...") with "-Wl,--memorysummary,FILE" also writes a
+// given as -mmcu, no device pack), with the compiler's include folder beside this program (its xc.h brings in the
+// device's I/O header); a link ("-o out.elf in.o ...") with "-Wl,--memorysummary,FILE" also writes a
 // memory-usage XML whose used program and data bytes are the sizes of the objects' ELF sections. Device memory
 // sizes are not known here: length and free are 0.
 using System;
@@ -26,6 +27,7 @@ namespace XC8Compiler
             }
             var gcc = Process.Start(new ProcessStartInfo("avr-gcc", string.Join(" ", args
                 .Where(a => !a.StartsWith("-mdfp=") && !a.StartsWith("-Wl,--memorysummary,"))
+                .Concat(new[] { "-isystem" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "include") })
                 .Select(a => "\"" + (a.StartsWith("-mcpu=") ? "-mmcu=" + a.Substring(6).ToLowerInvariant() : a).Replace("\"", "\\\"") + "\""))) { UseShellExecute = false });
             gcc.WaitForExit();
             if (gcc.ExitCode != 0 || args.Contains("-c"))

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Xml.Linq;
 using Microsoft.Build.Evaluation;
 using Microsoft.Build.Execution;
 using Microsoft.Build.Framework;
@@ -249,6 +250,30 @@ namespace Tests.ProjectTypes
                 // The project's clean runs the makefile's clean target in the output folder.
                 Process.Start(new ProcessStartInfo("make", "clean") { WorkingDirectory = Path.Combine(folder, "Debug"), UseShellExecute = false }).WaitForExit();
                 Assert.False(File.Exists(hex));
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ANewXC8ProjectBuildsFromItsTemplateIntoItsHexAndAMapFileNamedAfterIt()
+        {
+            using (new Tests.XC8.XC8Host())
+            {
+                string folder = ProjectFolder(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8-project-" + Guid.NewGuid().ToString("N"))).FullName);
+                string template = Path.Combine(Bin, "ProjectTemplates", "xc8cprojecttemplate");
+                File.Copy(Path.Combine(template, "main.c"), Path.Combine(folder, "main.c"));
+                // The template's parameters, and the wizard's replacements for the device chosen (its device page is WPF: the wizard isn't constructed).
+                XNamespace vs = "http://schemas.microsoft.com/developer/vstemplate/2005";
+                var replacements = XDocument.Load(Path.Combine(template, "xc8cprojecttemplate.vstemplate")).Descendants(vs + "CustomParameter").ToDictionary(p => (string)p.Attribute("Name"), p => (string)p.Attribute("Value"));
+                replacements["$safeprojectname$"] = "Blink";
+                typeof(XC8ProjectWizard.ProjectWizard).GetMethod("PerformCustomChangesToProjectFile", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(FormatterServices.GetUninitializedObject(typeof(XC8ProjectWizard.ProjectWizard)), new object[] { replacements, "ATmega328P" });
+                string project = FromTemplate(Path.Combine("xc8cprojecttemplate", "XC8Project.cproj"), Path.Combine(folder, "Blink.cproj"), replacements);
+
+                Assert.True(BuildC(project, new BuildEngine()));
+
+                Assert.StartsWith(":", File.ReadAllText(Path.Combine(folder, "Debug", "Blink.hex")));
+                Assert.True(File.Exists(Path.Combine(folder, "Debug", "Blink.map")));
                 Directory.Delete(folder, true);
             }
         }

@@ -50,7 +50,7 @@ namespace Tests.XC8
             Assert.Equal("-Wl,-lm  -Os -Wl,--memorysummary,memoryfile.xml  -mcpu=ATmega328P ", read.Linker.CommandLine.Replace(Map, ""));
         }
 
-        static readonly string Map = "-Wl,-Map=\"$(OUTPUT_FOLDER)\\$(PROJECT_NAME).map\" ";
+        static readonly string Map = "-Wl,-Map=\"$(OutputFileName).map\" ";
 
         [Fact]
         public void ANewProjectGetsTheReleaseAndDebugDefaults()
