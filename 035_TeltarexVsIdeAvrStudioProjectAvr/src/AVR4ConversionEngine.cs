@@ -58,13 +58,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter
 		/// <param name="destinationProjectPath">ProjectLocation</param>
 		public void Initialize(string sourceProjectPath, string destinationProjectPath)
 		{
-			// Project path gets a trailing backslash, so "C:\out" and "Blink.aps" give
+			// Project path gets a trailing separator, so "C:\out" and "Blink.aps" give
 			// "C:\out\Blink\"; solution and project are both named "Blink".
 			settings = new ConversionSettings
 			{
 				SourceProjectPath = sourceProjectPath,
 				AvrStudioSolutionPath = destinationProjectPath,
-				ProjectPath = Path.Combine(destinationProjectPath, Path.GetFileNameWithoutExtension(sourceProjectPath) + "\\"),
+				ProjectPath = Path.Combine(destinationProjectPath, Path.GetFileNameWithoutExtension(sourceProjectPath) + Path.DirectorySeparatorChar),
                 SolutionName = Path.GetFileNameWithoutExtension(sourceProjectPath),
 				ProjectName = Path.GetFileNameWithoutExtension(sourceProjectPath)				
 			};
@@ -157,9 +157,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter
 		{
 			Avr4ProjectFileHandler avr4ProjectFileHandler = Avr4ProjectFileHandler.GetProjectFileHandler(settings.SourceProjectPath, out avr4ProjectType);
 
-			// Source directory with a trailing backslash, which the project classes receive as
+			// Source directory with a trailing separator, which the project classes receive as
 			// their target directory.
-			string targetDir = Path.GetDirectoryName(settings.SourceProjectPath) + "\\";
+			string targetDir = Path.GetDirectoryName(settings.SourceProjectPath) + Path.DirectorySeparatorChar;
 
 			// No default case: for an unknown type avrStudio4Project keeps its previous value, and
 			// the provider switch throws afterwards.

@@ -1,7 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.VisualStudio.Shell.Interop;
+using ObvaFen.Services;
+using ObvaFen.Services.Tool;
+using ProjectImporter.Core.Framework;
 using Teltarex.VsIde.AvrStudio.Project;
 using Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter;
 using Teltarex.VsIde.AvrStudio.Project.Management;
@@ -30,15 +36,25 @@ namespace Tests.ProjectSystem
         private class Engine : AVR4ConversionEngine
         {
             public readonly FakeSolution Made = new FakeSolution();
+            public IAsProjectConversionTarget Target;
             protected override IAVRSolution CreateSolution() { return Made; }
+            protected override IEnumerable<Tuple<IAsSourceProjectInfoProvider, IAsProjectConversionTarget>> GetSourceProjectsAndTargets(IAVRSolution solution)
+            {
+                return base.GetSourceProjectsAndTargets(solution).Select(t => { Target = t.Item2; return t; });
+            }
         }
 
         [Fact]
-        public void Aps_run_initializes_and_commits_the_solution_and_logs_the_project_steps()
+        public void Aps_run_initializes_and_commits_the_solution_and_logs_the_project_steps_and_its_project_builds()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            using (var host = new Tests.GccToolchains.GccHost())
             try
             {
+                Tests.ProjectTypes.ProjectBuildTests.ProjectFolder(dir);
+                var services = new ServiceContainer(ATServiceProvider.GetServiceProvider());
+                services.AddService(typeof(SToolService), DeviceListTests.LoadTools());
+                ATServiceProvider.SetServiceProvider(services);
                 var aps = Path.Combine(dir, "blink.aps");
                 File.WriteAllText(aps,
 @"<AVRStudio>
@@ -46,12 +62,13 @@ namespace Tests.ProjectSystem
   <CODE_CREATION><ObjectFile>default\blink.elf</ObjectFile><EntryFile></EntryFile><SaveFolder>C:\blink\</SaveFolder></CODE_CREATION>
   <DEBUG_TARGET><CURRENT_TARGET>AVR Simulator</CURRENT_TARGET><CURRENT_PART>ATmega328P.xml</CURRENT_PART><WATCHNAMES><Pane0/></WATCHNAMES></DEBUG_TARGET>
   <AVRGCCPLUGIN>
-    <FILES><SOURCEFILE>main.c</SOURCEFILE></FILES>
+    <FILES><SOURCEFILE>main.c</SOURCEFILE><SOURCEFILE>adc\adc.c</SOURCEFILE></FILES>
     <CONFIGS><CONFIG><NAME>default</NAME><USESEXTERNALMAKEFILE>NO</USESEXTERNALMAKEFILE><EXTERNALMAKEFILE>default\Makefile</EXTERNALMAKEFILE><PART>atmega328p</PART><OUTPUTFILENAME>blink</OUTPUTFILENAME><OUTPUTDIR>default\</OUTPUTDIR><OPTIONSFORALL>-Os</OPTIONSFORALL><LINKEROPTIONS></LINKEROPTIONS></CONFIG></CONFIGS>
     <LASTCONFIG>default</LASTCONFIG><USES_WINAVR>1</USES_WINAVR><GCC_LOC></GCC_LOC><MAKE_LOC></MAKE_LOC>
   </AVRGCCPLUGIN>
 </AVRStudio>");
                 File.WriteAllText(Path.Combine(dir, "main.c"), "int main(void) { return 0; }");
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "adc")).FullName, "adc.c"), "int adc(void) { return 0; }");
                 var outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
 
                 var engine = new Engine();
@@ -75,6 +92,16 @@ namespace Tests.ProjectSystem
                 Assert.StartsWith(outDir, engine.ConversionLogFilePath);
                 Assert.True(File.Exists(engine.ConversionLogFilePath));
                 Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(engine.ConversionLogFilePath), ProjectImporter.Core.Logging.ConversionLog.xsltFileName)));
+
+                // The imported project, saved as the solution saves it, builds its items (project-relative) to elf.
+                var imported = (AvrProject)typeof(AVRConversionTarget).GetField("Project", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine.Target);
+                string file = Path.Combine(outDir, "blink", imported.Name + imported.Extension);
+                using (var writer = new StreamWriter(file))
+                {
+                    imported.Save(writer);
+                }
+                Assert.True(Tests.ProjectTypes.ProjectBuildTests.BuildC(file, new Tests.ProjectTypes.BuildEngine()));
+                Assert.True(File.Exists(Path.Combine(outDir, "blink", "Debug", "blink.elf")));
             }
             finally
             {

@@ -90,7 +90,7 @@ namespace Tests.ProjectSystem
             }
         }
 
-        private static ToolInfoService LoadTools()
+        internal static ToolInfoService LoadTools()
         {
             var options = (ToolServiceOptions)FormatterServices.GetUninitializedObject(typeof(ToolServiceOptions));
             options.ToolLibraryPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tools");

@@ -49,7 +49,7 @@ namespace Tests.ProjectTypes
             return ProjectFolder(Path.GetDirectoryName(host.ToolFolder));
         }
 
-        private static string ProjectFolder(string folder)
+        internal static string ProjectFolder(string folder)
         {
             // make and the GNU shell utilities of the system take the makefile builder's settings.
             var options = (MakeFileBuilderOptions)FormatterServices.GetUninitializedObject(typeof(MakeFileBuilderOptions));
@@ -117,7 +117,7 @@ namespace Tests.ProjectTypes
         /// load the GCC tasks under Mono (it reads every type of their assembly, and that holds WPF
         /// controls, whose framework Mono lacks): the engine runs them as the target hands them over.
         /// </summary>
-        private static bool BuildC(string projectFile, BuildEngine engine)
+        internal static bool BuildC(string projectFile, BuildEngine engine)
         {
             using (var collection = Collection())
             {
@@ -128,7 +128,7 @@ namespace Tests.ProjectTypes
                     BuildEngine = engine, Project = p("MSBuildProjectName"), ProjectFile = p("MSBuildProjectFullPath"), Directory = p("MSBuildProjectDirectory"),
                     Configuration = p("Configuration"), ToolchainName = p("ToolchainName"), ToolchainFlavour = p("ToolchainFlavour"), Language = p("Language"),
                     OutputType = p("OutputType"), OutputFileName = p("OutputFileName"), OutputFileExtension = p("OutputFileExtension"), AvrDevice = p("avrdevice"),
-                    ContentList = project.GetItems("Compile").ToArray<ITaskItem>(),
+                    ContentList = project.GetItems("Compile").ToArray<ITaskItem>(), FolderList = project.GetItems("Folder").ToArray<ITaskItem>(),
                 };
                 var verify = new RunOutputFileVerifyTask
                 {
@@ -344,6 +344,8 @@ namespace Tests.ProjectTypes
                     Directory.CreateDirectory(Path.GetDirectoryName(PackHost.Repository + file.Substring(shipped.Length)));
                     File.Copy(file, PackHost.Repository + file.Substring(shipped.Length));
                 }
+                // The pack's header, not the assembler's own file of that name, is the one included.
+                File.AppendAllText(Path.Combine(PackHost.Repository, "Teltarex", "Devices_DFP", "1.0.0", "avrasm", "inc", "m328Pdef.inc"), ".equ LED = 5\n");
                 packs.AddDeviceService();
                 ATServiceProvider.SetServiceProvider(new Tests.ProjectSystem.ProjectReloadTests.Toolchains(host, ATServiceProvider.GetServiceProvider()));
                 string folder = ProjectFolder(host);
@@ -356,7 +358,7 @@ namespace Tests.ProjectTypes
                 string template = FromTemplate(Path.Combine("AssemblerProject", "AssemblerProject.asmproj"), Path.Combine(folder, "AssemblerProject.asmproj"), replacements);
                 string projectFolder = Directory.CreateDirectory(Path.Combine(folder, "Beep")).FullName;
                 // Neither .device nor .include: the device's header comes first.
-                File.WriteAllText(Path.Combine(projectFolder, "main.asm"), ".org 0\n  ldi r16, 0x20\n  out DDRB, r16\nloop:\n  rjmp loop\n");
+                File.WriteAllText(Path.Combine(projectFolder, "main.asm"), ".org 0\n  ldi r16, 0x20\n  out DDRB, r16\n  sbi PORTB, LED\nloop:\n  rjmp loop\n");
                 Teltarex.VsIde.AvrStudio.Project.CustomEditorSettingsContainer.SetPropertyValue(Teltarex.VsIde.AvrStudio.Project.CustomEditorSettingsContainer.SupportEncodingConversion, false);
                 var node = new Teltarex.VsIde.AvrStudio.Project.Assembler.AssemblerNode(null);
                 node.SetSite(new GccHost.NoServices());

@@ -261,8 +261,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.UI
             conversionSettings.AvrStudioSolutionPath = this.textBoxSolutionFolderPath.Text;
             // Worked example: when the folders match, "C:\Proj" gives "C:\Proj\". Otherwise,
             // solution "D:\Sol" and source "C:\Old\blink.aps" give "D:\Sol\blink\". The result
-            // always ends with a backslash.
-            conversionSettings.ProjectPath = avrfilepath.Equals(solutionFolderPath) ? (this.textBoxSolutionFolderPath.Text + "\\") : Path.Combine(conversionSettings.AvrStudioSolutionPath, Path.GetFileNameWithoutExtension(conversionSettings.SourceProjectPath)) + "\\";
+            // always ends with a separator.
+            conversionSettings.ProjectPath = avrfilepath.Equals(solutionFolderPath) ? (this.textBoxSolutionFolderPath.Text + Path.DirectorySeparatorChar) : Path.Combine(conversionSettings.AvrStudioSolutionPath, Path.GetFileNameWithoutExtension(conversionSettings.SourceProjectPath)) + Path.DirectorySeparatorChar;
             // The solution and the project are both named after the .aps file name without its
             // extension.
             conversionSettings.SolutionName =  Path.GetFileNameWithoutExtension(conversionSettings.SourceProjectPath);
