@@ -40,9 +40,11 @@ namespace Tests.CoreServices063
             {
                 studio.AddService(typeof(SBackendService), backend.Backends);
                 var service = ATServiceProvider.GetService<STargetService, Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService>();
-                Assert.Contains(service.GetTools().Single().ToolSdk, hook.Connected);
+                service.GetTools();
+                Assert.Equal("Simulator", hook.Connected.Single().ToolName);
                 // A tool already on the list is not announced again.
-                Assert.DoesNotContain(service.GetTools().Single().ToolSdk, hook.Connected);
+                service.GetTools();
+                Assert.Single(hook.Connected);
                 service.Disconnect();
             }
         }
