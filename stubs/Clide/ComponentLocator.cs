@@ -1,7 +1,7 @@
 // Stand-in for the shell automation library (outside code, not served by any registry): the service
 // locator of an environment. It gives the environment's own services, creates the components of the
-// loaded assemblies (constructor arguments resolved in turn; a Func<T> is the factory that a component's
-// property gives, else one resolving T) and asks the host for the rest.
+// loaded assemblies (by the widest constructor it can fill; a Func<T> is the factory that a
+// component's property gives, else one resolving T) and asks the host for the rest.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,8 +139,11 @@ namespace Clide
             var constructors = type.GetConstructors();
             if (constructors.Length == 0)
                 constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic);
-            var constructor = constructors.OrderByDescending(c => c.GetParameters().Length).First();
-            var args = constructor.GetParameters().Select(Resolve).ToArray();
+            // The widest constructor whose parameters resolve to values of their types; the narrowest one
+            // fails as it is.
+            var candidates = constructors.OrderByDescending(c => c.GetParameters().Length).ToArray();
+            object[] args = null;
+            var constructor = candidates.First(c => (args = Resolve(c, c == candidates.Last())) != null);
             instance = constructor.Invoke(args);
 
             if (shared)
@@ -149,6 +152,24 @@ namespace Clide
                     singletons[type] = instance;
             }
             return instance;
+        }
+
+        /// <summary>
+        /// The constructor's arguments; null when one can't be resolved to a value of its type and a narrower
+        /// constructor is left.
+        /// </summary>
+        private object[] Resolve(ConstructorInfo constructor, bool narrowest)
+        {
+            try
+            {
+                var parameters = constructor.GetParameters();
+                var args = parameters.Select(Resolve).ToArray();
+                return narrowest || parameters.All(p => args[p.Position] == null || p.ParameterType.IsInstanceOfType(args[p.Position])) ? args : null;
+            }
+            catch (ActivationException) when (!narrowest)
+            {
+                return null;
+            }
         }
 
         private object Resolve(ParameterInfo parameter)

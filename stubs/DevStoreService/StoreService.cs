@@ -173,14 +173,18 @@ namespace DevStoreService
             }
 
             var id = path.Substring(path.LastIndexOf('/') + 1);
-            if (path.StartsWith("products/get/") && catalogue.Packages.TryGetValue(Guid.Parse(id), out data))
+            if (path.StartsWith("products/get/") && catalogue.Packages.ContainsKey(Guid.Parse(id)))
             {
+                var refused = user == null ? Text(out body, 401, "Not signed in.") : Unpaid(id, out body);
+                if (refused != null)
+                    return refused.Value;
+                data = catalogue.Packages[Guid.Parse(id)];
                 response.ContentType = "application/octet-stream";
                 return 200;
             }
 
             if (path.StartsWith("products/getdownloadurl/"))
-                return user == null ? Text(out body, 401, "Not signed in.") : Unpaid(id, out body) ?? Json(out body, Address + "products/get/" + id);
+                return user == null ? Text(out body, 401, "Not signed in.") : Unpaid(id, out body) ?? Json(out body, Address + "products/get/" + id + "?token=" + Uri.EscapeDataString(user));
 
             if (path.StartsWith("products/info/"))
             {
@@ -235,14 +239,14 @@ namespace DevStoreService
             return query["$top"] != null ? items.Take(int.Parse(query["$top"])) : items;
         }
 
-        /// <summary>The signed-in user of a request: a token this service issued, else null.</summary>
+        /// <summary>
+        /// The signed-in user of a request: a token this service issued (in the header, or in the query of
+        /// the download URL given to its user), else null.
+        /// </summary>
         string User(HttpListenerRequest request)
         {
             var header = request.Headers["Authorization"];
-            if (header == null)
-                return null;
-
-            var token = SimpleWebToken.GetTokenStringFromHeader(AuthenticationHeaderValue.Parse(header));
+            var token = header == null ? request.QueryString["token"] : SimpleWebToken.GetTokenStringFromHeader(AuthenticationHeaderValue.Parse(header));
             lock (tokens)
                 return token != null && tokens.Contains(token) ? token : null;
         }

@@ -122,6 +122,19 @@ namespace Tests.DevStore
         }
 
         [Fact]
+        public void AReSortShowsOnlyThePageInTheNewOrder()
+        {
+            var node = new PageNode(new SortSource { CurrentSortDescriptor = new ExpressionSortDescriptor<Product, int>("Most Downloads", x => x.DownloadCount, ListSortDirection.Descending) });
+            Locator.ResolveDependencies(node);
+            Assert.Equal(15, node.Extensions.Count);
+
+            Assert.True(node.SortSelectionChanged(new ExpressionSortDescriptor<Product, string>("Name", x => x.Name, ListSortDirection.Ascending)));
+
+            Assert.Equal(15, node.Extensions.Count);
+            Assert.Equal(catalogue.Products.OrderBy(p => p.Name).Take(15).Select(p => p.Name), node.Page);
+        }
+
+        [Fact]
         public void TheUpdatesNodeListsAnOlderInstalledExtension()
         {
             var installed = (ExtensionManagerService)Locator.GetInstance<SVsExtensionManager>();
@@ -191,6 +204,7 @@ namespace Tests.DevStore
             var release = catalogue.Products[2].CurrentRelease;
             var reported = new List<int>();
             var copy = new MemoryStream();
+            SignIn();
 
             using (var progress = new ProgressStream(client.GetProductStream(release, CancellationToken.None)))
             {
@@ -216,6 +230,15 @@ namespace Tests.DevStore
 
             Assert.False(client.IsAuthenticated);
             Assert.Null(new ProtectedStore().Retrieve());
+        }
+
+        [Fact]
+        public void ASignInTakesTheClientTheContainerMakes()
+        {
+            service.SignInCode = SignInDialog.Code;
+            var interactive = new InteractiveAuthenticationService(Locator.GetInstance<Func<IAuthenticationClient>>(), () => new SignInDialog(), new ClientHost(), Locator.GetInstance<IHttpClientFactory>());
+
+            Assert.True(interactive.Authenticate().IsAuthenticated);
         }
 
         [Fact]
@@ -254,6 +277,19 @@ namespace Tests.DevStore
         }
 
         [Fact]
+        public void APaidReleaseIsRefusedOnDownload()
+        {
+            var release = catalogue.Products[0].CurrentRelease;
+            release.FullPrice = 25m;
+            Assert.Equal((int)HttpStatusCode.Unauthorized, Assert.Throws<DataServiceClientException>(() => client.GetProductStream(release, CancellationToken.None)).StatusCode);
+            SignIn();
+
+            var refused = Assert.Throws<DataServiceClientException>(() => client.GetProductStream(release, CancellationToken.None));
+            Assert.Equal((int)HttpStatusCode.PaymentRequired, refused.StatusCode);
+            Assert.Equal("Payment required.", refused.Message);
+        }
+
+        [Fact]
         public void ARefusedRequestAndAMalformedReplyFail()
         {
             var refused = Assert.Throws<HttpEntityException>(() => client.Me.HasCurrentEula(EulaKind.User));
@@ -279,6 +315,52 @@ namespace Tests.DevStore
             public ExpressionSortDescriptor CurrentSortDescriptor { get; set; }
 
             public IList<Microsoft.VisualStudio.ExtensionsExplorer.IVsSortDescriptor> SortDescriptors => null;
+        }
+
+        /// <summary>
+        /// A market node on the calling thread that notes the products of the page it shows; the page's
+        /// entries stay empty (their view models name WPF images, which Mono lacks).
+        /// </summary>
+        class PageNode : MarketTreeNode
+        {
+            public PageNode(SortSource sortData) : base(null, sortData, MarketFilterKind.All, "All")
+            {
+            }
+
+            public IEnumerable<string> Page { get; private set; }
+
+            public override IUIThread UIThread => new ClientHost();
+
+            protected override ICollection<VsExtensionViewModel> GetExtensionsPage(int pageNumber)
+            {
+                var query = (IQueryable<Product>)typeof(MarketTreeNode).GetMethod("GetSortedExtensions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { DevStoreClient });
+                Page = query.Skip(pageNumber * 15 - 15).Take(15).Execute().Select(p => p.Name).ToList();
+                return new Entries { Count = Page.Count() };
+            }
+        }
+
+        /// <summary>A page of empty entries, enumerated as the node adds a page's entries to those it shows.</summary>
+        class Entries : ICollection<VsExtensionViewModel>, IEnumerable<Microsoft.VisualStudio.ExtensionsExplorer.IVsExtension>
+        {
+            public int Count { get; set; }
+
+            public bool IsReadOnly => true;
+
+            public IEnumerator<Microsoft.VisualStudio.ExtensionsExplorer.IVsExtension> GetEnumerator() => Enumerable.Repeat<Microsoft.VisualStudio.ExtensionsExplorer.IVsExtension>(null, Count).GetEnumerator();
+
+            IEnumerator<VsExtensionViewModel> IEnumerable<VsExtensionViewModel>.GetEnumerator() => throw new NotSupportedException();
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+            public void Add(VsExtensionViewModel item) => throw new NotSupportedException();
+
+            public void Clear() => throw new NotSupportedException();
+
+            public bool Contains(VsExtensionViewModel item) => false;
+
+            public void CopyTo(VsExtensionViewModel[] array, int arrayIndex) => throw new NotSupportedException();
+
+            public bool Remove(VsExtensionViewModel item) => false;
         }
 
         class View : IDialogWindow

@@ -11,6 +11,7 @@ namespace Eldalor.DevStore.Client.Authentication
 	/// <summary>
 	/// REST Client for the Authentication backend service.
 	/// </summary>
+	[Clide.CommonComposition.Component]
 	internal class AuthenticationClient : IAuthenticationClient
 	{
 		#region Fields

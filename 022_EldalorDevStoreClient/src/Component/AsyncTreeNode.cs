@@ -263,8 +263,9 @@ namespace Eldalor.DevStore.Client.Component
                 // Add all the results to this node and select the first result
                 UIThread.Invoke(() =>
                 {
-                    // Appends to the items already present without clearing them. An empty page
-                    // changes nothing and leaves no item selected.
+                    // The page takes the place of the items shown. An empty page leaves no item
+                    // selected.
+                    this.extensions.Clear();
                     this.extensions.AddRange(extensions);
 
                     var firstItem = this.extensions.FirstOrDefault();
