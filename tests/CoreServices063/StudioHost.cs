@@ -48,9 +48,7 @@ namespace Tests.CoreServices063
         // The extension manager, which the packages ask the shell's global provider for by the shell's id of it.
         public readonly ExtensionManagerService Extensions = new ExtensionManagerService();
 
-        private static readonly FieldInfo GlobalProvider = typeof(Microsoft.VisualStudio.Shell.ServiceProvider)
-            .GetFields(BindingFlags.Static | BindingFlags.NonPublic).First(f => f.FieldType == typeof(Microsoft.VisualStudio.Shell.ServiceProvider));
-        private readonly object globalProvider = GlobalProvider.GetValue(null);
+        private readonly object globalProvider = ShellGlobalProvider.Field.GetValue(null);
 
         public StudioHost(params Type[] exports)
         {
@@ -58,7 +56,7 @@ namespace Tests.CoreServices063
             shell.AddService(typeof(SVsOutputWindow), (container, type) => Output);
             shell.AddService(typeof(SComponentModel), (container, type) => componentModel);
             ATServiceProvider.SetServiceProvider(shell);
-            GlobalProvider.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new GlobalServices(Extensions)));
+            ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new GlobalServices(Extensions)));
         }
 
         // A service of another package, promoted to the shell.
@@ -70,7 +68,7 @@ namespace Tests.CoreServices063
         public void Dispose()
         {
             ATServiceProvider.SetServiceProvider(null);
-            GlobalProvider.SetValue(null, globalProvider);
+            ShellGlobalProvider.Field.SetValue(null, globalProvider);
         }
 
         private sealed class GlobalServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider

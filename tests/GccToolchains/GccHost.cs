@@ -39,9 +39,7 @@ namespace Tests.GccToolchains
             }
 
             // No shell runs here: the global provider the packages ask is one that has no services.
-            typeof(Microsoft.VisualStudio.Shell.ServiceProvider).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .First(f => f.FieldType == typeof(Microsoft.VisualStudio.Shell.ServiceProvider))
-                .SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new NoServices()));
+            ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new NoServices()));
         }
 
         public GccHost()

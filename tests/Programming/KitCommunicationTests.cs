@@ -40,7 +40,7 @@ namespace Tests.Programming
             // The shell's component model holds the USB manager that the Jungo library exports; the kit
             // service asks the shell's global provider for it.
             var model = new ComponentModel(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)));
-            FieldInfo global = typeof(ServiceProvider).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Single(f => f.FieldType == typeof(ServiceProvider));
+            FieldInfo global = ShellGlobalProvider.Field;
             object before = global.GetValue(null);
             global.SetValue(null, new ServiceProvider(new Shell(model)));
             ATServiceProvider.SetServiceProvider(new Shell(null));
