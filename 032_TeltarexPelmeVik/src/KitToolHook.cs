@@ -17,7 +17,7 @@ namespace Teltarex.PelmeVik
 			if (theEvent != "connected" || !t.IsEdbgOrPKoB())
 				return;
 
-			TargetService.MainThreadDispatcher.BeginInvoke(new Action(() =>
+			TargetService.MainThreadDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
 			{
 				var page = new PelmeVikWindow(t.ToolSerialNumber);
 				if (page.ShouldShowOnConnect())

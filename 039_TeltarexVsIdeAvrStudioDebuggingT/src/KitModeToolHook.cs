@@ -46,6 +46,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView
 				var commMode = t.GetCommModeProperties();
 				if (commMode.Valid) // Only available on PK4 and SNAP kits
 				{
+					kitModeToolStripMenuItem.Enabled = onlineNavigateItem.Enabled = true;
 					if (!menu.Items.Contains(kitModeToolStripMenuItem))
 					{
 						menu.Items.Add(kitModeToolStripMenuItem);
@@ -113,8 +114,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TargetView
 					}
 				}
 
-				// CanSwitchMode enables or disables both items, the web-page item included. This
-				// happens only on the kit-mode branch.
+				// CanSwitchMode enables or disables both items, the web-page item included.
 				if (kitMode.CanSwitchMode)
 				{
 					kitModeToolStripMenuItem.Enabled = true;

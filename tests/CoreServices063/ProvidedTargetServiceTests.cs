@@ -36,11 +36,14 @@ namespace Tests.CoreServices063
         {
             var hook = new Hook();
             StudioInterface.singleton.RegisterToolConnectHandler("^Simulator$", hook);
+            // The kit page's hook, as its package registers it, is told of an EDBG kit on the list too.
+            StudioInterface.singleton.RegisterToolConnectHandler(@".*", new Teltarex.PelmeVik.KitToolHook());
             using (var studio = new StudioHost())
             {
                 studio.AddService(typeof(SBackendService), backend.Backends);
                 var service = ATServiceProvider.GetService<STargetService, Teltarex.VsIde.AvrStudio.Services.TargetService.TargetService>();
-                service.GetTools();
+                service.AddNonDetectableTarget("com.teltarex.avrdbg.tool.edbg", "com.teltarex.avrdbg.connection.cmsis", string.Empty, "ATML0000");
+                Assert.Equal(2, service.GetTools().Count);
                 Assert.Equal("Simulator", hook.Connected.Single().ToolName);
                 // A tool already on the list is not announced again.
                 service.GetTools();
