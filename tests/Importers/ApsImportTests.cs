@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests.Importers
 {
+    [Collection("ATServiceProvider")]
     public class ApsImportTests
     {
         private const string GccAps =
@@ -74,6 +75,28 @@ namespace Tests.Importers
             Assert.Equal("ASSEMBLY", project.Language);
             Assert.Equal("tones.inc", project.GetFileList().First());
             Assert.EndsWith("beep.asm", project.GetFileList().Last());
+        }
+
+        [Fact]
+        public void Gcc_aps_imported_in_place_keeps_its_external_makefile_and_includes_from_the_output_folder()
+        {
+            using (new Tests.GccToolchains.GccHost())
+            {
+                var result = Load(GccAps, Avr4ProjectType.AVR_GCC8, (h, dir) =>
+                {
+                    // In place, as the selection page gives it by default: the project folder is the .aps folder.
+                    string folder = dir + Path.DirectorySeparatorChar;
+                    var project = new AvrStudio4GccProject(h, folder, folder);
+                    string makefile = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "release")).FullName, "Makefile");
+                    File.WriteAllText(makefile, "all:\n");
+                    project.GetExternalMakeFileConverter("release", dir, folder).Convert();
+                    var options = project.CreateToolChainConverter("default", dir).Convert().ToolchainOptions;
+                    return new { Makefile = File.ReadAllText(makefile), Includes = options.CCompiler.IncludePaths };
+                });
+
+                Assert.Equal("all:\n", result.Makefile);
+                Assert.Equal(new[] { Path.Combine("..", "inc") }, result.Includes);
+            }
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
 							// The path is made relative to an "OutPutFolder" below the new project
 							// folder, so relative paths gain one more ".." than from the project
 							// folder itself. Example: project C:\P, include C:\P\inc gives ..\inc.
-							var resulpath = GetRelativePath(_assemblerInfo.IncludePath, _sourceFolder, _studio5ProjectFolder + "\\OutPutFolder");
+							var resulpath = GetRelativePath(_assemblerInfo.IncludePath, _sourceFolder, _studio5ProjectFolder + Path.DirectorySeparatorChar + "OutPutFolder");
 							// A trailing separator is removed so the stored path ends in a folder
 							// name.
 							var tempPath = TrimTrailingBackSlash(resulpath);
@@ -114,7 +114,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
 					case 2:
 						if (!string.IsNullOrWhiteSpace(_assemblerInfo.V2IncludePath))
 						{
-							var between = GetRelativePath(_assemblerInfo.V2IncludePath, _sourceFolder, _studio5ProjectFolder + "\\OutPutFolder");
+							var between = GetRelativePath(_assemblerInfo.V2IncludePath, _sourceFolder, _studio5ProjectFolder + Path.DirectorySeparatorChar + "OutPutFolder");
 							var tempPath = TrimTrailingBackSlash(between);
 							projectToolchainSettings.IncludePaths.Add(tempPath);
 						}

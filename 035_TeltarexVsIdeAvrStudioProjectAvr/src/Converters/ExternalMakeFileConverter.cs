@@ -75,9 +75,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
                         string sourceFile = Path.Combine(SourceFolder, externalMakeFilePath);
                         Directory.CreateDirectory(targetPath);
                         string targetFile = Path.Combine(targetPath, Path.GetFileName(externalMakeFilePath));
-                        // A plain string comparison. When source and target are the same folder,
+                        // The full paths are compared. When source and target are the same folder,
                         // this prevents copying a file onto itself.
-                        if (sourceFile != targetFile)
+                        if (Path.GetFullPath(sourceFile) != Path.GetFullPath(targetFile))
                         {
                             // Overwrites an existing makefile. Throws if the source file does not
                             // exist.

@@ -117,11 +117,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
             // Both include and library paths are resolved with the same source folder and the same
             // "OutPutFolder" location under the new project folder. The compiler and assembler
             // share one include list instance.
-            IList<string> includeLocations = _gccProjectProperties.GetIncludeDirectoryList(_sourceFolder, this._studio5ProjectFolder + "\\OutPutFolder");
+            IList<string> includeLocations = _gccProjectProperties.GetIncludeDirectoryList(_sourceFolder, this._studio5ProjectFolder + System.IO.Path.DirectorySeparatorChar + "OutPutFolder");
             projectToolchainOptions.CCompiler.IncludePaths = includeLocations;
             projectToolchainOptions.Assembler.IncludePaths = includeLocations;
 
-            projectToolchainOptions.Linker.LibrarySearchPaths = _gccProjectProperties.GetLibDirectoryList(_sourceFolder, this._studio5ProjectFolder + "\\OutPutFolder");
+            projectToolchainOptions.Linker.LibrarySearchPaths = _gccProjectProperties.GetLibDirectoryList(_sourceFolder, this._studio5ProjectFolder + System.IO.Path.DirectorySeparatorChar + "OutPutFolder");
             projectToolchainOptions.Linker.Libraries = _gccProjectProperties.LibList;
 
             if (_gccProjectProperties.OptionsForAll != null)
