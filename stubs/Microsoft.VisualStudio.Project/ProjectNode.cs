@@ -604,13 +604,19 @@ namespace Microsoft.VisualStudio.Project
             return CreateFolderNodes(folder, null);
         }
 
+        /// <summary>Finds or creates the folder nodes of a relative path; the folders it creates are items of the project file.</summary>
         public HierarchyNode CreateFolderNodes(string path)
         {
-            return CreateFolderNodes(path, null);
+            return CreateFolderNodes(path, null, false);
         }
 
         /// <summary>Finds or creates the folder nodes of a relative path.</summary>
         public HierarchyNode CreateFolderNodes(string path, ProjectElement element)
+        {
+            return CreateFolderNodes(path, element, true);
+        }
+
+        private HierarchyNode CreateFolderNodes(string path, ProjectElement element, bool virtualFolders)
         {
             HierarchyNode parent = this;
             string current = string.Empty;
@@ -630,7 +636,8 @@ namespace Microsoft.VisualStudio.Project
                 }
                 if (folder == null)
                 {
-                    ProjectElement folderElement = i == parts.Length - 1 && element != null ? element : new ProjectElement(this, null, true);
+                    ProjectElement folderElement = i == parts.Length - 1 && element != null ? element
+                        : virtualFolders ? new ProjectElement(this, null, true) : new ProjectElement(this, current + "\\", ProjectFileConstants.Folder);
                     if (folderElement.IsVirtual)
                     {
                         folderElement.SetMetadata(ProjectFileConstants.Include, current + "\\");

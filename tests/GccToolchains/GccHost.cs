@@ -98,7 +98,7 @@ namespace Tests.GccToolchains
         }
 
 
-        private sealed class Provider : IServiceProvider
+        internal sealed class Provider : IServiceProvider
         {
             private readonly Func<Type, object> services;
 

@@ -1,9 +1,18 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Arduino.IDE;
 using Arduino.IDE.Library;
+using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Project.Arduino;
+using ObvaFen.Services;
+using Tests.GccToolchains;
+using Tests.Packs;
+using Tests.ProjectTypes;
 using Xunit;
 
 namespace Tests.Importers
@@ -18,7 +27,7 @@ namespace Tests.Importers
     public class ArduinoImportTests
     {
         // A small Arduino installation: one AVR board with a cpu menu, one plain board, a library and a sketch.
-        private static string MakeInstallation(string dir)
+        internal static string MakeInstallation(string dir)
         {
             var ide = Path.Combine(dir, "arduino");
             var avr = Directory.CreateDirectory(Path.Combine(ide, "hardware", "arduino", "avr")).FullName;
@@ -119,6 +128,90 @@ namespace Tests.Importers
                 Assert.Equal(new[] { "Servo = KEYWORD1", "attach = KEYWORD2" }, servo.Keywords.Select(k => k.ToString()));
                 Assert.Throws<ArgumentException>(() => new Arduino.IDE.Info.Service.ArduinoIDE(null));
                 Assert.Equal("1.8.19", new Arduino.IDE.Info.Service.ArduinoIDE(ide).Version);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+
+    // The import's projects are built on the toolchain and pack hosts, which swap the shell's global state.
+    [Collection("ATServiceProvider")]
+    public class ArduinoSketchImportTests
+    {
+        /// <summary>The shell's automation object for a name: its answer to each call, by the member's name.</summary>
+        private sealed class Automation : RealProxy
+        {
+            private readonly Func<string, object> answer;
+
+            private Automation(Type type, Func<string, object> answer) : base(type) { this.answer = answer; }
+
+            public static T Of<T>(Func<string, object> answer) => (T)new Automation(typeof(T), answer).GetTransparentProxy();
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return new ReturnMessage(answer(call.MethodName), null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void Imported_sketch_and_core_projects_build_in_that_order_into_the_sketch_elf()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            using (var gcc = new GccHost())
+            using (var packs = new PackHost())
+            try
+            {
+                var ide = ArduinoImportTests.MakeInstallation(dir);
+                var core = Directory.CreateDirectory(Path.Combine(ide, "hardware", "arduino", "avr", "cores", "arduino")).FullName;
+                File.WriteAllText(Path.Combine(core, "Arduino.h"), "#include <avr/io.h>\nvoid setup();\nvoid loop();\n");
+                File.WriteAllText(Path.Combine(core, "main.cpp"), "void setup();\nvoid loop();\nint main() { setup(); for (;;) loop(); }\n");
+                // The IDE's console, asked for the sketch's libraries: it names none.
+                File.WriteAllText(Path.Combine(ide, "arduino_debug.exe"), "#!/bin/sh\n");
+                Process.Start("chmod", "+x \"" + Path.Combine(ide, "arduino_debug.exe") + "\"").WaitForExit();
+                var sketch = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Blink")).FullName, "Blink.ino");
+                File.WriteAllText(sketch, "void setup() { DDRB = 0x20; }\nvoid loop() { PORTB ^= 0x20; }\n");
+                var context = new ArduinoWizardContext { FullPathToSketch = sketch, ArduinoIdeBaseDirectory = ide };
+                context.SelectedBoard = context.Boards.Single(b => b.Prefix == "uno");
+
+                packs.InstallShipped();
+                packs.AddDeviceService();
+                ATServiceProvider.SetServiceProvider(new Tests.ProjectSystem.ProjectReloadTests.Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                ProjectBuildTests.ProjectFolder(dir); // make and the shell utilities of the system
+                var replacements = new Dictionary<string, string>();
+                var creator = new ArduinoSolutionCreator(context, ref replacements);
+                // The solution's two projects from their templates, with the host's parameters.
+                var nodes = new List<Teltarex.CPPProjectSystem.CPPProjectNode>();
+                var projects = new List<EnvDTE.Project>();
+                EnvDTE.DTE dte = null;
+                foreach (var names in new[] { new[] { "Core", "ArduinoCore" }, new[] { "Sketch", "Blink" } })
+                {
+                    replacements["$guid1$"] = Guid.NewGuid().ToString();
+                    replacements["$safeprojectname$"] = names[1];
+                    var node = new Teltarex.CPPProjectSystem.CPPProjectNode();
+                    node.SetSite(new GccHost.NoServices());
+                    Guid iid = Guid.Empty;
+                    int canceled;
+                    node.Load(ProjectBuildTests.FromTemplate(Path.Combine("ArduinoSketch", names[0], names[0] + ".cppproj"), Path.Combine(dir, names[0] + ".cppproj"), replacements),
+                        Path.Combine(dir, "Solution", names[1]), names[1], (uint)__VSCREATEPROJFLAGS.CPF_CLONEFILE, ref iid, out canceled);
+                    nodes.Add(node);
+                    projects.Add(Automation.Of<EnvDTE.Project>(m => m == "get_Object" ? node : m == "get_DTE" ? dte : null));
+                }
+                var solution = Automation.Of<EnvDTE.Solution>(m => m == "get_Projects" ? Automation.Of<EnvDTE.Projects>(n => n == "GetEnumerator" ? projects.GetEnumerator() : null)
+                    : m == "get_SolutionBuild" ? Automation.Of<EnvDTE.SolutionBuild>(n => null) : null);
+                dte = Automation.Of<EnvDTE.DTE>(m => m == "get_Solution" ? solution : null);
+                var services = ATServiceProvider.GetServiceProvider();
+                ATServiceProvider.SetServiceProvider(new GccHost.Provider(type => type == typeof(SDTE) ? dte : services.GetService(type)));
+
+                creator.ProjectFinishedGenerating();
+                nodes.ForEach(node => node.BuildProject.Save());
+
+                Assert.Contains("Blink.cpp", ((IProjectHandle)nodes[1]).GetFiles());
+                var engine = new BuildEngine();
+                Assert.True(ProjectBuildTests.BuildC(nodes[0].FileName, engine) && ProjectBuildTests.BuildC(nodes[1].FileName, engine), string.Join("\n", engine.Errors.Concat(engine.Messages)));
+                Assert.True(File.Exists(Path.Combine(dir, "Solution", "Blink", "Debug", "Blink.elf")));
             }
             finally
             {

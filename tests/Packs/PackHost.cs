@@ -75,6 +75,19 @@ namespace Tests.Packs
             }
         }
 
+        /// <summary>
+        /// Installs the packs shipped with the program: their folders are copied into the repository.
+        /// </summary>
+        public void InstallShipped()
+        {
+            string shipped = Path.Combine(Path.GetDirectoryName(Source), "packs");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Repository + file.Substring(shipped.Length)));
+                File.Copy(file, Repository + file.Substring(shipped.Length));
+            }
+        }
+
         public void Dispose()
         {
             core.Dispose();

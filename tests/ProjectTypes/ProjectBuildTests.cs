@@ -85,7 +85,7 @@ namespace Tests.ProjectTypes
         }
 
         /// <summary>A project made from a shipped New Project template, its parameters replaced as the host replaces them.</summary>
-        private static string FromTemplate(string template, string path, Dictionary<string, string> replacements)
+        internal static string FromTemplate(string template, string path, Dictionary<string, string> replacements)
         {
             string text = File.ReadAllText(Path.Combine(Bin, "ProjectTemplates", template));
             File.WriteAllText(path, replacements.Aggregate(text, (t, r) => t.Replace(r.Key, r.Value)));
@@ -122,12 +122,13 @@ namespace Tests.ProjectTypes
         {
             using (var collection = Collection())
             {
-                ProjectInstance project = collection.LoadProject(projectFile).CreateProjectInstance();
+                // The host builds a configuration of the project: its Debug one.
+                ProjectInstance project = collection.LoadProject(projectFile, new Dictionary<string, string> { { "Configuration", "Debug" } }, null).CreateProjectInstance();
                 Func<string, string> p = project.GetPropertyValue;
                 var compile = new RunCompilerTask
                 {
                     BuildEngine = engine, Project = p("MSBuildProjectName"), ProjectFile = p("MSBuildProjectFullPath"), Directory = p("MSBuildProjectDirectory"),
-                    Configuration = p("Configuration"), ToolchainName = p("ToolchainName"), ToolchainFlavour = p("ToolchainFlavour"), Language = p("Language"),
+                    Configuration = p("Configuration"), ToolchainName = p("ToolchainName"), ToolchainFlavour = p("ToolchainFlavour"), ToolchainSettings = p("ToolchainSettings"), Language = p("Language"),
                     OutputType = p("OutputType"), OutputFileName = p("OutputFileName"), OutputFileExtension = p("OutputFileExtension"), AvrDevice = p("avrdevice"),
                     ContentList = project.GetItems("Compile").ToArray<ITaskItem>(), FolderList = project.GetItems("Folder").ToArray<ITaskItem>(),
                 };
@@ -363,12 +364,7 @@ namespace Tests.ProjectTypes
             using (var packs = new PackHost())
             {
                 // The pack repository holds the pack shipped with the program.
-                string shipped = Path.Combine(Bin, "packs");
-                foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(PackHost.Repository + file.Substring(shipped.Length)));
-                    File.Copy(file, PackHost.Repository + file.Substring(shipped.Length));
-                }
+                packs.InstallShipped();
                 // The pack's header, not the assembler's own file of that name, is the one included.
                 File.AppendAllText(Path.Combine(PackHost.Repository, "Teltarex", "Devices_DFP", "1.0.0", "avrasm", "inc", "m328Pdef.inc"), ".equ LED = 5\n");
                 packs.AddDeviceService();

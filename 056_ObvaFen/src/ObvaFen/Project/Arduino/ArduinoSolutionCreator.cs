@@ -70,6 +70,7 @@ namespace ObvaFen.Project.Arduino
                     coreAssets = asset.GetMenuItem();
 
             }
+            replacementsDictionary["$selecteddevice$"] = wizardContext.SelectedVariant.Mcu;
 
             try
             {

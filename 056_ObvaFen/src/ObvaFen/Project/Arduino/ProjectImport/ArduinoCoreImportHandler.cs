@@ -18,6 +18,8 @@ namespace ObvaFen.Project.Arduino.ProjectImport
         public override void RunTasks()
         {
             base.RunTasks();
+            // A library is named lib<name>, by which the sketch's linker finds it.
+            projectHandle.SetProperty("OutputFileName", "lib" + projectHandle.Name);
             ArduinoSourceFilesManager.Copy(projectHandle, GetApplicableFiles());
 
             // Runs only for SAM boards, after the sources are copied.

@@ -8,8 +8,9 @@ using ObvaFen.Project.Arduino.ProjectImport;
 namespace ObvaFen.Project.Arduino.ProjectImport
 {
     /// <summary>
-    /// Configures the sketch project. It copies only the linker-script files, adds include paths to
-    /// the core headers, and adds the linker file command when the flavour asks for it.
+    /// Configures the sketch project. It copies only the linker-script files, adds the sketch as a C++
+    /// source, adds include paths to the core headers and the core library to the linker, and adds
+    /// the linker file command when the flavour asks for it.
     /// </summary>
     class ArduinoSketchImportHandler : ImportHandlerBase
     {
@@ -22,8 +23,10 @@ namespace ObvaFen.Project.Arduino.ProjectImport
             base.RunTasks();
 
             ArduinoSourceFilesManager.Copy(projectHandle, GetApplicableFiles());
+            AddSketch();
 
             SetupIncludePaths();
+            SetupCoreLibrary();
             if (projectFlavour.CustomLinkerFileCommand)
             {
                 SetupLinkerScriptFile();
@@ -52,6 +55,33 @@ namespace ObvaFen.Project.Arduino.ProjectImport
                 {
                     YummyYummySugarCandy.Commit(projectHandle, options, configName);
                 }
+            }
+        }
+
+        /// <summary>
+        /// As Arduino builds a sketch: its text compiled as C++ after an include of Arduino.h, here
+        /// as a source of the project named after the sketch.
+        /// </summary>
+        private void AddSketch()
+        {
+            var source = Path.Combine(projectHandle.ProjectFolder, Path.GetFileNameWithoutExtension(wizardContext.FullPathToSketch) + ".cpp");
+            File.WriteAllText(source, "#include <Arduino.h>\n" + File.ReadAllText(wizardContext.FullPathToSketch));
+            projectHandle.AddFile(source, string.Empty, false, null, null, true);
+        }
+
+        /// <summary>
+        /// The linker takes the core project's library from that project's output folder of the same
+        /// configuration.
+        /// </summary>
+        private void SetupCoreLibrary()
+        {
+            var core = ArduinoProjectTypeUtils.Core;
+            foreach (var configName in projectHandle.GetConfigNames())
+            {
+                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                options.Linker.Libraries.Add(core.GetProperty("OutputFileName"));
+                options.Linker.LibrarySearchPaths.Add(Path.Combine(Cananicalize(core.ProjectFolder), configName));
+                YummyYummySugarCandy.Commit(projectHandle, options, configName);
             }
         }
 
