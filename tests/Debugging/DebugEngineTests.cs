@@ -396,10 +396,11 @@ namespace Tests.Debugging
         }
 
         /// <summary>
-        /// A host object of which the session reads a few values (or none): every other member answers its default. It
-        /// stands for every interface that it is asked for, as a service both names and is the service.
+        /// A host object of which the code reads a few values (or none), a value given as a function being asked anew at
+        /// each call: every other member answers its default. It stands for every interface that it is asked for, as a
+        /// service both names and is the service.
         /// </summary>
-        private class HostObject : RealProxy, IRemotingTypeInfo
+        internal class HostObject : RealProxy, IRemotingTypeInfo
         {
             private readonly Dictionary<string, object> values;
 
@@ -427,7 +428,7 @@ namespace Tests.Debugging
                 object value;
                 if (!values.TryGetValue(call.MethodName.Replace("get_", ""), out value) && type.IsValueType && type != typeof(void))
                     value = Activator.CreateInstance(type);
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+                return new ReturnMessage(value is Func<object> ask ? ask() : value, null, 0, call.LogicalCallContext, call);
             }
         }
     }

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Arduino.IDE;
 using Arduino.IDE.Library;
 using Microsoft.VisualStudio.Shell.Interop;
 using ObvaFen.Project.Arduino;
 using ObvaFen.Services;
+using HostObject = Tests.Debugging.DebugEngineTests.HostObject;
 using Tests.GccToolchains;
 using Tests.Packs;
 using Tests.ProjectTypes;
@@ -140,22 +139,6 @@ namespace Tests.Importers
     [Collection("ATServiceProvider")]
     public class ArduinoSketchImportTests
     {
-        /// <summary>The shell's automation object for a name: its answer to each call, by the member's name.</summary>
-        private sealed class Automation : RealProxy
-        {
-            private readonly Func<string, object> answer;
-
-            private Automation(Type type, Func<string, object> answer) : base(type) { this.answer = answer; }
-
-            public static T Of<T>(Func<string, object> answer) => (T)new Automation(typeof(T), answer).GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                return new ReturnMessage(answer(call.MethodName), null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void Imported_sketch_and_core_projects_build_in_that_order_into_the_sketch_elf()
         {
@@ -185,7 +168,8 @@ namespace Tests.Importers
                 // The solution's two projects from their templates, with the host's parameters.
                 var nodes = new List<Teltarex.CPPProjectSystem.CPPProjectNode>();
                 var projects = new List<EnvDTE.Project>();
-                EnvDTE.DTE dte = null;
+                var solution = new Dictionary<string, object>();
+                var dte = HostObject.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Solution", HostObject.Create<EnvDTE.Solution>(solution) } });
                 foreach (var names in new[] { new[] { "Core", "ArduinoCore" }, new[] { "Sketch", "Blink" } })
                 {
                     replacements["$guid1$"] = Guid.NewGuid().ToString();
@@ -197,11 +181,10 @@ namespace Tests.Importers
                     node.Load(ProjectBuildTests.FromTemplate(Path.Combine("ArduinoSketch", names[0], names[0] + ".cppproj"), Path.Combine(dir, names[0] + ".cppproj"), replacements),
                         Path.Combine(dir, "Solution", names[1]), names[1], (uint)__VSCREATEPROJFLAGS.CPF_CLONEFILE, ref iid, out canceled);
                     nodes.Add(node);
-                    projects.Add(Automation.Of<EnvDTE.Project>(m => m == "get_Object" ? node : m == "get_DTE" ? dte : null));
+                    projects.Add(HostObject.Create<EnvDTE.Project>(new Dictionary<string, object> { { "Object", node }, { "DTE", dte } }));
                 }
-                var solution = Automation.Of<EnvDTE.Solution>(m => m == "get_Projects" ? Automation.Of<EnvDTE.Projects>(n => n == "GetEnumerator" ? projects.GetEnumerator() : null)
-                    : m == "get_SolutionBuild" ? Automation.Of<EnvDTE.SolutionBuild>(n => null) : null);
-                dte = Automation.Of<EnvDTE.DTE>(m => m == "get_Solution" ? solution : null);
+                solution["Projects"] = HostObject.Create<EnvDTE.Projects>(new Dictionary<string, object> { { "GetEnumerator", new Func<object>(() => projects.GetEnumerator()) } });
+                solution["SolutionBuild"] = HostObject.Create<EnvDTE.SolutionBuild>();
                 var services = ATServiceProvider.GetServiceProvider();
                 ATServiceProvider.SetServiceProvider(new GccHost.Provider(type => type == typeof(SDTE) ? dte : services.GetService(type)));
 
