@@ -334,7 +334,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 				return;
 			}
 			// FinishLaunch is marshalled to the main thread because it raises IDE events.
-			TargetService.MainThreadDispatcher.BeginInvoke(new System.Threading.WaitCallback(FinishLaunch), new Object[1]);
+			TargetService.MainThreadDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => FinishLaunch(null)));
 			return;
 		}
 		

@@ -16,7 +16,7 @@ namespace Tests.Importers
   <AVRGCCPLUGIN>
     <FILES><SOURCEFILE>main.c</SOURCEFILE><SOURCEFILE>led.c</SOURCEFILE><HEADERFILE>led.h</HEADERFILE><OTHERFILE>default\blink.lss</OTHERFILE></FILES>
     <CONFIGS>
-      <CONFIG><NAME>default</NAME><USESEXTERNALMAKEFILE>NO</USESEXTERNALMAKEFILE><EXTERNALMAKEFILE>default\Makefile</EXTERNALMAKEFILE><PART>atmega328p</PART><HEX>1</HEX><LIST>1</LIST><MAP>1</MAP><OUTPUTFILENAME>blink</OUTPUTFILENAME><OUTPUTDIR>default\</OUTPUTDIR><ISDIRTY>1</ISDIRTY><OPTIONS/><INCDIRS><INCLUDE>inc\</INCLUDE></INCDIRS><LIBDIRS/><LIBS><LIB>libm.a</LIB></LIBS><LINKOBJECTS/><OPTIONSFORALL>-Wall -gdwarf-2 -Os</OPTIONSFORALL><LINKEROPTIONS>-Wl,--defsym=__stack=0x800</LINKEROPTIONS><SEGMENTS/></CONFIG>
+      <CONFIG><NAME>default</NAME><USESEXTERNALMAKEFILE>NO</USESEXTERNALMAKEFILE><EXTERNALMAKEFILE>default\Makefile</EXTERNALMAKEFILE><PART>atmega328p</PART><HEX>1</HEX><LIST>1</LIST><MAP>1</MAP><OUTPUTFILENAME>blink</OUTPUTFILENAME><OUTPUTDIR>default\</OUTPUTDIR><ISDIRTY>1</ISDIRTY><OPTIONS/><INCDIRS><INCLUDE>inc\</INCLUDE></INCDIRS><LIBDIRS><LIBDIR>lib\</LIBDIR></LIBDIRS><LIBS><LIB>libm.a</LIB></LIBS><LINKOBJECTS/><OPTIONSFORALL>-Wall -gdwarf-2 -Os</OPTIONSFORALL><LINKEROPTIONS>-Wl,--defsym=__stack=0x800</LINKEROPTIONS><SEGMENTS/></CONFIG>
       <CONFIG><NAME>release</NAME><USESEXTERNALMAKEFILE>YES</USESEXTERNALMAKEFILE><EXTERNALMAKEFILE>release\Makefile</EXTERNALMAKEFILE><PART>atmega328p</PART><OUTPUTFILENAME>blink.elf</OUTPUTFILENAME><OUTPUTDIR>release\</OUTPUTDIR><OPTIONSFORALL>-O2</OPTIONSFORALL><LINKEROPTIONS></LINKEROPTIONS></CONFIG>
     </CONFIGS>
     <LASTCONFIG>release</LASTCONFIG><USES_WINAVR>1</USES_WINAVR><GCC_LOC></GCC_LOC><MAKE_LOC></MAKE_LOC>
@@ -91,11 +91,12 @@ namespace Tests.Importers
                     File.WriteAllText(makefile, "all:\n");
                     project.GetExternalMakeFileConverter("release", dir, folder).Convert();
                     var options = project.CreateToolChainConverter("default", dir).Convert().ToolchainOptions;
-                    return new { Makefile = File.ReadAllText(makefile), Includes = options.CCompiler.IncludePaths };
+                    return new { Makefile = File.ReadAllText(makefile), Includes = options.CCompiler.IncludePaths, Libraries = options.Linker.LibrarySearchPaths };
                 });
 
                 Assert.Equal("all:\n", result.Makefile);
                 Assert.Equal(new[] { Path.Combine("..", "inc") }, result.Includes);
+                Assert.Equal(new[] { Path.Combine("..", "lib") }, result.Libraries);
             }
         }
 

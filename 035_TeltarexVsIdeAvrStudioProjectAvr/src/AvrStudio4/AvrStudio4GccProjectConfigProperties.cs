@@ -99,8 +99,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.AvrStudio4 
 
             foreach (String libPath in LibDirList)
             {
-                // Unlike the include folders, trailing separators are kept here.
-                String AbsPath = Path.IsPathRooted(libPath) ? libPath : Path.Combine(rootPath, libPath);
+                // As for the include folders, the trailing separator is removed.
+                String AbsPath = TrimTrailingBackSlash(Path.IsPathRooted(libPath) ? libPath : Path.Combine(rootPath, libPath));
                 String relPath = PackageUtilities.MakeRelative(studio5ProjectFolder, AbsPath);
 
                 returnLibDirList.Add(relPath);
