@@ -149,13 +149,15 @@ namespace Tests.Importers
             {
                 var ide = ArduinoImportTests.MakeInstallation(dir);
                 var core = Directory.CreateDirectory(Path.Combine(ide, "hardware", "arduino", "avr", "cores", "arduino")).FullName;
-                File.WriteAllText(Path.Combine(core, "Arduino.h"), "#include <avr/io.h>\nvoid setup();\nvoid loop();\n");
-                File.WriteAllText(Path.Combine(core, "main.cpp"), "void setup();\nvoid loop();\nint main() { setup(); for (;;) loop(); }\n");
+                File.WriteAllText(Path.Combine(core, "Arduino.h"), "#include <avr/io.h>\n#include \"pins_arduino.h\"\nvoid setup();\nvoid loop();\n");
+                File.WriteAllText(Path.Combine(core, "main.cpp"), "#include \"Arduino.h\"\nint main() { setup(); for (;;) loop(); }\n");
+                var variant = Directory.CreateDirectory(Path.Combine(ide, "hardware", "arduino", "avr", "variants", "standard")).FullName;
+                File.WriteAllText(Path.Combine(variant, "pins_arduino.h"), "#define LED_BUILTIN 13\n");
                 // The IDE's console, asked for the sketch's libraries: it names none.
                 File.WriteAllText(Path.Combine(ide, "arduino_debug.exe"), "#!/bin/sh\n");
                 Process.Start("chmod", "+x \"" + Path.Combine(ide, "arduino_debug.exe") + "\"").WaitForExit();
                 var sketch = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Blink")).FullName, "Blink.ino");
-                File.WriteAllText(sketch, "void setup() { DDRB = 0x20; }\nvoid loop() { PORTB ^= 0x20; }\n");
+                File.WriteAllText(sketch, "void setup() { DDRB = 1 << (LED_BUILTIN - 8); }\nvoid loop() { PORTB ^= 0x20; }\n");
                 var context = new ArduinoWizardContext { FullPathToSketch = sketch, ArduinoIdeBaseDirectory = ide };
                 context.SelectedBoard = context.Boards.Single(b => b.Prefix == "uno");
 
@@ -192,6 +194,7 @@ namespace Tests.Importers
                 nodes.ForEach(node => node.BuildProject.Save());
 
                 Assert.Contains("Blink.cpp", ((IProjectHandle)nodes[1]).GetFiles());
+                Assert.True(File.Exists(Path.Combine(dir, "Solution", "ArduinoCore", "src", "core", "main.cpp")));
                 var engine = new BuildEngine();
                 Assert.True(ProjectBuildTests.BuildC(nodes[0].FileName, engine) && ProjectBuildTests.BuildC(nodes[1].FileName, engine), string.Join("\n", engine.Errors.Concat(engine.Messages)));
                 Assert.True(File.Exists(Path.Combine(dir, "Solution", "Blink", "Debug", "Blink.elf")));

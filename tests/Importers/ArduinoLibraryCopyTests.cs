@@ -57,7 +57,7 @@ namespace Tests.Importers
                 var project = new NotingProject();
 
                 // As the library import lays out one library.
-                ArduinoSourceFilesManager.Copy(project, new[]
+                new ArduinoSourceFilesManager(project).Copy(new[]
                 {
                     new ArduinoFileCopyInfo(Path.Combine("include", "libraries"), ArduinoFileType.Header, Path.Combine(dir, "Servo"), "Servo"),
                     new ArduinoFileCopyInfo(Path.Combine("src", "libraries"), ArduinoFileType.SourceFile, Path.Combine(dir, "Servo"), "Servo"),
@@ -65,9 +65,9 @@ namespace Tests.Importers
 
                 Assert.Equal(new[]
                 {
-                    Path.Combine("include", "libraries", "Servo", "src", "Servo.h"),
-                    Path.Combine("include", "libraries", "Servo", "src", "avr", "ServoTimers.hpp"),
-                    Path.Combine("src", "libraries", "Servo", "src", "avr", "Servo.cpp"),
+                    Path.Combine("include", "libraries", "Servo", "src"),
+                    Path.Combine("include", "libraries", "Servo", "src", "avr"),
+                    Path.Combine("src", "libraries", "Servo", "src", "avr"),
                 }, project.Added.Select(a => a.Item2).OrderBy(p => p, StringComparer.Ordinal));
             }
             finally

@@ -20,7 +20,28 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 
         internal static IEnumerable<ArduinoFileCopyResult> Copy(IProjectHandle projectHandle, IEnumerable<ArduinoFileCopyInfo> copyInfos)
         {
-            return new ArduinoSourceFilesManager(projectHandle).Copy(copyInfos);
+            var results = new ArduinoSourceFilesManager(projectHandle).Copy(copyInfos);
+            // The destination folder of each copied header info is an include path, of each linker
+            // script info a library search path, in every configuration.
+            var lookupInfos = copyInfos.Where(info => info.SetupLookupPaths && Directory.Exists(info.SourceFolder));
+            foreach (var configName in projectHandle.GetConfigNames())
+            {
+                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                options = YummyYummySugarCandy.SetIncludePaths(options, lookupInfos.Where(info => info.Type == ArduinoFileType.Header).Select(LookupPath));
+                foreach (var path in lookupInfos.Where(info => info.Type == ArduinoFileType.LinkerScript).Select(LookupPath).Where(path => !options.Linker.LibrarySearchPaths.Contains(path)))
+                {
+                    options.Linker.LibrarySearchPaths.Add(path);
+                }
+                YummyYummySugarCandy.Commit(projectHandle, options, configName);
+            }
+            return results;
+        }
+
+        private static string LookupPath(ArduinoFileCopyInfo info)
+        {
+            // Below the project folder, joined with the platform's separator and without the trailing
+            // one that would end a quoted -I"..." argument.
+            return Path.Combine("$(ProjectDir)", info.DestinationPath.Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar));
         }
 
         internal IEnumerable<ArduinoFileCopyResult> Copy(IEnumerable<ArduinoFileCopyInfo> copyInfos)
@@ -36,7 +57,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
                 foreach (var file in Directory.EnumerateFiles(info.SourceFolder, info.Filter, info.SearchOption).Select(Path.GetFullPath))
                 {
                     var destination = Path.Combine(info.DestinationPath, file.Substring(sourceRoot.Length));
-                    projectHandle.AddFile(file, destination, info.Link, null, null, info.Overwrite);
+                    projectHandle.AddFile(file, Path.GetDirectoryName(destination), info.Link, null, null, info.Overwrite);
                     results.Add(new ArduinoFileCopyResult { CreatedPath = destination, FileType = info.Type });
                 }
             }
