@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text;
 using AvrGccLanguage.PreprocessorLexing;
 using AvrGccLanguage.PreprocessorParsing;
 using Teltarex.AvrGCCLanguage.PreprocessorAST;
@@ -24,6 +26,20 @@ namespace Tests.GccLanguage
             Assert.IsType<PPTextNode>(condition.IfNode.Children.Single());
             Assert.IsType<PPTextNode>(condition.ElseNode.Children.Single());
             Assert.Equal("F_CPU", ((PPUndefNode)nodes[3]).Identifier);
+        }
+
+        [Fact]
+        public void AUtf16FileWithByteOrderMarkIsScannedToItsEnd()
+        {
+            var text = "#define F_CPU 8000000UL\n";
+            foreach (var encoding in new[] { Encoding.Unicode, Encoding.BigEndianUnicode })
+            {
+                var bytes = encoding.GetPreamble().Concat(encoding.GetBytes(text)).ToArray();
+                var parser = new PreprocessorParser { scanner = new BackslashNewlineEscapingScanner(new MemoryStream(bytes)) };
+
+                Assert.True(parser.Parse());
+                Assert.Equal("F_CPU", ((PPDefineNode)parser.FileNode.Children.Single()).Identifier);
+            }
         }
     }
 }

@@ -580,6 +580,8 @@ public Scanner() {
         public override int Read() {
             int c1 = bStrm.ReadByte();
             int c2 = bStrm.ReadByte();
+            if (c1 < 0 || c2 < 0) {delta = 0; return ScanBuff.EOF;}
+            delta = 2;
             return (c1<<8) + c2;
         }
     }
@@ -589,6 +591,8 @@ public Scanner() {
         public override int Read() {
             int c2 = bStrm.ReadByte();
             int c1 = bStrm.ReadByte();
+            if (c1 < 0 || c2 < 0) {delta = 0; return ScanBuff.EOF;}
+            delta = 2;
             return (c1<<8) + c2;
         }
     }
