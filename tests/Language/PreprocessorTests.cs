@@ -29,6 +29,15 @@ namespace Tests.GccLanguage
         }
 
         [Fact]
+        public void AnEmptyFileGivesAFileNodeWithoutChildren()
+        {
+            var parser = new PreprocessorParser { scanner = new BackslashNewlineEscapingScanner(new MemoryStream(new byte[0])) };
+
+            Assert.True(parser.Parse());
+            Assert.Empty(parser.FileNode.Children);
+        }
+
+        [Fact]
         public void AUtf16FileWithByteOrderMarkIsScannedToItsEnd()
         {
             var text = "#define F_CPU 8000000UL\n";

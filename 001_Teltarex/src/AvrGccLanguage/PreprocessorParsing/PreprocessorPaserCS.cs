@@ -151,12 +151,13 @@ namespace AvrGccLanguage.PreprocessorParsing
                     // 5 appends to it, so this list grows as items are reduced and becomes the
                     // file's Children.
                     yyval.fileNode.Children = value_stack.array[value_stack.top - 1].generalNodes;
-                    // Only this rule stores the finished tree. FileNode is set once the whole file
-                    // reduces to a non-empty group.
+                    // This rule and the empty-file rule store the finished tree. FileNode is set
+                    // once the whole file reduces.
                     this.FileNode = yyval.fileNode;
                     break;
                 case 3:
                     yyval.fileNode = new PPFileNode();
+                    this.FileNode = yyval.fileNode;
                     break;
                 case 4:
                     yyval.generalNodes = new List<PPNode>() { value_stack.array[value_stack.top - 1].generalNode };
