@@ -108,6 +108,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
 
             public int Next(uint celt, string[] rgelt, out uint pceltFetched)
             {
+                pceltFetched = 0;
                 if (collectionEnumerator == null)
                 {
                     collectionEnumerator = collection.GetEnumerator();
@@ -121,11 +122,11 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
                     }
 
                     rgelt[i] = collectionEnumerator.Current;
+                    pceltFetched++;
                 }
 
-                // pceltFetched reports the array length, not the number of items actually filled.
-                pceltFetched = (uint)rgelt.Length;
-                return VSConstants.S_OK;
+                // pceltFetched reports the number of items actually filled.
+                return pceltFetched == celt ? VSConstants.S_OK : VSConstants.S_FALSE;
             }
 
             public int Reset()
@@ -427,9 +428,9 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
                     {
                         if (!string.IsNullOrEmpty(expansion.shortcut))
                         {
-                            // Add throws if two snippets share a shortcut; entries without a
-                            // shortcut are skipped.
-                            _expansionsDictionary.Add(expansion.shortcut, expansion);
+                            // A later snippet with the same shortcut replaces an earlier one;
+                            // entries without a shortcut are skipped.
+                            _expansionsDictionary[expansion.shortcut] = expansion;
                         }
                     }
                 }
@@ -499,6 +500,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
             if (!BracketPairType.IsCharAValidBracketType(ch) && index + 1 < request.Text.Length)
             {
                 index++;
+                startIndex++;
                 ch = request.Text[index];
             }
 
@@ -510,7 +512,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
 
                 if (partnerIndex.HasValue)
                 {
-                    // The first span runs from the bracket before the caret to the caret column.
+                    // The first span covers the bracket found next to the caret.
                     request.Sink.FoundMatchingBrace = true;
 
                     int line;
@@ -524,7 +526,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
                                 iStartLine = request.Line,
                                 iEndLine = request.Line,
                                 iStartIndex = startIndex,
-                                iEndIndex = request.Col
+                                iEndIndex = startIndex + 1
                             }, 
                         new TextSpan
                             {
