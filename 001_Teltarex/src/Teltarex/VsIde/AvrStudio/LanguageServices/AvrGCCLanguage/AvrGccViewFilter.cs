@@ -205,6 +205,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage
             {
                 // Go to next expansion - select default value.
                 expansionProvider.ExpansionSession.GoToNextExpansionField(1);
+                return true;
             } 
 
             // In template editing mode the Tab belongs to the session, so the base handles it.
