@@ -23,6 +23,14 @@ namespace Tests.GccLanguage
             Assert.Equal("\t}", tabbed.Text[2]);
         }
 
+        [Fact]
+        public void ClosingBraceOnAnIndentedSpacesLineAlignsWithItsOpeningLine()
+        {
+            var source = new Lines(false, "    if (x) {", "        y++;", "        }");
+            new LineIndenter(source, View()).SetIndentationForNextLine(2, 9, true, false);
+            Assert.Equal("    }", source.Text[2]);
+        }
+
         private static IVsTextView View()
         {
             return (IVsTextView)new NoOpProxy().GetTransparentProxy();

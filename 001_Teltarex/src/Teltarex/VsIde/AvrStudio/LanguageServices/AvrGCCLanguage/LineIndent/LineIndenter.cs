@@ -107,7 +107,14 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.AvrGCCLanguage.LineIndent
                 // With spaces only, one space is written per level unit, and the caret column
                 // equals the level.
                 indentation = string.Empty.PadRight(indentLevel);
-                _source.SetText(lineNumber, 0, indentation);
+                if (!detent)
+                {
+                    _source.SetText(lineNumber, 0, indentation);
+                }
+                else
+                {
+                    _source.DetentOneLevel(lineNumber, indentation);
+                }
                 _view.SetCaretPos(lineNumber, indentLevel);
             }
         }
