@@ -194,6 +194,11 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
                 {
                     // CurrentDispatcher belongs to the calling thread. HookUpdates has to run on
                     // the UI thread so that listener refreshes land there.
+                    if (m_listener != null)
+                    {
+                        m_observer.RemoveListener(m_listener);
+                        m_memoryObserver.RemoveListener(m_listener);
+                    }
                     m_listener = new ProcessorViewRefresher(this, System.Windows.Threading.Dispatcher.CurrentDispatcher);
                     m_observer = tgt.RegistersProxy;
                     // Hook up a TCF observer for processor view updates
@@ -397,6 +402,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
             }
 
             Adapter.Refresh();
+
+            if (null == m_collectionView)
+                return;
 
             // Entries update in view order. Updating the cycle counter also updates the stopwatch
             // through its PropertyChanged handler.
