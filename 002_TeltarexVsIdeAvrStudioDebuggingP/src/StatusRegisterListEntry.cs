@@ -31,16 +31,19 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
 
                 // The value is masked, not shifted, so a set flag at bit 3 reads as 8, not 1. It
                 // is read only here because Update does nothing.
+                _mask = (ulong)AvrDeviceProxy.GetStoredRegisterBitMask(device, Group, Name);
                 Value = (ulong)(Adapter.GetRegisterValue(Group) & AvrDeviceProxy.GetStoredRegisterBitMask(device,Group, Name));
                 Content = Name;
             }
+
+            private readonly ulong _mask;
 
             override public void SetValue(ulong newValue)
             {
                 // Set the value into *my* register using bitmask
                 ulong oldSregValue = Adapter.GetRegisterValue(Group);
                 // Calculate value of SREG
-                ulong newSregValue = (oldSregValue | newValue);
+                ulong newSregValue = (newValue != 0) ? (oldSregValue | _mask) : (oldSregValue & ~_mask);
 
                 // Write value into SREG
                 Adapter.SetRegisterValue(Group, newSregValue);
@@ -56,7 +59,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
                 if (!string.IsNullOrEmpty(stringValue))
                 {
                     // Convert to int first.
-                    SetValue(Convert.ToUInt64(stringValue));
+                    try
+                    {
+                        SetValue(Convert.ToUInt64(stringValue));
+                    }
+                    catch (FormatException)
+                    {
+                    }
 
                 }
             }
