@@ -956,7 +956,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
 
                 var studiodir = Utils.Installation.GetInstallDirectory();
 
-                var arguments = new List<string> { studiodir };
+                var arguments = new List<string> { "\"" + studiodir + "\"" };
 
                 if (workingDirectory != null)
                     arguments.Add("\"" + workingDirectory + "\"");
@@ -1525,11 +1525,14 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
             else
             {
                 DebugTarget target = this.TargetServiceObj.GetCurrentTarget();
-                List<KeyValuePair<string, string>> configuredMemorySegments = target.MemSegments;
+                List<KeyValuePair<string, string>> configuredMemorySegments = target != null ? new List<KeyValuePair<string, string>>(target.MemSegments) : null;
 
-                foreach (KeyValuePair<string, string> kv in target.SegmentsInLaunchedFile)
+                if (configuredMemorySegments != null)
                 {
-                    configuredMemorySegments.Add(kv);
+                    foreach (KeyValuePair<string, string> kv in target.SegmentsInLaunchedFile)
+                    {
+                        configuredMemorySegments.Add(kv);
+                    }
                 }
 
                 OleMenuCmdEventArgs eventArgs = e as OleMenuCmdEventArgs;
