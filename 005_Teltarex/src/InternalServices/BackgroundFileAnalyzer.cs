@@ -97,7 +97,14 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
 
                     // Waits for the batch before taking the next one, so callbacks run one after
                     // another.
-                    Task.WaitAll(tasks.ToArray());
+                    try
+                    {
+                        Task.WaitAll(tasks.ToArray());
+                    }
+                    catch (AggregateException)
+                    {
+                        // A failing callback must not stop the worker from handling later items.
+                    }
                 }
             }
         }
