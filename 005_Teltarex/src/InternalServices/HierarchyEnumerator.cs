@@ -58,7 +58,7 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.InternalServices
             if (IsNestedHierarchy(itemId, out nestedHierarchy))
             {
                 var nestedTraverser = new HierarchyEnumerator(nestedHierarchy);
-                foreach (var nestedItemId in nestedTraverser.Traverse(itemId))
+                foreach (var nestedItemId in nestedTraverser.Traverse(VSConstants.VSITEMID_ROOT))
                 {
                     yield return nestedItemId;
                 }
