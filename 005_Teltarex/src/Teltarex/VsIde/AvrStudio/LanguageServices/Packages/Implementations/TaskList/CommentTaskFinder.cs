@@ -60,9 +60,9 @@ namespace Teltarex.VsIde.AvrStudio.LanguageServices.Packages.Implementations.Tas
                 .Select(commentToken => new { Token = commentToken, Text = this.commentsExtractor.ExtractText(commentToken) }))
             {
 
-                // Block comments are split on Environment.NewLine so each line can hold its own
+                // Block comments are split on any line ending (CRLF, LF or CR) so each line can hold its own
                 // task.
-                var lines = tokenAndText.Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                var lines = tokenAndText.Text.Split(new string[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
                 for (int lineNumberInComment = 0; lineNumberInComment < lines.Length; lineNumberInComment++)
                 {
                     Match match = regex.Match(lines[lineNumberInComment]);
