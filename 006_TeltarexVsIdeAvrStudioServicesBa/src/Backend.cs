@@ -28,6 +28,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.BackendService
         private Process process;
         private bool isDisposed;
 
+        private readonly object startLock = new object();
+
         private DataReceivedEventHandler outputHandler;
         private DataReceivedEventHandler errorHandler;
 
@@ -400,18 +402,21 @@ namespace Teltarex.VsIde.AvrStudio.Services.BackendService
                     // true after the agent dies.
                     process.EnableRaisingEvents = true;
 
-                    process.Start();
-                    ProcessId = process.Id;
+                    lock (startLock)
+                    {
+                        process.Start();
+                        ProcessId = process.Id;
 
-                    // This two methods needs to be called explicitly to
-                    // attach out output and error handlers.
-                    TryToAttachToStdErr();
-                    TryToAttachToStdOut();
+                        // This two methods needs to be called explicitly to
+                        // attach out output and error handlers.
+                        TryToAttachToStdErr();
+                        TryToAttachToStdOut();
 
-                    ReportStatus(new Status(ServiceId, StatusSeverity.Information,
-                        "Process: " + process.StartInfo.FileName + process.StartInfo.Arguments));
+                        ReportStatus(new Status(ServiceId, StatusSeverity.Information,
+                            "Process: " + process.StartInfo.FileName + process.StartInfo.Arguments));
 
-                    IsRunning = true;
+                        IsRunning = true;
+                    }
                 }
                 catch (ObjectDisposedException ex)
                 {
@@ -486,6 +491,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.BackendService
 
         private void OnProcessExited(object sender, EventArgs e)
         {
+            // Waits until StartLocalBackend has finished recording the launched process.
+            lock (startLock)
+            {
+            }
             // The earlier flag value tells a requested shutdown (ShutDown already notified
             // subscribers) apart from an unexpected exit, which gets notified here.
             bool shuttingDown = isShuttingDown;
