@@ -39,9 +39,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.BackendService
             get { return backendTcpPort; }
             set
             {
-                // This depends on StartLocalDebugger being set first; if the port is set first, a
-                // remote setup's port may be replaced by 0.
-                if (StartLocalDebugger)
+                // Until StartLocalDebugger is first set, the value is kept, so a remote setup's
+                // port survives being set before it.
+                if (startLocalDebugger == 1)
                     backendTcpPort = 0;
                 else
                     backendTcpPort = value == 0 ? (ushort)4711 : value;
