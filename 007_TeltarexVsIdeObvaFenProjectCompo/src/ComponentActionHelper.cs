@@ -32,7 +32,7 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions
             defaultRepoLocation = defaultRepoLocation.NormalizeSeparator();
             var absolutePath = fileInfo.AbsolutePath.NormalizeSeparator();
             // Replace acts on every occurrence of the repo string, not only on the leading prefix.
-            var relativePackReposMacro = absolutePath.Replace(defaultRepoLocation, "$(PackRepoDir)");
+            var relativePackReposMacro = defaultRepoLocation.Length == 0 ? absolutePath : absolutePath.Replace(defaultRepoLocation, "$(PackRepoDir)");
             return new List<string> { relativePackReposMacro };
         }
 
