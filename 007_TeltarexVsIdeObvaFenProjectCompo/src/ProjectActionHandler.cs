@@ -137,8 +137,8 @@ namespace Teltarex.VsIde.ObvaFen.ProjectComponentActions
                         {
                             var list = toolchainSettings[handler.Category.ToString()];
                             var newSettings = new HashSet<string>();
-                            currentToolchainSettings.All(s => newSettings.Add(s));
-                            list.All(s => newSettings.Add(s));
+                            newSettings.UnionWith(currentToolchainSettings);
+                            newSettings.UnionWith(list);
                             toolchainSettings[handler.Category.ToString()] = new List<string>(newSettings);
                         }
                     }
