@@ -11,9 +11,14 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         public static DebugBreakpointResolution CreateDebugBpResolutionForCodeContext(BP_REQUEST_INFO requestInfo)
         {
             var type = enum_BP_TYPE.BPT_CODE;
-            // Reuses the request's code-context pointer as is; DebugBoundBreakpoint.Delete later
+            // Reuses the request's code-context pointer with an own reference; DebugBoundBreakpoint.Delete later
             // releases whatever pointer sits here.
-            var location = new BP_RESOLUTION_LOCATION {unionmember1 = requestInfo.bpLocation.unionmember1, bpType = (uint)type};
+            var codeContextPtr = requestInfo.bpLocation.unionmember1;
+            if (codeContextPtr != System.IntPtr.Zero)
+            {
+                System.Runtime.InteropServices.Marshal.AddRef(codeContextPtr);
+            }
+            var location = new BP_RESOLUTION_LOCATION {unionmember1 = codeContextPtr, bpType = (uint)type};
             return new DebugBreakpointResolution(type, location, null, null);
         }
 
