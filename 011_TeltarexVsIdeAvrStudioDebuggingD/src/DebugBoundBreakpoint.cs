@@ -225,7 +225,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 
         int IDebugBoundBreakpoint2.SetCondition(BP_CONDITION bpCondition)
         {
-            Trace.WriteLine("**IDebugBoundBreakpoint2.SetCondition " + bpCondition.bstrCondition.ToString() + " " +
+            Trace.WriteLine("**IDebugBoundBreakpoint2.SetCondition " + bpCondition.bstrCondition + " " +
                             bpCondition.styleCondition);
 
             // All condition keys are cleared first so switching between styles leaves no stale
