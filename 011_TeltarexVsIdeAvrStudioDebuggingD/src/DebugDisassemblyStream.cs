@@ -91,7 +91,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         {
             if (
                 m_locations.ContainsKey(start - 2) &&
-                (2 == m_locations[start - 2].bstrCodeBytes.Length + 0)
+                (2 == (m_locations[start - 2].bstrCodeBytes.Length + 1) / 3)
                 )
             {
                 return (long) (start - 2);
@@ -99,7 +99,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 
             if (
                 m_locations.ContainsKey(start - 4) &&
-                (4 == m_locations[start - 4].bstrCodeBytes.Length + 0)
+                (4 == (m_locations[start - 4].bstrCodeBytes.Length + 1) / 3)
                 )
             {
                 return (long) (start - 4);
@@ -382,7 +382,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                     if (rs.Length != 0)
                     {
                         // As SEEK is before read always ... the real ones follow before the ones returned here.
-                        if (m_startread > rs[1].Address)
+                        if (rs.Length > 1 && startpos > rs[1].Address)
                         {
                             m_startread = rs[1].Address;
                         }
