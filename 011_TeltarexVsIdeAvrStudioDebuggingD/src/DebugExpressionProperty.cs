@@ -52,7 +52,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 // A gdb-backed context carries its value, type name and child count itself, so no
                 // separate evaluate or symbol lookup is made. The gdb fields are copied into fresh
                 // ValueInfo and SymbolInfo objects instead.
-                if (!m_expressionInfo.IsGdb()) {
+                if (m_expressionInfo == null || !m_expressionInfo.IsGdb()) {
                     m_valueInfo = (m_expressionInfo == null) ? null : m_target.ExpressionsProxy.Evaluate(m_expressionInfo.ID);
                     m_symbolInfo = (m_valueInfo == null) ? null : m_target.SymbolsProxy.GetContext(m_valueInfo.Type);
                 } else {
@@ -122,7 +122,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                         // The format suffix is added only when missing, so repeated calls do not
                         // stack it. With no format string, s is empty and EndsWith is always true.
                         if (!m_expressionInfo.Expression.EndsWith(s)) {
-                            m_expressionInfo.Expression = m_expressionInfo.Expression + s;
+                            info.bstrFullName = m_expressionInfo.Expression + s;
                         }
                     }
                     info.dwFields |= enum_DEBUGPROP_INFO_FLAGS.PROP_INFO_FULLNAME;
