@@ -207,13 +207,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             {
                 n = 0;
             }
-            // Reaching m_start exactly also wraps: address 4 minus 4 yields m_end rather than 0.
+            // Reaching m_start exactly gives m_start: address 4 minus 4 yields 0.
             if (n <= m_start)
             {
                 //Make result fall onto memory boundaries
                 offset -= (UInt64)(m_address - m_start);
                 offset %= memSpace;
-                n = m_end - offset;
+                n = offset == 0 ? m_start : m_end - offset;
             }
 
             ppMemCxt = new DebugCodeContext(m_target, n, this.m_addressSpaceType, this.m_start, this.m_end);

@@ -153,6 +153,23 @@ namespace Tests.Debugging
         }
 
         [Fact]
+        public void ACodeContextMovedBackByItsOwnAddressIsAtAddressZero()
+        {
+            using (var host = new DebugHost(backend))
+            {
+                Session session = AtEntryPoint(host);
+                IDebugCodeContext2 code;
+                session.Frame().m_pFrame.GetCodeContext(out code);
+
+                IDebugMemoryContext2 start;
+                Assert.Equal(Constants.S_OK, code.Subtract(0x40, out start));
+                var info = new CONTEXT_INFO[1];
+                start.GetInfo(enum_CONTEXT_INFO_FIELDS.CIF_ADDRESSABSOLUTE, info);
+                Assert.Equal("0x000000", info[0].bstrAddressAbsolute);
+            }
+        }
+
+        [Fact]
         public void ProgramMemoryWrittenThroughTheDebuggerReadsBackAndDisassembles()
         {
             using (var host = new DebugHost(backend))
