@@ -102,6 +102,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                 pinfo[0].m_TimeStamp.dwLowDateTime = (uint)(fileTime & 0xFFFFFFFF);
             }
 
+            pinfo[0].dwValidFields = dwFields & enum_MODULE_INFO_FIELDS.MIF_ALLFIELDS;
+
             return S_OK;
         }
 
