@@ -99,6 +99,11 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             // Before the debug session starts there is no process context to bind against. The
             // breakpoint is queued and bound again when the launch completes, and S_OK keeps the
             // UI from showing it as unbound.
+            // A deleted breakpoint that is still queued for launch is not bound again.
+            if (m_state == enum_PENDING_BP_STATE.PBPS_DELETED)
+            {
+                return Constants.S_OK;
+            }
             if (m_target.ProcessesContextid == null)
             {
                 // Notify the debug engine that we need to set this breakpoint when we launch the executable.
@@ -236,13 +241,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         }
 
         /// <summary>
-        /// Disables the pending breakpoint and any breakpoints already bound.
+        /// Deletes the pending breakpoint and any breakpoints already bound.
         /// </summary>
         int IDebugPendingBreakpoint2.Delete()
         {
             Trace.WriteLine("**IDebugPendingBreakpoint2.Delete(), bp: " + m_id);
 
-            bool is_temporary = false;
+            bool is_temporary = true;
             // When the process is to be terminated on return, the bound breakpoints are left as
             // they are and only the pending state changes.
             if (!m_target.TerminateProcessOnReturn)
@@ -259,8 +264,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                     }
                 }
             }
-            // Since is_temporary is always false, this always ends in PBPS_DISABLED and the bound
-            // breakpoints are disabled rather than deleted.
+            // Since is_temporary is always true, this always ends in PBPS_DELETED and the bound
+            // breakpoints are deleted rather than disabled.
             m_state = is_temporary ? enum_PENDING_BP_STATE.PBPS_DELETED : enum_PENDING_BP_STATE.PBPS_DISABLED;
             return Constants.S_OK;
         }
