@@ -145,6 +145,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         public const int S_ASYNC_STOP = 0x40B02;
         private int mContinueIssuedWhilePendingBreak = 0;
         private int mStopIssued = 0;
+        private bool m_terminatedOnSourceChange = false;
 
         private bool m_bBreakRequested = false;
 
@@ -230,6 +231,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         public int Continue(IDebugThread2 pThread)
         {
 			CheckForChangedSource();
+            if (m_terminatedOnSourceChange)
+                return VSConstants.S_OK;
             m_process.Port.Target.targetIsStopped = false;
             // A Continue that arrives while a requested break has not yet halted the target is not
             // sent to the target. Instead it is counted and replayed once the halt arrives.
@@ -381,6 +384,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
                     // in. Any other answer, including a dismissed dialog, continues.
                     if (result == options[1])
                     {
+                        m_terminatedOnSourceChange = true;
                         Terminate();
                     }
                     else if (result == options[2])
@@ -457,6 +461,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         {
             Trace.WriteLine("**DebugProgram" + instanceNo + ".Step(kind:" + stepKind + ", unit:" + stepUnit + ").");
             CheckForChangedSource();
+            if (m_terminatedOnSourceChange)
+                return VSConstants.S_OK;
             int stepMode = TranslateStepMode(stepKind, stepUnit);
             if (m_process.Port.Target.SDM_Step(stepMode, out IStatus error))
             {
