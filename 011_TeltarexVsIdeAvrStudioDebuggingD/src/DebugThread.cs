@@ -306,9 +306,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
 					}
 					else
 					{
-						// Args are read here without the null check used above, so a frame with
-						// line info but null Args would throw.
-						frameinfos[i].m_bstrArgs = string.Join(", ", stacks[i].Args.Select(x => x.GetFormattedString(bname, bvalue, btype)));
+						// A frame with line info but null Args gets an empty argument list.
+						frameinfos[i].m_bstrArgs = stacks[i].Args == null ? string.Empty : string.Join(", ", stacks[i].Args.Select(x => x.GetFormattedString(bname, bvalue, btype)));
 					}
 					frameinfos[i].m_dwValidFields |= enum_FRAMEINFO_FLAGS.FIF_ARGS;
 				}

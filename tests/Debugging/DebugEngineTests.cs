@@ -153,6 +153,24 @@ namespace Tests.Debugging
         }
 
         [Fact]
+        public void AFrameWithoutArgumentsFromTheTargetListsNoArguments()
+        {
+            using (var host = new DebugHost(backend))
+            {
+                Session session = AtEntryPoint(host);
+
+                // The call stack window asks for the arguments too; the target reports none for main.
+                IEnumDebugFrameInfo2 frames;
+                Assert.Equal(Constants.S_OK, session.Thread.EnumFrameInfo(enum_FRAMEINFO_FLAGS.FIF_FUNCNAME | enum_FRAMEINFO_FLAGS.FIF_ARGS, 10, out frames));
+                var info = new FRAMEINFO[1];
+                uint fetched = 0;
+                frames.Next(1, info, ref fetched);
+                Assert.Equal("main", info[0].m_bstrFuncName);
+                Assert.Equal(string.Empty, info[0].m_bstrArgs);
+            }
+        }
+
+        [Fact]
         public void ACodeContextMovedBackByItsOwnAddressIsAtAddressZero()
         {
             using (var host = new DebugHost(backend))
