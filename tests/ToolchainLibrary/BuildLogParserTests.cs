@@ -36,5 +36,16 @@ namespace Tests.ToolchainLibrary
             Assert.False(parser.IsLineRecognized("Build succeeded."));
             Assert.Null(parser.ParseLine("Build succeeded."));
         }
+
+        [Fact]
+        public void AWarningWithACodeIsAWarning()
+        {
+            var parser = new BuildLogOutputParserBase();
+
+            var warning = parser.ParseLine("main.c(12): warning C4013: 'foo' undefined");
+            Assert.Equal(12, warning.LineNumber);
+            Assert.True(warning.IsWarning);
+            Assert.False(warning.IsError);
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace ObvaFen.Library.Build
 			// as an error type.
 			Func<string, string> getGroupValue = (name) => errorMatch.Groups[name].Value ?? string.Empty;
 			var messageType = getGroupValue("messagetype");
-			bool isWarning = messageType == "warning";
+			bool isWarning = messageType == "warning" || messageType.StartsWith("warning ", StringComparison.Ordinal);
 			bool isInformation = messageType == "info" || messageType == "message" ||
 				messageType == "note";
 
@@ -50,7 +50,7 @@ namespace ObvaFen.Library.Build
 				IsInformation = isInformation
 			};
 
-			// Any message type other than warning or info, message or note is treated as an error,
+			// Any message type other than warning (optionally followed by a code) or info, message or note is treated as an error,
 			// including an empty type.
 			buildItem.IsError = !buildItem.IsWarning && !buildItem.IsInformation;
 			return buildItem;
