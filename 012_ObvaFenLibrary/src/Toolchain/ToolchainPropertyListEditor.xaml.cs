@@ -461,8 +461,8 @@ namespace ObvaFen.Library.Toolchain
 				if (itemMovedCount > 0 & !(itemMovedCount == previousSelectedItemCount))
 				{
 					previousSelectedItemCount = itemMovedCount;
-					// Unlike moving down, the jump here is relative to the current position.
-					i = i + itemMovedCount;
+					// As when moving down, the scan position jumps to the moved count.
+					i = itemMovedCount;
 				}
 				else
 				{
@@ -585,7 +585,7 @@ namespace ObvaFen.Library.Toolchain
 			this.buttonEditItem.IsEnabled = true;
 
 			// check for all the selected items
-			this.buttonMoveItemUp.IsEnabled = index != 0;
+			this.buttonMoveItemUp.IsEnabled = this.listViewItems.SelectedItems.Cast<object>().Min(item => this.listViewItems.Items.IndexOf(item)) != 0;
 
 			// The up button depends on the first selected index, the down button on the largest,
 			// so a multi-selection touching either end disables that direction.
