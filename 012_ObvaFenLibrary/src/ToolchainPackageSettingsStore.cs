@@ -112,9 +112,9 @@ namespace ObvaFen.Library
                     throw new InvalidOperationException("The Package is read only. Cannot delete a ToolchainPackage that is set as Read-Only");
                 }
 
-                // The package collection exists here, so its parent exists too and GetDefault does
-                // not throw for a missing toolchain.
-                if (GetDefault(toolchainName) == packageName)
+                // The package collection exists here, so its parent exists too and reading its
+                // default value is safe even when no default was ever set.
+                if (UserSettings.GetString(CollectionName + "\\" + toolchainName, DefaultPackage, null) == packageName)
                 {
                     throw new InvalidOperationException("The Package is a default. Cannot delete a ToolchainPackage that is set as Default");
                 }
@@ -176,14 +176,19 @@ namespace ObvaFen.Library
 
                 // The default is checked before the old entry is removed. It is moved to the new
                 // name only if it pointed at the old one.
-                bool isDefault = GetDefault(toolchainName).Equals(old.Name);
+                bool isDefault = string.Equals(UserSettings.GetString(CollectionName + "\\" + toolchainName, DefaultPackage, null), old.Name);
+                if (!string.Equals(current.Name, old.Name, StringComparison.OrdinalIgnoreCase) && UserSettings.CollectionExists(CollectionName + "\\" + toolchainName + "\\" + current.Name))
+                {
+                    throw new InvalidOperationException("Package is already configured for this toolchain");
+                }
+
                 if (!UserSettings.DeleteCollection(collection))
                 {
                     throw new InvalidOperationException("Unable to remove the Package " + collection);
                 }
 
                 // A rename is a delete followed by a store. If current's name already exists as
-                // another package, Store throws after the old entry is gone.
+                // another package, the rename is refused before the old entry is removed.
                 Store(toolchainName, new ToolchainPackage(current.Name, current.BasePath, current.ReadOnly));
                 if (isDefault)
                 {
