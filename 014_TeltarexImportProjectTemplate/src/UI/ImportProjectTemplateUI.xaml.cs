@@ -110,7 +110,7 @@ namespace Teltarex.ImportProjectTemplate.UI
             {
                 // Any exception from validation, path building or copying is shown as an error
                 // dialog instead of leaving the handler.
-                _dialogServicePkg.ShowDialog(null, string.Format(ex.Message, ex.InnerException), ATServiceProvider.StudioInfoService.DisplayName, null, ObvaFen.Services.DialogIcon.Error, null);
+                _dialogServicePkg.ShowDialog(null, ex.Message, ATServiceProvider.StudioInfoService.DisplayName, null, ObvaFen.Services.DialogIcon.Error, null);
             }
         }
 
