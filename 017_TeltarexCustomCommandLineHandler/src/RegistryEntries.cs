@@ -157,11 +157,11 @@ namespace Teltarex.CustomCommandLineHandler
                     //Source Files
                     @"HKEY_CLASSES_ROOT\.c".Add("", "obvafen.c.7.0"),
                     @"HKEY_CLASSES_ROOT\.cpp".Add("", "obvafen.cpp.7.0"),
-                    @"HKEY_CLASSES_ROOT\.h".Add("obvafen.h.7.0", ""),
-                    @"HKEY_CLASSES_ROOT\.hpp".Add("obvafen.hpp.7.0", ""),
-                    @"HKEY_CLASSES_ROOT\.asm".Add("obvafen.asm.7.0", ""),
-                    @"HKEY_CLASSES_ROOT\.s".Add("obvafen.s.7.0", ""),
-                    @"HKEY_CLASSES_ROOT\.x".Add("obvafen.x.7.0", "")
+                    @"HKEY_CLASSES_ROOT\.h".Add("", "obvafen.h.7.0"),
+                    @"HKEY_CLASSES_ROOT\.hpp".Add("", "obvafen.hpp.7.0"),
+                    @"HKEY_CLASSES_ROOT\.asm".Add("", "obvafen.asm.7.0"),
+                    @"HKEY_CLASSES_ROOT\.s".Add("", "obvafen.s.7.0"),
+                    @"HKEY_CLASSES_ROOT\.x".Add("", "obvafen.x.7.0")
                 };
         }
         /// <summary>
