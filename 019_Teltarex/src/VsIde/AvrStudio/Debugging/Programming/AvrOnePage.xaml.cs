@@ -112,13 +112,15 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             temp = mainWnd.GetProjectFileProperty("AVRONE_ERASE_MODE_BEFORE_PROGRAMMING", "0");
             radioButtonErase1.IsChecked = (temp == "0");
             radioButtonErase2.IsChecked = (temp == "1");
-            radioButtonErase2.IsChecked = (temp == "2");
-            radioButtonErase2.IsChecked = (temp == "3");
+            radioButtonErase2.IsChecked = radioButtonErase2.IsChecked == true || (temp == "2");
+            radioButtonErase2.IsChecked = radioButtonErase2.IsChecked == true || (temp == "3");
 
             temp = mainWnd.GetProjectFileProperty("AVRONE_REPROGRAM", "1");
             radioButtonReprog1.IsChecked = (temp == "1");
             radioButtonReprog2.IsChecked = (temp == "2");
             radioButtonReprog3.IsChecked = (temp == "3");
+
+            temp = mainWnd.GetProjectFileProperty("AVRONE_ERASE_MODE_BEFORE_PROGRAMMING", "0");
 
             
             if (temp == "3")
