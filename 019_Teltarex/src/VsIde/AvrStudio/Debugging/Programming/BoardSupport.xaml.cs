@@ -224,6 +224,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             bool visible=true;
             foreach (CardCombo combo in supportingCards)
             {
+                visible = true;
                 Paragraph p3 = new Paragraph();
                 // A routing card id of 0xFF means the combo uses the socket card alone, so only
                 // its name is printed.
