@@ -62,8 +62,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     sc.Visible = true;
                 }
                 double vtgMax;
-                // Parsing uses the current culture. A failed parse leaves VtgMax at 0.
-                double.TryParse(card.Element("VTG_MAX").Value, out vtgMax);
+                // Parsing uses the invariant culture. A failed parse leaves VtgMax at 0.
+                double.TryParse(card.Element("VTG_MAX").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out vtgMax);
                 CardCombo cardCombo = new CardCombo
                 {
                     RC = rc,
