@@ -445,6 +445,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
         {
             if (File.Exists(path))
             {
+                if (checkBox != null)
+                {
+                    checkBox.IsEnabled = true;
+                    return;
+                }
+
                 string description;
                 // A programming target is created for each query and deleted after the description
                 // is read. The device architecture is passed as TargetPlatform before the
