@@ -146,7 +146,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     foreach (var register in guiRegisters)
                     {
                         var targetRegister =
-                            targetRegisters.Single(n => n.Name == register.Name);                            
+                            targetRegisters.SingleOrDefault(n => n.Name == register.Name);                            
                         // A register the read did not return a value for is reset to fully unknown
                         // and read-write.
                         if (targetRegister != null && targetRegister.HasValue)
@@ -412,7 +412,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                             var completedRegister = completedRegisters.Single(x => x.Name == register.Name);
                             register.KnownValue = completedRegister.Value;
                             register.KnownValidMask = register.InUseMask;
-                            register.ModifiedMask = register.InUseMask;
+                            register.ModifiedMask = 0;
                         }
                         else
                         {
