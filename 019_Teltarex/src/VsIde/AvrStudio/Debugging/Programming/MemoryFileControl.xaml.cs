@@ -394,11 +394,17 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                 {
                     erase = false;
                     verify = false;
-                    this.programmingLogic.SetProgramLockedDeviceProperty(true);
                 }
+
+                this.programmingLogic.SetProgramLockedDeviceProperty(true == this.ProgLockedCheckBox.IsChecked);
             }
 
             this.SetAddressSpaceOffsetIfEnabled();
+            if (this.OffsetAddressInvalid())
+            {
+                return;
+            }
+
             this.programmingLogic.Program(this.memoryType, inputFile, erase, verify);
         }
 
@@ -471,6 +477,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             }
 
             this.SetAddressSpaceOffsetIfEnabled();
+            if (this.OffsetAddressInvalid())
+            {
+                return;
+            }
 
             this.comboFileName.SelectedIndex = 0;       // The file defined last is now the same as the first in the list
             this.programmingLogic.Verify(this.memoryType, inputFile);
@@ -517,8 +527,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                 }
                 else
                 {
-                    // An invalid typed address shows a message and sends nothing, but the caller
-                    // still goes on to program or verify.
+                    // An invalid typed address shows a message and sends nothing, and the callers
+                    // then stop before programming or verifying.
                     if (!this.ValidOffsetAddress)
                     {
                         IStatus status = new Status(23000, StatusSeverity.Information, "Address format is incorrect!\n It must be written as a hexadecimal number.");
@@ -529,6 +539,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             }
 
             this.programmingLogic.SetAddressSpaceOffsetProperty(this.offsetAddress);
+        }
+
+        private bool OffsetAddressInvalid()
+        {
+            return (Visibility.Visible == this.moduleAddressText.Visibility) && (Visibility.Visible == this.AddressCheckBox.Visibility)
+                && this.AddressCheckBox.IsEnabled && (this.AddressCheckBox.IsChecked == true) && !this.ValidOffsetAddress;
         }
 
         /// <summary>
