@@ -1419,7 +1419,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
 			if (device != null)
 			{
-				var selectedTarget = (comboTargets.SelectedItem as TargetItem).Tool;
+				var selectedTarget = comboTargets.SelectedItem is TargetItem ? (comboTargets.SelectedItem as TargetItem).Tool : null;
 
 				if (selectedTarget != null)
 				{
@@ -1526,10 +1526,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 			if (!String.IsNullOrEmpty(deviceName))
 			{
 				var targetItem = comboTargets.SelectedItem as TargetItem;
-				var selectedTool = targetItem.Tool;
+				var selectedTool = targetItem != null ? targetItem.Tool : null;
 				// "*" resolves to the tool's single device when it has one; the text is updated
 				// without a second notification.
-				if (deviceName == "*" && selectedTool.ToolSdk.GetSingleDevice(out deviceName))
+				if (deviceName == "*" && selectedTool != null && selectedTool.ToolSdk.GetSingleDevice(out deviceName))
 				{
 					searchDevice.Validate(true);
 					searchDevice.SetText(deviceName, SearchComboBox.NotifyMode.Ignore);
