@@ -91,6 +91,19 @@ namespace Tests.Programming
         }
 
         [Fact]
+        public void AFailedOscillatorCalibrationReadIsReported()
+        {
+            using (var host = new ProgrammingHost())
+            {
+                ProgrammingLogic logic = host.Logic();
+                ushort osccal;
+
+                // The tool answers the calibration read with an error.
+                Assert.False(logic.ReadOscCal(0x66, out osccal).IsOk());
+            }
+        }
+
+        [Fact]
         public void RefusesAnElfBuiltForAnotherDevice()
         {
             using (var host = new ProgrammingHost())

@@ -981,11 +981,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                 SetGuiInInteractiveMode();
                 return MakeWarningStatus("No target is selected");
             }
-            // The status of the read is dropped, and the method returns Ok with code 0 even when
-            // the read failed.
-            ReadOscCalNoLogging(address, out osccal);
+            // The status of the read is returned to the caller.
+            IStatus readStatus = ReadOscCalNoLogging(address, out osccal);
             SetGuiInInteractiveMode();
-            return new Status(0, StatusResponse.Ok, "");
+            return readStatus;
         }
 
         public void ShowToolSettingsDialog()
@@ -1272,9 +1271,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                                 command = new ChipErase(SelectedInterface, selectedDevice, (int)erase, "", listener);
                                 commands.Add(command);
                             }
-                            // This repeats the prog test, so prog on UC3 queues both a flash erase
-                            // and a user-row erase.
-                            if (memory.MemoryName == "prog")
+                            // The user row is erased only when user_page is among the memories.
+                            if (memory.MemoryName == "user_page")
                             {
                                 erase = EraseTypes.ERASE_USERROW;
                                 command = new ChipErase(SelectedInterface, selectedDevice, (int)erase, "", listener);
@@ -1963,7 +1961,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
             }
 
             // Cancel any on-going custom process
-            if (customProgrammingProcess != null)
+            var process = customProgrammingProcess;
+            if (process != null)
             {
                 var status = ATServiceProvider.DialogService.ShowDialog(null,
                     "Are you sure yo want to cancel the process? Doing so can put the device in an unknown state.",
@@ -1973,7 +1972,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
                 if (status == DialogButton.Yes)
                 {
-                    customProgrammingProcess.Kill();
+                    if (!process.HasExited)
+                    {
+                        process.Kill();
+                    }
                     customProgrammingProcess = null;
                     // After a kill, the Exited handler may still run and unlock the GUI, but the
                     // field is already null by then.
