@@ -52,9 +52,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Avr32
 
         public AVR32ToolChainItemProperty GetProperty(string PropertyName)
         {
+            PropertyName = GetTruncatedSuperClass(PropertyName);
             foreach (AVR32ToolChainItemProperty toolchainProperty in _toolchainProperties)
             {
-                return toolchainProperty;
+                if (GetTruncatedSuperClass(toolchainProperty.SuperClass) == PropertyName)
+                {
+                    return toolchainProperty;
+                }
             }
             return null;    
         }
