@@ -88,6 +88,54 @@ namespace Tests.Importers
             }
         }
 
+        [Fact]
+        public void A_configuration_without_a_parent_is_read_without_a_toolchain()
+        {
+            var ws = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                WriteProject(ws, "blink", Avr32Natures, CProject("blink", "32-bit AVR/GNU C Compiler").Replace(" parent='com.teltarex.avr32.managedbuild.config.Debug'", ""));
+
+                var project = new Avr32ProjectFinder(new EclipseWorkspace(new DirectoryInfo(ws))).GetAvr32Projects().Single();
+
+                var configuration = project.GetBuildConfigurations().Single();
+                Assert.Equal("Debug", configuration.Name);
+                Assert.Null(configuration.ToolChainInfo);
+                Assert.False(project.IsDeviceSupported);
+            }
+            finally
+            {
+                Directory.Delete(ws, true);
+            }
+        }
+
+        [Fact]
+        public void The_framework_folder_whose_name_has_spaces_is_left_out()
+        {
+            var ws = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                var blink = WriteProject(ws, "blink", Avr32Natures, CProject("blink", "32-bit AVR/GNU C Compiler"));
+                Directory.CreateDirectory(Path.Combine(blink, "src"));
+                File.WriteAllText(Path.Combine(blink, "src", "main.c"), "int main(void) { return 0; }");
+                Directory.CreateDirectory(Path.Combine(blink, "UC3 Software Framework"));
+                File.WriteAllText(Path.Combine(blink, "UC3 Software Framework", "gpio.c"), "");
+
+                var project = new Avr32ProjectFinder(new EclipseWorkspace(new DirectoryInfo(ws))).GetAvr32Projects().Single();
+
+                Func<IEnumerable<SourceNode>, IEnumerable<string>> names = null;
+                names = nodes => nodes.SelectMany(n => new[] { Path.GetFileName(n.Path) }.Concat(names(n.Children)));
+                var imported = names(project.GetBuildConfigurations().Single().SourceTree.Roots).ToList();
+                Assert.Contains("main.c", imported);
+                Assert.DoesNotContain("gpio.c", imported);
+                Assert.DoesNotContain("UC3 Software Framework", imported);
+            }
+            finally
+            {
+                Directory.Delete(ws, true);
+            }
+        }
+
         private class FakeSolution : IAVRSolution
         {
             public List<string> Calls = new List<string>();

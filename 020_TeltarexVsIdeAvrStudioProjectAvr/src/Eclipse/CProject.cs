@@ -111,9 +111,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse
             var configName = configNode.Attributes[configurationNameAttributeName].Value;
             var sourceTree = this.BuildSourceTree(configNode);
             var toolchainInfo = this.ParseToolChainInfo(configNode, configName);
-            // toolchainInfo is null when the configuration has no parent attribute, and this line
-            // would then throw.
-            var artifactInfo = this.ParseArtifactInfo(configNode, toolchainInfo.ArchiverToolInfo);
+            // toolchainInfo is null when the configuration has no parent attribute, and no
+            // archiver tool is passed then.
+            var artifactInfo = this.ParseArtifactInfo(configNode, toolchainInfo != null ? toolchainInfo.ArchiverToolInfo : null);
             var fileLevelToolChainInfo = ParseFileLevelToolChainInfo(configNode);
 
             return new ManagedBuildConfiguration(sourceTree)
@@ -272,9 +272,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse
             {
                 var extn=Path.GetExtension(file);
                 // The result is URI-style, with forward slashes, so it compares with the
-                // sourceEntries exclusions. Uri escaping can make names containing spaces or
-                // special characters stop matching.
-                var relativeFilePath = GetRelativePath(file, this.projectDirectory + "\\");                
+                // sourceEntries exclusions. Uri escaping is removed so names containing spaces or
+                // special characters still match.
+                var relativeFilePath = Uri.UnescapeDataString(GetRelativePath(file, this.projectDirectory + "\\"));                
                 if (!excludedFiles.Contains(relativeFilePath) && !blackListedExtnAndFolders.Contains(extn))
                 {
                     yield return new FileNode(file);
@@ -286,7 +286,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Eclipse
             foreach (var folder in Directory.EnumerateDirectories(fullPath))
             {
                 var directoryName = new DirectoryInfo(folder).Name;        
-                var relativeFolderPath = GetRelativePath(folder, this.projectDirectory + "\\");
+                var relativeFolderPath = Uri.UnescapeDataString(GetRelativePath(folder, this.projectDirectory + "\\"));
                 if (!excludedFiles.Contains(relativeFolderPath) && !blackListedExtnAndFolders.Contains(directoryName))
                 {
                     var nodes = this.GetSourceNodes(folder, excludedFiles);
