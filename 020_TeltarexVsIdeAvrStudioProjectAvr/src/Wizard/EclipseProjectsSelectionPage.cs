@@ -147,48 +147,56 @@ namespace Teltarex.VsIde.AvrStudio.Project.Avr32StudioProjectImporter.Wizard
         /// </summary>
         private void PopulateAvr32Projects(string workspacePath)
         {
-            var avr32ProjectDeserializer = new Avr32ProjectFinder(new Eclipse.EclipseWorkspace(new System.IO.DirectoryInfo(workspacePath)));
-
-            IEnumerable<AVR32Project> projectList = avr32ProjectDeserializer.GetAvr32Projects();
             var avr32_valid_project = new List<AVR32Project>();
             var avr32_invalid_project = new List<Tuple<string, string>>();
-
-            // Each project is classified inside its own try, so a project that throws is listed
-            // with its exception message and the rest of the scan continues.
-            foreach (AVR32Project project in projectList)
+            try
             {
-                try
+                var avr32ProjectDeserializer = new Avr32ProjectFinder(new Eclipse.EclipseWorkspace(new System.IO.DirectoryInfo(workspacePath)));
+
+                IEnumerable<AVR32Project> projectList = avr32ProjectDeserializer.GetAvr32Projects();
+
+                // Each project is classified inside its own try, so a project that throws is listed
+                // with its exception message and the rest of the scan continues.
+                foreach (AVR32Project project in projectList)
                 {
-                    // An invalid project is reported with its own reason, even if its device is
-                    // also unsupported.
-                    if (!project.ProjectInformation.IsInvalidProject
-                        && project.IsDeviceSupported)
+                    try
                     {
-                        avr32_valid_project.Add(project);
+                        // An invalid project is reported with its own reason, even if its device is
+                        // also unsupported.
+                        if (!project.ProjectInformation.IsInvalidProject
+                            && project.IsDeviceSupported)
+                        {
+                            avr32_valid_project.Add(project);
+                        }
+                        else if (project.ProjectInformation.IsInvalidProject)
+                        {
+                            avr32_invalid_project.Add(new Tuple<string, string>(project.ProjectDirectoryInfo.Name,
+                                project.ProjectInformation.InvalidProjectReason));
+                        }
+                        else if (!project.IsDeviceSupported)
+                        {
+                            // Unsupported-device rows use the project's ToString() as the name. An
+                            // empty or null DeviceName gives the no-device text.
+                            avr32_invalid_project.Add(new Tuple<string, string>(project.ToString(),
+                                string.IsNullOrEmpty(project.DeviceName) ? "No Device Information available." : 
+								string.Format("Unsupported Device:{0}", project.DeviceName)));
+                        }
+                        else
+                        {
+                            avr32_invalid_project.Add(new Tuple<string, string>(project.ProjectDirectoryInfo.Name,"Invalid Project Folder"));
+                        }
                     }
-                    else if (project.ProjectInformation.IsInvalidProject)
+                    catch (Exception exception)
                     {
                         avr32_invalid_project.Add(new Tuple<string, string>(project.ProjectDirectoryInfo.Name,
-                            project.ProjectInformation.InvalidProjectReason));
-                    }
-                    else if (!project.IsDeviceSupported)
-                    {
-                        // Unsupported-device rows use the project's ToString() as the name. An
-                        // empty or null DeviceName gives the no-device text.
-                        avr32_invalid_project.Add(new Tuple<string, string>(project.ToString(),
-                            string.IsNullOrEmpty(project.DeviceName) ? "No Device Information available." : 
-							string.Format("Unsupported Device:{0}", project.DeviceName)));
-                    }
-                    else
-                    {
-                        avr32_invalid_project.Add(new Tuple<string, string>(project.ProjectDirectoryInfo.Name,"Invalid Project Folder"));
+                               string.Format("Parsing Failed. Exception:{0}", exception.Message)));
                     }
                 }
-                catch (Exception exception)
-                {
-                    avr32_invalid_project.Add(new Tuple<string, string>(project.ProjectDirectoryInfo.Name,
-                           string.Format("Parsing Failed. Exception:{0}", exception.Message)));
-                }
+            }
+            catch (Exception exception)
+            {
+                avr32_invalid_project.Add(new Tuple<string, string>(workspacePath,
+                       string.Format("Parsing Failed. Exception:{0}", exception.Message)));
             }
             // BeginInvoke throws if the control has no window handle, so results are dropped when
             // the page has none.
