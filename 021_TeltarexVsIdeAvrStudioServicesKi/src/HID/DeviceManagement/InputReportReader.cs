@@ -82,6 +82,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
                     // wait and give a chance for the read operation to complete
                     {
                         case Kernel32.WAIT_OBJECT: // if data is read successfully.
+                            mustRelease = true;
                             readStatus = Kernel32.GetOverlappedResult(_readHandle, overlappedNativeBuffer, ref numberOfBytesRead, false);
                             break;
                         case Kernel32.WAIT_TIMEOUT: // if timeout expired, may be read is aborted.
@@ -99,6 +100,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
                             mustRelease = true;
                             throw new CoreException(status);
                     }
+                }
+                else
+                {
+                    mustRelease = true;
                 }
 
                 if (readStatus)
