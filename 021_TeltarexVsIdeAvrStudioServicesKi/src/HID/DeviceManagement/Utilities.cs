@@ -110,7 +110,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
                         if (enumerateFailure)
                         {
                             // The device path starts right after the 4-byte cbSize field.
-                            var pDevicePath = new IntPtr((deviceInterfaceDetailDataPtr.ToInt32()) + 4);
+                            var pDevicePath = new IntPtr((deviceInterfaceDetailDataPtr.ToInt64()) + 4);
                             string s_DevicePath = Marshal.PtrToStringAuto(pDevicePath);
                             returnedDevicePaths.Add(s_DevicePath);
                         }
