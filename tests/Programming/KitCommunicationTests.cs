@@ -78,6 +78,32 @@ namespace Tests.Programming
             }
         }
 
+        [Fact]
+        public void AJungoKitIsSubscribedWhenNoUsbManagerIsExported()
+        {
+            // The shell's component model holds no USB manager.
+            var model = new ComponentModel(new CompositionContainer());
+            FieldInfo global = ShellGlobalProvider.Field;
+            object before = global.GetValue(null);
+            global.SetValue(null, new ServiceProvider(new Shell(model)));
+            ATServiceProvider.SetServiceProvider(new Shell(null));
+            IInternalKitCommunicationService started = new KitCommunicationService();
+            started.StartService();
+            var service = (IKitCommunicationService)started;
+            try
+            {
+                service.SubscribeJungoKit(0x03EB, 0x2114);
+
+                Assert.Empty(service.GetAttachedKits().OfType<IJungoKit>());
+            }
+            finally
+            {
+                started.StopService();
+                ATServiceProvider.SetServiceProvider(null);
+                global.SetValue(null, before);
+            }
+        }
+
         /// <summary>
         /// The shell as the kit service meets it: its status service, and its component model.
         /// </summary>

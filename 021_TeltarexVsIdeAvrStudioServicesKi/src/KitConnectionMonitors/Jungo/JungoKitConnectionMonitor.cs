@@ -31,10 +31,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
             {
 
                 // FirstOrDefault returns null when no extension is exported, and the subscription
-                // on the next line then throws.
+                // is then skipped.
                 _jungodeviceManager = componentModel.GetExtensions<global::JungoInterfaces.IJungoDeviceManager>().FirstOrDefault();
-                _jungodeviceManager.OnKitAttached += OnJungodeviceManager_OnKitAttached;
-                _jungodeviceManager.OnKitDetached += OnJungodeviceManager_OnKitDetached;
+                if (_jungodeviceManager != null)
+                {
+                    _jungodeviceManager.OnKitAttached += OnJungodeviceManager_OnKitAttached;
+                    _jungodeviceManager.OnKitDetached += OnJungodeviceManager_OnKitDetached;
+                }
             }
         }
 
