@@ -18,6 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         /// watchers. A second instance would replace the watchers of the first.
         /// </summary>
         static ObservableCollection<String> _comPortCollection = new ObservableCollection<String>();
+        static readonly object _comPortLock = new object();
         static ManagementEventWatcher AttachUSBMgmtEventWatcher = null;
         static ManagementEventWatcher RemoveUSBMgmtEventWatcher = null;
         ManagementScope mgmtScope;
@@ -59,7 +60,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
             _comPortCollection.CollectionChanged -= ComPortsCollectionModified;
             // Clear comes after unsubscribing, so it raises a Reset that no handler here sees. No
             // removal events are sent for ports that were still listed.
-            _comPortCollection.Clear();
+            lock (_comPortLock)
+            {
+                _comPortCollection.Clear();
+            }
             if (AttachUSBMgmtEventWatcher != null)
             {
                 AttachUSBMgmtEventWatcher.EventArrived -= USBKitStatusChanged;
@@ -79,9 +83,12 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         /// <returns> All the kit which are already attached before the application installed</returns>
         public override IEnumerable<IKitInfo> GetAttachedKitInfos()
         {
-            List<SerialKitInfo> ki = new List<SerialKitInfo>(_comPortCollection.Count);
-            ki.AddRange(_comPortCollection.Select(comPort => new SerialKitInfo(comPort)));
-            return ki;
+            lock (_comPortLock)
+            {
+                List<SerialKitInfo> ki = new List<SerialKitInfo>(_comPortCollection.Count);
+                ki.AddRange(_comPortCollection.Select(comPort => new SerialKitInfo(comPort)));
+                return ki;
+            }
         }
         #endregion public overrides
 
@@ -91,9 +98,12 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         /// </summary>
         private void RaiseEventsForAlreadyAttachedKits()
         {
-            foreach (string comPort in _comPortCollection)
+            lock (_comPortLock)
             {
-                OnKitConnectionModified(new SerialKitInfo(comPort), true);
+                foreach (string comPort in _comPortCollection)
+                {
+                    OnKitConnectionModified(new SerialKitInfo(comPort), true);
+                }
             }
         }
 
@@ -103,13 +113,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         /// </summary>
         static void EnumerateComPorts()
         {
-            var availableComPorts = SerialPort.GetPortNames();
-            // ToList takes a snapshot, so ports can be removed without changing the collection
-            // while it is enumerated. Each removal raises its own Remove event.
-            _comPortCollection.ToList<String>().ForEach(x => { if (!availableComPorts.Contains(x)) _comPortCollection.Remove(x); });
-            // Only ports that are not already listed are added. For example, going from COM1 and
-            // COM3 to COM3 and COM4 raises one removal, COM1, and one addition, COM4.
-            availableComPorts.ToList<String>().ForEach(x => { if (!_comPortCollection.Contains(x)) _comPortCollection.Add(x); });
+            lock (_comPortLock)
+            {
+                var availableComPorts = SerialPort.GetPortNames();
+                // ToList takes a snapshot, so ports can be removed without changing the collection
+                // while it is enumerated. Each removal raises its own Remove event.
+                _comPortCollection.ToList<String>().ForEach(x => { if (!availableComPorts.Contains(x)) _comPortCollection.Remove(x); });
+                // Only ports that are not already listed are added. For example, going from COM1 and
+                // COM3 to COM3 and COM4 raises one removal, COM1, and one addition, COM4.
+                availableComPorts.ToList<String>().ForEach(x => { if (!_comPortCollection.Contains(x)) _comPortCollection.Add(x); });
+            }
         }
 
         /// <summary>
