@@ -150,8 +150,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         }
 
         /// <summary>
-        /// SerialPort.Read may return fewer bytes than requested. The unfilled tail stays zero but
-        /// is still logged and returned. With the default infinite timeout, this blocks until data
+        /// SerialPort.Read may return fewer bytes than requested, so reads repeat until the buffer
+        /// is full. With the default infinite timeout, this blocks until data
         /// arrives.
         /// </summary>
         public byte[] Read(int numberofBytes)
@@ -160,7 +160,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
             {
                 var dataBuffer = new byte[numberofBytes];
                 _serialPort.ReadTimeout = _serialKitInfo.ReadTimeout;
-                _serialPort.Read(dataBuffer, 0, numberofBytes);
+                var offset = 0;
+                while (offset < numberofBytes)
+                    offset += _serialPort.Read(dataBuffer, offset, numberofBytes - offset);
                 _debugLogger.Write("Read", dataBuffer);
                 return dataBuffer;
             }
