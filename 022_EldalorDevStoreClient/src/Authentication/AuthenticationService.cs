@@ -288,7 +288,7 @@ namespace Eldalor.DevStore.Client.Authentication
 								var identity = token.ClaimsIdentity;
 								this.authenticationContext.ChangeUser(identity);
 								tracer.TraceInformation("Authenticated user using cached credentials in OFFLINE mode. User '{0}'.", identity.Name);
-								return TimerAction.Stop;
+								return TimerAction.Restart;
 							}
 
 							this.credentialsStore.Clear();
