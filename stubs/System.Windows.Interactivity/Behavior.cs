@@ -10,6 +10,10 @@ namespace System.Windows.Interactivity
         protected virtual void OnAttached()
         {
         }
+
+        protected virtual void OnDetaching()
+        {
+        }
     }
 
     public class EventTrigger : DependencyObject

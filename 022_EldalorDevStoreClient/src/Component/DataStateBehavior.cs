@@ -85,10 +85,22 @@ namespace Eldalor.DevStore.Client.Component
             return element.IsLoaded;
         }
 
+        private RoutedEventHandler attachedLoadedHandler;
+
         protected override void OnAttached()
         {
             base.OnAttached();
             ValidateStateNamesDeferred();
+        }
+
+        protected override void OnDetaching()
+        {
+            if (this.attachedLoadedHandler != null)
+            {
+                this.AssociatedObject.Loaded -= this.attachedLoadedHandler;
+                this.attachedLoadedHandler = null;
+            }
+            base.OnDetaching();
         }
 
         private static void OnBindingChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -141,9 +153,9 @@ namespace Eldalor.DevStore.Client.Component
                 return;
             }
 
-            // The handler is never removed, so each Loaded event, including a reload, validates
+            // The handler stays until detach, so each Loaded event, including a reload, validates
             // again and re-applies the state.
-            this.AssociatedObject.Loaded += loadedHandler = (o, e) => { this.ValidateStateNames(); };
+            this.AssociatedObject.Loaded += this.attachedLoadedHandler = loadedHandler = (o, e) => { this.ValidateStateNames(); };
         }
 
         private void ValidateStateNames()
