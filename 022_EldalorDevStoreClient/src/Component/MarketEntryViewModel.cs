@@ -1627,7 +1627,11 @@ namespace Eldalor.DevStore.Client.Component
                     RaiseChanged(() => IsLoadMoreVisible);
                 });
             }
-            catch { }
+            catch
+            {
+                UIThread.Invoke(() => { IsLoadingReviews = false; });
+                throw;
+            }
         }
 
 
