@@ -242,13 +242,13 @@ namespace Eldalor.DevStore.Client.Component {
 				var window = Application.Current.Windows.OfType<ExtensionManagerWindow>().FirstOrDefault();
 				// Rebinds only when no window is held yet or a different dialog instance is open.
 				// If no dialog is open, the window and control become null, and the hooks below
-				// are skipped because the provider combo lookup fails.
+				// are skipped.
 				if (this.managerWindow == null || window != this.Window) {
 					this.managerWindow = window;
-					this.explorerControl = LogicalTreeHelper.FindLogicalNode(this.managerWindow, "explorer");
+					this.explorerControl = window == null ? null : LogicalTreeHelper.FindLogicalNode(this.managerWindow, "explorer");
 					// Every rebind adds new handlers to the new window's combo box. The old
 					// window's handlers are never removed.
-					this.HookProviderSelectionChanged();
+					if (window != null) { this.HookProviderSelectionChanged(); }
 				}
 			}
 
