@@ -25,9 +25,10 @@ namespace Eldalor.DevStore.Client
             var activePlatformName = activeConfiguration.PlatformName;
 
             var buildPropertyStorage = hierarchy as IVsBuildPropertyStorage;
-            // The null configuration name reads the property without a configuration; the active
-            // configuration and platform read above are not passed in.
-            buildPropertyStorage.GetPropertyValue(propertyName, null, (uint)storageType, out value);
+            // The active configuration and platform read above select the configuration-specific
+            // value.
+            var configurationName = string.Format("{0}|{1}", activeConfigurationName, activePlatformName);
+            buildPropertyStorage.GetPropertyValue(propertyName, configurationName, (uint)storageType, out value);
 
             return value;
         }
