@@ -235,8 +235,8 @@ namespace Eldalor.DevStore.Client
             authentication.Authenticate()
 				.ContinueWith(t =>
 				{
-					// A failed sign-in only shows a message. The next continuation then takes the
-					// success branch with a null progress dialog.
+					// A failed sign-in only shows a message. The next continuation then skips the
+					// success branch, since no progress dialog was created.
 					if (!t.Result)
 					{
 						userMessage.Show(Strings.PublishDialogViewModel.AuthenticationRequired);
@@ -291,7 +291,7 @@ namespace Eldalor.DevStore.Client
 							window.Close();
 						});
 					}
-					else
+					else if (progress != null)
 					{
 						// These two lines run on the continuation's thread, not inside the
 						// uiThread.Invoke block.
