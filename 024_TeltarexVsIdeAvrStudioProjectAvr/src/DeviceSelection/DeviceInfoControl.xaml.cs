@@ -199,7 +199,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
                             }
 
                             // Stays null when the icon cannot be read, for example an index
-                            // outside the image list; the row is then added without size settings.
+                            // outside the image list; the row is then added without an icon.
                             System.Windows.Controls.Image image = null;
                             try
                             {
@@ -227,14 +227,16 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
                             {
                                 image.Width = 16;
                                 image.Height = 16;
+                                System.Windows.Controls.DockPanel.SetDock(image, System.Windows.Controls.Dock.Left);
                             }
-
-                            System.Windows.Controls.DockPanel.SetDock(image, System.Windows.Controls.Dock.Left);
                             System.Windows.Controls.DockPanel.SetDock(textBlock, System.Windows.Controls.Dock.Right);
 
                             var dockPanel = new System.Windows.Controls.DockPanel();
 
-                            dockPanel.Children.Add(image);
+                            if (image != null)
+                            {
+                                dockPanel.Children.Add(image);
+                            }
                             dockPanel.Children.Add(textBlock);
 
                             // Each tool row is docked to the top, so tools stack vertically in
