@@ -72,8 +72,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrProjectWizards.DeviceSelection
       // by its first selection filters a full list.
       LoadAndDataBindDevices();
       InitializeComboBoxFilterDevices(deviceFamilies);
-      // Handlers are attached on every call, so each Reload adds another set and one key press
-      // raises SelectionDone more than once.
+      // Handlers are detached before being attached, so repeated loads keep a single set.
+      this.DevicesDataGrid.PreviewKeyDown -= this.DevicesDataGrid_PreviewKeyDown;
+      this.DevicesDataGrid.MouseDoubleClick -= this.DevicesDataGrid_MouseDoubleClick;
+      this.DeviceSearchTextbox.Search -= this.OnDeviceSearchTextChanged;
       this.DevicesDataGrid.PreviewKeyDown += this.DevicesDataGrid_PreviewKeyDown;
       this.DevicesDataGrid.MouseDoubleClick += this.DevicesDataGrid_MouseDoubleClick;
       this.DeviceSearchTextbox.Search += this.OnDeviceSearchTextChanged;
