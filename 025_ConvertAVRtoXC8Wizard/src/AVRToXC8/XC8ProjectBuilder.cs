@@ -170,7 +170,7 @@ namespace ConvertAVRtoXC8Wizard.AVRToXC8
                     {
                         var pVsSolution = ATServiceProvider.GetService<SVsSolution, IVsSolution>();
                         var projectNode = _project.Object as ProjectNode;
-                        pVsSolution.CloseSolutionElement((uint)__VSSLNCLOSEOPTIONS.SLNCLOSEOPT_DeleteProject, projectNode, 0);
+                        pVsSolution.CloseSolutionElement((uint)__VSSLNCLOSEOPTIONS.SLNCLOSEOPT_UnloadProject, projectNode, 0);
                     }
                 }
                 EventSource.Write(new LogEntry(LogSeverity.Info, " Project unloaded Successfully"));
