@@ -65,5 +65,33 @@ namespace Tests.Importers
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void The_xc8_project_has_the_gcc_configurations_each_copied_from_the_templates_release()
+        {
+            const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8configs-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                string gccFile = Path.Combine(dir, "Blink.cproj");
+                File.WriteAllText(gccFile, "<Project xmlns=\"" + Ns + "\"><PropertyGroup><ProjectVersion>6.2</ProjectVersion><avrdevice>ATmega328P</avrdevice><OutputType>Executable</OutputType>" +
+                    "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \" />" +
+                    "<PropertyGroup Condition=\" '$(Configuration)' == 'Release' \" /></Project>");
+                string xc8File = Path.Combine(dir, "BlinkXC8.cproj");
+                File.WriteAllText(xc8File, "<Project xmlns=\"" + Ns + "\"><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><Optimization>-O0</Optimization></PropertyGroup>" +
+                    "<PropertyGroup Condition=\" '$(Configuration)' == 'Release' \"><ToolchainName>com.norvador.xc8</ToolchainName></PropertyGroup></Project>");
+                var node = new GccToXC8FilesConversionTests.Node(xc8File);
+
+                new ConvertAVRtoXC8Wizard.Converters.ConfigurationConverter(new GCCProjectFileParser(gccFile).GCCProject, node, node).Convert();
+
+                var groups = XDocument.Load(xc8File).Descendants(XName.Get("PropertyGroup", Ns)).ToList();
+                Assert.Equal(new[] { " '$(Configuration)' == 'Debug_XC8' ", " '$(Configuration)' == 'Release_XC8' " }, groups.Select(g => (string)g.Attribute("Condition")));
+                Assert.All(groups, g => Assert.Equal("com.norvador.xc8", (string)g.Element(XName.Get("ToolchainName", Ns))));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

@@ -45,10 +45,20 @@ namespace ConvertAVRtoXC8Wizard.Converters
         /// </summary>
         public void AddAndRemoveConfig()
         {
-            // Deleting comes first so that configurations added afterwards are not removed again.
-            deleteConfigurationsInImportedProject();
+            // Creating comes first so that 'Release' still exists to be copied; the deletion then skips the added configurations.
             createConfigurationPresentInImportedProject();
+            deleteConfigurationsInImportedProject();
         }       
+
+        private bool isConvertedImportedConfig(string prjConfigName)
+        {
+            foreach (GCCConfiguration configuration in GccObject.Configurations)
+            {
+                if (ConfigHelper.GetConvertedConfigName(configuration.ConfigName) == prjConfigName)
+                    return true;
+            }
+            return false;
+        }
 
         /// <summary>
         /// Each GCC configuration is added by copying 'Release'. For example, 'Debug' becomes
@@ -75,13 +85,15 @@ namespace ConvertAVRtoXC8Wizard.Converters
         {
             writeLog(new LogEntry(LogSeverity.Info, "Start: Deleting configuration not in imported project"));
            
-            // The check is on the imported configurations, but the loop removes every
-            // configuration the new project has, whatever their names. Nothing is removed when the
+            // The check is on the imported configurations, and the loop removes every
+            // configuration the new project has except those converted from them. Nothing is removed when the
             // imported list is null.
             if (GccObject.Configurations != null)
             {
                 foreach (var prjConfigName in ProjectHandle.GetConfigNames())
                 {
+                    if (isConvertedImportedConfig(prjConfigName))
+                        continue;
                     ConfigProvider.DeleteCfgsOfCfgName(ProjectNode, prjConfigName);
                     writeLog(new LogEntry(LogSeverity.Warning, "Removed Configuration: " + prjConfigName));
                 }
