@@ -73,6 +73,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
         {
             // Blocks until the saved lists are loaded, so callers get the stored notifications
             // rather than an empty start-up state.
+            if (_instanceNotificationsManager == null)
+            {
+                return null;
+            }
             _instanceNotificationsManager.Wait();
             return _instanceNotificationsManager;
         }
