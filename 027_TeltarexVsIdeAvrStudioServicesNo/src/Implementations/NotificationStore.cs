@@ -174,9 +174,12 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
 
         public void Serialize()
         {
-            // Both lists are written without taking the store lock.
-            _activeNotificationSerializer.SerializeToStore(new NotificationStoreData(_notifications));
-            _archiveNotificationSerializer.SerializeToStore(new NotificationStoreData(_archiveNotifcations));
+            // Both lists are written while holding the store lock.
+            lock (_notificationsLock)
+            {
+                _activeNotificationSerializer.SerializeToStore(new NotificationStoreData(_notifications));
+                _archiveNotificationSerializer.SerializeToStore(new NotificationStoreData(_archiveNotifcations));
+            }
         }
     }
         [DataContract]
