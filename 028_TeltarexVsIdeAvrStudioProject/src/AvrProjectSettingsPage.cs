@@ -210,8 +210,8 @@ namespace Teltarex.VsIde.AvrStudio.Project {
             if (ProjectMgr != null) {
                 // Reads the MSBuild global properties only, not properties evaluated from the
                 // project file.
-                string value = ProjectMgr.BuildProject.GlobalProperties[propertyName];
-                if (value != null) {
+                string value;
+                if (ProjectMgr.BuildProject.GlobalProperties.TryGetValue(propertyName, out value) && value != null) {
                     return value;
                 }
             }
@@ -279,6 +279,12 @@ namespace Teltarex.VsIde.AvrStudio.Project {
         #region IPropertyPage implementation
 
         public virtual void Activate(IntPtr parent, RECT[] pRect, int bModal) {
+            // Deactivate drops these subscriptions, so they are made again here; removing first
+            // keeps each one single.
+            InterPagePropertyChangeNotifier.PropertyChanged -= ExternalPagePropertyChanged;
+            InterPagePropertyChangeNotifier.PropertyChanged += ExternalPagePropertyChanged;
+            DebugStatusUnSubscription();
+            InitializeDebugSubscription();
             // The panel is made once per page, using the first rectangle the frame passes, and is
             // reused until Deactivate disposes it.
             if (_parentPanel == null) {
@@ -362,8 +368,9 @@ namespace Teltarex.VsIde.AvrStudio.Project {
             //Debug or Build UnSubscription
             DebugStatusUnSubscription();
             if (_parentPanel != null) {
-                // Disposing the panel also disposes the editor control it contains, while the
-                // field still refers to it.
+                // The editor control is taken out first so that disposing the panel leaves it
+                // usable for the next activation.
+                _parentPanel.Controls.Remove(_projectPropertiesEditorControl);
                 _parentPanel.Dispose();
                 _parentPanel = null;
             }
@@ -449,9 +456,9 @@ namespace Teltarex.VsIde.AvrStudio.Project {
                         }
                     }
                     if (objs.Count > 0) {
-                        // An array already present is reused; CopyTo throws if the new set is
-                        // bigger than it, and older entries stay past the end if it is smaller.
-                        if (_projectConfigs == null) {
+                        // An array already present is reused only when it has the same size as
+                        // the new set.
+                        if (_projectConfigs == null || _projectConfigs.Length != objs.Count) {
                             _projectConfigs = new ProjectConfig[objs.Keys.Count];
                         }
                         objs.Values.CopyTo(_projectConfigs, 0);
@@ -535,6 +542,7 @@ namespace Teltarex.VsIde.AvrStudio.Project {
             try {
                 GetDTEInstance();
                 if (_dte != null) {
+                    this.OnBuildOrDebugStatusChanged -= new BuildOrDebugStatusChanged(NotifyPropertyVisibilityStatus);
                     this.OnBuildOrDebugStatusChanged += new BuildOrDebugStatusChanged(NotifyPropertyVisibilityStatus);
                     CheckForDisablingOnInitialize();
                     SubscribeToDTEDebugEvents();
@@ -577,6 +585,9 @@ namespace Teltarex.VsIde.AvrStudio.Project {
                         DebugStatusUnSubscription();
                         if (_parentPanel != null) {
                             _parentPanel.Dispose();
+                        }
+                        if (_projectPropertiesEditorControl != null) {
+                            _projectPropertiesEditorControl.Dispose();
                         }
                     }
                     _isDisposed = true;
