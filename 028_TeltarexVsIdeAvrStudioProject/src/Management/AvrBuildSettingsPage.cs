@@ -168,9 +168,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         {
             string oplValue = projectNode.GetProjectProperty("OutputType");
 
-            // When the control already has a value, "Executable" is returned regardless of the
-            // project value.
-            if (!String.IsNullOrEmpty(_buildSettingsPageCtrl.OutputType))
+            // When the project has no value, "Executable" is returned as the default.
+            if (String.IsNullOrEmpty(oplValue))
             {
                 oplValue = "Executable";
             }
