@@ -204,6 +204,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                         _projectcomponentmanager.AddDeviceComponents(ConstructComponentAttributeInfo(newDevice), new ComponentActionSetting());
                     }
                 }
+                catch (Exception exception)
+                {
+                    ATServiceProvider.StatusService.ReportStatus(new Status(21500, StatusSeverity.Error, "Unable to change device components", exception));
+                }
                 finally
                 {
                     // Invoke is synchronous, so the worker waits until the UI thread has closed
