@@ -273,15 +273,15 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                             toolInstanceInfo = tool.GetDefaultSettings();
                             foreach (string gp in PlatformSettingsDataSource.genericProps)
                             {
-                                // projectTi may be null on this path, which throws here.
-                                string gv = projectTi.GetPropertyString(gp);
+                                // projectTi may be null on this path.
+                                string gv = projectTi != null ? projectTi.GetPropertyString(gp) : null;
                                 if(!string.IsNullOrEmpty(gv))
                                 {
                                     toolInstanceInfo.SetProperty(gp, gv);
                                 }
                             }
 
-                            Object modules = projectTi.GetPropertyObject("Modules");
+                            Object modules = projectTi != null ? projectTi.GetPropertyObject("Modules") : null;
                             if (modules != null)
                             {
                                 toolInstanceInfo.SetProperty("Modules", modules);
