@@ -59,14 +59,16 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
             if (!base.Equals(obj))
                 return false;
             var node = obj as FolderNode;
-            // Checks only that each child here has an equal child in the other; extra children in
-            // the other folder do not make them unequal.
+            // Checks that both folders hold the same children, each as many times, in any order.
+            if (sourceNodes.Count != node.sourceNodes.Count)
+                return false;
             var enumerator = (IEnumerator)sourceNodes.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 var childObj = enumerator.Current as SourceNode;
 
-                if (!node.sourceNodes.Any(source => source.Equals(childObj)))
+                if (node.sourceNodes.Count(source => source.Equals(childObj)) !=
+                    sourceNodes.Count(source => source.Equals(childObj)))
                     return false;
             }
             return true;
