@@ -186,8 +186,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                             string buildInput = this.GetBufferContents(itemFullPath, out srpTextStream);
                             //Invokes callback to generate outputBuffer from buildInput
                             string outputBuffer = fileExtension.GenerateCallBack.Invoke(itemFullPath, buildInput, defaultNamespace, this);
-                            // ASCII encoding writes every character above 127 as '?'.
-                            byte[] outputBufferByte = (new System.Text.ASCIIEncoding()).GetBytes(outputBuffer);
+                            // UTF-8 encoding keeps every character, including those above 127.
+                            byte[] outputBufferByte = (new System.Text.UTF8Encoding()).GetBytes(outputBuffer);
                             int outputBufferSize = outputBufferByte.Length;
                             this.UpdateGeneratedCodeFile(fileNode, outputBufferByte, outputBufferSize, preferredFileName);
                         }
