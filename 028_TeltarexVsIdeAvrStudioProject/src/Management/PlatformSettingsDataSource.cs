@@ -324,7 +324,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                     }
 				});
 
-                toolInstanceInfo.validateDeviceParams(deviceName); // fixes various parameters with devices that require it...
+                toolInstanceInfo.validateDeviceParams(DeviceName); // fixes various parameters with devices that require it...
 
                 string toolModules = projectNode.GetProjectProperty("AdditionalModules", false);
                 if (!string.IsNullOrWhiteSpace(toolModules))
