@@ -58,6 +58,39 @@ namespace Tests.ProjectSystem
             Assert.Equal("0x100", saved["StartupStackSize"].Single());
         }
 
+        [Fact]
+        public void TurningTheExternalMakefileOffTakesTheOutputDirectoryBackFromTheCommonGroup()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string file = Path.Combine(dir, "Blink.cproj");
+            File.WriteAllText(file, "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><PropertyGroup>" +
+                "<ProjectVersion>7.0</ProjectVersion><avrdevice>ATtest1</avrdevice><Language>C</Language><ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup>" +
+                "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><UsesExternalMakeFile>True</UsesExternalMakeFile><ExternalMakeFilePath>sub\\Makefile</ExternalMakeFilePath>" +
+                "<OutputDirectory>$(MSBuildProjectDirectory)\\sub</OutputDirectory></PropertyGroup></Project>");
+            try
+            {
+                using (var gcc = new Tests.GccToolchains.GccHost())
+                using (var packs = new Tests.Packs.PackHost("1.0.0"))
+                {
+                    packs.AddDeviceService();
+                    ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                    Guid iid = Guid.Empty;
+                    int canceled;
+                    var node = new Teltarex.CProjectSystem.CProjectNode();
+                    node.Load(file, null, null, 0, ref iid, out canceled);
+
+                    var debug = node.ConfigProvider.GetConfig("Debug").Properties;
+                    debug.UsesExternalMakeFile = false;
+                    Assert.False(debug.UsesExternalMakeFile);
+                    Assert.Equal("", debug.OutputDirectory);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         /// <summary>
         /// The shell's component model with the toolchain providers' exports, the toolchain
         /// service on the installed AVR GCC (one package, the default one) and the studio events.

@@ -547,7 +547,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectBaseEx
                 var commonPropertyGroup = ProjectMgr.BuildProject.Xml.PropertyGroups.First();
                 if (commonPropertyGroup != null)
                 {
-                    var avrDeviceProperty = commonPropertyGroup.Properties.First(p => p.Name == propertyName);
+                    var avrDeviceProperty = commonPropertyGroup.Properties.FirstOrDefault(p => p.Name == propertyName);
                     if (avrDeviceProperty != null)
                     {
                         return avrDeviceProperty.Value;
