@@ -113,9 +113,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
                     {
                         AssemblerToolchainOptions toolchainOptions = ((IAssemblerToolchain)_projectNode.GetCurrentToolchain()).CreateAssemblerToolchainOptions(toolChainSettingsXml, _projectNode.BuildProject.GetPropertyValue("avrdevice"));
                         var updatedIncludeFile = toolchainOptions.IncludeFile.NormalizePackPath();
-                        // The settings are written only when the normalized path equals the
+                        // The settings are written only when the normalized path differs from the
                         // current one.
-                        if (updatedIncludeFile != null && updatedIncludeFile.Equals(toolchainOptions.IncludeFile))
+                        if (updatedIncludeFile != null && !updatedIncludeFile.Equals(toolchainOptions.IncludeFile))
                         {
                             toolchainOptions.IncludeFile = updatedIncludeFile;
                             config.SetConfigurationProperty("ToolchainSettings", toolchainOptions.ToString());
