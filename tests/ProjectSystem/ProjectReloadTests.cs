@@ -163,9 +163,9 @@ namespace Tests.ProjectSystem
         [Fact]
         public void EachOlderVersionIsUpgradedStepByStepToTheCurrentOne()
         {
-            // Files before Beta2 (1.0, or no version at all) take the Beta2 to 5.0 step twice.
-            var steps = new[] { "1.0", "1.1", "1.1", "5.0", "5.1", "6.0", "6.1", "6.2" };
-            var skipped = new Dictionary<string, int> { { "", 0 }, { "1.0", 1 }, { "1.1", 2 }, { "5.0", 3 }, { "5.1", 4 }, { "6.0", 5 }, { "6.1", 6 }, { "6.2", 7 } };
+            // Files before Beta2 (1.0, or no version at all) start with the Beta1 to Beta2 step.
+            var steps = new[] { "1.0", "1.1", "5.0", "5.1", "6.0", "6.1", "6.2" };
+            var skipped = new Dictionary<string, int> { { "", 0 }, { "1.0", 0 }, { "1.1", 1 }, { "5.0", 2 }, { "5.1", 3 }, { "6.0", 4 }, { "6.1", 5 }, { "6.2", 6 } };
             foreach (var version in skipped)
             {
                 List<IProjectFileUpgrader> chain = AvrProjectUpgraderFactory.GetRequiredUpgraders(new AvrProjectVersion(version.Key), false).ToList();

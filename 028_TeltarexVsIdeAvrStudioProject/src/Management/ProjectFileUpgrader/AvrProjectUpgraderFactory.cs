@@ -103,14 +103,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
             {
                 return ReversedUpgraders(upgradersList);
             }
-            // The Beta2 to 5.0 upgrader is added a second time here for versions below 1.1, so
-            // projects older than Beta2 run that step twice.
-            upgradersList.Add(new AvrProjectBeta2To5Dot0ReleaseUpgrader() { IsImportSequence = importSequence });
-
-            if (currentAvrProjectVersion >= AvrBeta1ReleaseProjectVersion)
-            {
-                return ReversedUpgraders(upgradersList);
-            }
+            // Projects older than Beta2 (1.0, or no version at all) first need the Beta1 to Beta2
+            // step, once.
             upgradersList.Add(new AvrProjectBeta1ToBeta2Upgrader() { IsImportSequence = importSequence });
             return ReversedUpgraders(upgradersList);
         }
