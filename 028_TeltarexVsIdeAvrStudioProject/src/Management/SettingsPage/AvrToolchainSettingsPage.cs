@@ -535,10 +535,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage
                         commonChildNode = commonNode.FirstChild;
                     }
 
-                    // Runs when the common entry has children or is absent entirely;
-                    // commonChildNode is then dereferenced below, so an absent common entry
-                    // reaches the pairing with a null source.
-                    if (commonChildNode == null || commonChildNode.HasChildNodes)
+                    // Runs only when the common entry exists and has children; an absent common
+                    // entry leaves the previous list untouched.
+                    if (commonChildNode != null && commonChildNode.HasChildNodes)
                     {
                         // For every previous child, pairs it with every common child and removes
                         // those whose text matches one in the common list; an empty prev list
@@ -651,12 +650,16 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage
                 var innerList = secondNodeList.Where(x => x.Name.Equals(first.Name)).Where(y => !first1.InnerXml.Equals(first1.InnerText));
                 foreach (var outerNode in innerList)
                 {
-                    data =
-                        MergeXmlSegments(firstNode.InnerXml, outerNode.InnerXml)
-                            .ToString()
-                            .Replace("&lt;", "<")
-                            .Replace("&gt;", ">")
-                            ;
+                    XElement merged = MergeXmlSegments(firstNode.InnerXml, outerNode.InnerXml);
+                    if (merged != null)
+                    {
+                        data =
+                            merged
+                                .ToString()
+                                .Replace("&lt;", "<")
+                                .Replace("&gt;", ">")
+                                ;
+                    }
                 }
 
                 // An empty value in a is filled from b's element of the same name, or "False" when
@@ -781,7 +784,12 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.SettingsPage
                     {
                         if (!firstNode.InnerText.Equals(firstNode.InnerXml))
                         {
-                            data = ExtractCommonSettings(firstNode.InnerXml, outerNode.InnerXml)
+                            XElement common = ExtractCommonSettings(firstNode.InnerXml, outerNode.InnerXml);
+                            if (common == null)
+                            {
+                                break;
+                            }
+                            data = common
                                             .ToString()
                                             .Replace("&gt;", ">")
                                             .Replace("&lt;", "<");
