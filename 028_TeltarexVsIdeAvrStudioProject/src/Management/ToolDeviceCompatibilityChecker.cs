@@ -53,9 +53,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
                 }
             }
 
-            // When HideUnsupportedCombos is set, an incompatible pair shows a warning and still
+            // When HideUnsupportedCombos is not set, an incompatible pair shows a warning and still
             // returns true.
-            if (TargetService.GetTargetManagerOptions().HideUnsupportedCombos)
+            if (!TargetService.GetTargetManagerOptions().HideUnsupportedCombos)
             {
                 MessageBox.Show("The selected device is not supported by the current tool. Please select a different tool or device.", "Firmware Suite", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return true;
