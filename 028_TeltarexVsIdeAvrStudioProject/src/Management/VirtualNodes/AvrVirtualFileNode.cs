@@ -24,10 +24,19 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 			ExcludeNodeFromScc = true;
 			IVsMonitorSelection shellMonitor = GetService(typeof(SVsShellMonitorSelection)) as IVsMonitorSelection;
 			if (shellMonitor != null) {
-				// The cookie is kept so the subscription could be undone. Nothing shown here calls
-				// UnadviseSelectionEvents.
+				// The cookie is kept so the subscription can be undone when the node is disposed.
 				shellMonitor.AdviseSelectionEvents(this, out _shellMonitorCookie);
 			}
+		}
+		protected override void Dispose(bool disposing) {
+			if (disposing && _shellMonitorCookie != 0) {
+				IVsMonitorSelection shellMonitor = GetService(typeof(SVsShellMonitorSelection)) as IVsMonitorSelection;
+				if (shellMonitor != null) {
+					shellMonitor.UnadviseSelectionEvents(_shellMonitorCookie);
+					_shellMonitorCookie = 0;
+				}
+			}
+			base.Dispose(disposing);
 		}
 		public virtual object Tag {
 			get;
