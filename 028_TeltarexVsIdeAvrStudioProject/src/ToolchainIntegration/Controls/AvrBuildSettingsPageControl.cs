@@ -317,9 +317,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
             var dialogService = ATServiceProvider.DialogService;
 
             // && binds tighter than ||. Restore when the text starts with "." and is not exactly
-            // the extension, or when the name part is empty. For example, ".foo" is rejected.
+            // the extension, when the name part is empty, or when the name holds an invalid
+            // file-name character. For example, ".foo" is rejected.
             if (!string.Equals(this.textBoxOutputFileName.Text, _outputFileExtn) && this.textBoxOutputFileName.Text.StartsWith(".") ||   //File name startswith . but isnt just .
-                    this.OutputFile.Length <= 0 || string.Equals(this.OutputFile, _outputFileExtn))
+                    this.OutputFile.Length <= 0 || string.Equals(this.OutputFile, _outputFileExtn) ||
+                    this.OutputFile.IndexOfAny(Path.GetInvalidFileNameChars()) != -1)
             {
                 RestorePreviousFileName();
             }
