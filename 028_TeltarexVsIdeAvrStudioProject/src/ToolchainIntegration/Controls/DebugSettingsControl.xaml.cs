@@ -341,6 +341,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
                     if (currentToolType.ToLower().Contains(ToolName.SamIce.ToLower()))
                     {
                         clockSettings.Frequency = 0;
+                        freq = 0;
                         clockSettings.CurrentClockModeIndex = ClockSettings.ClockMode.Guard;
                     }
                     else
@@ -1294,7 +1295,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
                     // The error dialog shows when detection gives no status or a failing one.
                     if (status == null || !status.IsOk())
                     {
-                        MessageBox.Show(string.Format("An error occured: {0}", status.Message), "JTAG Chain Detection", MessageBoxButton.OK);
+                        MessageBox.Show(string.Format("An error occured: {0}", status?.Message), "JTAG Chain Detection", MessageBoxButton.OK);
                     }
                     else if(devices.Count() > 0)
                     {
