@@ -7,6 +7,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.ToolchainIntegration.Controls
   /// Interaction logic for EditableComboBox.xaml
   /// </summary>
   public partial class EditableComboBox : UserControl {
-    public EditableComboBox() {}
+    public EditableComboBox() {
+      InitializeComponent();
+    }
   }//EditableComboBox
 }
