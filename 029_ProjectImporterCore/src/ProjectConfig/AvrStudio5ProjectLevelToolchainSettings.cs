@@ -11,12 +11,13 @@ namespace ProjectImporter.Core.ProjectConfig
 
         public override bool Equals(object obj)
         {
-            return true; 
+            var other = obj as AvrStudio5ProjectLevelToolchainSettings;
+            return other != null && UseWinAvr == other.UseWinAvr && AvrgccPath == other.AvrgccPath && MakePath == other.MakePath;
         }
 
         public override int GetHashCode()
         {
-            return 2; 
+            unchecked { return (UseWinAvr ? 1 : 0) ^ ((AvrgccPath ?? "").GetHashCode() * 31) ^ ((MakePath ?? "").GetHashCode() * 17); }
         }
     }
 }
