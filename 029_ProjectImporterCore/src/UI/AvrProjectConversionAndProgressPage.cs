@@ -183,8 +183,17 @@ namespace ProjectImporter.Core.UI
 
         public void WriteProjectConversionEnd(ConversionStatus status)
         {
+            if (!this.IsHandleCreated)
+            {
+                return;
+            }
+
             this.BeginInvoke(new Action(() =>
             {
+                if (treeView.CurrentNode == null)
+                {
+                    return;
+                }
                 switch (status)
                 {
                     case ConversionStatus.Success:
@@ -235,6 +244,7 @@ namespace ProjectImporter.Core.UI
             // Fills the bar so a failed start does not look stalled.
             if (progressBar != null)
                 progressBar.Value = progressBar.Maximum;
+            this.SetStatus(exception.Message);
         }
 
         private void ClearUI()
