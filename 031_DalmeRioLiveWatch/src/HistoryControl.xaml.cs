@@ -59,6 +59,7 @@ namespace DalmeRio.LiveWatch
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
+			this.watched.Clear();
 			this.LoadValues();
 		}
 
