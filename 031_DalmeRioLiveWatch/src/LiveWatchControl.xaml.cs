@@ -170,7 +170,7 @@ namespace DalmeRio.LiveWatch
             }
             history.watched.Clear();
             foreach (TraceDataInfo traceDataInfo in watched) {
-                if (ListPoints.SelectedItems.Cast<TraceDataInfo>().Any(item => traceDataInfo.BreakpointId == item.BreakpointId)) {
+                if (traceDataInfo.BreakpointId == historybreakpointid) {
                     var dataTcolumn = new List<string> { traceDataInfo.BreakpointId };
                     // A start and size of 0 are passed to fetch the whole recorded buffer for that
                     // breakpoint id.
@@ -460,6 +460,9 @@ namespace DalmeRio.LiveWatch
                 }
                 else {
                     ITraceSession session = CreateTraceSession();
+                    if (session == null) {
+                        return;
+                    }
                     TraceSourceType sourceType = SelectOptimalTraceSourceType(session.SupportedTraceSourceTypes,
                                                                               liveWatchOptions);
                     if (SourceSettingsAreOk(properties, sourceType, CurrentTarget)) {
@@ -534,7 +537,7 @@ namespace DalmeRio.LiveWatch
                 if (!string.IsNullOrEmpty(expressionItem.Name)) {
                     switch (typeClass) {
                         case TypeClass.TypeClassStruct:
-                            AddLiveWatch(expression.Name + expressionItem.Name, accessmode, info);
+                            AddLiveWatch(expression.Name + "." + expressionItem.Name, accessmode, info);
                             continue;
                         case TypeClass.TypeClassPointer:
                             AddLiveWatch(expressionItem.Name, accessmode, info);
@@ -741,7 +744,7 @@ namespace DalmeRio.LiveWatch
                 case Key.Return:
                     AutocompletePopup.IsOpen = false;
                     var lb = sender as ListBox;
-                    if (lb == null) {
+                    if (lb == null || lb.SelectedItem == null) {
                         break;
                     }
                     if (Helpers.DoesExpressionContainScope(NewWatchValue.Text)) {
@@ -1107,8 +1110,8 @@ namespace DalmeRio.LiveWatch
             // Any exception while reading trace data is swallowed, so one failing session cannot
             // stop the timer tick. A watch with a null Session (such as an error entry) is skipped
             // this way.
-            try {
-                foreach (TraceDataInfo traceDataInfo in watched) {
+            foreach (TraceDataInfo traceDataInfo in watched) {
+                try {
                     if (!traceDataInfo.Enable) {
                         continue;
                     }
@@ -1131,8 +1134,8 @@ namespace DalmeRio.LiveWatch
                         }
                     }
                 }
-            }
-            catch (Exception) {
+                catch (Exception) {
+                }
             }
             if (Dte != null && (Dte.Debugger.CurrentMode != dbgDebugMode.dbgRunMode)) {
                 if (sourceupdater != null && sourceupdater.IsEnabled) {
@@ -1231,7 +1234,7 @@ namespace DalmeRio.LiveWatch
                 System.Windows.Forms.Clipboard.SetText(clipboardbuffer.ToString());
                 File.WriteAllText(fileName, sb.ToString());
             }
-            catch (IOException ex) {
+            catch (Exception ex) {
                 Cursor = System.Windows.Input.Cursors.Arrow;
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
                 System.Windows.MessageBox.Show(ex.Message, "Error writing to file");
@@ -1322,7 +1325,7 @@ namespace DalmeRio.LiveWatch
                     (Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))) {
                 foreach (TraceDataInfo traceinfo in watched) {
                     TraceDataInfo traceDataInfo = draginfo;
-                    if (traceDataInfo != null && !traceinfo.Expression.Equals(traceDataInfo.Expression)) {
+                    if (traceDataInfo == null || !traceinfo.Expression.Equals(traceDataInfo.Expression)) {
                         continue;
                     }
                     string address = traceinfo.Address;
