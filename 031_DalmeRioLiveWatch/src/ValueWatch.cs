@@ -111,11 +111,11 @@ namespace DalmeRio.LiveWatch
                {
                   valuestring = (BitConverter.ToInt64(bytes, 0)).ToString(CultureInfo.InvariantCulture);
                }
-            // Convert.ToInt32 parses the decimal text back, so 8-byte values beyond the int range
-            // throw OverflowException; 300 becomes "0x12c".
+            // The decimal text is parsed back (Int64 for 8-byte values, Int32 otherwise);
+            // 300 becomes "0x12c".
             if (tracedatainfo.Formatspesifier == FormatSpecifiers.Hexadecimalinteger)
             {
-               valuestring = "0x" + Convert.ToString(Convert.ToInt32(valuestring), 16);
+               valuestring = "0x" + (tracedatainfo.Size == 8 ? Convert.ToString(Convert.ToInt64(valuestring, CultureInfo.InvariantCulture), 16) : Convert.ToString(Convert.ToInt32(valuestring), 16));
             }
             break;
             case TypeClass.Char:

@@ -40,6 +40,12 @@ namespace Tests.DebugWindows
         }
 
         [Fact]
+        public void AnEightByteWatchBeyondTheIntRangeShowsInHex()
+        {
+            Assert.Equal("0x100000000", Show("total;x", TypeClass.Int, 0x00, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00));
+        }
+
+        [Fact]
         public void BytesOfAnotherSizeAreRefused()
         {
             var watch = new TraceDataInfo("count", TypeClass.Int, "0x100", "", true, null, "Write", true, 4, null);
