@@ -30,13 +30,12 @@ namespace Teltarex.PelmeVik
             set
             {
                 SetValue(InfoProperty, value);
-                // The && binds tighter than the last ||, so a start section with only
-                // linktonewdeviceproject set shows the links even when enabled is false. A null
+                // The links show only when enabled is true and at least one link flag is set. A null
                 // value throws before this point, because value.Start is read without a check.
                 ShowStartLinks = (value.Start?.enabled ?? false) &&
                                    ((value.Start?.linktoexamples ?? false) ||
-                                    (value.Start?.linktonewboardproject ?? false)) ||
-                                    (value.Start?.linktonewdeviceproject ?? false)
+                                    (value.Start?.linktonewboardproject ?? false) ||
+                                    (value.Start?.linktonewdeviceproject ?? false))
                     ? Visibility.Visible
                     : Visibility.Collapsed;
             }
