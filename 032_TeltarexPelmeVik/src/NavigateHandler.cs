@@ -16,9 +16,9 @@ namespace Teltarex.PelmeVik
 
         public static void HandleNavigateRequest(object sender, RequestNavigateEventArgs e, KitPage p)
         {
-            // Only plain http goes to the shell's default handler. Any other scheme that is not
+            // Only http and https go to the shell's default handler. Any other scheme that is not
             // listed below is ignored.
-            if (e.Uri.Scheme == "http")
+            if (e.Uri.Scheme == "http" || e.Uri.Scheme == "https")
             {
 
                 var psi = new ProcessStartInfo(e.Uri.ToString());
