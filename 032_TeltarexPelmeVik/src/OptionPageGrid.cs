@@ -14,8 +14,7 @@ namespace Teltarex.PelmeVik
     {
         /// <summary>
         /// Shown under Tools, Options. The description says a blank value falls back to the URL in
-        /// the downloaded file. The default is a single space, which string.IsNullOrEmpty does not
-        /// treat as blank.
+        /// the downloaded file. The default is a single space, which counts as blank.
         /// </summary>
         [Category("Kit Start Page")]
         [DisplayName("Update URL")]

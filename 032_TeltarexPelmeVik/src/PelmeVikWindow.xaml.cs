@@ -91,7 +91,7 @@ namespace Teltarex.PelmeVik
 			{
 				// The update address comes from the options page first, then from the cache, then
 				// from the installed database; an empty string turns updating off.
-				if (!string.IsNullOrEmpty(_optionUpdateURL))
+				if (!string.IsNullOrWhiteSpace(_optionUpdateURL))
 				{
 					UpdateURL = _optionUpdateURL;
 				}
