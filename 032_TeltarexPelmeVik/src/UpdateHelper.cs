@@ -160,6 +160,7 @@ namespace Teltarex.PelmeVik
 
 		private void GetUpdateFromAddress(Uri sURL)
 		{
+			bool updated = false;
 			try
 			{
 				SetUpdateProgress(true);
@@ -195,6 +196,7 @@ namespace Teltarex.PelmeVik
 				{
 					File.WriteAllText(KitDatabaseCacheFile(xmlPath), serverTag);
 				}
+				updated = true;
 			}
 			catch (WebException error)
 			{
@@ -206,13 +208,24 @@ namespace Teltarex.PelmeVik
                         ATServiceProvider.StatusService.ReportError("Trying to update kits database from " + sURL + " Gave HTTP Status Code: " + (int)response.StatusCode);
                     }
                 }
+                else
+                {
+                    ATServiceProvider.StatusService.ReportError("Trying to update kits database from " + sURL + " failed: " + error.Message);
+                }
+				return;
+			}
+			catch (Exception error)
+			{
+				ATServiceProvider.StatusService.ReportError("Trying to update kits database from " + sURL + " failed: " + error.Message);
 				return;
 			}
 			finally
 			{
-				// Runs on both success and failure, so the status bar always ends showing the
-				// "Updated" text, even after an error.
+				// Runs on both success and failure; after an error the status bar then shows
+				// that the update failed instead of the "Updated" text.
 				SetUpdateProgress(false);
+				if (!updated && dte != null)
+					dte.StatusBar.Text = "Updating kit information failed";
 			}
 		}
 		
