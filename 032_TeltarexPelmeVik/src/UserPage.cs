@@ -205,12 +205,11 @@ namespace Teltarex.PelmeVik
         private string GetBit(int regstart, int offset, int size)
         {
             string value = "";
-            // offset never changes inside the loop, so every pass reads the same bit. A size of 3
-            // on a set bit gives "111".
+            // Each pass reads the next bit, highest bit of the field first.
             for (int j = size; j > 0; j--)
             {
-                int o = offset / 8;
-                int r = offset % 8;
+                int o = (offset + j - 1) / 8;
+                int r = (offset + j - 1) % 8;
                 byte b = (byte)((_data[regstart + o] >> r) & 1);
                 value += (b > 0 ? '1' : '0');
             }
@@ -218,14 +217,14 @@ namespace Teltarex.PelmeVik
         }
 
         /// <summary>
-        /// Only the upper bound is checked: the last byte may sit at index 256 at most. Negative
-        /// positions and the real length of _data are not checked.
+        /// Only the upper bound is checked: the last byte must lie within _data. Negative
+        /// positions are not checked.
         /// </summary>
         private bool CheckInsideRange(int regstart, int offset, int size, string name)
         {
-            // Rounds bits up to bytes. For example, 9 bits count as 2 bytes.
-            size = (int)Math.Ceiling(size / 8.0f);
-            if (regstart + offset + size - 1 > 256)
+            // Rounds the bit span out to whole bytes. For example, 2 bits at offset 7 touch bytes 0 and 1.
+            int last = regstart + (offset + size + 7) / 8 - 1;
+            if (last >= _data.Length)
             {
                 throw new IndexOutOfRangeException($"{name} index out of range");
             }

@@ -34,6 +34,21 @@ namespace Tests.Programming
         }
 
         [Fact]
+        public void DecodesABitFieldPastTheFirst256BitsOfTheKitsUserPage()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Database.Replace("type=\"string\" name=\"Name\" offset=\"0x08\" size=\"32\"", "type=\"bit\" name=\"Revision\" offset=\"0x120\" size=\"4\""));
+            KitsKitInfo kit = new KitXmlDatabase().Load(file).Single();
+            byte[] data = new byte[64];
+            data[0x10 + 0x120 / 8] = 0x05;
+
+            var parameters = new UserPage(kit.KitSpecificUserPage, data).GetAllParameters();
+
+            // Highest bit of the field first.
+            Assert.Equal("0101", parameters[1].value);
+        }
+
+        [Fact]
         public void UpdatesTheKitDatabaseFromTheServer()
         {
             var server = new LocalServer { Body = Database, ETag = "\"v2\"" };
