@@ -370,12 +370,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             Uri pathUri = new Uri(obsolutePath);
             Uri referenceUri = new Uri(relativeToPath);
 
-            string relativePath = referenceUri.MakeRelativeUri(pathUri).ToString();
+            Uri relativeUri = referenceUri.MakeRelativeUri(pathUri);
+            string relativePath = Uri.UnescapeDataString(relativeUri.ToString());
             // MakeRelativeUri returns an absolute URI when the paths do not share a root, e.g.
-            // different drives; that absolute result is returned as is.
-            if (Path.IsPathRooted(relativePath))
+            // different drives; that absolute result is returned as a local path.
+            if (relativeUri.IsAbsoluteUri)
             {
-                return relativePath;
+                return pathUri.LocalPath;
             }
 
             // Ensures it is a valid relative path by putting ../ in the start.
@@ -383,8 +384,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
             {
                 // The reference base is the solution directory, so the "../" prefix makes the path
                 // relative one level above it, e.g. solution C:\s\ and project C:\s\lib\l.cproj
-                // give "../lib/l.cproj". The result uses forward slashes and URI escaping, such as
-                // %20 for a space.
+                // give "../lib/l.cproj". The result uses forward slashes, with URI escaping such as
+                // %20 turned back into the original characters.
                 return "../" + relativePath;
             }
         }
