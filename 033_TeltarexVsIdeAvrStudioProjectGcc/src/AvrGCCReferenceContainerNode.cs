@@ -154,9 +154,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 			if (referenceNodes != null)
 			{
 				List<string> nodeNames = referenceNodes.Select(x => x.Caption).ToList();
-				// When the number of project references plus linker libraries matches the number
-				// of nodes already shown, the tree is left as it is.
-				if (captions.Count == nodeNames.Count) //list of current references is same as inmemory reference list.
+				// When the project references plus linker libraries match the captions of the
+				// nodes already shown, the tree is left as it is.
+				if (captions.Count == nodeNames.Count && captions.All(nodeNames.Contains)) //list of current references is same as inmemory reference list.
 				{
 					return; 
 				}
