@@ -77,9 +77,9 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc.SettingsPage
 
       asfInstalled = true;
       control = versionInfoService.GetVersionSelectorControl();
-      control.VersionChanged += new EventHandler<EventArgs>(this.HandleVersionChanged);
       if (control != null)
       {
+        control.VersionChanged += new EventHandler<EventArgs>(this.HandleVersionChanged);
         using ( MemoryPressureReliever p = new MemoryPressureReliever() )
         {
           // The selector is placed in an ElementHost, so it must be a WPF UIElement, or this cast
@@ -96,7 +96,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc.SettingsPage
     /// <param name="projectNode">Reference to project node object</param>
     public void ApplySettings(AvrProjectNode projectNode)
     {
-      if (asfInstalled)
+      if (asfInstalled && control != null)
       {
         control.Save(projectNode);
       }
