@@ -140,6 +140,25 @@ namespace Tests.GccToolchains
         }
 
         [Fact]
+        public void GccDependenciesAreListedOnceWhenAskedAgain()
+        {
+            using (var host = new GccHost())
+            {
+                string dir = Path.GetDirectoryName(host.ToolFolder);
+                File.WriteAllText(Path.Combine(dir, "main.d"), "main.o: ../main.c ../led.h\n\n../led.h:\n");
+
+                var toolchain = host.Toolchain<ICCompilerToolchain>("com.Teltarex.AVRGCC8.C");
+                // The project's options are made first, as when the project opens.
+                toolchain.CreateProjectToolchainOptions("", "ATmega328P");
+                var view = toolchain.GetNavigationViewInformationProvider(dir, "Executable", "app.elf");
+
+                var first = view.GetExternalDependencyFiles().Select(d => d.AbsolutePath).ToList();
+                Assert.Equal(new[] { Path.GetFullPath(Path.Combine(dir, "../led.h")) }, first);
+                Assert.Equal(first, view.GetExternalDependencyFiles().Select(d => d.AbsolutePath));
+            }
+        }
+
+        [Fact]
         public void VersionProbeRunsTheInstalledTools()
         {
             using (var host = new GccHost())

@@ -50,14 +50,16 @@ namespace Teltarex.VsIde.AvrStudio.Project.Gcc
 		/// <returns>The dependency files found in the output directory.</returns>
 		public IList<DependenciesNavigationViewData> GetExternalDependencyFiles()
 		{
+			_extDependencyFile = new List<DependenciesNavigationViewData>();
+
 			// Get the dependency file values
 			GetProjectIncludeFileList(FileType.ExternalDependencyFile);
 
 			// Get the dependency file values
 			GetProjectIncludeFileList(FileType.IncludeFile);
 
-			// Each call appends to the same list and never clears it, so repeated calls return
-			// duplicate entries.
+			// Each call starts from a fresh list, so repeated calls do not return
+			// duplicate entries from earlier calls.
 			return _extDependencyFile;
 		}
 
