@@ -82,7 +82,7 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolInformation
 
 		internal AssemblerToolInformation Create32AssemblerInformation(string fullPathToTool, Language language)
 		{
-			var displayName = string.Format(displayNameFormat, GetBitDescription(true), GetLanguageDescription(language),
+			var displayName = string.Format(displayNameFormat, GetBitDescription(false), GetLanguageDescription(language),
 				"Assembler");
 			var aliases = new List<string>() { ".s" };
 			return Create<AssemblerToolInformation>(fullPathToTool, aliases, string.Empty, displayName);
