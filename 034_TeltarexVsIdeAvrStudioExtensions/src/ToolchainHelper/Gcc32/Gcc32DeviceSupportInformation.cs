@@ -36,9 +36,9 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AVRGCC.ToolchainHelper.Gcc32
                 return Path.GetFileName(file);
             });
             var devLibs = ToolchainLibraries.GetLibrariesToInclude(_devicePlatform.ToString());
-            // TrimEnd removes every trailing '.' and 'a' character, not just the ".a" suffix. For
-            // example, "libfoa.a" becomes "libfo".
-            return sysLibs.Distinct().Intersect(devLibs).Select(library => library.TrimEnd('.', 'a'));
+            // Only the ".a" extension is removed. For
+            // example, "libfoa.a" becomes "libfoa".
+            return sysLibs.Distinct().Intersect(devLibs).Select(library => Path.GetFileNameWithoutExtension(library));
         }
 
         private string GetToolchainCompatibleDeviceName(string deviceName) {
