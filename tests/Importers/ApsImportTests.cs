@@ -65,6 +65,16 @@ namespace Tests.Importers
         }
 
         [Fact]
+        public void Gcc_aps_without_watch_panes_or_linker_options_gives_its_configurations()
+        {
+            var xml = GccAps.Replace("<WATCHNAMES><Pane0/></WATCHNAMES>", "").Replace("<LINKEROPTIONS></LINKEROPTIONS>", "");
+            var project = Load(xml, Avr4ProjectType.AVR_GCC8, (h, dir) => new AvrStudio4GccProject(h, Path.Combine(dir, "new"), dir));
+
+            Assert.Equal("ATmega328P", project.DebugTarget.CurrentPart);
+            Assert.Equal(new[] { "default", "release" }, project.GetConfigNames());
+        }
+
+        [Fact]
         public void Assembler_aps_gives_its_single_configuration_entry_file_and_object_output()
         {
             var project = Load(AssemblerAps, Avr4ProjectType.AVR_ASSEMBLER, (h, dir) => new AvrStudio4AssemblerProject(h, Path.Combine(dir, "new"), dir));

@@ -182,11 +182,11 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.AvrStudio4
                 {"Register", register => { debugTarget.RegisterNames.Add(register); }}
             };
             PopulateFields("AVRStudio" + "/" + "DEBUG_TARGET" + "/" + "REGISTERNAMES", registerListfieldsDictionary);
-            // This is null when WATCHNAMES is missing, and AddRange throws ArgumentNullException
-            // on null input.
+            // This is null when WATCHNAMES is missing, and the pane list is then left empty.
             IEnumerable<PaneInfo> paneInfoEnumerable = ParsePaneFields();
             // The query is lazy, so the watch panes are built here while AddRange enumerates it.
-            debugTarget.PaneInfoList.AddRange(paneInfoEnumerable);
+            if (paneInfoEnumerable != null)
+                debugTarget.PaneInfoList.AddRange(paneInfoEnumerable);
             return debugTarget;
         }
 
@@ -549,8 +549,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.AvrStudio4
                     configInfo.MemorySettings.SegmentInfoList.Add(segmentInfo);
                 }
 
-            // Requires LinkerOptions to be non-null. Split throws when the config had no
-            // LINKEROPTIONS tag.
+            // When the config had no LINKEROPTIONS tag, the initial stack address is left unset.
             SetInitialStackAdressInfo(configInfo, configInfo.MemorySettings);
         }
 
@@ -571,7 +570,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.AvrStudio4
         private static void SetInitialStackAdressInfo(AvrStudio4GccProjectConfigProperties configInfo,
             AvrStudio4GccMemorySettings memorySettingsInfo)
         {
-            string linkerOptions = configInfo.LinkerOptions;
+            string linkerOptions = configInfo.LinkerOptions ?? string.Empty;
             char[] ignoreCharacters = {' '};
             // Splits only on spaces, so tabs or line breaks inside the options stay part of a
             // token.
