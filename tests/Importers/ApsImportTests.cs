@@ -111,6 +111,24 @@ namespace Tests.Importers
         }
 
         [Fact]
+        public void Gcc_aps_linker_options_keep_the_debug_level_and_linker_flags_of_the_options_for_all()
+        {
+            var xml = GccAps.Replace("<OPTIONSFORALL>-Wall -gdwarf-2 -Os</OPTIONSFORALL>", "<OPTIONSFORALL>-Wall -g3 -Os -Wl,-u,vfprintf</OPTIONSFORALL>")
+                .Replace("<LINKEROPTIONS>-Wl,--defsym=__stack=0x800</LINKEROPTIONS>", "<LINKEROPTIONS>-Wl,--defsym=__stack=0x800 -Wl,-u,vfscanf</LINKEROPTIONS>");
+            using (new Tests.GccToolchains.GccHost())
+            {
+                var options = Load(xml, Avr4ProjectType.AVR_GCC8, (h, dir) =>
+                {
+                    string folder = dir + Path.DirectorySeparatorChar;
+                    return new AvrStudio4GccProject(h, folder, folder).CreateToolChainConverter("default", dir).Convert().ToolchainOptions;
+                });
+
+                Assert.Equal("Maximum (-g3)", options.CCompiler.DebugLevel);
+                Assert.Equal("-Wl,-u,vfprintf -Wl,-u,vfscanf", options.Linker.MiscellaneousSettings.Trim());
+            }
+        }
+
+        [Fact]
         public void Aps_of_an_unknown_toolchain_is_given_no_project_type()
         {
             var xml = GccAps.Replace("<ProjectTypeName>AVR GCC</ProjectTypeName>", "<ProjectTypeName>IAR AVR</ProjectTypeName>");

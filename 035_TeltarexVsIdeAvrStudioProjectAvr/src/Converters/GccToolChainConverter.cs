@@ -180,15 +180,21 @@ namespace Teltarex.VsIde.AvrStudio.Project.AvrStudio4ProjectImporter.Converters
                         actions[i] = actions[i].Insert(0, "-").Trim();
                     }
 
-                    // This overwrites the compiler debug level that was set from the shared
-                    // options, even when no debug flag is present, because GetChosenOption then
-                    // returns "None".
+                    // The compiler debug level set from the shared options is kept when no debug
+                    // flag is present here, because GetChosenOption then returns "None".
+                    string sharedDebugLevel = projectToolchainOptions.CCompiler.DebugLevel;
                     SetDebugLevel(projectToolchainOptions, actions);
+                    if (projectToolchainOptions.CCompiler.DebugLevel == "None")
+                    {
+                        projectToolchainOptions.CCompiler.DebugLevel = sharedDebugLevel;
+                    }
                     // OptionsForAll is passed again on purpose, because the assembler debug level
                     // is always decided from the full shared option string plus any assembler
                     // flags found here.
                     SetAssemblerOptions(projectToolchainOptions, actions, _gccProjectProperties.OptionsForAll);
+                    string sharedLinkerSettings = _gccProjectProperties.OptionsForAll != null ? projectToolchainOptions.Linker.MiscellaneousSettings : string.Empty;
                     SetLinkerOptions(projectToolchainOptions, actions);
+                    projectToolchainOptions.Linker.MiscellaneousSettings = sharedLinkerSettings + projectToolchainOptions.Linker.MiscellaneousSettings;
                     SetToolchainProjectProperties(projectToolchainOptions, actions, "Linker");
                 }
             }
