@@ -127,8 +127,8 @@ namespace Teltarex.VsIde.AvrStudio.Branding.HelpAbout.InstalledComponentInfo.Pac
                     }
 
                     // Sorts by name using culture-aware comparison. A package with no ProductName
-                    // has a null Name, and comparing it throws.
-                    this._listPackageElements.Sort((f1, f2) => f1.Name.CompareTo(f2.Name));
+                    // has a null Name, which sorts first.
+                    this._listPackageElements.Sort((f1, f2) => string.Compare(f1.Name, f2.Name));
                 }
             }
         }
