@@ -78,7 +78,8 @@ namespace Teltarex.ComponentManagerUI
             {
                 if (selectedProjectComponent != null)
                 {
-                    if (!_componentVersionChangeApprover.Approve(new List<IProjectComponent> { selectedProjectComponent }, _projectHandle)) { return; }
+                    List<IProjectComponent> packMembers = _atPackManager.ProjectComponents.Where(c => c.PackName == selectedProjectComponent.PackName).ToList();
+                    if (!_componentVersionChangeApprover.Approve(packMembers, _projectHandle)) { return; }
 
                     SetWaitAndPreserveCurosr();
                     // ToList takes a snapshot because updating the version mode may change
