@@ -167,7 +167,7 @@ namespace Teltarex.ComponentManagerUI.ViewModel
                 if (projectComponent.PackName == packName)
                 {
                     List<string> packVersionOfComponent = new List<string>();
-                    List<string> tempPackVersionOfComponentsReferredInProjects = new List<string>();
+                    List<string> tempPackVersionOfComponentsReferredInProjects = null;
 
                     (_atPackManager.GetVersions(projectComponent) as List<ComponentContext>).ForEach((ver) =>
                     {
@@ -187,7 +187,7 @@ namespace Teltarex.ComponentManagerUI.ViewModel
 
                     string[] arrayOfPackVersions = null;
 
-                    if (tempPackVersionOfComponentsReferredInProjects.Count() == 0)
+                    if (tempPackVersionOfComponentsReferredInProjects == null)
                     {
                         arrayOfPackVersions = packVersionOfComponent.ToArray();
                     }
