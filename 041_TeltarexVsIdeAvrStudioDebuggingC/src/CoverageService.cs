@@ -93,9 +93,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage
         public void ClearTrace()
         {
             // Cleared so the next jump is not merged with a jump recorded before the clear.
-            _lastPacket = null;
-            this._pcTrace.Clear();
-            _coverageTracker.Clear();
+            lock (this._sync)
+            {
+                _lastPacket = null;
+                this._pcTrace.Clear();
+                _coverageTracker.Clear();
+            }
         }
 
         public event EventHandler<PCTraceDataEventArgs> PCTraceDataAvailableEvent;
@@ -291,12 +294,15 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage
         {
             this._traceSessionActive = false;
             var retCode = true;
+            // Polling is started even when activation fails, so it is always cancelled here.
+            if (cancelScanPCTokenSource != null)
+            {
+                cancelScanPCTokenSource.Cancel();
+            }
             if (this.TraceSession != null && this.TraceSource != null)
             {
                 IStatus status;
                 this.TraceSession.Deactivate(this.TraceSource, out status);
-                // Cancellation is requested only when both a session and a source exist.
-                cancelScanPCTokenSource.Cancel();
 
                 if (!status.IsOk())
                 {

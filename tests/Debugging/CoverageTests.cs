@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
@@ -30,6 +31,8 @@ namespace Tests.Debugging
         private class RecordedTrace : ITraceService, STraceService, ITraceSession, ITraceSource
         {
             public readonly List<IEventRecord> Records = new List<IEventRecord>();
+            /// <summary>The device has no trace: activating the source fails.</summary>
+            public bool Unsupported;
 
             public ITraceSession CreateSession(ITarget2 traceTarget) => this;
             public void DestroySession(ITraceSession traceSession) { }
@@ -45,6 +48,11 @@ namespace Tests.Debugging
             public ITraceSource Activate(TraceSourceType type, Dictionary<string, object> properties) => this;
             public ITraceSource Activate(TraceSourceType type, Dictionary<string, object> properties, out IStatus status)
             {
+                if (Unsupported)
+                {
+                    status = new Status(1, StatusSeverity.Error, "Trace is not supported");
+                    return null;
+                }
                 status = new Status(0, StatusSeverity.None, string.Empty);
                 return this;
             }
@@ -115,6 +123,23 @@ namespace Tests.Debugging
                 Assert.Equal(2, toggle.CoveredLines);
                 Assert.True(service.StopCoverage());
                 target.BreakpointsProxy.Remove(new List<string> { "cov" });
+            }
+        }
+
+        [Fact]
+        public void StopReturnsAfterAStartTheDeviceRefused()
+        {
+            var trace = new RecordedTrace { Unsupported = true };
+            using (var host = new DebugHost(backend, trace))
+            {
+                host.Launch("line 0x0000 " + Path.Combine(Path.GetTempPath(), "main.c") + " 3 main");
+                var service = new CoverageService();
+                Assert.False(service.StartCoverage(new Dictionary<string, object>()));
+
+                // Stopping waits for the trace polling, which runs even though the start failed.
+                Task<bool> stop = Task.Run(() => service.StopCoverage());
+                Assert.True(stop.Wait(5000));
+                Assert.True(stop.Result);
             }
         }
     }
