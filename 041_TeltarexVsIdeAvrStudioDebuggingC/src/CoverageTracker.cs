@@ -155,6 +155,11 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage
         {
             foreach (CodeLocation codeLocation in codeLocations)
             {
+                // Locations without a source file cannot be attributed to any file.
+                if (codeLocation.File == null)
+                {
+                    continue;
+                }
                 FileCoverage fileCoverage = CreateOrGetFileCoverageTracker(codeLocation.File);
                 fileCoverage.AddCoveredLines(codeLocation.SLine, codeLocation.ELine, hitCount);
             }
