@@ -118,18 +118,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.DeviceService
             // Each family accumulates the OR of the platforms of all its devices.
             var deviceFamily = highLevelDevice.Summary.Family;
             var platform = DeviceUtil.GetPlatformFromArch(highLevelDevice.Summary.Architecture);
-            // This linear key scan compares case-sensitively, while the map ignores case. A
-            // differently cased family therefore falls through and overwrites its flags instead of
-            // ORing them.
-            if (_deviceFamilyCoreMapper.Keys.Any(k => k.Equals(deviceFamily)))
-            {
-                // The read-OR-write sequence is not atomic, so two threads updating the same
-                // family at once can lose one platform flag.
-                _deviceFamilyCoreMapper[deviceFamily] |= platform;
-                return;
-            }
-
-            _deviceFamilyCoreMapper[deviceFamily] = platform;
+            // The add-or-OR step is done atomically by the map, so concurrent updates of the
+            // same family keep every platform flag.
+            _deviceFamilyCoreMapper.AddOrUpdate(deviceFamily, platform, (k, existing) => existing | platform);
         }
 
         #endregion // private methods
