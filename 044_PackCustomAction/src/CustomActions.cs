@@ -190,8 +190,8 @@ namespace PackCustomAction
             {
                 var pspec = new ProcessStartInfo(executable, processParameters);
                 pspec.UseShellExecute = false;
-                // Both streams are redirected but never read, so a tool that writes a lot of
-                // output can fill the pipe buffer and stall before WaitForExit returns.
+                // Both streams are redirected and drained asynchronously after start, so a tool
+                // that writes a lot of output cannot fill the pipe buffer.
                 pspec.RedirectStandardOutput = true;
                 pspec.RedirectStandardError = true;
                 pspec.CreateNoWindow = true;
@@ -200,6 +200,8 @@ namespace PackCustomAction
                 {
                     process.StartInfo = pspec;
                     process.Start();
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     // WaitForExit with no timeout blocks the custom action until the tool ends;
                     // the polling loop below only runs if the process somehow reports not exited.
                     process.WaitForExit();
