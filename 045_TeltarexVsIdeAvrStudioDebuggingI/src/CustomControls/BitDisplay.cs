@@ -291,16 +291,17 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView.CustomControls
 			// re-render when any of these properties change
 			if (e.Property.Equals(ValueProperty) ||
 				e.Property.Equals(MaskProperty) ||
-				e.Property.Equals(NumberOfBitsProperty) ||
 				e.Property.Equals(IsEnabledProperty) ||
 				e.Property.Equals(PreviousValueProperty) ||
 				e.Property.Equals(IsChangesHighlightedProperty))
 			{
 				InvalidateVisual();
 			}
-			else if (e.Property.Equals(BitDecorationProperty))
+			else if (e.Property.Equals(BitDecorationProperty) || e.Property.Equals(NumberOfBitsProperty))
 			{
-				DecorateBits();
+				// A new bit count rebuilds the decorations only once some have been set.
+				if (e.Property.Equals(BitDecorationProperty) || m_decorations != null)
+					DecorateBits();
 				InvalidateVisual();
 			}
 		}
@@ -510,14 +511,16 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView.CustomControls
 
 		private void DecorateBits()
 		{
-			// Entries beyond NumberOfBits would overflow this array; missing entries stay default
-			// with null strings.
+			// Entries beyond NumberOfBits are skipped until NumberOfBits grows; missing entries stay
+			// default with null strings.
 			m_decorations = new BitDisplayDecoration[NumberOfBits];
 			int i = 0;
 			if (BitDecoration != null)
 			{
 				foreach (var decoration in BitDecoration)
 				{
+					if (i >= m_decorations.Length)
+						break;
 					// The foreach variable cannot be modified, so the struct is copied before its
 					// Header is filled in.
 					var d = decoration; // to work around the declaration in for-each
@@ -535,6 +538,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView.CustomControls
 			int bitsPerRow = NumberOfBits > 8 ? 17 : 8;
 			// which column: increment for each bitdraw, floor of result
 			int column = (int)(((int)ActualWidth/bitsPerRow*bitsPerRow - pos.X - 1)/m_bitDrawSize);
+			// the gap between the bytes is not a bit
+			if (NumberOfBits > 8 && column == 8) return -1;
 			// if we're over 8, subtract by 1.
 			if (column > 8) column--;
 			// what row (if > 16, only two rows)
