@@ -149,9 +149,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
                     for(int i=0; i<data.Length; i++)
                     {
                         // Example for bytes {0x34, 0x12}: little endian gives 0x1234, big endian
-                        // gives 0x3412. This line dereferences AddressSpace, which the fallback
-                        // above allows to be null.
-                        if (reg.AddressSpace.IsLittleEndian)
+                        // gives 0x3412. With no address space the fallback reads as little endian.
+                        if (reg.AddressSpace == null || reg.AddressSpace.IsLittleEndian)
                         {
                             value |= ((uint) data[i]) <<(i*8);
                         }
@@ -225,7 +224,16 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
                 }
                 // The buffer length picks the C pointer width; the value itself goes into the
                 // expression as a decimal number.
-                string statement = string.Format(CreateSetExpression(target.Device.Architecture, buf.Length), regAddress, value);
+                string statement;
+                try
+                {
+                    statement = string.Format(CreateSetExpression(target.Device.Architecture, buf.Length), regAddress, value);
+                }
+                catch (Exception)
+                {
+                    ATServiceProvider.StatusService.ReportStatus(new Status(24000, StatusSeverity.WARNING, "Could not create expression for register (" + reg.Name + ")."));
+                    return;
+                }
                 if (!string.IsNullOrEmpty(statement))
                 {
                     try
@@ -242,8 +250,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
             }
         }
         /// <summary>
-        /// Only sizes 1, 2 and 4 are handled; any other size throws, and SetRegister does not catch
-        /// that exception. The arch argument is not used.
+        /// Only sizes 1, 2 and 4 are handled; any other size throws, and SetRegister reports
+        /// that exception as a status. The arch argument is not used.
         /// </summary>
         private string CreateSetExpression(string arch, int size)
         {
