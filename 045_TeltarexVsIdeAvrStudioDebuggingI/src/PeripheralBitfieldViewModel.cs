@@ -86,7 +86,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.IoView
         {
             get
             {
-                var valueEnumList = ValueEnums.ToList();
+                var valueEnumList = ValueEnums?.ToList() ?? new List<IValue>();
                 // Returns the position of the first enumeration entry whose content equals the
                 // shifted field value, or -1 when no entry matches.
                 for (int i = 0; i < valueEnumList.Count; i++)
