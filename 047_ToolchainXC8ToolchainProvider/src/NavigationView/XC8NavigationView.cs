@@ -229,8 +229,8 @@ namespace Toolchain.XC8ToolchainProvider.NavigationView
                         // Fetched again for every matching line; the parent of the package base
                         // path is used as the compiler install root.
                         var defaultXc8FolderPath = this.DefaultToolChainBasePath();
-                        if (defaultXc8FolderPath != null)
-                            defaultXc8FolderPath = Directory.GetParent(defaultXc8FolderPath) == null ? null : Directory.GetParent(defaultXc8FolderPath).FullName;
+                        defaultXc8FolderPath = string.IsNullOrEmpty(defaultXc8FolderPath) ? null
+                            : Directory.GetParent(defaultXc8FolderPath) == null ? null : Directory.GetParent(defaultXc8FolderPath).FullName;
 
                         // A Local path outside the compiler install root is reclassified as
                         // External; an External path keeps its type. If no default package base
