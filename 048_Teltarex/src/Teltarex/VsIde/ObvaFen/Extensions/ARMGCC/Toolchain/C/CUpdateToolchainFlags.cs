@@ -39,11 +39,11 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.C
             toolchain.CCompiler.OtherProperties["armgcc.compiler.optimization.PrepareFunctionsForGarbageCollection"] = new List<string> { "True" };
             toolchain.CCompiler.OtherProperties["armgcc.compiler.warnings.AllWarnings"] = new List<string> { "True" };
             toolchain.Linker.OtherProperties["armgcc.linker.optimization.GarbageCollectUnusedSections"] = new List<string> { "True" };
-            // When libm is already present the else branch replaces the library list with just
-            // libm, so any other libraries are lost.
+            // When libm is already present the library list is kept as it is; a missing list is
+            // created with just libm.
             if (toolchain.Linker.Libraries != null && !toolchain.Linker.Libraries.Contains("libm"))
                 toolchain.Linker.Libraries.Add("libm");
-            else
+            else if (toolchain.Linker.Libraries == null)
                 toolchain.Linker.Libraries = new List<string> { "libm" };
 
             ProjectHandle.SetProperty("ToolchainSettings", toolchain.ToString(), "Debug");
@@ -68,7 +68,7 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.C
             toolchain.Linker.OtherProperties["armgcc.linker.optimization.GarbageCollectUnusedSections"] = new List<string> { "True" };
             if (toolchain.Linker.Libraries != null && !toolchain.Linker.Libraries.Contains("libm"))
                 toolchain.Linker.Libraries.Add("libm");
-            else
+            else if (toolchain.Linker.Libraries == null)
                 toolchain.Linker.Libraries = new List<string> { "libm" };
 
             ProjectHandle.SetProperty("ToolchainSettings", toolchain.ToString(), "Release");
