@@ -186,12 +186,15 @@ namespace Teltarex.VsIde.AvrStudio.Extensions.AvrAssembler.Toolchain
 				Regex regex = new Regex(@"(AVRASM: AVR macro assembler )([\d\.]*\d)");
 				string[] versionstring = regex.Split(output);
 
-				// Throws if the output lacks the banner, since the array then has fewer than three
-				// entries.
-				Version ver = new Version(versionstring[2]);
+				// If the output lacks the banner, the array has fewer than three entries and the
+				// default version below is returned.
+				if (versionstring.Length > 2)
+				{
+					Version ver = new Version(versionstring[2]);
 
-				AddVersionToCache(toolNameWithPath, ver);
-				return ver;
+					AddVersionToCache(toolNameWithPath, ver);
+					return ver;
+				}
 			}
 			
 			// An empty or missing output yields version 0.0 and is not cached, so the tool is
