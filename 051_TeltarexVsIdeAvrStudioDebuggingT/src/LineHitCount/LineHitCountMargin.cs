@@ -180,7 +180,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.LineHitCount
                                                                                           lastVisibleLine);
             // Line height is scaled by the zoom percentage. For example, 16 at zoom 150 gives 24.
             double heightOfLine = _textView.LineHeight*(_textView.ZoomLevel/100);
-            double adjustFactorForYCoOrdinate = AdjustFactorForYCoOrdinate();
+            double adjustFactorForYCoOrdinate = AdjustFactorForYCoOrdinate()*(_textView.ZoomLevel/100);
             // The glyph for the i-th visible line is placed at the offset plus i times
             // heightOfLine.
             var glyphList = _hitCountGlyphCreator.GetHitCountGlyphs(hitCountValues, adjustFactorForYCoOrdinate,
