@@ -80,5 +80,18 @@ namespace Tests.Debugging
                 Assert.Equal(TraceSettingsStatus.SymbolsNotDefined, ((TraceSettingsException)refused.InnerExceptions.Single()).Status);
             }
         }
+
+        [Fact]
+        public void AnMtbBufferOfSizeZeroIsRefused()
+        {
+            using (var host = new DebugHost(backend))
+            {
+                host.Launch("symbol __tracebuffer__ 0x20000100 0", "symbol __tracebuffersize__ 0x20000500 0");
+
+                var refused = Assert.Throws<AggregateException>(() => Selector(new Device(true)).SelectTraceSettings());
+                Assert.Equal(TraceSettingsStatus.StartAddressNotValid | TraceSettingsStatus.TraceSizeNotValid,
+                    ((TraceSettingsException)refused.InnerExceptions.Last()).Status);
+            }
+        }
     }
 }

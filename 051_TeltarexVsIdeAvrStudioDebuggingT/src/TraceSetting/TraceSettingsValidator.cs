@@ -27,7 +27,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.TraceSetting
         
         private bool StartAddressAlignedWithTraceSize(ulong startAddress, ulong traceSize)
         {
-            return startAddress % traceSize == 0;
+            return traceSize != 0 && startAddress % traceSize == 0;
         }
 
         private bool IsPowerOf2(ulong number)
