@@ -115,7 +115,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel
 				return;
 			}
 			Project project = ProjectUtils.GetStartupProject();
-			path = Text;
+			path = Text ?? string.Empty;
 			// A bare drive such as "C:" is relative to that drive's current directory; the
 			// backslash makes it the drive root.
 			if (path.EndsWith(":"))
