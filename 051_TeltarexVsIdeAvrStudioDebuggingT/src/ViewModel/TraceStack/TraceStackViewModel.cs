@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -31,6 +32,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceStack
             _dispatcher = dispatcher;
             _codeOpener = codeOpener;
             InitTraceSettingsInfo();
+            // A cleared list has no last row, so the next batch's first jump is not merged into a
+            // row that was removed.
+            _tracePackets.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == NotifyCollectionChangedAction.Reset)
+                    _lastQueuedPacket = null;
+            };
             // Passing true lets a double click open the location even when no source location is
             // known.
             DoubleClickCommand = new RelayCommand(() => OpenCodeCommand(true)); //double click event expect open source file if available
@@ -316,6 +324,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceStack
                 TracePacket packet = new TracePacket(_packetCount, pc.SourceAddress, src,
                                                         pc.DestinationAddress, dest,
                                                         repeatCount, pc.IsException);
+                _lastQueuedPacket = packet;
 
                 _dispatcher.BeginInvoke(() =>
                 {
@@ -335,19 +344,18 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceStack
         /// </summary>
         private bool HandleFirstPacket(IEnumerable<PCChangeInfo> locs)
         {
-            LinkedListNode<TracePacket>? lastPacketInUI = _tracePackets.Last;
+            TracePacket? lastPacketInUI = _lastQueuedPacket;
             PCChangeInfo firstLocPacketInCurrentLot = locs.First();
 
             //we should not add first packet to the list as its already added
             if (
                 ( //if the last packet is new packet
                     lastPacketInUI == null ||
-                    lastPacketInUI.Value == null ||
-                    lastPacketInUI.Value.Source == null ||
-                    lastPacketInUI.Value.Destination == null) ||
-                lastPacketInUI.Value.Source.Address !=
+                    lastPacketInUI.Source == null ||
+                    lastPacketInUI.Destination == null) ||
+                lastPacketInUI.Source.Address !=
                 firstLocPacketInCurrentLot.SourceAddress ||
-                lastPacketInUI.Value.Destination.Address !=
+                lastPacketInUI.Destination.Address !=
                 firstLocPacketInCurrentLot.DestinationAddress)
                 return false;
             else
@@ -356,10 +364,10 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceStack
                 {
                     // A null count means the row was seen once, so merging 3 more repeats gives 1
                     // + 3 = 4.
-                    if (lastPacketInUI.Value.RepeatCount == null)
-                        lastPacketInUI.Value.RepeatCount = 1;
+                    if (lastPacketInUI.RepeatCount == null)
+                        lastPacketInUI.RepeatCount = 1;
 
-                    lastPacketInUI.Value.RepeatCount += firstLocPacketInCurrentLot.RepeatCount;
+                    lastPacketInUI.RepeatCount += firstLocPacketInCurrentLot.RepeatCount;
                 });
                 return true;
             }
@@ -403,6 +411,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceStack
         private ICoverageService? _coverageService;
         private ICodeLocator? _codeLocator;
         private ulong _packetCount;
+        private TracePacket? _lastQueuedPacket;
 
         private readonly IDispatcher _dispatcher;
         private ICodeOpener? _codeOpener;
