@@ -61,7 +61,7 @@ namespace Acme.Actions.ActionExecutor.Remove
             {
                 // Each tool's list is checked and edited on its own. A folder missing from one
                 // tool is still removed from the others.
-                if (Utilities.DirectoryPathInList(includeFolderPath, existingIncludeFolderPaths))
+                if (Utilities.DirectoryPathInList(includeFolderPath, toolchainOptions.CCompiler.IncludePaths))
                 {
                     toolchainOptions.CCompiler.IncludePaths.Remove(includeFolderPath);
                 }
