@@ -93,9 +93,9 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
         /// </summary>
         internal MakeFileBuilderServiceImpl()
         {
-            // This constructor leaves _makeDependencyFiles null. Any path that writes an option
-            // file through this instance would then fail at the Add call.
+            // The option-file list starts empty, as with the public constructor.
             _provider = new MakeFileBuilderOptions();
+            _makeDependencyFiles = new List<string>();
         }
 
         #endregion
@@ -1114,7 +1114,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             if (cppCompilerSupportedExtensions.Contains(".*"))
             {
                 IEnumerable<string> FileExtensionsinThisProject = ExtractAllFileExtensionsFromContentlist();
-                return cppCompilerSupportedExtensions.Except(FileExtensionsinThisProject.Intersect(cCompilerSupportedExtensions));
+                return FileExtensionsinThisProject.Except(FileExtensionsinThisProject.Intersect(cCompilerSupportedExtensions));
             }
             return cppCompilerSupportedExtensions.Except(cppCompilerSupportedExtensions.Intersect(cCompilerSupportedExtensions));
         }
@@ -1320,13 +1320,11 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
 
             if (hasWhiteSpace)
             {
-                // A path with a space first gets the space-safe command. If one of the conditions
-                // below also holds, that command is replaced by the plain one without space
-                // handling.
+                // A path with a space gets the space-safe command. Only paths without a space get
+                // the plain command when one of the conditions below holds.
                 compileCommand = GetCompilerFileLevelCommandForFileWithWhiteSpace(sourceFilePath, pathRelativeToProjectFile, customCompilationSetting, taskItem, bHasCustomSettings);
             }
-
-            if (bHasCustomSettings || bHasSpaceInProjectName || bExceedsMaxLength || bCapitalCaseExtension)
+            else if (bHasCustomSettings || bHasSpaceInProjectName || bExceedsMaxLength || bCapitalCaseExtension)
             {
                 compileCommand = GetLanguageAwareCompilerCommand(sourceFilePath, pathRelativeToProjectFile, customCompilationSetting, taskItem);
             }
@@ -1729,7 +1727,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             cppCompilerCompleteCommandBuilder.Replace("$$$COMPILER_ADDITIONAL_COMMAND_OPTIONS$$$", additionalParameters);
 
             string resultString = cppCompilerCompleteCommandBuilder.ToString();
-            bool bIsCpp = IsCppCompilerSupportedFile(fileName);
+            bool bIsCpp = IsCppCompilerSupportedFile(fileName + fileExtension);
             if (!string.IsNullOrEmpty(resultString))
             {
                 resultString = ValidateCompilerCommand(resultString, bIsCpp);
