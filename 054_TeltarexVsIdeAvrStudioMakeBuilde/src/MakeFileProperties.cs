@@ -518,7 +518,7 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
 
         public void AddAssemblyFilePath(string filePathAssembly)
         {
-            _filePreprocessingAssemblyPaths.Add(filePathAssembly);
+            _fileAssemblyPaths.Add(filePathAssembly);
         }
 
         /// <summary>
