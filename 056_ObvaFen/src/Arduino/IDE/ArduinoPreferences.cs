@@ -49,8 +49,9 @@ namespace Arduino.IDE
 			{
 				if (havePreferences)
 				{
-					var fileExists = File.Exists(GetLastUsedSketch());
-					return string.Empty;
+					var lastSketch = GetLastUsedSketch();
+					var fileExists = File.Exists(lastSketch);
+					return fileExists ? lastSketch : string.Empty;
 				}
 				else
 				{
