@@ -84,12 +84,12 @@ namespace ObvaFen.Project.Arduino {
         }
 
         /// <summary>
-        /// Matches by name suffix and removes only the first project file ending with each name.
-        /// "main.c" also matches "xmain.c".
+        /// Matches by file name and removes only the first project file with each name.
+        /// "main.c" does not match "xmain.c".
         /// </summary>
         static void ManageFiles(IProjectHandle project, IProjectComponentManager compHandle) {
             foreach (var fileName in FilesToRemove(compHandle)) {
-                var prj = project.GetFiles().FirstOrDefault(name => name.EndsWith(fileName));
+                var prj = project.GetFiles().FirstOrDefault(name => Path.GetFileName(name) == fileName);
                 if (!string.IsNullOrEmpty(prj))
                     project.RemoveFile(prj, true);
             }
