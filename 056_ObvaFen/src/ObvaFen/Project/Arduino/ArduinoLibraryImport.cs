@@ -225,13 +225,17 @@ namespace ObvaFen.Project.Arduino
 		/// <param name="backupFolder">Folder receiving the backup</param>
 		private void BackupLibrary(ArduinoLibrary library, String backupFolder)
 		{
-			// Both source folders must exist, or copyDirectory throws and the failure surfaces
-			// through the wrapper in AddLibraries.
+			// A missing source folder is skipped; other copy failures surface through the
+			// wrapper in AddLibraries.
 			IProjectHandle projecthandle = GetActiveProject().Object as IProjectHandle;
 			String includeBackupFolder = Path.Combine(backupFolder, "include");
-			ArduinoLibraryImport.copyDirectory(Path.Combine(projecthandle.ProjectFolder, "include", "Libraries", library.Name), includeBackupFolder);
+			String includeSource = Path.Combine(projecthandle.ProjectFolder, "include", "Libraries", library.Name);
+			if (Directory.Exists(includeSource))
+				ArduinoLibraryImport.copyDirectory(includeSource, includeBackupFolder);
 			String srcBackupFolder = Path.Combine(backupFolder, "src");
-			ArduinoLibraryImport.copyDirectory(Path.Combine(projecthandle.ProjectFolder, "src", "Libraries", library.Name), srcBackupFolder);
+			String srcSource = Path.Combine(projecthandle.ProjectFolder, "src", "Libraries", library.Name);
+			if (Directory.Exists(srcSource))
+				ArduinoLibraryImport.copyDirectory(srcSource, srcBackupFolder);
 		}
 
 		/// <summary>
