@@ -166,7 +166,7 @@ namespace ObvaFen.Project.Arduino
 				if (duplicateExists && !isSuppressUI)
 				{
 					duplicatesWindow.ShowModal();
-					// Only the Cancel button sets this; the Replace button leaves it false.
+					// Only the Replace button clears this; Cancel or closing the window leaves it set.
 					if (!duplicatesWindow.isWindowCancelled)
 					{
 						Boolean isBackupChecked = duplicatesWindow.isBackupFilesChecked;

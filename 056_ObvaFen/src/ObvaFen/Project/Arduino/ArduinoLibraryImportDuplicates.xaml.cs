@@ -31,9 +31,9 @@ namespace ObvaFen.Project.Arduino
         public ArduinoLibraryImportDuplicates()
         {
             InitializeComponent();
-            // The field starts true; it is cleared here, so a window closed any way other than
-            // Cancel counts as confirmed.
-            isWindowCancelled = false;
+            // The field starts true; only Replace clears it, so a window closed any way other than
+            // Replace counts as cancelled.
+            isWindowCancelled = true;
             backupCheckBox.DataContext = this;
             // Backup is on by default. This property raises no PropertyChanged, so later changes
             // from code are not shown in the checkbox.
@@ -77,6 +77,7 @@ namespace ObvaFen.Project.Arduino
 
         private void btn_Click_Replace(object sender, RoutedEventArgs e)
         {
+            isWindowCancelled = false;
             Close();
         }
 
