@@ -133,6 +133,25 @@ namespace Tests.Importers
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void Sketch_symbols_give_the_ide_version_as_the_arduino_ide_does()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                var context = new ArduinoWizardContext { ArduinoIdeBaseDirectory = MakeInstallation(dir) };
+                context.SelectedBoard = context.Boards.Single(b => b.Prefix == "uno");
+
+                // 1.8.19 is 1 * 10000 + 8 * 100 + 19.
+                var symbols = ObvaFen.Project.Arduino.ProjectImport.ArduinoProjectFlavour.CreateProjectFlavour(context).Symbols;
+                Assert.Contains("ARDUINO=10819", symbols);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 
     // The import's projects are built on the toolchain and pack hosts, which swap the shell's global state.

@@ -168,7 +168,10 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 				string[] numeric = ide.Version.Split('.');
 				if (numeric.Length == 3)
 				{
-					versionNumberWithoutDots = $"{numeric[0]}0{numeric[1]}0{numeric[2]}";
+					int major, minor, patch;
+					versionNumberWithoutDots = (int.TryParse(numeric[0], out major) && int.TryParse(numeric[1], out minor) && int.TryParse(numeric[2], out patch))
+						? (major * 10000 + minor * 100 + patch).ToString()
+						: $"{numeric[0]}0{numeric[1]}0{numeric[2]}";
 				}
 			}
 			return versionNumberWithoutDots;
