@@ -41,6 +41,10 @@ namespace ObvaFen.Project.Arduino.ProjectImport
             foreach (var configName in projectHandle.GetConfigNames())
             {
                 var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                if (options == null)
+                {
+                    continue;
+                }
 
                 // The flavour's linker file argument goes in front of the existing miscellaneous
                 // settings, separated by a space. Each run adds it again.
@@ -122,7 +126,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
             // Without a trailing separator, the sketch folder URI resolves relative to its parent,
             // hence the "..". Example: sketch C:\S\Sketch and core folder C:\S\Core\src give
             // Core\src, stored as $(ProjectDir)\..\Core\src.
-            var relativePath = new Uri(Path.Combine(ArduinoProjectTypeUtils.Sketch.ProjectFolder)).MakeRelativeUri(new Uri(folder)).ToString().Replace('/', Path.DirectorySeparatorChar);
+            var relativePath = Uri.UnescapeDataString(new Uri(Path.Combine(ArduinoProjectTypeUtils.Sketch.ProjectFolder)).MakeRelativeUri(new Uri(folder)).ToString()).Replace('/', Path.DirectorySeparatorChar);
             relativePath = System.IO.Path.Combine("$(ProjectDir)", "..", relativePath);
             return relativePath;
         }
