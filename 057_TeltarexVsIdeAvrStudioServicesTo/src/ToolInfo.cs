@@ -256,8 +256,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.ToolService
 			}
 			catch (InvalidOperationException ex)
 			{
-				// Only InvalidOperationException is caught and turned into an invalid tool info.
+				// Only InvalidOperationException and XmlException are caught and turned into an invalid tool info.
 				// Any other exception from loading or parsing propagates to the caller.
+				ATServiceProvider.StatusService.ReportStatus(new Status(41000, StatusSeverity.Error,  "Failed to parse tool description file '" + m_descriptionFile.FullName + "'", ex));
+				return false;
+			}
+			catch (System.Xml.XmlException ex)
+			{
 				ATServiceProvider.StatusService.ReportStatus(new Status(41000, StatusSeverity.Error,  "Failed to parse tool description file '" + m_descriptionFile.FullName + "'", ex));
 				return false;
 			}

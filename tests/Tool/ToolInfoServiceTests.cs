@@ -134,6 +134,25 @@ namespace Tests.Tool
             }
         }
 
+        [Fact]
+        public void AToolFileThatIsNotWellFormedIsRejectedAndReported()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "tooltest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                // A description file cut off while it was written.
+                var cut = Path.Combine(dir, "cut.xml");
+                File.WriteAllText(cut, "<toolinfo version=\"6.2.1123\"><type>t</type><name>Cut");
+                Assert.False(new ToolInfo(new FileInfo(cut)).IsValid);
+                Assert.Contains("Failed to parse", statusLog.Errors.Single());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static string Write(string dir, string name, string body)
         {
             var path = Path.Combine(dir, name);
