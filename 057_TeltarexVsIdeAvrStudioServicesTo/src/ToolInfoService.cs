@@ -376,7 +376,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.ToolService
 		{
 			lock (s_syncToolsLoad)
 			{
-				return m_tools.AsEnumerable();
+				return m_tools.ToList();
 			}
 		}
 
@@ -469,7 +469,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.ToolService
 			{
 				// Device names are matched with the set's own comparer here, so letter case
 				// counts.
-				return m_toolDevicesMappings.Where(x => x.Value.Contains(deviceName)).Select(x => x.Key);
+				return m_toolDevicesMappings.Where(x => x.Value.Contains(deviceName)).Select(x => x.Key).ToList();
 			}
 		}
 
