@@ -36,9 +36,9 @@ namespace XC8ToolchainOptions.C.ToolchainOptions
         /// <param name="value">Value of the property to be set with</param>
         internal void SetProperty(string name, IList<string> value)
         {
-            // The property list is loaded on first use. Add throws if the name is already present,
-            // so this cannot overwrite an existing property.
-            this.Properties.Properties.Add(name, value);
+            // The property list is loaded on first use. An existing property with the same name
+            // is overwritten.
+            this.Properties.Properties[name] = value;
         }
 
         private ToolchainProperties Properties
@@ -78,9 +78,8 @@ namespace XC8ToolchainOptions.C.ToolchainOptions
         }
         internal string Xml
         {
-            // This reads the field rather than Properties, so it is null until some other member
-            // has forced the load.
-            get { return ToolchainProjectPropertyManager.GetModifiedPropertyXml(properties, template); }
+            // This reads Properties, so the project properties are loaded on first use.
+            get { return ToolchainProjectPropertyManager.GetModifiedPropertyXml(this.Properties, template); }
         }
 
         /// <summary>
