@@ -96,8 +96,8 @@ namespace XC8ToolchainOptions.C.ToolchainOptionsUtility
                 toolchainProperties.SetProperty("com.norvador.xc8.linker.miscellaneous.OtherCommonFlags", tempList);
             }
             toolchainProperties.SetProperty("com.norvador.xc8.linker.miscellaneous.LinkerFlags", linkerSettings.MiscellaneousSettings);
-            // Only the first list entry is kept for the memory summary; an empty list here throws.
-            if (linkerSettings.OtherProperties.TryGetValue("com.norvador.xc8.linker.miscellaneous.MemorySummary", out tempList))
+            // Only the first list entry is kept for the memory summary; an empty list is skipped here.
+            if (linkerSettings.OtherProperties.TryGetValue("com.norvador.xc8.linker.miscellaneous.MemorySummary", out tempList) && tempList.Count > 0)
             {
                 toolchainProperties.SetProperty("com.norvador.xc8.linker.miscellaneous.MemorySummary", tempList[0]);
             }
