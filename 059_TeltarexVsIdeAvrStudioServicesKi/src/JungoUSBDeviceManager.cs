@@ -128,6 +128,8 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.LibJungoUSB
 
 				if (pDev != null && pDev.GethDevice() == hDevice)
 					break;
+
+				pDev = null;
 			}
 
 			if (pDev != null)
