@@ -50,12 +50,16 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.LibJungoUSB.MEFWrap
         /// </summary>
         private void UserDeviceAttach(JungoUSBDevice pDev)
         {
-            OnKitAttached(this, new JungoEventArgs() { Device = new ProxyJungoDevice(pDev) });
+            EventHandler<JungoEventArgs> handler = OnKitAttached;
+            if (handler != null)
+                handler(this, new JungoEventArgs() { Device = new ProxyJungoDevice(pDev) });
         }
 
         private void UserDeviceDetach(JungoUSBDevice pDev)
         {
-            OnKitDetached(this, new JungoEventArgs() { Device = new ProxyJungoDevice(pDev) });
+            EventHandler<JungoEventArgs> handler = OnKitDetached;
+            if (handler != null)
+                handler(this, new JungoEventArgs() { Device = new ProxyJungoDevice(pDev) });
         }
     }
 }
