@@ -43,6 +43,8 @@ namespace Tests.ProjectTypes
                 Assert.IsType<BuildErrorEventArgs>(AsmLog.ProcessBuildMessage(assembler, output, Line("main.asm(14): error: Undefined symbol: loop2"), m => m.LogMessageText, out text, out listed));
                 Assert.True(listed);
                 Assert.IsType<BuildWarningEventArgs>(AsmLog.ProcessBuildMessage(assembler, output, Line("main.asm(20): warning: Register r16 already defined by the .DEF directive"), m => m.LogMessageText, out text, out listed));
+                // A task's error without a code or file stays in the list.
+                Assert.False(AsmLog.ShouldFilterErrorEvent(new BuildErrorEventArgs(null, null, null, 0, 0, 0, 0, "The command exited with code 2.", null, "Exec")));
             }
         }
     }

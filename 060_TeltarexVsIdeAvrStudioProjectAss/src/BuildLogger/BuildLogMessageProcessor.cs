@@ -95,10 +95,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler.BuildLogger
         public static bool ShouldFilterErrorEvent(BuildErrorEventArgs errorEventArgs)
         {
             bool ret = false;
-            // Drops MSB6006 errors raised from .targets files; both Code and File must be non-null
-            // or this throws.
-            if (errorEventArgs != null && errorEventArgs.Code.IndexOf("MSB6006") != -1
-                && errorEventArgs.File.IndexOf(".targets") != -1)
+            // Drops MSB6006 errors raised from .targets files; events without a Code or File are
+            // not filtered.
+            if (errorEventArgs != null && errorEventArgs.Code != null && errorEventArgs.Code.IndexOf("MSB6006") != -1
+                && errorEventArgs.File != null && errorEventArgs.File.IndexOf(".targets") != -1)
             {
                 ret = true;
             }
