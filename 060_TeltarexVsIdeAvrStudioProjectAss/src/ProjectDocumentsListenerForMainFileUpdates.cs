@@ -36,10 +36,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
             string entryPoint = project.GetProjectProperty(AssemblerProjectFileConstants.EntryFile, true);
             string entryPointAbsolutePath = Path.Combine(Path.GetDirectoryName(project.BaseURI.Uri.LocalPath), entryPoint);
             int i = 0;
+            int iProject = 0;
             foreach (string oldItemPath in oldFileNames)
             {
+                while (iProject + 1 < cProjects && firstIndices[iProject + 1] <= i)
+                    iProject++;
                 // Handle case sensitivity by using CompareString
-                if (Utilities.IsSameComObject(projects[(firstIndices[i])], project) &&
+                if (Utilities.IsSameComObject(projects[iProject], project) &&
                     NativeMethods.IsSamePath(oldItemPath, entryPointAbsolutePath))
                 {
                     string newItemPath = newFileNames[i];
