@@ -215,6 +215,8 @@ namespace Teltarex.VsIde.AvrStudio.Project.Assembler
                 {
                     if (ex.Message.Contains("Invalid external Makefile"))
                         Log.LogError("Invalid external Makefile.", "", "", Project, 0, 0, 0, 0, ex.Message);
+                    else
+                        Log.LogErrorFromException(ex);
                 }
                 catch (FileNotFoundException ex)
                 {
