@@ -274,14 +274,17 @@ namespace Teltarex.AvrStudioInfoService
 
         public void SetPropertyValue(string property, string value)
         {
-            // Changes the value only in the XDocument held in memory; nothing is saved back to the
-            // file.
-            var item = System.Xml.Linq.XDocument.Load(FilePath)
+            // Changes the value in the XDocument held in memory and saves it back to the file.
+            var doc = System.Xml.Linq.XDocument.Load(FilePath);
+            var item = doc
                                                 .Descendants(XML_ROOT_TAG)
                                                 .Select(x => x.Descendants(property).First());
 
             if(item.Count() > 0)
+            {
                 item.First().Value = value;
+                doc.Save(FilePath);
+            }
         }
     }
 }
