@@ -115,6 +115,7 @@ namespace Teltarex.Common.StatusService
             // stream is not disposed, and it must stay open until EndInit has read it.
             MemoryStream ms = new MemoryStream();
             iconToSet.Save(ms); 
+            ms.Position = 0;
             System.Windows.Media.Imaging.BitmapImage img = new System.Windows.Media.Imaging.BitmapImage();
             img.BeginInit();
             img.StreamSource = ms;
