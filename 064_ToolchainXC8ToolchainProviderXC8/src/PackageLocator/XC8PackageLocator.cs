@@ -52,8 +52,8 @@ namespace Toolchain.XC8ToolchainProvider.XC8Common.PackageLocator
             List<ToolchainPackage> packages = _xc8PkgList;
             ToolchainPackage defaultToolchainPackage = null;
 
-            // For any other toolchain name the list stays null, and the Count check below then
-            // throws a NullReferenceException.
+            // For any other toolchain name the list stays null here and is replaced by an empty
+            // list below.
             if (packages == null && toolchainName == ToolchainNames.xc8Compiler)
             {
                 packages = new List<ToolchainPackage>();
@@ -81,6 +81,11 @@ namespace Toolchain.XC8ToolchainProvider.XC8Common.PackageLocator
                         packages.Add(toolchainPackage);
                     }
                 }
+            }
+
+            if (packages == null)
+            {
+                packages = new List<ToolchainPackage>();
             }
 
             if (defaultToolchainPackage != null)
