@@ -147,10 +147,11 @@ namespace Toolchain.XC8ToolchainProvider.XC8Common.ToolchainOptionsHelper
                 // ex. project path is => ResolvedPath = C:\Program Files (x86)\Teltarex\Studio\7.0\packs\Teltarex\ATmega_DFP\1.4.1116\
                 // and this is converted to => packFromRepo = ATmega_DFP\1.4.1116\
                 // This value is appended to the repository path to get the actual pack path in the repo
+                packPathFromProject = packPathFromProject.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 string version = Path.GetFileName(packPathFromProject);
                 // The last three path segments are read as owner, name and version. For example,
                 // "...\Teltarex\ATmega_DFP\1.4.1116" maps to "<repo>\Teltarex\ATmega_DFP\1.4.1116". A
-                // trailing separator would make the version segment empty.
+                // trailing separator is removed before the segments are read.
                 string name = Path.GetFileName(Path.GetDirectoryName(packPathFromProject));
                 string owner = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(packPathFromProject)));
                 // Path.Combine throws when PackRepoDirectory is null; the catch then reports a
