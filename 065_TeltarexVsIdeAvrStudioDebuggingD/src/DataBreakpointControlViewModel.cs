@@ -380,6 +380,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
 				}
 				catch (Exception e)
 				{
+					_dataBreakpointService.AddBreakpoint(oldBp.Config);
 					_dataBreakpointDialogService.ShowMessageBox(e.Message, "Failed to Add Data Breakpoint", MessageBoxButton.OK,
 						MessageBoxImage.Error);
 				}
