@@ -154,7 +154,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint
             set
             {
                 _locationResolutionHasWarning = value;
-                OnPropertyChanged(nameof(LocationResolutionWarning));
+                OnPropertyChanged(nameof(LocationResolutionHasWarning));
             }
         }
 
