@@ -66,6 +66,7 @@ namespace Tests.DebugWindows
             var parser = new WhenHitMessageParser(new WhenHitMessageResolver(null));
             string message = parser.GetResolvedMessage(@"hit at $TIME: \{{0x10}\} in $FUNCTION");
             Assert.Matches(@"^hit at \S+: \{16\} in \$FUNCTION$", message);
+            Assert.Equal("{0x10} 16", parser.GetResolvedMessage(@"\{0x10} {0x10}"));
             Assert.Equal(DateTime.Now.ToString("d"), parser.GetResolvedMessage("$DATE"));
         }
 

@@ -28,7 +28,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint.WhenHit
       // This runs before parsing, so a doubled backslash before a brace becomes an escape: \\{
       // turns into \{ and then into a literal {.
       inputMessage = Regex.Replace(inputMessage, @"\\\\", @"\");
-      // Each token is replaced at its first remaining occurrence, in match order.
+      // Each token is replaced at its first occurrence after the previous token, in match order.
       ReplaceToken(ref inputMessage, ParseMessage(inputMessage));
 
       return inputMessage;
@@ -135,16 +135,26 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DataBreakpoint.WhenHit
 
     private void ReplaceToken(ref string input, IEnumerable<Tuple<string, string>> replacementList)
     {
+      int position = 0;
       foreach (Tuple<string, string> tuple in replacementList)
       {
+        // Escaped so that $ and { in the token match literally.
+        var reg = new Regex(Regex.Escape(tuple.Item1));
+        Match match = reg.Match(input, position);
+        if (!match.Success)
+        {
+          continue;
+        }
+
+        int lengthBefore = input.Length;
         // A null replacement leaves the token text in place.
         if (tuple.Item2 != null)
         {
-          // Escaped so that $ and { in the token match literally. The count of 1 replaces only the
-          // first occurrence.
-          var reg = new Regex(Regex.Escape(tuple.Item1));
-          input = reg.Replace(input, tuple.Item2, 1);
+          // The count of 1 replaces only the first occurrence after the previous token.
+          input = reg.Replace(input, tuple.Item2, 1, position);
         }
+
+        position = match.Index + match.Length + input.Length - lengthBefore;
       }
     }
 
