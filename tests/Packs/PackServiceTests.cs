@@ -42,7 +42,7 @@ namespace Tests.Packs
                 // Internal RAM alone gives the data size; flash in KiB.
                 Assert.Equal("16 1024 512", Memories(devices["ATtest1"]));
                 // Overlapping RAM and neighbouring EEPROM segments merge; mapped and external RAM are left out.
-                Assert.Equal("64 6145 514", Memories(devices["ATtest2"]));
+                Assert.Equal("64 6144 513", Memories(devices["ATtest2"]));
                 Assert.Equal("CORTEX-M0PLUS", devices["ATtest2"].Summary.Architecture);
                 Assert.EndsWith(Path.Combine("1.1.0", "atdf", "ATtest2.atdf"), devices["ATtest2"].XmlPath);
                 Assert.EndsWith(Path.Combine("1.1.0", "Teltarex.Test_DFP.pdsc"), host.PackService.DeviceManager.GetPackPath("ATtest1"));

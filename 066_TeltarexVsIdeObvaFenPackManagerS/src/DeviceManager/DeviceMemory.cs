@@ -41,9 +41,9 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService
 			Start = segmentA.Start < segmentB.Start ? segmentA.Start : segmentB.Start;
 			UInt64 endA = segmentA.Start + segmentA.Size;
 			UInt64 endB = segmentB.Start + segmentB.Size;
-			// The extra +1 makes the size one more than the span. For example, 0xF00 of size
-			// 0x1100 merged with 0x2000 of size 0x1000 gives end 0x3000 and size 0x2101.
-			Size = endA > endB ? endA - Start + 1 : endB - Start + 1;
+			// The size is the span from the lower start to the higher end. For example, 0xF00 of size
+			// 0x1100 merged with 0x2000 of size 0x1000 gives end 0x3000 and size 0x2100.
+			Size = endA > endB ? endA - Start : endB - Start;
 		}
 
 		public bool OverlapsWith(Memory other)
@@ -265,7 +265,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService
 			if (memory != null)
 			{
 				// The sum is taken only after merging, so overlapping ranges are not counted
-				// twice. Each merge adds +1 through the merge constructor.
+				// twice.
 				memorySize = memory.Aggregate<Memory, UInt64>(0,
 				                                              (current, mem) => current + mem.Size);
 				return memorySize.ToString(System.Globalization.CultureInfo.InvariantCulture);
