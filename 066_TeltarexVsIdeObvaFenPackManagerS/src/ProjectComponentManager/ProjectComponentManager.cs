@@ -31,8 +31,8 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		public ProjectComponentManager(IProjectHandle handle)
 			: this(handle, PackServiceFactory.Instance.PackDeviceProvider, LocalComponentManagerFactory.CreateRepoComponentHandler(PackServiceFactory.Instance.ComponentServiceProvider), ATServiceProvider.StatusService)
 		{
-			// The chained constructors never set _projectHandle, so this assignment is the only
-			// one; instances built with the other constructors leave it null, and
+			// Both handle-based constructors store _projectHandle; instances built from an
+			// IComponentManager alone leave it null, and
 			// DeviceComponentsPresentInProject then fails.
 			_projectHandle = handle;
 		}
@@ -40,6 +40,7 @@ namespace Teltarex.VsIde.ObvaFen.PackManagerService.ProjectComponentManager
 		public ProjectComponentManager(IProjectHandle handle, IPackDeviceProvider packDeviceProvider, IRepoComponentHandler repoComponentHandler, IStatusReportService statusService)
 			: this(new ComponentManager(handle, repoComponentHandler), packDeviceProvider, repoComponentHandler, statusService)
 		{
+			_projectHandle = handle;
 		}
 
 		/// <summary>
