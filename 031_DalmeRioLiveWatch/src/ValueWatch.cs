@@ -146,7 +146,7 @@ namespace DalmeRio.LiveWatch
                }
                if (tracedatainfo.Formatspesifier == FormatSpecifiers.Hexadecimalinteger)
                {
-                  valuestring = "0x" + Convert.ToString(Convert.ToInt32(valuestring), 16);
+                  valuestring = "0x" + (tracedatainfo.Size == 8 ? Convert.ToString(Convert.ToInt64(valuestring, CultureInfo.InvariantCulture), 16) : Convert.ToString(Convert.ToInt32(valuestring), 16));
                }
                break;
             case TypeClass.Float: 
