@@ -767,7 +767,7 @@ namespace DalmeRio.LiveWatch
         {
             AutocompletePopup.IsOpen = false;
             var lb = sender as ListBox;
-            if (lb == null) {
+            if (lb == null || lb.SelectedItem == null) {
                 return;
             }
             // Text ending in '.' or '->' is a member access, so the choice is appended rather than
