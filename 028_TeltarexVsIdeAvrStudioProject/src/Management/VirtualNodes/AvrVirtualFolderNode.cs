@@ -77,6 +77,13 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.VirtualNodes {
 		public virtual string GetItemName(object info) {
 			return string.Empty;
 		}
+		public override void RemoveChild(HierarchyNode node) {
+			base.RemoveChild(node);
+			// A removed file node is disposed, which ends its shell selection subscription.
+			if (node is AvrVirtualFileNode) {
+				node.Dispose();
+			}
+		}
 		/// <summary>
 		/// The automation object exposes the file children to DTE as project items.
 		/// </summary>
