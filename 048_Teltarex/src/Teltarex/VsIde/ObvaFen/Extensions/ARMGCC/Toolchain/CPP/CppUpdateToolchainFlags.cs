@@ -43,11 +43,11 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.CPP
             toolchain.PreprocessingAssembler.DebugLevel = "Default (-Wa,-g)";
             // The linker key uses the C++ prefix because the options come from the C++ template.
             toolchain.Linker.OtherProperties["armgcccpp.linker.optimization.GarbageCollectUnusedSections"] = new List<string> { "True" };
-            // When libm is already present the else branch replaces the list with just libm,
-            // dropping any other libraries.
+            // When libm is already present the list is kept as it is; a missing list is created
+            // with just libm.
             if (toolchain.Linker.Libraries != null && !toolchain.Linker.Libraries.Contains("libm"))
                 toolchain.Linker.Libraries.Add("libm");
-            else
+            else if (toolchain.Linker.Libraries == null)
                 toolchain.Linker.Libraries = new List<string> { "libm" };
             ProjectHandle.SetProperty("ToolchainSettings", toolchain.ToString(), "Debug");
         }
@@ -76,10 +76,10 @@ namespace Teltarex.VsIde.ObvaFen.Extensions.ARMGCC.Toolchain.CPP
             // and C++ sections.
             toolchain.CppCompiler.SymbolDefines.Add("NDEBUG");
             toolchain.Linker.OtherProperties["armgcccpp.linker.optimization.GarbageCollectUnusedSections"] = new List<string> { "True" };
-            // Same libm handling as Debug: an existing libm entry causes the list to be replaced.
+            // Same libm handling as Debug.
             if (toolchain.Linker.Libraries != null && !toolchain.Linker.Libraries.Contains("libm"))
                 toolchain.Linker.Libraries.Add("libm");
-            else
+            else if (toolchain.Linker.Libraries == null)
                 toolchain.Linker.Libraries = new List<string> { "libm" };
             ProjectHandle.SetProperty("ToolchainSettings", toolchain.ToString(), "Release");
         }
