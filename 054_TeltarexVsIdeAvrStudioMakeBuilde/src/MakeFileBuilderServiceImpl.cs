@@ -1584,9 +1584,8 @@ namespace Teltarex.VsIde.AvrStudio.MakeBuilderService
             cCompilerCompleteCommandBuilder.Replace("$$$COMPILE_OUTPUT_FILE_EXTENSION$$$", outputExtension);
             cCompilerCompleteCommandBuilder.Replace("$$$COMPILER_ADDITIONAL_COMMAND_OPTIONS$$$", additionalParameters);
             string resultString = cCompilerCompleteCommandBuilder.ToString();
-            // This checks the escaped name, which can have an escape inside. Only its extension
-            // matters for the check.
-            bool bIsCpp = IsCppCompilerSupportedFile(fileName);
+            // Only the extension matters for the check, so it is added to the name.
+            bool bIsCpp = IsCppCompilerSupportedFile(fileName + fileExtension);
             if (!string.IsNullOrEmpty(resultString))
             {
                 resultString = ValidateCompilerCommand(resultString, bIsCpp);
