@@ -487,7 +487,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.ToolService
 
 			lock (s_syncToolsLoad)
 			{
-				return m_toolDevicesMappings.Where(toolDevicesMap => AreToolsEqual(toolType, toolDevicesMap.Key)).SelectMany(toolDevicesMap => toolDevicesMap.Value, (toolDevicesMap, device) => device);
+				return m_toolDevicesMappings.Where(toolDevicesMap => AreToolsEqual(toolType, toolDevicesMap.Key)).SelectMany(toolDevicesMap => toolDevicesMap.Value, (toolDevicesMap, device) => device).ToList();
 			}
 		}
 
