@@ -442,11 +442,11 @@ namespace ObvaFen.Project.Arduino
 			{
 				// Applied to every configuration; a null result from SetIncludePaths leaves that
 				// configuration unchanged.
-				var optionSet = YummyYummySugarCandy.GetToolchainOptions(projecthandle, configName);
-				var newOptionSet = YummyYummySugarCandy.SetIncludePaths(optionSet, libraryIncludePaths);
+				var optionSet = ProjectImportHelper.GetToolchainOptions(projecthandle, configName);
+				var newOptionSet = ProjectImportHelper.SetIncludePaths(optionSet, libraryIncludePaths);
 				if (newOptionSet != null)
 				{
-					YummyYummySugarCandy.Commit(projecthandle, newOptionSet, configName);
+					ProjectImportHelper.Commit(projecthandle, newOptionSet, configName);
 				}
 			}
 		}

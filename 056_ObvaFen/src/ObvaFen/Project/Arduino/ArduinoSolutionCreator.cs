@@ -75,14 +75,14 @@ namespace ObvaFen.Project.Arduino
             try
             {
                 // Sketch and core assets go under separate keys, each as a one-element list.
-                replacementsDictionary[YummyYummySugarCandy.assets] = YummyYummySugarCandy.SerializeObject(new List<CopyMenuItem>() { sketchAssets });           
-                replacementsDictionary[YummyYummySugarCandy.coreassets] = YummyYummySugarCandy.SerializeObject(new List<CopyMenuItem>() { coreAssets });           
+                replacementsDictionary[ProjectImportHelper.assets] = ProjectImportHelper.SerializeObject(new List<CopyMenuItem>() { sketchAssets });           
+                replacementsDictionary[ProjectImportHelper.coreassets] = ProjectImportHelper.SerializeObject(new List<CopyMenuItem>() { coreAssets });           
             }
             catch
             {
                 //Done to prevent failure when second project is not being created from the same template
-                replacementsDictionary.Add(YummyYummySugarCandy.assets, YummyYummySugarCandy.SerializeObject(new List<CopyMenuItem>() { sketchAssets }));
-                replacementsDictionary.Add(YummyYummySugarCandy.coreassets, YummyYummySugarCandy.SerializeObject(new List<CopyMenuItem>() { coreAssets }));
+                replacementsDictionary.Add(ProjectImportHelper.assets, ProjectImportHelper.SerializeObject(new List<CopyMenuItem>() { sketchAssets }));
+                replacementsDictionary.Add(ProjectImportHelper.coreassets, ProjectImportHelper.SerializeObject(new List<CopyMenuItem>() { coreAssets }));
             }
 
         }

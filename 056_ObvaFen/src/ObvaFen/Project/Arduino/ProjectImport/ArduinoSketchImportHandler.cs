@@ -40,7 +40,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
         {
             foreach (var configName in projectHandle.GetConfigNames())
             {
-                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                var options = ProjectImportHelper.GetToolchainOptions(projectHandle, configName);
                 if (options == null)
                 {
                     continue;
@@ -57,7 +57,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 
                 if (options != null)
                 {
-                    YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                    ProjectImportHelper.Commit(projectHandle, options, configName);
                 }
             }
         }
@@ -82,10 +82,10 @@ namespace ObvaFen.Project.Arduino.ProjectImport
             var core = ArduinoProjectTypeUtils.Core;
             foreach (var configName in projectHandle.GetConfigNames())
             {
-                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+                var options = ProjectImportHelper.GetToolchainOptions(projectHandle, configName);
                 options.Linker.Libraries.Add(core.GetProperty("OutputFileName"));
                 options.Linker.LibrarySearchPaths.Add(Path.Combine(Cananicalize(core.ProjectFolder), configName));
-                YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                ProjectImportHelper.Commit(projectHandle, options, configName);
             }
         }
 
@@ -106,11 +106,11 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 
             foreach (var configName in projectHandle.GetConfigNames())
             {
-                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
-                options = YummyYummySugarCandy.SetIncludePaths(options, coreIncludePaths);
+                var options = ProjectImportHelper.GetToolchainOptions(projectHandle, configName);
+                options = ProjectImportHelper.SetIncludePaths(options, coreIncludePaths);
                 if (options != null)
                 {
-                    YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                    ProjectImportHelper.Commit(projectHandle, options, configName);
                 }
             }
         }

@@ -26,13 +26,13 @@ namespace ObvaFen.Project.Arduino.ProjectImport
             var lookupInfos = copyInfos.Where(info => info.SetupLookupPaths && Directory.Exists(info.SourceFolder));
             foreach (var configName in projectHandle.GetConfigNames())
             {
-                var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
-                options = YummyYummySugarCandy.SetIncludePaths(options, lookupInfos.Where(info => info.Type == ArduinoFileType.Header).Select(LookupPath));
+                var options = ProjectImportHelper.GetToolchainOptions(projectHandle, configName);
+                options = ProjectImportHelper.SetIncludePaths(options, lookupInfos.Where(info => info.Type == ArduinoFileType.Header).Select(LookupPath));
                 foreach (var path in lookupInfos.Where(info => info.Type == ArduinoFileType.LinkerScript).Select(LookupPath).Where(path => !options.Linker.LibrarySearchPaths.Contains(path)))
                 {
                     options.Linker.LibrarySearchPaths.Add(path);
                 }
-                YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                ProjectImportHelper.Commit(projectHandle, options, configName);
             }
             return results;
         }

@@ -35,16 +35,16 @@ namespace ObvaFen.Project.Arduino.ProjectImport
 
         void PrepareConfig(string configName, IEnumerable<string> symbols)
         {
-            var options = YummyYummySugarCandy.GetToolchainOptions(projectHandle, configName);
+            var options = ProjectImportHelper.GetToolchainOptions(projectHandle, configName);
 
             // Symbols are applied before the flavour's SetOptions, so the flavour sees them and
             // may change them. The result is committed per configuration.
-            options = YummyYummySugarCandy.SetSymbolDefines(options, symbols);
+            options = ProjectImportHelper.SetSymbolDefines(options, symbols);
             projectFlavour.SetOptions(ref options);
 
             if (options != null)
             {
-                YummyYummySugarCandy.Commit(projectHandle, options, configName);
+                ProjectImportHelper.Commit(projectHandle, options, configName);
             }
         }
     }

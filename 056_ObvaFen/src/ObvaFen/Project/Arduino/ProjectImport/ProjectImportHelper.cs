@@ -11,7 +11,7 @@ namespace ObvaFen.Project.Arduino.ProjectImport
     /// Toolchain option helpers shared by the import handlers, and the template replacement keys
     /// of the copied board assets.
     /// </summary>
-    public static class YummyYummySugarCandy
+    public static class ProjectImportHelper
     {
         public const string assets = "$assets$";
         public const string coreassets = "$coreassets$";
