@@ -1,81 +1,64 @@
 using System;
 using System.Collections.Generic;
-using ObvaFen.Services;
-using Teltarex.VsIde.AvrStudio.Debugging.TraceView.Helper;
-using Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.TraceSetting;
-using Teltarex.VsIde.AvrStudio.Services.TargetService;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.TraceSetting
 {
     /// <summary>
-    /// Returns fixed settings without querying the target: start 0, size 30.
+    ///     Calculates the trace-buffer settings (trace-size and start-address).
     /// </summary>
-    internal class SimulatorTraceSettingsSelector : ITraceSettingsSelector
+    internal class TraceSettingsCalculator : ITraceSettingsCalculator
     {
-        public Dictionary<TraceSettings, ulong>? SelectTraceSettings()
+        private readonly ITraceSettingsFinder _traceSettingsFinder;
+
+        private readonly ITraceSettingsValidator _validator;
+
+        /// <summary>
+        ///     Initializes a new instance of the <see cref="TraceSettingsCalculator"/> class.
+        /// </summary>
+        /// <param name="traceSettingsFinder">
+        ///     The finder for trace-settings (trace-size and start-address).
+        /// </param>
+        /// <param name="validator">
+        ///     Trace Settings  validator
+        /// </param>
+        public TraceSettingsCalculator(ITraceSettingsFinder traceSettingsFinder, ITraceSettingsValidator validator)
         {
-            return new Dictionary<TraceSettings, ulong>()
-                       {
-                           {TraceSettings.StartAddress, 0},
-                           {TraceSettings.TraceSize, 30}
-                       };
+            if (traceSettingsFinder == null)
+            {
+                throw new ArgumentNullException("traceSettingsFinder");
+            }
+            this._traceSettingsFinder = traceSettingsFinder;
+
+            if (validator == null )
+            {
+                throw new ArgumentNullException("validator");
+            }
+            this._validator = validator;
         }
-    }
 
-    internal class TraceSettingsSelectorFactory
-    {
-        public static ITraceSettingsSelector? CreateTraceSettingsSelector(ITargetService targetService, IDevicePropertyReader devicePropertyReader)
+        /// <summary>
+        ///     Executes the calculation of the trace-buffer settings.
+        /// </summary>
+        /// <returns>
+        ///     Dictionary with trace-settings (trace-size and start-address).
+        /// </returns>
+        public Dictionary<TraceSettings, ulong> CalculateTraceSettings()
         {
-            try
+            // This is empty when either symbol is missing; the validator maps that to
+            // SymbolsNotDefined, so the missing case still ends in an exception.
+            var traceSettings = _traceSettingsFinder.FindTraceSettings();
+
+            var traceSettingsStatus = _validator.Validate(traceSettings);
+            // The status may combine flags, such as StartAddressNotValid with TraceSizeNotValid.
+            // Any non-Ok value throws, so callers never receive settings that failed validation.
+            if ( traceSettingsStatus != TraceSettingsStatus.Ok )
             {
-                // The simulator is checked before the device, so device trace support is not
-                // consulted for it.
-                if (ProjectUtils.IsSimulatorSelectedInStartUpProject())
-                {
-                    return new SimulatorTraceSettingsSelector();
-                }
-                
-                ExpressionValueCalculator expressionValueCalc =
-                    new ExpressionValueCalculator(targetService);
-                // One ExpressionValueCalculator and one STraceSettingsFinder are shared by every
-                // calculator built below.
-                STraceSettingsFinder sCalculator = new STraceSettingsFinder(expressionValueCalc);
-
-                if (devicePropertyReader.IsMtbSupported())
-                {
-                    MtbTraceSettingsValidator traceSettingsValidator = new MtbTraceSettingsValidator(devicePropertyReader);
-                    LTraceSettingsFinder lCalculator = new LTraceSettingsFinder(expressionValueCalc);
-                    TraceSettingsCalculator traceSettingsCalculatorS = new TraceSettingsCalculator(sCalculator, traceSettingsValidator);
-                    TraceSettingsCalculator traceSettingsCalculatorL = new TraceSettingsCalculator(lCalculator, traceSettingsValidator);
-
-                    // For MTB the LTraceSettingsFinder-based calculator is listed before the
-                    // STraceSettingsFinder-based one; both use the same validator.
-                    return new TraceSettingsSelector(new List<ITraceSettingsCalculator>
-                    {
-                        traceSettingsCalculatorL,
-                        traceSettingsCalculatorS
-                    });
-                }
-
-                if (devicePropertyReader.IsNanoTraceSupported())
-                {
-                    NanoTraceSettingsValidator traceSettingsValidator = new NanoTraceSettingsValidator(devicePropertyReader);
-                    TraceSettingsCalculator traceSettingsCalculatorS = new TraceSettingsCalculator(sCalculator, traceSettingsValidator);
-
-                    return new TraceSettingsSelector(new List<ITraceSettingsCalculator>
-                    {
-                        traceSettingsCalculatorS
-                    });
-                }
-
-                // Null means no selector, both for devices without MTB or Nano trace and, through
-                // the catch, for any exception while building one.
-                return null;
+                // TraceSettingsSelector catches only this exception type and then tries its next
+                // calculator.
+                throw new TraceSettingsException(traceSettingsStatus);
             }
-            catch (Exception)
-            {
-                return null;
-            }
+
+            return traceSettings;
         }
     }
 }
