@@ -1,64 +1,93 @@
 using Teltarex.VsIde.AvrStudio.Debugging.TraceView.Helper;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.TraceSetting
 {
-    /// <summary>
-    /// MTB rules: the size is a power of two of at least 16, and the start is a multiple of the
-    /// size. Size 512 at 0x20000200 passes; size 48 fails since 48 &amp; 47 = 32.
-    /// </summary>
-    internal class MtbTraceSettingsValidator : TraceSettingsValidator
+    internal abstract class TraceSettingsValidator : ITraceSettingsValidator
     {
-        public MtbTraceSettingsValidator(IDevicePropertyReader devicePropertyReader)
-                : base(devicePropertyReader)
+        /// <summary>
+        /// Stored as delegates, so RAM start and size are read from the device on every check, not
+        /// once at construction.
+        /// </summary>
+        private readonly Func<ulong> _ramStartAddress;
+        private readonly Func<ulong> _ramSize;
+
+        protected TraceSettingsValidator(IDevicePropertyReader devicePropertyReader)
         {
+            if(devicePropertyReader == null)
+            {
+                throw new ArgumentNullException("devicePropertyReader");
+            }
+
+            _ramStartAddress = devicePropertyReader.GetRAMStartAddress;
+            _ramSize = devicePropertyReader.GetRAMSize;
         }
 
-        protected override bool DoAdditionalStartAddressValidation(ulong startAddress, ulong traceSize)
+        public TraceSettingsStatus Validate(Dictionary<TraceSettings, ulong> dictionary)
         {
-            return StartAddressAlignedWithTraceSize(startAddress, traceSize);
+            // Starts as Ok and failures are ORed in, so both flags can be set together.
+            var status = TraceSettingsStatus.Ok;
+
+            // A null or empty dictionary must be rejected before the keys are indexed below.
+            if (dictionary == null || dictionary?.Any() == false)
+            {
+                return TraceSettingsStatus.SymbolsNotDefined;
+            }
+
+            var startAddress = dictionary[TraceSettings.StartAddress];
+            var traceSize = dictionary[TraceSettings.TraceSize];
+
+            if ( IsStartAddressValid(startAddress, traceSize) == false )
+            {
+                status |= TraceSettingsStatus.StartAddressNotValid;
+            }
+
+            if ( IsTraceSizeValid(startAddress, traceSize) == false )
+            {
+                status |= TraceSettingsStatus.TraceSizeNotValid;
+            }
+
+            return status;
         }
 
-        protected override bool DoAdditionalTraceSizeValidation(ulong startAddress, ulong traceSize)
+        private bool IsStartAddressValid(ulong startAddress, ulong traceSize)
         {
-            // The minimum check comes first, so zero never reaches IsPowerOf2, which would accept
-            // it.
-            return traceSize >= 16 && IsPowerOf2(traceSize);
-        }
-        
-        private bool StartAddressAlignedWithTraceSize(ulong startAddress, ulong traceSize)
-        {
-            return traceSize != 0 && startAddress % traceSize == 0;
+            // Checks the first and last byte of the buffer. Example: RAM at 0x2000 with size
+            // 0x1000 (0x2000..0x2FFF); start 0x2800 with size 0x800 ends at 0x2FFF and passes, but
+            // size 0x801 ends at 0x3000 and fails.
+            return    IsAddressInsideInRam(startAddress)
+                   && IsAddressInsideInRam(startAddress + traceSize - 1)
+                   && DoAdditionalStartAddressValidation(startAddress, traceSize);
         }
 
-        private bool IsPowerOf2(ulong number)
+        private bool IsTraceSizeValid(ulong startAddress, ulong traceSize)
         {
-            return (number & (number - 1)) == 0;
-        }
-    }
-
-    /// <summary>
-    /// Nano rules: start and size must both be multiples of 4, so 0x104 passes and 0x106 fails.
-    /// </summary>
-    internal class NanoTraceSettingsValidator : TraceSettingsValidator
-    {
-        public NanoTraceSettingsValidator(IDevicePropertyReader devicePropertyReader)
-                : base(devicePropertyReader)
-        {
+            // The size alone must not exceed RAM size; this is reported separately from placement.
+            return traceSize <= _ramSize()
+                && DoAdditionalTraceSizeValidation(startAddress, traceSize);
         }
 
-        protected override bool DoAdditionalStartAddressValidation(ulong startAddress, ulong traceSize)
+        private bool IsAddressInsideInRam(ulong address)
         {
-            return IsWordAligned(startAddress);
+            // The upper bound is exclusive: the RAM start plus the RAM size lies just past the
+            // end.
+            return address >= _ramStartAddress()
+                && address < (_ramStartAddress() + _ramSize());
         }
 
-        protected override bool DoAdditionalTraceSizeValidation(ulong startAddress, ulong traceSize)
+        /// <summary>
+        /// Subclass hook for extra checks; by default it accepts.
+        /// </summary>
+        protected virtual bool DoAdditionalStartAddressValidation(ulong startAddress, ulong traceSize)
         {
-            return IsWordAligned(traceSize);
+            return true;
         }
 
-        private bool IsWordAligned(ulong value)
+        protected virtual bool DoAdditionalTraceSizeValidation(ulong startAddress, ulong traceSize)
         {
-            return value % 4 == 0;
+            return true;
         }
     }
 }
