@@ -44,18 +44,18 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.Statistics
             {
                 if (fileCoverage.FileName.StartsWith("/home")) continue;
 
-                var foo = fileCoverage.GetAllFunctionCoverage();
+                var functionCoverages = fileCoverage.GetAllFunctionCoverage();
                 // Files without function coverage are skipped. The first function's CodeLoc also
                 // serves as the file row's location.
-                if (foo == null) continue;
-                var funcCoverage = foo.FirstOrDefault(); if (funcCoverage == null) continue;
+                if (functionCoverages == null) continue;
+                var funcCoverage = functionCoverages.FirstOrDefault(); if (funcCoverage == null) continue;
 
                 // The path is made absolute, slashes become '/', and the project folder is
                 // removed. Example: "C:/proj/src/main.c" with base "C:/proj/" shows as
                 // "src/main.c". File rows carry 0.0 for both numbers.
                 var currentItem = new StatisticsData(Path.GetFullPath(fileCoverage.FileName).Replace("\\", "/").Replace(ProjectBaseFolder, string.Empty), funcCoverage.CodeLoc, StatisticsType.File, 0.0, 0.0);
                 currentItem.Items = new System.Collections.ObjectModel.ObservableCollection<StatisticsData>();
-                foreach (var func in foo)
+                foreach (var func in functionCoverages)
                 {
                     // Passes uncovered lines, then compiled lines. Example: 40 compiled and 30
                     // covered gives 10 and 40.
