@@ -718,10 +718,10 @@ namespace Teltarex.VsIde.AvrStudio.Services.DeviceService.Parsers
 			}
 
 			// replace register-group-refs
-			foreach (var asdf in dictChildren)
+			foreach (var parentAndChildren in dictChildren)
 			{
-				var childParent = asdf.Key;
-				var childElems = asdf.Value;
+				var childParent = parentAndChildren.Key;
+				var childElems = parentAndChildren.Value;
 				foreach (var rgRef in childElems)
 				{
 					int count = ParseLib.ParseIntAttribute(rgRef.Attribute("count"));
