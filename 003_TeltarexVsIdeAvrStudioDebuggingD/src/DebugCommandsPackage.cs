@@ -1410,8 +1410,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugCommands
                 if (currenttarget == null)
                     return;
 
-                bool doCACHneRESET = (captionTitle == "Disassembly") ? true : false;
-                currenttarget.ExecReset(doCACHneRESET);
+                bool resetCache = (captionTitle == "Disassembly") ? true : false;
+                currenttarget.ExecReset(resetCache);
             }
         }
 
