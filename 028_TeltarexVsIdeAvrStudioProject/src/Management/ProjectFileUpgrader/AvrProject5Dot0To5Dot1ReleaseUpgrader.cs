@@ -289,11 +289,10 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
         /// <param name="projectNode">Project node object</param>
         private static void MigrateProjectSpecificToolchain(AvrProjectNode projectNode)
         {
-            // Despite its name, this holds the language string. Null means the Language property
-            // is missing, and that case is reported as 21500.
-            string isCProject = projectNode.GetProjectProperty(ProjectPropertyNames.Language, true);
+            // Null means the Language property is missing, and that case is reported as 21500.
+            string language = projectNode.GetProjectProperty(ProjectPropertyNames.Language, true);
 
-            if (isCProject != null)
+            if (language != null)
             {
                 bool useGlobalToolchain;
                 bool.TryParse(projectNode.GetProjectProperty(ProjectPropertyNames.UseGlobalToolchain), out useGlobalToolchain);
@@ -306,7 +305,7 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management.ProjectFileUpgrader
                     toolchainFlavour = ATServiceProvider.ToolchainService.GetPackagesManager(toolchainName).DefaultPackage.Name;
                 }
 
-                bool isCompiler = !isCProject.Equals("ASSEMBLY", StringComparison.OrdinalIgnoreCase);
+                bool isCompiler = !language.Equals("ASSEMBLY", StringComparison.OrdinalIgnoreCase);
                 string defaultToolchainPath = string.Empty;
                 if (isCompiler)
                 {
