@@ -201,22 +201,23 @@ namespace Teltarex.VsIde.AvrStudio.Project.Management
         /// Only records the request; nothing changes in the solution until Commit, so all projects
         /// can be added first.
         /// </summary>
-        public void PrepareBuildDependency(string projectName, IEnumerable<string> dependencies)
+        public void PrepareBuildDependency(string projectId, IEnumerable<string> dependencies)
         {
-            dependenciesInfo.Add(new Tuple<string, IEnumerable<string>>(projectName, dependencies));
+            dependenciesInfo.Add(new Tuple<string, IEnumerable<string>>(projectId, dependencies));
         }
 
         public void Commit()
         {
             foreach (var info in dependenciesInfo)
             {
-                var projectName = info.Item1;
+                var projectId = info.Item1;
                 IEnumerable<string> dependencies = info.Item2;
                 if (dependencies.Count() > 0)
                 {
-                    // The first tuple item is looked up as a project id, so PrepareBuildDependency
-                    // must receive the project GUID string despite its parameter name.
-                    var project = GetProjectByGuid(projectName);
+                    // The first tuple item is looked up as a project id, so callers of
+                    // IAVRSolution.PrepareBuildDependency pass the project GUID string despite the
+                    // interface's parameter name avrProjectName.
+                    var project = GetProjectByGuid(projectId);
                     var uniqueNameProject = project.UniqueName;
                     var buildDependency = ((Solution) dte.Solution).SolutionBuild.BuildDependencies.Item(uniqueNameProject);
                     foreach (var dependency in dependencies)
