@@ -399,8 +399,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                 this.programmingLogic.SetProgramLockedDeviceProperty(true == this.ProgLockedCheckBox.IsChecked);
             }
 
-            this.SetAddressSpaceOffsetIfEnabled();
-            if (this.OffsetAddressInvalid())
+            if (!this.SetAddressSpaceOffsetIfEnabled())
             {
                 return;
             }
@@ -476,8 +475,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                 list.AddToList(inputFile);
             }
 
-            this.SetAddressSpaceOffsetIfEnabled();
-            if (this.OffsetAddressInvalid())
+            if (!this.SetAddressSpaceOffsetIfEnabled())
             {
                 return;
             }
@@ -507,12 +505,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
         /// <summary>
         /// Sends the start address only when both address controls are visible: 0 when disabled
         /// (non-binary file), the first segment's start when unchecked, else the typed value.
+        /// False when the typed value is no valid address.
         /// </summary>
-        private void SetAddressSpaceOffsetIfEnabled()
+        private bool SetAddressSpaceOffsetIfEnabled()
         {
             if ((Visibility.Visible != this.moduleAddressText.Visibility) || (Visibility.Visible != this.AddressCheckBox.Visibility))
             {
-                return;
+                return true;
             }
 
             if (!this.AddressCheckBox.IsEnabled)
@@ -533,18 +532,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
                     {
                         IStatus status = new Status(23000, StatusSeverity.Information, "Address format is incorrect!\n It must be written as a hexadecimal number.");
                         ATServiceProvider.StatusService.ReportStatusInteractive(status);
-                        return;
+                        return false;
                     }
                 }
             }
 
             this.programmingLogic.SetAddressSpaceOffsetProperty(this.offsetAddress);
-        }
-
-        private bool OffsetAddressInvalid()
-        {
-            return (Visibility.Visible == this.moduleAddressText.Visibility) && (Visibility.Visible == this.AddressCheckBox.Visibility)
-                && this.AddressCheckBox.IsEnabled && (this.AddressCheckBox.IsChecked == true) && !this.ValidOffsetAddress;
+            return true;
         }
 
         /// <summary>
