@@ -42,51 +42,45 @@ namespace Tests.Importers
         [Fact]
         public void The_build_events_reach_the_saved_xc8_project()
         {
-            const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8events-" + Guid.NewGuid().ToString("N"))).FullName;
-            try
-            {
-                string gccFile = Path.Combine(dir, "Blink.cproj");
-                File.WriteAllText(gccFile, "<Project xmlns=\"" + Ns + "\"><PropertyGroup><ProjectVersion>6.2</ProjectVersion><avrdevice>ATmega328P</avrdevice><OutputType>Executable</OutputType>" +
-                    "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \">" +
-                    "<PreBuildEvent>echo pre</PreBuildEvent><PostBuildEvent>echo post</PostBuildEvent></PropertyGroup></Project>");
-                string xc8File = Path.Combine(dir, "BlinkXC8.cproj");
-                File.WriteAllText(xc8File, "<Project xmlns=\"" + Ns + "\"><PropertyGroup Condition=\" '$(Configuration)' == 'Debug_XC8' \" /></Project>");
-                var node = new GccToXC8FilesConversionTests.Node(xc8File);
-
-                new ConvertAVRtoXC8Wizard.Converters.ProjectBuildOptionsConverter(new GCCProjectFileParser(gccFile).GCCProject, node, node).Convert();
-
-                var saved = XDocument.Load(xc8File).Descendants().ToDictionary(e => e.Name.LocalName, e => e.Value);
-                Assert.Equal("echo pre", saved["PreBuildEvent"]);
-                Assert.Equal("echo post", saved["PostBuildEvent"]);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            var saved = Converted("<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><PreBuildEvent>echo pre</PreBuildEvent><PostBuildEvent>echo post</PostBuildEvent></PropertyGroup>",
+                "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug_XC8' \" />",
+                (gcc, node) => new ConvertAVRtoXC8Wizard.Converters.ProjectBuildOptionsConverter(gcc.GCCProject, node, node).Convert())
+                .Descendants().ToDictionary(e => e.Name.LocalName, e => e.Value);
+            Assert.Equal("echo pre", saved["PreBuildEvent"]);
+            Assert.Equal("echo post", saved["PostBuildEvent"]);
         }
 
         [Fact]
         public void The_xc8_project_has_the_gcc_configurations_each_copied_from_the_templates_release()
         {
-            const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8configs-" + Guid.NewGuid().ToString("N"))).FullName;
+            var groups = Converted("<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \" /><PropertyGroup Condition=\" '$(Configuration)' == 'Release' \" />",
+                "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><Optimization>-O0</Optimization></PropertyGroup>" +
+                "<PropertyGroup Condition=\" '$(Configuration)' == 'Release' \"><ToolchainName>com.norvador.xc8</ToolchainName></PropertyGroup>",
+                (gcc, node) => new ConvertAVRtoXC8Wizard.Converters.ConfigurationConverter(gcc.GCCProject, node, node).Convert())
+                .Descendants(XName.Get("PropertyGroup", Ns)).ToList();
+            Assert.Equal(new[] { " '$(Configuration)' == 'Debug_XC8' ", " '$(Configuration)' == 'Release_XC8' " }, groups.Select(g => (string)g.Attribute("Condition")));
+            Assert.All(groups, g => Assert.Equal("com.norvador.xc8", (string)g.Element(XName.Get("ToolchainName", Ns))));
+        }
+
+        private const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";
+
+        /// <summary>
+        /// Writes an AVR GCC project with the given configuration groups and an XC8 project with
+        /// its own into a new folder, converts, and gives the saved XC8 project.
+        /// </summary>
+        private static XDocument Converted(string gccGroups, string xc8Groups, Action<GCCProjectFileParser, GccToXC8FilesConversionTests.Node> convert)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8-" + Guid.NewGuid().ToString("N"))).FullName;
             try
             {
                 string gccFile = Path.Combine(dir, "Blink.cproj");
                 File.WriteAllText(gccFile, "<Project xmlns=\"" + Ns + "\"><PropertyGroup><ProjectVersion>6.2</ProjectVersion><avrdevice>ATmega328P</avrdevice><OutputType>Executable</OutputType>" +
-                    "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \" />" +
-                    "<PropertyGroup Condition=\" '$(Configuration)' == 'Release' \" /></Project>");
+                    "<ToolchainName>com.Teltarex.AVRGCC8.C</ToolchainName></PropertyGroup>" + gccGroups + "</Project>");
                 string xc8File = Path.Combine(dir, "BlinkXC8.cproj");
-                File.WriteAllText(xc8File, "<Project xmlns=\"" + Ns + "\"><PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><Optimization>-O0</Optimization></PropertyGroup>" +
-                    "<PropertyGroup Condition=\" '$(Configuration)' == 'Release' \"><ToolchainName>com.norvador.xc8</ToolchainName></PropertyGroup></Project>");
+                File.WriteAllText(xc8File, "<Project xmlns=\"" + Ns + "\">" + xc8Groups + "</Project>");
                 var node = new GccToXC8FilesConversionTests.Node(xc8File);
-
-                new ConvertAVRtoXC8Wizard.Converters.ConfigurationConverter(new GCCProjectFileParser(gccFile).GCCProject, node, node).Convert();
-
-                var groups = XDocument.Load(xc8File).Descendants(XName.Get("PropertyGroup", Ns)).ToList();
-                Assert.Equal(new[] { " '$(Configuration)' == 'Debug_XC8' ", " '$(Configuration)' == 'Release_XC8' " }, groups.Select(g => (string)g.Attribute("Condition")));
-                Assert.All(groups, g => Assert.Equal("com.norvador.xc8", (string)g.Element(XName.Get("ToolchainName", Ns))));
+                convert(new GCCProjectFileParser(gccFile), node);
+                return XDocument.Load(xc8File);
             }
             finally
             {

@@ -39,21 +39,12 @@ namespace Tests.Programming
         {
             // The shell's component model holds the USB manager that the Jungo library exports; the kit
             // service asks the shell's global provider for it.
-            var model = new ComponentModel(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)));
-            FieldInfo global = ShellGlobalProvider.Field;
-            object before = global.GetValue(null);
-            global.SetValue(null, new ServiceProvider(new Shell(model)));
-            ATServiceProvider.SetServiceProvider(new Shell(null));
-            // As the package creates the service: started before it is handed out.
-            IInternalKitCommunicationService started = new KitCommunicationService();
-            started.StartService();
-            var service = (IKitCommunicationService)started;
-            var attached = new List<IKit>();
-            var detached = new List<IKit>();
-            service.OnKitAttached += (s, e) => attached.Add(e.Kit);
-            service.OnKitDetached += (s, e) => detached.Add(e.Kit);
-            try
+            WithKitService(new CompositionContainer(new AssemblyCatalog(typeof(ProxyJungoDeviceManager).Assembly)), service =>
             {
+                var attached = new List<IKit>();
+                var detached = new List<IKit>();
+                service.OnKitAttached += (s, e) => attached.Add(e.Kit);
+                service.OnKitDetached += (s, e) => detached.Add(e.Kit);
                 service.SubscribeJungoKit(0x03EB, 0x2114);
                 wdu_lib_decl.AttachDevice(Kit(0x03EB, 0x9999));
                 IntPtr handle = wdu_lib_decl.AttachDevice(Kit(0x03EB, 0x2114));
@@ -69,32 +60,36 @@ namespace Tests.Programming
                 wdu_lib_decl.DetachDevice(handle);
                 Assert.Same(kit, Assert.Single(detached));
                 Assert.DoesNotContain(kit, service.GetAttachedKits());
-            }
-            finally
-            {
-                started.StopService();
-                ATServiceProvider.SetServiceProvider(null);
-                global.SetValue(null, before);
-            }
+            });
         }
 
         [Fact]
         public void AJungoKitIsSubscribedWhenNoUsbManagerIsExported()
         {
             // The shell's component model holds no USB manager.
-            var model = new ComponentModel(new CompositionContainer());
-            FieldInfo global = ShellGlobalProvider.Field;
-            object before = global.GetValue(null);
-            global.SetValue(null, new ServiceProvider(new Shell(model)));
-            ATServiceProvider.SetServiceProvider(new Shell(null));
-            IInternalKitCommunicationService started = new KitCommunicationService();
-            started.StartService();
-            var service = (IKitCommunicationService)started;
-            try
+            WithKitService(new CompositionContainer(), service =>
             {
                 service.SubscribeJungoKit(0x03EB, 0x2114);
 
                 Assert.Empty(service.GetAttachedKits().OfType<IJungoKit>());
+            });
+        }
+
+        /// <summary>
+        /// Runs the test on the kit service with the given exports in the shell's component model.
+        /// </summary>
+        private static void WithKitService(CompositionContainer exports, Action<IKitCommunicationService> test)
+        {
+            FieldInfo global = ShellGlobalProvider.Field;
+            object before = global.GetValue(null);
+            global.SetValue(null, new ServiceProvider(new Shell(new ComponentModel(exports))));
+            ATServiceProvider.SetServiceProvider(new Shell(null));
+            // As the package creates the service: started before it is handed out.
+            IInternalKitCommunicationService started = new KitCommunicationService();
+            started.StartService();
+            try
+            {
+                test((IKitCommunicationService)started);
             }
             finally
             {

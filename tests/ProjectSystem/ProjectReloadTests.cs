@@ -29,16 +29,7 @@ namespace Tests.ProjectSystem
                 "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><UsesExternalMakeFile>True</UsesExternalMakeFile><ToolchainSettings><AvrGcc>" +
                 "<avrgcc.assembler.debugging.DebugLevel>Maximum (-g3)</avrgcc.assembler.debugging.DebugLevel></AvrGcc></ToolchainSettings>" +
                 "<MemorySettings><MemorySettings><MemorySegment><Type>Flash</Type><Name>.boot</Name><Address>0x1000</Address></MemorySegment></MemorySettings></MemorySettings></PropertyGroup></Project>");
-            using (var gcc = new Tests.GccToolchains.GccHost())
-            using (var packs = new Tests.Packs.PackHost("1.0.0"))
-            {
-                packs.AddDeviceService();
-                ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
-                Guid iid = Guid.Empty;
-                int canceled;
-                new Teltarex.CProjectSystem.CProjectNode().Load(file, null, null, 0, ref iid, out canceled);
-                Assert.Empty(packs.Errors);
-            }
+            Load(file, (node, packs) => Assert.Empty(packs.Errors));
             var saved = System.Xml.Linq.XDocument.Load(file).Descendants().ToLookup(e => e.Name.LocalName, e => e.Value);
             string[] files = Directory.GetFiles(dir).Select(Path.GetFileName).ToArray();
             Directory.Delete(dir, true);
@@ -69,25 +60,36 @@ namespace Tests.ProjectSystem
                 "<OutputDirectory>$(MSBuildProjectDirectory)\\sub</OutputDirectory></PropertyGroup></Project>");
             try
             {
-                using (var gcc = new Tests.GccToolchains.GccHost())
-                using (var packs = new Tests.Packs.PackHost("1.0.0"))
+                Load(file, (node, packs) =>
                 {
-                    packs.AddDeviceService();
-                    ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
-                    Guid iid = Guid.Empty;
-                    int canceled;
-                    var node = new Teltarex.CProjectSystem.CProjectNode();
-                    node.Load(file, null, null, 0, ref iid, out canceled);
-
                     var debug = node.ConfigProvider.GetConfig("Debug").Properties;
                     debug.UsesExternalMakeFile = false;
                     Assert.False(debug.UsesExternalMakeFile);
                     Assert.Equal("", debug.OutputDirectory);
-                }
+                });
             }
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// Loads the project as the shell does, on the installed AVR GCC and the test pack's devices,
+        /// and runs the check while they are in place.
+        /// </summary>
+        private static void Load(string file, Action<Teltarex.CProjectSystem.CProjectNode, Tests.Packs.PackHost> check)
+        {
+            using (var gcc = new Tests.GccToolchains.GccHost())
+            using (var packs = new Tests.Packs.PackHost("1.0.0"))
+            {
+                packs.AddDeviceService();
+                ATServiceProvider.SetServiceProvider(new Toolchains(gcc, ATServiceProvider.GetServiceProvider()));
+                Guid iid = Guid.Empty;
+                int canceled;
+                var node = new Teltarex.CProjectSystem.CProjectNode();
+                node.Load(file, null, null, 0, ref iid, out canceled);
+                check(node, packs);
             }
         }
 
