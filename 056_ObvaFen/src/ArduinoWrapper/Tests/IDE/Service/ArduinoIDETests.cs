@@ -19,7 +19,9 @@ namespace ArduinoWrapper.Tests.IDE.Service
 		[TestCategory("RequireInstallation")]
 		public void Test_If_The_IDE_Instance_Is_Created_Properly_And_All_Properties_Are_Are_Non_Null()
 		{
-			var arduinoIDE = new ArduinoIDE(string.Empty);
+			// An empty path is refused (see TestForUnexpectedEmptyString); the installation is the
+			// test run's working directory, as in the library tests.
+			var arduinoIDE = new ArduinoIDE(Environment.CurrentDirectory);
 
 			Assert.IsNotNull(arduinoIDE);
 			Assert.IsNotNull(arduinoIDE.Version);
