@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage;
+using Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.Statistics;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services;
 using Tests.TargetService;
@@ -124,6 +125,21 @@ namespace Tests.Debugging
                 Assert.True(service.StopCoverage());
                 target.BreakpointsProxy.Remove(new List<string> { "cov" });
             }
+        }
+
+        [Fact]
+        public void AFileRowWithoutCountsIsCountedOnceInTheRowAboveIt()
+        {
+            // A file row carries no counts of its own and sums its functions, as the statistics list builds it.
+            var file = new StatisticsData("main.c", null);
+            file.Items.Add(new StatisticsData("main", null, StatisticsType.Function, 3, 10));
+            file.Items.Add(new StatisticsData("toggle", null, StatisticsType.Function, 5, 10));
+            var folder = new StatisticsData("src", null);
+            folder.Items.Add(file);
+
+            Assert.Equal(8, folder.UnCoveredLines);
+            Assert.Equal(20, folder.TotalCompiledLines);
+            Assert.Equal(60, folder.Percentage);
         }
 
         [Fact]

@@ -206,13 +206,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.Statistics
         /// <param name="consolidatedLines"></param>
         private void CalculateTotalLines(ObservableCollection<StatisticsData> dataList, Func<StatisticsData, double> lines, ref double consolidatedLines)
         {
-            // Adds each item's descendants and then the item's own value into consolidatedLines.
-            // An empty or null list adds nothing.
+            // Adds each item's value into consolidatedLines; an item without a count of its own
+            // already sums its descendants in its getter. An empty or null list adds nothing.
             if (dataList != null && dataList.Count > 0)
             {
                 foreach (StatisticsData item in dataList)
                 {
-                    CalculateTotalLines(item.Items, lines, ref consolidatedLines);
                     consolidatedLines += lines(item);
                 }
             }
