@@ -314,11 +314,11 @@ namespace ObvaFen.Library.Toolchain
 				newPath += "..";
 			}
 
-			// If mainDirPath is fully contained in the target, at least one ".." is still emitted,
-			// so "C:\Proj" and "C:\Proj\inc" give "../inc".
+			// If mainDirPath is fully contained in the target, the path starts at ".", so
+			// "C:\Proj" and "C:\Proj\inc" give "./inc" and equal paths give ".".
 			if (newPath.Length == 0)
 			{
-				newPath = "..";
+				newPath = ".";
 			}
 
 			for (int i = sameCounter; i < secondPathParts.Length; i++)
