@@ -34,12 +34,13 @@ namespace ObvaFen.Library.Toolchain
 
 		private void OnOkButtonClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
-			// In the folder editor, a non-empty entry that is not an existing folder and does not
-			// start with "$" closes the dialog as cancelled rather than saving it; "$" entries
-			// pass unchecked.
+			// In the folder editor, a non-empty entry that is not an existing folder (a relative one
+			// is looked up in the project configuration folder) and does not start with "$" closes
+			// the dialog as cancelled rather than saving it; "$" entries pass unchecked.
 			if (this._configType == ToolchainConfigurationUiType.FolderListEditor)
 			{
-				if (!string.IsNullOrEmpty(this.textBoxItem.Text) && !Directory.Exists(this.textBoxItem.Text) &&
+				if (!string.IsNullOrEmpty(this.textBoxItem.Text) &&
+					(this.textBoxItem.Text.IndexOfAny(Path.GetInvalidPathChars()) >= 0 || !Directory.Exists(Path.Combine(GetProjectDirectoryPath(), this.textBoxItem.Text))) &&
 					!this.textBoxItem.Text.StartsWith("$", StringComparison.OrdinalIgnoreCase))
 				{
 					this.DialogResult = false;
