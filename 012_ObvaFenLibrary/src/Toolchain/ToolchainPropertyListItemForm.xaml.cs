@@ -117,7 +117,8 @@ namespace ObvaFen.Library.Toolchain
 					{
 						initialSelectionPath = this.textBoxItem.Text;
 					}
-					else
+					// Text with characters invalid in a path leaves the browser at its own start folder.
+					else if (this.textBoxItem.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0)
 					{
 						// A bare drive root is first turned into a "root\." form so that it can be
 						// tested and combined like any other folder.
