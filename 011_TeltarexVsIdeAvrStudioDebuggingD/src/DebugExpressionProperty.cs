@@ -308,7 +308,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
         {
             // Of these GUIDs, only the frame request returns data. The listed unsupported ones
             // throw, and any other GUID gives S_OK with a null result.
-            Guid guidFrame = new Guid("e2fc65e-56ce-11d1-b528-00aax004a8797");
+            Guid guidFrame = new Guid("0e2fc65e-56ce-11d1-b528-00aa004a8797");
             Guid guidDocument = new Guid("3f98de84-fee9-11d0-b47f-00a0244a1dd2");
 
             Guid guidCustomViewerSupported = new Guid("d9c9da31-ffbe-4eeb-9186-23121e3c088c");

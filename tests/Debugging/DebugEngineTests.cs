@@ -140,6 +140,14 @@ namespace Tests.Debugging
 
                 Assert.Equal(new[] { "i = 7" }, Properties(frame, GuidsList.guidFilterLocalsPlusArgs).Select(p => p.bstrName + " = " + p.bstrValue));
 
+                // A variable's frame, as the debugger asks for it through the extended info, is the code at the frame.
+                Guid guidFrame = new Guid("0e2fc65e-56ce-11d1-b528-00aa004a8797");
+                object extended;
+                Assert.Equal(Constants.S_OK, Properties(frame, GuidsList.guidFilterLocalsPlusArgs)[0].pProperty.GetExtendedInfo(ref guidFrame, out extended));
+                var place = new CONTEXT_INFO[1];
+                ((IDebugCodeContext2)extended).GetInfo(enum_CONTEXT_INFO_FIELDS.CIF_ADDRESSABSOLUTE, place);
+                Assert.Equal("0x000040", place[0].bstrAddressAbsolute);
+
                 IDebugExpressionContext2 context;
                 frame.GetExpressionContext(out context);
                 Assert.Equal("42", Evaluate(context, "counter"));
