@@ -286,9 +286,9 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             groups[0].bstrFullName = Resources.RegisterGroupCPU;
             groups[0].bstrName = groups[0].bstrFullName;
             groups[0].bstrType = Resources.RegisterGroupType;
-            groups[0].pProperty = new DebugPropertyRegisterGroup(groups[0], m_target, registers);
             groups[0].dwAttrib = groupAttributes;
             groups[0].dwFields = groupFields;
+            groups[0].pProperty = new DebugPropertyRegisterGroup(groups[0], m_target, registers);
 
             groups[1].bstrFullName = Resources.RegisterGroupDeviceRegisters;
             groups[1].bstrName = groups[1].bstrFullName;

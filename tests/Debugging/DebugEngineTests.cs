@@ -155,6 +155,10 @@ namespace Tests.Debugging
 
                 // A CPU register (first group) written through the debugger reads back.
                 DEBUG_PROPERTY_INFO cpu = Properties(frame, GuidsList.guidFilterRegisters)[0];
+                // The group's own property reads as it is listed.
+                var cpuInfo = new DEBUG_PROPERTY_INFO[1];
+                cpu.pProperty.GetPropertyInfo(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_ALL, 16, 0, null, 0, cpuInfo);
+                Assert.Equal(cpu.dwAttrib, cpuInfo[0].dwAttrib);
                 Assert.Equal(Constants.S_OK, Children(cpu.pProperty).Single(r => r.bstrName == "R16").pProperty.SetValueAsString("5A", 16, 0));
                 Assert.Equal("0x5A", Children(Properties(frame, GuidsList.guidFilterRegisters)[0].pProperty).Single(r => r.bstrName == "R16").bstrValue);
             }
