@@ -1054,12 +1054,13 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.DebugEngine
             }
 
             // When a break was requested before launch, the load and thread-create events are sent
-            // twice, once here and once again below.
+            // here and the method returns, so they are sent once either way.
             if (m_breakDuringLaunch || tgt.NextResumeBehaviour == DebugTarget.ResumeBehaviour.BreakDuringLaunch)
             {
                 new DebugEventModuleLoad(m_engine, m_process, this, m_modules[0], "", 1).Send(m_eventCallback);
                 new DebugEventLoadComplete(m_engine, m_process, this, m_threads[0]).Send(m_eventCallback);
                 new DebugEventThreadCreate(m_engine, m_process, this, m_threads[0]).Send(m_eventCallback);
+                return;
             }
             new DebugEventModuleLoad(m_engine, m_process, this, m_modules[0], "", 1).Send(m_eventCallback);
             new DebugEventLoadComplete(m_engine, m_process, this, m_threads[0]).Send(m_eventCallback);

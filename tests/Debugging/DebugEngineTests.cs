@@ -57,6 +57,19 @@ namespace Tests.Debugging
         }
 
         [Fact]
+        public void ABreakRequestedBeforeTheLaunchLoadsTheProgramOnceAndBreaks()
+        {
+            using (var host = new DebugHost(backend))
+            {
+                Session session = Start(host, true);
+                Assert.Equal(5, session.Until<IDebugThreadCreateEvent2>().Count);
+
+                session.Program.Continue(session.Thread);
+                Assert.IsType<DebugEventBreak>(session.Until<IDebugBreakEvent2>().Single());
+            }
+        }
+
+        [Fact]
         public void ABreakpointOnALinesCodeIsBoundAndHitAndOneOnALineWithoutCodeFails()
         {
             using (var host = new DebugHost(backend))
@@ -279,7 +292,7 @@ namespace Tests.Debugging
         /// Launches the program on the simulator's port as the debugger does: the port launches it suspended, the
         /// debugger attaches to the process and asks for its programs, and resumes it.
         /// </summary>
-        private Session Start(DebugHost host)
+        private Session Start(DebugHost host, bool breakBeforeLaunch = false)
         {
             // The data breakpoint service as its package makes it (the engine binds its breakpoints at launch), and the
             // host's automation object, which the engine looks for.
@@ -306,6 +319,9 @@ namespace Tests.Debugging
             {
                 ((IDebugProcessEx2)process).Attach(null);
                 ((IDebugProcessEx2)process).AddImplicitProgramNodes(ref engine, null, 0);
+                // The user's break while the device is still being programmed.
+                if (breakBeforeLaunch)
+                    session.Engine.CauseBreak();
             }
             ((IDebugPortEx2)port).ResumeProcess(process);
             return session;
