@@ -95,5 +95,19 @@ namespace Tests.CoreServices
             var manager = Load();
             Assert.Empty(manager.GetNotifications());
         }
+
+        [Fact]
+        public void AStoreThatCannotBeReadIsNotSavedOver()
+        {
+            var manager = Load();
+            manager.Add(manager.Create(Provider, "1:Studio:7.1$", "Kept", "", DateTime.UtcNow.AddDays(30), NotificationSeverity.Information));
+            manager.SerializeNotificationsToStore();
+            File.WriteAllText(Path.Combine(storePath, "Notfications_Archive.xml"), "<not a store");
+
+            Load().SerializeNotificationsToStore();
+
+            File.Delete(Path.Combine(storePath, "Notfications_Archive.xml"));
+            Assert.Equal(new[] { "Kept" }, Load().Notifications.Select(n => n.Title));
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
     {
         private INotificationStore _notificationStore;
         private Task _deserializerTask;
+        private bool _storeUnread;
 
         public ObservableCollection<INotification> Notifications
         {
@@ -87,11 +88,13 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
             try
             {
                 // A missing, corrupt or unreadable store leaves the lists empty; listeners are
-                // still told through the event below.
+                // still told through the event below. A store that could not be read is not
+                // saved over, so its files keep the notifications they hold.
                 _notificationStore.Deserialize();
             }
             catch (Exception)
             {
+                _storeUnread = true;
             }
             OnNotificationAction("Notifications");
         }
@@ -125,6 +128,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
 
         public void SerializeNotificationsToStore()
         {
+            if (_storeUnread) return;
             _notificationStore.Serialize();
         }
 
