@@ -109,5 +109,19 @@ namespace Tests.CoreServices
             File.Delete(Path.Combine(storePath, "Notfications_Archive.xml"));
             Assert.Equal(new[] { "Kept" }, Load().Notifications.Select(n => n.Title));
         }
+
+        [Fact]
+        public void ANotificationAddedBeforeLoadingEndsIsKept()
+        {
+            var manager = Load();
+            manager.Add(manager.Create(Provider, "1:Studio:7.1$", "Saved", "", DateTime.UtcNow.AddDays(30), NotificationSeverity.Information));
+            manager.SerializeNotificationsToStore();
+
+            var store = new NotificationStore(new StoreSerializer("Notfications_Active.xml", storePath),
+                                              new StoreSerializer("Notfications_Archive.xml", storePath));
+            store.Add(manager.Create(Provider, "2:Studio:7.2$", "Early", "", DateTime.UtcNow.AddDays(30), NotificationSeverity.Information));
+            store.Deserialize();
+            Assert.Equal(new[] { "Early", "Saved" }, store.Notifications.Select(n => n.Title));
+        }
     }
 }

@@ -166,9 +166,9 @@ namespace Teltarex.VsIde.AvrStudio.Services.NotificationService.Implementations
 
             lock (_notificationsLock)
             {
-                // Reset takes the same lock again; this is allowed because Monitor locks are
-                // re-entrant on the same thread.
-                Reset(activeList, archiveList);
+                // Append takes the same lock again; this is allowed because Monitor locks are
+                // re-entrant on the same thread. It keeps notifications added before loading ended.
+                Append(activeList, archiveList);
             }
         }
 
