@@ -133,8 +133,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
         }
 
         /// <summary>
-        /// Returns a fixed 4096-byte buffer. Bytes the port did not fill stay zero and are logged
-        /// and returned as well.
+        /// Reads up to 4096 bytes and returns only the bytes the port delivered.
         /// </summary>
         public byte[] Read()
         {
@@ -142,7 +141,7 @@ namespace Teltarex.VsIde.AvrStudio.Services.KitCommunication.KitCommunicationSer
             {
                 var dataBuffer = new byte[4096];
                 _serialPort.ReadTimeout = _serialKitInfo.ReadTimeout;
-                _serialPort.Read(dataBuffer, 0, _serialPort.ReadBufferSize);
+                Array.Resize(ref dataBuffer, _serialPort.Read(dataBuffer, 0, _serialPort.ReadBufferSize));
                 _debugLogger.Write("Read", dataBuffer);
                 return dataBuffer;
             }
