@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -26,6 +27,38 @@ namespace Tests.GccLanguage
             Assert.IsType<PPTextNode>(condition.IfNode.Children.Single());
             Assert.IsType<PPTextNode>(condition.ElseNode.Children.Single());
             Assert.Equal("F_CPU", ((PPUndefNode)nodes[3]).Identifier);
+        }
+
+        [Fact]
+        public void AVisitorIsShownTheTextBetweenDirectives()
+        {
+            var scanner = new BackslashNewlineEscapingScanner();
+            scanner.SetSource("#ifdef DEBUG\nint x;\n#endif\n", 0);
+            var parser = new PreprocessorParser { scanner = scanner };
+            Assert.True(parser.Parse());
+            var visitor = new TextVisitor();
+
+            parser.FileNode.Accept(visitor);
+
+            Assert.Same(((PPConditionNode)parser.FileNode.Children[0]).IfNode.Children.Single(), visitor.Texts.First());
+        }
+
+        private sealed class TextVisitor : IPreprocessorASTVisitor
+        {
+            public readonly List<PPTextNode> Texts = new List<PPTextNode>();
+            public void Visit(PPTextNode textNode) { Texts.Add(textNode); }
+            public void Visit(PPFileNode fileNode) { }
+            public void Visit(PPConditionNode conditionNode) { }
+            public void Visit(PPIfNode conditionNode) { }
+            public void Visit(PPElseOrElseIfNode conditionNode) { }
+            public void Visit(PPIncludeNode includeNode) { }
+            public void Visit(PPDefineNode defineNode) { }
+            public void Visit(PPUndefNode undefNode) { }
+            public void Visit(PPLineNode lineNode) { }
+            public void Visit(PPPragmaNode pragmaNode) { }
+            public void Visit(PPErrorNode errorNode) { }
+            public void Visit(PPNullDirectiveNode nullDirectiveNode) { }
+            public void Visit(PPNonDirectiveNode nonDirectiveNode) { }
         }
 
         [Fact]

@@ -2,9 +2,6 @@ using Babel.ParserGenerator;
 
 namespace Teltarex.AvrGCCLanguage.PreprocessorAST
 {
-    /// <summary>
-    /// No Accept override: this node gets no Visit call, and only its Children are walked.
-    /// </summary>
     public class PPTextNode : PPNode
     {
         public PPTextNode(LexLocation start, LexLocation end)
@@ -14,5 +11,11 @@ namespace Teltarex.AvrGCCLanguage.PreprocessorAST
         }
 
         public string Text { get; set; }
+
+        public override void Accept(IPreprocessorASTVisitor visitor)
+        {
+            visitor.Visit(this);
+            base.Accept(visitor);
+        }
     }
 }
