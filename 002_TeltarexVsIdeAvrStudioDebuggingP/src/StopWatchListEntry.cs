@@ -18,12 +18,12 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
         }
 
 
-        private UInt64 m_elapsed;
+        private double m_elapsed;
         /// <summary>
-        /// The new Value hides the base property. Code holding a ProcessorListEntry reference reads
-        /// the base value, which this class never sets.
+        /// Elapsed seconds. The new Value hides the base property. Code holding a ProcessorListEntry
+        /// reference reads the base value, which this class never sets.
         /// </summary>
-        new public UInt64 Value
+        new public double Value
         {
             get
             {
@@ -70,8 +70,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
             // Only valid if CYCLE_COUNTER is around
             if (Adapter.GetRegisterKeys().Contains("CYCLE_COUNTER"))
             {
-                // Integer division drops the fraction: 3500000 cycles at 1000000 Hz gives 3.
-                Value = Adapter.GetRegisterValue("CYCLE_COUNTER") / m_currentclock;
+                // 3500000 cycles at 1000000 Hz gives 3.5 s.
+                Value = (double)Adapter.GetRegisterValue("CYCLE_COUNTER") / m_currentclock;
                 IsEnabled = true;            
             }
             else
@@ -79,6 +79,11 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.ProcessorView
                 IsEnabled = false;
                 ToolTip = Resources.NoStopwatch;
             }
+        }
+
+        override protected void FormatContent()
+        {
+            Content = string.Format("{0:F3} µs", Value * 1e6);
         }
 
         // Note: Not currently used, use this method to trigger an event in the real register PC...

@@ -53,5 +53,28 @@ namespace Tests.Debugging
                 target.BreakpointsProxy.Remove(new List<string> { "pv" });
             }
         }
+
+        [Fact]
+        public void TheStopWatchShowsTheTimeOfTheCycleCountAtTheFrequency()
+        {
+            // 1500 cycles at the default frequency, 1 MHz.
+            var stopWatch = new StopWatchListEntry("stopwatch", "Stop Watch", new CycleCounter { Cycles = 1500 });
+
+            stopWatch.Update();
+
+            Assert.Equal("1500.000 µs", stopWatch.Content);
+        }
+
+        private sealed class CycleCounter : IProcessorAdapter
+        {
+            public ulong Cycles;
+            public void Connect() { }
+            public void Refresh() { }
+            public string[] GetRegisterKeys() { return new[] { "CYCLE_COUNTER" }; }
+            public uint GetRegisterSize(string key) { return 8; }
+            public bool SetRegisterValue(string key, ulong value) { return false; }
+            public ulong GetRegisterValue(string key) { return Cycles; }
+            public bool IsWritable(string key) { return false; }
+        }
     }
 }
