@@ -141,6 +141,24 @@ namespace Tests.Programming
         }
 
         [Fact]
+        public void TheCardStackSupportsADeviceOnlyWhereItsCardsListThatDevice()
+        {
+            // Routing card 1 lists the ATmega164P, routing card 2 the ATmega16 with a comment; both on socket card 0x10.
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<STK600><ROUTING>"
+                + "<CARD><RC_ID>0x01</RC_ID><RC_NAME>RC-164</RC_NAME><SC_ID>0x10</SC_ID><SC_NAME>SC-40</SC_NAME><VTG_MAX>5.5</VTG_MAX>"
+                + "<TARGET><NAME>ATmega164P</NAME><COMMENT></COMMENT></TARGET></CARD>"
+                + "<CARD><RC_ID>0x02</RC_ID><RC_NAME>RC-16</RC_NAME><SC_ID>0x10</SC_ID><SC_NAME>SC-40</SC_NAME><VTG_MAX>5.5</VTG_MAX>"
+                + "<TARGET><NAME>ATmega16</NAME><COMMENT>4.5-5.5V</COMMENT></TARGET></CARD>"
+                + "</ROUTING></STK600>");
+            var cards = new CardStack(new List<string> { file });
+
+            Assert.False(cards.IsDeviceSupportedByCombo(0x01, 0x10, "ATmega16"));
+            Assert.True(cards.IsDeviceSupportedByCombo(0x02, 0x10, "ATmega16"));
+            Assert.Equal("RC-16", cards.SupportingCards("ATmega16").Single().RC.Name);
+        }
+
+        [Fact]
         public void TheFirmwareCheckAnswersThatTheToolsFirmwareIsOlder()
         {
             using (var host = new ProgrammingHost("1.10/1.20"))

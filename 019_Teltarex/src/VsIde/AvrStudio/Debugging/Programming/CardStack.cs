@@ -97,7 +97,7 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
         {
             var result = from n in RoutingCardCombos
                          where n.RC.Id == rc && n.SC.Id == sc
-                         where n.Targets.FirstOrDefault(x => x.Contains(device)) != null
+                         where n.Targets.FirstOrDefault(x => x == device || x.StartsWith(device + " ", StringComparison.Ordinal)) != null
                          select n;
             if (result.Count() <= 0)
             {
@@ -177,9 +177,8 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.Programming
 
         public List<CardCombo> SupportingCards(string device)
         {
-            // This is an exact match on the whole target string, so a target stored with a comment
-            // suffix is not found by a bare device name.
-            return RoutingCardCombos.FindAll(n => n.Targets.Contains(device));
+            // A target matches its bare device name, with or without a comment suffix.
+            return RoutingCardCombos.FindAll(n => n.Targets.Any(x => x == device || x.StartsWith(device + " ", StringComparison.Ordinal)));
         }
 
         public List<Card> GetRoutingCards()
