@@ -1,14 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using ObvaFen.Services;
 using Teltarex.VsIde.AvrStudio.Debugging.CodeCoverage;
 using Teltarex.VsIde.AvrStudio.Debugging.TraceView.ViewModel.Statistics;
+using Teltarex.VsIde.AvrStudio.Debugging.TraceView.Statistics;
 using Teltarex.VsIde.AvrStudio.Services.TargetService;
 using Teltarex.VsIde.AvrStudio.Services.TargetService.TCF.Services;
 using Tests.TargetService;
+using HostObject = Tests.Debugging.DebugEngineTests.HostObject;
 using Xunit;
 
 namespace Tests.Debugging
@@ -140,6 +144,54 @@ namespace Tests.Debugging
             Assert.Equal(8, folder.UnCoveredLines);
             Assert.Equal(20, folder.TotalCompiledLines);
             Assert.Equal(60, folder.Percentage);
+        }
+
+        [Fact]
+        public void TheStatisticsNameACoveredFileByItsPathInTheStartupProjectsFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "Blink"), main = Path.Combine(dir, "src", "main.c");
+            var trace = new RecordedTrace();
+            trace.Records.AddRange(new[] { new Jump(0x0002, 0x0004), new Jump(0x0006, 0x0004) });
+            object shell = ShellGlobalProvider.Field.GetValue(null);
+            using (var host = new DebugHost(backend, trace))
+            try
+            {
+                host.Launch("line 0x0000 " + main + " 3 main", "line 0x0004 " + main + " 4 main");
+                var service = new CoverageService();
+                ICoverageTracker tracker = service.GetCoverageTracker();
+                var changed = new ManualResetEvent(false);
+                tracker.CoverageChanged += (s, e) => changed.Set();
+                Assert.True(service.StartCoverage(new Dictionary<string, object>()));
+                Assert.True(changed.WaitOne(5000));
+                Assert.True(service.StopCoverage());
+
+                // The solution's startup project, Blink, whose folder holds the covered file.
+                var blink = HostObject.Create<EnvDTE.Project>(new Dictionary<string, object> { { "UniqueName", "Blink.cppproj" }, { "Object", HostObject.Create<IProjectHandle>(new Dictionary<string, object> { { "ProjectFolder", dir } }) } });
+                var dte = HostObject.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Solution", HostObject.Create<EnvDTE.Solution>(new Dictionary<string, object> {
+                    { "IsOpen", true }, { "SolutionBuild", HostObject.Create<EnvDTE.SolutionBuild>(new Dictionary<string, object> { { "StartupProjects", new object[] { "Blink.cppproj" } } }) },
+                    { "Projects", HostObject.Create<EnvDTE.Projects>(new Dictionary<string, object> { { "GetEnumerator", new Func<object>(() => new[] { blink }.GetEnumerator()) } }) } }) } });
+                ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new Shell { Dte = dte }));
+
+                Assert.Equal("src/main.c", new StatisticsDataPopulator().GetStatisticsDataList(tracker).Single().Name);
+            }
+            finally
+            {
+                ShellGlobalProvider.Field.SetValue(null, shell);
+            }
+        }
+
+        /// <summary>
+        /// The shell's global services as the statistics ask them: the environment alone.
+        /// </summary>
+        private class Shell : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+        {
+            public EnvDTE.DTE Dte;
+
+            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+            {
+                ppvObject = guidService == typeof(EnvDTE.DTE).GUID ? Marshal.GetIUnknownForObject(Dte) : IntPtr.Zero;
+                return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
+            }
         }
 
         [Fact]

@@ -19,6 +19,14 @@ namespace Teltarex.VsIde.AvrStudio.Debugging.TraceView.Statistics
         private readonly DTE _dte;
 
         /// <summary>
+        ///     Takes the base folder of the current startup project.
+        /// </summary>
+        public StatisticsDataPopulator()
+        {
+            this.UpdateProjectBaseFolder();
+        }
+
+        /// <summary>
         ///     Gets the project base folder.
         /// </summary>
         public string ProjectBaseFolder
