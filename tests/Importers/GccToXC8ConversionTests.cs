@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests.Importers
 {
+    [Collection("ATServiceProvider")]
     public class GccToXC8ConversionTests
     {
         [Fact]
@@ -60,6 +61,22 @@ namespace Tests.Importers
                 .Descendants(XName.Get("PropertyGroup", Ns)).ToList();
             Assert.Equal(new[] { " '$(Configuration)' == 'Debug_XC8' ", " '$(Configuration)' == 'Release_XC8' " }, groups.Select(g => (string)g.Attribute("Condition")));
             Assert.All(groups, g => Assert.Equal("com.norvador.xc8", (string)g.Element(XName.Get("ToolchainName", Ns))));
+        }
+
+        [Fact]
+        public void The_gcc_linker_memory_settings_reach_the_xc8_linker_flags_with_their_values()
+        {
+            using (new Tests.XC8.XC8Host())
+            {
+                var settings = Converted("<PropertyGroup Condition=\" '$(Configuration)' == 'Debug' \"><ToolchainSettings><AvrGcc>" +
+                    "<avrgcc.linker.memorysettings.InitialStack>0x8ff</avrgcc.linker.memorysettings.InitialStack>" +
+                    "<avrgcc.linker.memorysettings.Flash><ListValues><Value>.boot=0x1000</Value></ListValues></avrgcc.linker.memorysettings.Flash>" +
+                    "</AvrGcc></ToolchainSettings></PropertyGroup>",
+                    "<PropertyGroup Condition=\" '$(Configuration)' == 'Debug_XC8' \"><ToolchainName>com.norvador.xc8</ToolchainName></PropertyGroup>",
+                    (gcc, node) => new ConvertAVRtoXC8Wizard.Converters.ProjectToolchainOptionsConverter(gcc.GCCProject, node, node).Convert())
+                    .Descendants(XName.Get("ToolchainSettings", Ns)).Single().Value;
+                Assert.Contains("-Wl,--defsym=__stack=0x8ff -Wl,-section-start=.boot=0x1000", settings);
+            }
         }
 
         private const string Ns = "http://schemas.microsoft.com/developer/msbuild/2003";

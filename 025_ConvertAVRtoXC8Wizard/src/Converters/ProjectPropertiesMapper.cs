@@ -86,9 +86,8 @@ namespace ConvertAVRtoXC8Wizard.Converters
         static ProjectPropertiesMapper()
         {
             // Keys are full AVR option names and values are literal flags appended to the
-            // miscellaneous settings. The three memory-setting keys share one flag prefix, and the
-            // InitialStack flag ends in "=", so the appended text carries no address or value of
-            // its own.
+            // miscellaneous settings. The memory-setting flags end in "=", so the converter writes
+            // each of the option's values (an address, or a section and its address) after them.
             missedCompatibleOptions = new Dictionary<string, string>()
             {
                 {"avrgcc.compiler.preprocessor.DoNotSearchSystemDirectories","-nostdinc" },

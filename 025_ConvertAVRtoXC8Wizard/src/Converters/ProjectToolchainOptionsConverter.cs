@@ -1,6 +1,7 @@
 using ObvaFen.Extensibility.Toolchain;
 using ConvertAVRtoXC8Wizard.Logger;
 using System.Collections.Generic;
+using System.Linq;
 using Toolchain.XC8ToolchainProvider.XC8Common.GCCProject;
 
 namespace ConvertAVRtoXC8Wizard.Converters
@@ -248,7 +249,10 @@ namespace ConvertAVRtoXC8Wizard.Converters
                 {
                     writeLog(new LogEntry(LogSeverity.Info, string.Format("Added option : {0} to other flags", avrProperty.Key)));
                     // this option will be avr complaint, since some avr options are not supported in xc8, 
-                    xc8Options.MiscellaneousSettings = xc8Options.MiscellaneousSettings + " " + missedAvrCompatibleXC8option;
+                    // A flag ending in "=" takes each of the option's values after it, as the AVR
+                    // toolchain passes them: "-Wl,-section-start=" and ".boot=0x1000" give
+                    // "-Wl,-section-start=.boot=0x1000".
+                    xc8Options.MiscellaneousSettings = xc8Options.MiscellaneousSettings + " " + (missedAvrCompatibleXC8option.EndsWith("=") ? string.Join(" ", avrProperty.Value.Select(value => missedAvrCompatibleXC8option + value)) : missedAvrCompatibleXC8option);
                 }
                 else
                 {
