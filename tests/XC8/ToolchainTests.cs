@@ -69,6 +69,27 @@ namespace Tests.XC8
         }
 
         [Fact]
+        public void ANewProjectGetsItsDefaultsFromThePackageOfItsFlavour()
+        {
+            host.Services.RemoveService(typeof(SToolchainService));
+            host.Services.AddService(typeof(SToolchainService), new WithoutDefaultPackage());
+            var catalog = new AssemblyCatalog(typeof(XC8ToolchainFactory).Assembly);
+            var listener = new CompositionContainer(catalog).GetExportedValues<ATProjectListener>().Single();
+            var project = new Project();
+            project.SetProperty("ToolchainFlavour", XC8Host.Package.Name);
+
+            listener.OnProjectCreated(new ProjectCreatedEventArgs("ATmega328P", project, "AVR8"));
+
+            Assert.Equal("Optimize for size (-Os)", toolchain.CreateProjectToolchainOptions(project.GetProperty("ToolchainSettings", "Release"), "ATmega328P").CCompiler.OptimizationLevel);
+        }
+
+        /// <summary>Packages whose default is not available, the project's flavour being installed.</summary>
+        class WithoutDefaultPackage : XC8Host.Toolchains, IToolchainPackagesManager
+        {
+            public new ToolchainPackage DefaultPackage { get { return null; } }
+        }
+
+        [Fact]
         public void ReadsTheMemoryUsageTheLinkerWrites()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xc8" + Guid.NewGuid().ToString("N"))).FullName;

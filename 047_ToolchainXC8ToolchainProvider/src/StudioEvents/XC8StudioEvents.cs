@@ -221,7 +221,8 @@ namespace Toolchain.XC8ToolchainProvider.StudioEvents
         {
             ToolchainPackage package = null;
 
-            // This value is read but not used below; the package is always the manager's default.
+            // The package is the one the project's flavour names, which may differ from the
+            // manager's default.
             var digitalFlavor = projectHandle.GetProperty("ToolchainFlavour");
 
             var toolchainService = ATServiceProvider.ToolchainService;
@@ -231,12 +232,12 @@ namespace Toolchain.XC8ToolchainProvider.StudioEvents
                 var toolchainPackagesManager = toolchainService.GetPackagesManager(projectHandle.ToolchainName);
                 if (toolchainPackagesManager != null)
                 {
-                    package = toolchainPackagesManager.DefaultPackage;
+                    package = toolchainPackagesManager.Find(digitalFlavor);
                 }
             }
 
-            // This can be null when the toolchain service or the packages manager is missing, and
-            // the null is passed on to XC8CompilerToolchain.
+            // This can be null when the toolchain service or the packages manager is missing, or
+            // no package has the flavour's name, and the null is passed on to XC8CompilerToolchain.
             return package;
         }
         #endregion Methods
