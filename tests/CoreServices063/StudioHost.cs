@@ -56,7 +56,7 @@ namespace Tests.CoreServices063
             shell.AddService(typeof(SVsOutputWindow), (container, type) => Output);
             shell.AddService(typeof(SComponentModel), (container, type) => componentModel);
             ATServiceProvider.SetServiceProvider(shell);
-            ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new GlobalServices(Extensions)));
+            ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new ShellGlobalProvider.OneService(typeof(SExtensionManager), Extensions)));
         }
 
         // A service of another package, promoted to the shell.
@@ -69,20 +69,6 @@ namespace Tests.CoreServices063
         {
             ATServiceProvider.SetServiceProvider(null);
             ShellGlobalProvider.Field.SetValue(null, globalProvider);
-        }
-
-        private sealed class GlobalServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
-        {
-            private readonly object extensions;
-
-            public GlobalServices(object extensions) { this.extensions = extensions; }
-
-            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
-            {
-                bool found = guidService == typeof(SExtensionManager).GUID;
-                ppvObject = found ? Marshal.GetIUnknownForObject(extensions) : IntPtr.Zero;
-                return found ? VSConstants.S_OK : VSConstants.E_NOINTERFACE;
-            }
         }
 
         public sealed class OutputWindow : IVsOutputWindow, SVsOutputWindow

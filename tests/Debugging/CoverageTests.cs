@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using ObvaFen.Services;
@@ -170,27 +169,13 @@ namespace Tests.Debugging
                 var dte = HostObject.Create<EnvDTE.DTE>(new Dictionary<string, object> { { "Solution", HostObject.Create<EnvDTE.Solution>(new Dictionary<string, object> {
                     { "IsOpen", true }, { "SolutionBuild", HostObject.Create<EnvDTE.SolutionBuild>(new Dictionary<string, object> { { "StartupProjects", new object[] { "Blink.cppproj" } } }) },
                     { "Projects", HostObject.Create<EnvDTE.Projects>(new Dictionary<string, object> { { "GetEnumerator", new Func<object>(() => new[] { blink }.GetEnumerator()) } }) } }) } });
-                ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new Shell { Dte = dte }));
+                ShellGlobalProvider.Field.SetValue(null, new Microsoft.VisualStudio.Shell.ServiceProvider(new ShellGlobalProvider.OneService(typeof(EnvDTE.DTE), dte)));
 
                 Assert.Equal("src/main.c", new StatisticsDataPopulator().GetStatisticsDataList(tracker).Single().Name);
             }
             finally
             {
                 ShellGlobalProvider.Field.SetValue(null, shell);
-            }
-        }
-
-        /// <summary>
-        /// The shell's global services as the statistics ask them: the environment alone.
-        /// </summary>
-        private class Shell : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
-        {
-            public EnvDTE.DTE Dte;
-
-            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
-            {
-                ppvObject = guidService == typeof(EnvDTE.DTE).GUID ? Marshal.GetIUnknownForObject(Dte) : IntPtr.Zero;
-                return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
             }
         }
 

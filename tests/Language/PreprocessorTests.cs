@@ -14,11 +14,8 @@ namespace Tests.GccLanguage
         [Fact]
         public void DefinesIncludesAndConditionalsBecomeTheirNodes()
         {
-            var scanner = new BackslashNewlineEscapingScanner();
-            scanner.SetSource("#include <avr/io.h>\n#define F_CPU \\\n 8000000UL\n#ifdef DEBUG\nint x;\n#else\nint y;\n#endif\n#undef F_CPU\n", 0);
-            var parser = new PreprocessorParser { scanner = scanner };
+            var parser = Parsed("#include <avr/io.h>\n#define F_CPU \\\n 8000000UL\n#ifdef DEBUG\nint x;\n#else\nint y;\n#endif\n#undef F_CPU\n");
 
-            Assert.True(parser.Parse());
             var nodes = parser.FileNode.Children;
             Assert.Equal("<avr/io.h>", ((PPIncludeNode)nodes[0]).HeaderName);
             Assert.Equal("F_CPU", ((PPDefineNode)nodes[1]).Identifier);
@@ -32,15 +29,24 @@ namespace Tests.GccLanguage
         [Fact]
         public void AVisitorIsShownTheTextBetweenDirectives()
         {
-            var scanner = new BackslashNewlineEscapingScanner();
-            scanner.SetSource("#ifdef DEBUG\nint x;\n#endif\n", 0);
-            var parser = new PreprocessorParser { scanner = scanner };
-            Assert.True(parser.Parse());
+            var parser = Parsed("#ifdef DEBUG\nint x;\n#endif\n");
             var visitor = new TextVisitor();
 
             parser.FileNode.Accept(visitor);
 
             Assert.Same(((PPConditionNode)parser.FileNode.Children[0]).IfNode.Children.Single(), visitor.Texts.First());
+        }
+
+        /// <summary>
+        /// The source parsed by the preprocessor parser from the backslash-newline scanner.
+        /// </summary>
+        private static PreprocessorParser Parsed(string source)
+        {
+            var scanner = new BackslashNewlineEscapingScanner();
+            scanner.SetSource(source, 0);
+            var parser = new PreprocessorParser { scanner = scanner };
+            Assert.True(parser.Parse());
+            return parser;
         }
 
         private sealed class TextVisitor : IPreprocessorASTVisitor

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 
 namespace Tests
@@ -10,5 +13,27 @@ namespace Tests
     internal static class ShellGlobalProvider
     {
         public static readonly FieldInfo Field = typeof(ServiceProvider).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Single(f => f.FieldType == typeof(ServiceProvider));
+
+        /// <summary>
+        /// Global services that answer one service, asked for by its type's id.
+        /// </summary>
+        internal sealed class OneService : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+        {
+            private readonly Type serviceType;
+            private readonly object service;
+
+            public OneService(Type serviceType, object service)
+            {
+                this.serviceType = serviceType;
+                this.service = service;
+            }
+
+            public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+            {
+                bool found = guidService == serviceType.GUID;
+                ppvObject = found ? Marshal.GetIUnknownForObject(service) : IntPtr.Zero;
+                return found ? VSConstants.S_OK : VSConstants.E_NOINTERFACE;
+            }
+        }
     }
 }
